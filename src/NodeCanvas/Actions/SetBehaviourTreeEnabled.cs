@@ -1,0 +1,26 @@
+using NodeCanvas.Framework;
+using NodeCanvas.Variables;
+using ParadoxNotion.Design;
+
+namespace NodeCanvas.Actions {
+    /// <summary>
+    /// Turns the behaviour tree of an Enemy agent on or off.
+    /// </summary>
+    [Category("BELTENIX - AI")]
+    [Name("Set Behaviour Tree Enabled")]
+    [AgentType(typeof(Entity))]
+    public class SetBehaviourTreeEnabled : ActionTask {
+        
+        public BBBool Enabled;
+        
+        protected override string info {
+			get { return "Set Behaviour Tree Enabled=' " + Enabled + "'";  }
+		}
+		
+        protected override void OnExecute()
+		{
+            (agent as Enemy).IsBehaviourTreeEnabled = Enabled;
+            EndAction(true);
+        }
+    }
+}
