@@ -69,6 +69,10 @@ namespace CytaDex
 
                 closed.Add(trailingEdge);
 
+                // An outer wall has no twin: there is nothing to cross into.
+                if (trailingEdge.twin == null)
+                    continue;
+
                 // Crossing trailingEdge enters the twin's polygon. The loop walks every edge of
                 // that polygon, starting at the twin.
                 var edgeJustCrossed = trailingEdge.twin;

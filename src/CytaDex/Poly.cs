@@ -123,7 +123,7 @@ namespace CytaDex
                 edge = edge.next;
             } while (edge != first);
 
-            return closestEdge.Clip(point);
+            return closestEdge.Project(point);
         }
     }
 }

@@ -225,12 +225,10 @@ namespace BELTENIX.Items
             // we'll already be using the entries as a source, so we need to write those instead.
             if (entries != null)
             {
-                writer.Write(entries.Count);
-                foreach (var entry in entries)
+                var validEntries = entries.Where(entry => entry != null && entry.ItemID.IsValid()).ToList();
+                writer.Write(validEntries.Count);
+                foreach (var entry in validEntries)
                 {
-                    // Ignore any invalid remaining entry (which are probably leftover somehow)
-                    if (!entry.ItemID.IsValid())
-                        continue;
 
                     // Record layout is 16 ID bytes, then an Int32 amount, matching what
                     // ReadFromDatabase reads.

@@ -4,7 +4,6 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using BELTENIX.Saves;
-using BELTENIX.Audio;
 
 namespace BELTENIX.Items.Drops
 {
