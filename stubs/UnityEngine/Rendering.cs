@@ -324,6 +324,8 @@ namespace UnityEngine
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
+        private Material() : this((Shader)null) { }
+
         /// <summary>A material of the shader, with its "_Color" white as the usual shaders start it.</summary>
         public Material(Shader shader)
         {
