@@ -32,10 +32,13 @@ public class GestureListener : MonoBehaviour, IPausable
 
     /// <summary>
     /// Subscribing in OnEnable ties the listener to pausing: OnPause disables the component, which
-    /// unsubscribes it. TouchController.Instance must already be set, or this throws.
+    /// unsubscribes it. With no TouchController yet, one is created that outlives scene loads.
     /// </summary>
     private void OnEnable()
     {
+        if (TouchController.Instance == null)
+            DontDestroyOnLoad(new GameObject("TouchController").AddComponent<TouchController>().gameObject);
+
         TouchController controller = TouchController.Instance;
 
         controller.OnTouchBegan += OnTouchBegan;

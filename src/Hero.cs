@@ -384,7 +384,7 @@ public class Hero : Entity
         return baseDamageFromAttack;
     }
 
-    public bool SnapToTarget(Entity target, Vector2 contactPoint, bool exact)
+    public bool SnapToTarget(Entity target, Vector2 contactPoint, bool exact = false)
     {
         var targetPosition = (Vector2)target.transform.position;
         var targetBounds = target.DamageCollider.bounds;
@@ -889,7 +889,7 @@ public class Hero : Entity
             Health.Set(amount);
         }
 
-        if (type == InventoryChangedType.Increase)
+        if (type == InventoryChangedType.Add)
         {
             // Picking up a heart piece heals fully and queues the HUD animation with the current
             // piece count. The conversion runs when that animation finishes.
@@ -1020,8 +1020,12 @@ public class Hero : Entity
         }
 
         StatesByKey = statesByKey;
-        // The vacuum pull is added after the rebuild because it is not an inventory move.
+        // The vacuum pull and Entity's keys are added after the rebuild because they are not
+        // inventory moves.
         StatesByKey.Add(HERO_ANIM_VACUUM_PULL, State_VacuumPull);
+        StatesByKey.Add(STATE_KEY_KNOCKED_DOWN, State_KnockedDown);
+        StatesByKey.Add(STATE_KEY_TAUNT, State_Taunt);
+        StatesByKey.Add(STATE_KEY_IDLE, State_Idle);
     }
 
     private void EndExtraInvincibility()

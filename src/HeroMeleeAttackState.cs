@@ -92,6 +92,7 @@ public class HeroMeleeAttackState : MeleeAttackState<Hero, HeroMeleeAttackData>
     {
         int damageDealt = 0;
         ignoreSet.Clear();
+        TryReflectProjectiles();
         // The Super flag is combined into the attack type while super mode is on.
         var attackType = AttackData.HeroAttackType | (Owner.Super.IsSuperModeActive ? Hero.AttackType.Super : Hero.AttackType.None);
         if (guaranteedHitTarget != null)

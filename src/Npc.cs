@@ -1,7 +1,6 @@
 using BELTENIX.Depth;
 using BELTENIX.Quests;
 using BELTENIX.UI;
-using BELTENIX.UnityExtensions;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -29,7 +29,7 @@ public class RewardGiver : Npc
 			BeltenixGame.Instance.UIStack.Push("RewardDetails", o =>
 			{
 				PauseStack.Instance.Resume();
-			}, true, null);
+			}, true, reward);
 		}
 
 		base.OnHeroInteractionInternal(hero);
@@ -50,7 +50,7 @@ public class RewardGiver : Npc
 
 		rewardAvailableSymbol = Instantiate(Resources.Load<tk2dSprite>("Prefabs/Effects/Exclamation"), Vector3.zero, Quaternion.identity) as tk2dSprite;
 		rewardAvailableSymbol.transform.SetParent(transform, true);
-		rewardAvailableSymbol.transform.localPosition = Vector3.zero;
+		rewardAvailableSymbol.transform.localPosition = new Vector3(0, OVERHEAD_SYMBOL_OFFSET_Y, 0);
 	}
 
 	void Start()

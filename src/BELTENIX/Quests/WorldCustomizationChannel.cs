@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using BELTENIX.Shared.Util;
-
 using UnityEngine;
 
 namespace BELTENIX.Quests

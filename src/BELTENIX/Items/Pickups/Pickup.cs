@@ -77,10 +77,10 @@ namespace BELTENIX.Items.Pickups
 			if(RequireDolly)
 			{
 				// check whether the dolly is following the hero
-				var dolly = FindObjectOfType<Quests.FollowHeroPlatform>();
+				var dolly = FindObjectOfType<global::FollowHeroPlatform>();
 				// The dolly has to exist and be in the Following state. Any other state blocks the
 				// pickup.
-				var isFollowingHero = dolly != null && dolly.CurrentState == Quests.FollowHeroPlatform.State.Following;
+				var isFollowingHero = dolly != null && dolly.CurrentState == global::FollowHeroPlatform.State.Following;
 
 				if(!isFollowingHero)
 				{

@@ -163,7 +163,7 @@ namespace BELTENIX.UI.Hud
             }
         }
 
-        public void EnqueueCompletionAnimation(CompletionAnimationInfo.AnimationType animationType, int pieceCount)
+        public void EnqueueCompletionAnimation(CompletionAnimationInfo.AnimationType animationType, int pieceCount = 0)
         {
             // Default to showing 1 piece (so we don't show 4 pieces when it should say 5,9,13, etc.)
             if (pieceCount > 4)
