@@ -37,7 +37,7 @@ public class BaseProjectile : MonoBehaviour, BELTENIX.IPausable
 
     protected virtual void Reset()
     {
-        gameObject.layer = LayerMask.NameToLayer("Projectile");
+        gameObject.layer = LayerMask.NameToLayer("Projectiles");
     }
 
     public virtual void Preload(SpawnPool spawnPool)

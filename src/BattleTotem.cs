@@ -13,7 +13,7 @@ using DG.Tweening;
 /// <summary>
 /// Hitting the totem starts its Battle; it never takes damage itself and Hurt always returns 0.
 /// </summary>
-public class BattleTotem : MonoBehaviour, IAttackable
+public class BattleTotem : MonoBehaviour, IAttackable, IDamageable
 {
 	const string ANIMATION_KEY_INACTIVE = "Inactive";
 	const string ANIMATION_KEY_ACTIVATING = "Activating";

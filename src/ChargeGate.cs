@@ -9,7 +9,7 @@ using System;
 
 using DG.Tweening;
 
-public class ChargeGate : MonoBehaviour, IPausable, IAttackable
+public class ChargeGate : MonoBehaviour, IPausable, IAttackable, IDamageable
 {
 	const float shakeTimeHit = 0.25f;
 	readonly Vector3 shakeStrengthHit = new Vector3(0.075f, 0.075f, 0);

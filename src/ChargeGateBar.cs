@@ -1,4 +1,5 @@
 using UnityEngine;
+using DG.Tweening;
 
 public partial class ChargeGateBar : MonoBehaviour
 {
@@ -26,5 +27,16 @@ public partial class ChargeGateBar : MonoBehaviour
 	void OnDestroy()
 	{
 		ChargeGate.OnFillChanged -= UpdateSprite;
+	}
+
+	void UpdateSprite()
+	{
+		// Hidden while empty; red below YellowThreshold, then yellow, green when full.
+		float fill = ChargeGate.Hits / (float)ChargeGate.HitsToFill;
+		Color color = ChargeGate.IsFull ? Color.green : fill >= YellowThreshold ? Color.yellow : Color.red;
+		color.a = ChargeGate.Hits > 0 ? 1f : 0f;
+		Vector3 scale = transform.localScale;
+		transform.DOScale(new Vector3(scale.x, MaxHeight * fill, scale.z), TRANSITION_TIME);
+		spriteRenderer.DOColor(color, TRANSITION_TIME);
 	}
 }

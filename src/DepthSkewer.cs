@@ -24,7 +24,7 @@ public class DepthSkewer : MonoBehaviour
             // Stretching X by 1/cos(angle) keeps the projected width: at 60 degrees the factor is
             // 2.
             var factor = 1 / Mathf.Cos(rad);
-            if (factor == float.NaN)
+            if (float.IsNaN(factor))
                 factor = 1;
 
             var a = TopLeft.transform.position;

@@ -34,4 +34,13 @@ public class DrivingBeam : DamageBeam
 		shooterTruck.OnDeath -= Despawn;
 		PoolManager.Pools[SpawnPoolName].Despawn( transform );
 	}
+
+	// Sent by the pool; a beam that ended on its own must not stay tied to the truck either.
+	private void OnDespawned()
+	{
+		if( shooterTruck != null )
+		{
+			shooterTruck.OnDeath -= Despawn;
+		}
+	}
 }

@@ -162,6 +162,15 @@ public static class MathExtensions
         return null;
     }
 
+    /// <summary>
+    /// The first component implementing T on the component's object or its parents, as colliders
+    /// may sit on a child of what they belong to.
+    /// </summary>
+    public static T GetInterface<T>(this Component component)
+    {
+        return component.GetComponentInParent<T>();
+    }
+
     public static T GetAddComponent<T>(this GameObject gameObject) where T : Component
     {
         T component = gameObject.GetComponent<T>();
@@ -182,6 +191,11 @@ public static class MathExtensions
             }
         }
         return best;
+    }
+
+    public static T MaxByOrDefault<T>(this IEnumerable<T> source, Func<T, float> key)
+    {
+        return source.MinByOrDefault(item => -key(item));
     }
 }
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using BELTENIX;
 using BELTENIX.Steering;
+using DG.Tweening;
 
 [RequireComponent(typeof(CircleCollider2D))]
 [RequireComponent(typeof(SteeringAgent))]
@@ -172,7 +173,7 @@ public partial class SpiritStrikeProjectile : BaseProjectile
                 {
                     // The angle is wrapped so it stays bounded during a long orbit.
                     circlingAngle = MathUtil.WrapAngle(circlingAngle + (angleIncrement * Time.deltaTime));
-                    Vector3 newPos = shooter.transform.position + new Vector3(Mathf.Cos(circlingAngle), Mathf.Sin(circlingAngle), 0);
+                    Vector3 newPos = shooter.transform.position + new Vector3(Mathf.Cos(circlingAngle), Mathf.Sin(circlingAngle), 0) * CircleRadius;
                     // The projectile keeps its own z so its draw depth is unchanged.
                     newPos.z = transform.position.z;
                     transform.position = newPos;
@@ -265,6 +266,21 @@ public partial class SpiritStrikeProjectile : BaseProjectile
         coolingDown = true;
         yield return new WaitForSeconds(CooldownDuration);
         coolingDown = false;
+    }
+
+    void OnReturnStart()
+    {
+        // None stops Finishing from calling this again; the spirit shrinks (and fades unless Level2)
+        // into the hero, then OnReturnEnd gives the reward.
+        SpiritMode = Mode.None;
+        Audio.PostEvent(Level2 ? "KO_Spirit_Strike_Mk2_Stop" : "KO_Spirit_Strike_Stop", shooter);
+        Sequence shrink = DOTween.Sequence();
+        shrink.Insert(0f, transform.DOScale(Vector3.zero, ShrinkDuration));
+        if (!Level2)
+        {
+            shrink.Insert(0f, Sprite.DOFade(0f, ShrinkDuration));
+        }
+        shrink.OnComplete(OnReturnEnd);
     }
 
     void OnReturnEnd()

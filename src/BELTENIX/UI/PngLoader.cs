@@ -101,8 +101,8 @@ namespace BELTENIX.UI
             (
                 scaled_sprite_rect.xMin,
                 scaled_sprite_rect.yMin,
-                Mathf.Clamp(scaled_sprite_rect.width, 0, texture.width),
-                Mathf.Clamp(scaled_sprite_rect.height, 0, texture.height)
+                Mathf.Clamp(scaled_sprite_rect.width, 0, texture.width - scaled_sprite_rect.xMin),
+                Mathf.Clamp(scaled_sprite_rect.height, 0, texture.height - scaled_sprite_rect.yMin)
             );
             float scaled_pixels_per_unit = SpritePixelsPerUnit * scale_factor;
             Vector4 scaled_border = SpriteBorder * scale_factor;

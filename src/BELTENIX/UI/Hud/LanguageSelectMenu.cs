@@ -27,6 +27,7 @@ namespace BELTENIX.UI.Hud
 
 				// Store the language in the game settings
 				SaveSystem.Instance.GameSettings.LanguageCode = languageCode;
+				SaveSystem.Instance.Save();
 				Close ();
 			}
 		}
