@@ -94,7 +94,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static int captureFramerate { get; set; }
 
-        public static float deltaTime => inFixedTimeStep ? fixedDeltaTime * timeScale : deltaTimeValue;
+        public static float deltaTime => inFixedTimeStep ? fixedDeltaTime : deltaTimeValue;
         public static float unscaledDeltaTime => inFixedTimeStep ? fixedDeltaTime : unscaledDeltaTimeValue;
         public static float smoothDeltaTime => deltaTime;
         public static float fixedUnscaledDeltaTime => fixedDeltaTime;

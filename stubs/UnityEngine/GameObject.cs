@@ -119,7 +119,7 @@ namespace UnityEngine
                 return null;
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null)
+                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
                         AddComponent(needed);
             var component = (Component)Activator.CreateInstance(componentType, true);
             Serializer.InitializeDefaults(component);
