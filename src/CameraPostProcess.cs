@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Full-screen blur on the main camera, drawn while enabled (comic scenes switch it on). The
+/// stand-in renders nothing, so only its enabled state matters.
+/// </summary>
+[RequireComponent(typeof(Camera))]
+public class CameraPostProcess : MonoBehaviour
+{
+}
