@@ -150,8 +150,6 @@ namespace NodeCanvas.Variables
 
         public bool useBlackboard => !string.IsNullOrEmpty(dataName);
 
-        public abstract Type varType { get; }
-
         public abstract object objectValue { get; set; }
 
         public bool isNull
@@ -204,8 +202,6 @@ namespace NodeCanvas.Variables
                 else localValue = value;
             }
         }
-
-        public override Type varType => typeof(T);
 
         public override object objectValue
         {

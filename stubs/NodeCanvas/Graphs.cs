@@ -114,8 +114,6 @@ namespace NodeCanvas
             targetNode = target;
         }
 
-        public Status status => targetNode != null ? targetNode.status : Status.Resting;
-
         /// <summary>Runs the child with the graph's agent and blackboard.</summary>
         public Status Execute()
         {
