@@ -16,14 +16,14 @@ public class HeroCarProjectileAttackState : ProjectileAttackState<HeroCar, HeroP
     private bool canBeInterruptedByAnotherAttack;
     private bool firedMainLast;
 
-    public HeroCarProjectileAttackState(HeroCar owner, HeroProjectileAttackData attackData, Vector2 alternateProjectileSource, bool canBeInterruptedByAnotherAttack) : base(owner, attackData)
+    public HeroCarProjectileAttackState(HeroCar owner, HeroProjectileAttackData attackData, Vector2 alternateProjectileSource, bool canBeInterruptedByAnotherAttack, bool lastShotTopSpawn = false) : base(owner, attackData)
     {
         // The pool survives scene loads, presumably along with the car.
         this.spawnPool.dontDestroyOnLoad = true;
         projectileSourceMain = attackData.ProjectileSource;
         projectileSourceAlternate = alternateProjectileSource;
         this.canBeInterruptedByAnotherAttack = canBeInterruptedByAnotherAttack;
-        firedMainLast = false;
+        firedMainLast = lastShotTopSpawn;
     }
 
     public override bool CanAttack()

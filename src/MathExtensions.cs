@@ -69,9 +69,14 @@ public static class MathExtensions
         return value < 0 ? -value : value;
     }
 
-    public static int Clamp(int value, int min, int max)
+    public static int Clamp(this int value, int min, int max)
     {
         return value < min ? min : (value > max ? max : value);
+    }
+
+    public static float Clamp01(this float value)
+    {
+        return Mathf.Clamp01(value);
     }
 
     public static int Round(this float value)
@@ -87,6 +92,19 @@ public static class MathExtensions
     public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
     {
         return Vector2.MoveTowards(current, target, maxDistanceDelta);
+    }
+
+    /// <summary>
+    /// Moves each axis on its own by at most that axis of maxDelta.
+    /// </summary>
+    public static Vector2 MoveTowards(Vector2 current, Vector2 target, Vector2 maxDelta)
+    {
+        return new Vector2(Mathf.MoveTowards(current.x, target.x, maxDelta.x), Mathf.MoveTowards(current.y, target.y, maxDelta.y));
+    }
+
+    public static bool IsEmpty<T>(this T[] array)
+    {
+        return array.Length == 0;
     }
 
     /// <summary>

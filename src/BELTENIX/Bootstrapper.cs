@@ -56,7 +56,11 @@ namespace BELTENIX
         public static IEnumerator BootstrapGameplayInternal()
         {
             if (BootstrappedDoor != null)
+            {
                 yield return Gameplay.Instance.Navigator.ExitDoor(Gameplay.Instance.Hero, BootstrappedDoor);
+                // Cleared so later Game loads in the session start normally.
+                BootstrappedDoor = null;
+            }
 
             if (BootstrappedUI != null)
             {

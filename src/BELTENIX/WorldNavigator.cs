@@ -83,7 +83,7 @@ namespace BELTENIX
 			return ExitDoor(hero, door, door.Room != CurrentRoom, true);
 		}
 
-		public YieldInstruction ExitDoor(Hero hero, DoorNode door, bool showLoadingScreen, bool doFadeIn)
+		public YieldInstruction ExitDoor(Hero hero, DoorNode door, bool showLoadingScreen, bool doFadeIn = false)
 		{
 			return StartCoroutine(ExitDoorProcess(hero, door, showLoadingScreen, doFadeIn));
 		}
@@ -150,8 +150,10 @@ namespace BELTENIX
 
 		IEnumerator QuitProcess(string sceneName)
 		{
+			// Captured before ShowLoadingScreen clears CurrentRoom, so the zone's banks are unloaded.
+			RoomNode oldRoom = CurrentRoom;
 			yield return StartCoroutine(ShowLoadingScreen());
-			SoundBankTransition(CurrentRoom, null);
+			SoundBankTransition(oldRoom, null);
 			UIOverlayHandle menuHandle = BeltenixGame.Instance.UIStack.Load(sceneName);
 			yield return menuHandle.Yield;
 			yield return StartCoroutine(HideLoadingScreen());

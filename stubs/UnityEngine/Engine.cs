@@ -541,6 +541,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>Sends OnApplicationPause to every active component, as Unity does when the app goes to the background and back.</summary>
+        public static void SendApplicationPause(bool paused)
+        {
+            foreach (var c in components.ToArray())
+                if (!c.isDestroyed && c.awoken && c.gameObject.activeInHierarchy) SendMessage(c, "OnApplicationPause", paused, true);
+        }
+
         /// <summary>Runs frames until <paramref name="seconds"/> of unscaled time have passed.</summary>
         public static void Run(float seconds, float deltaTime = 1f / 60f)
         {

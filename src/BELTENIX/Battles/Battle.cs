@@ -107,7 +107,7 @@ namespace BELTENIX.Battles
             gameObject.SetActive(true);
             // Starting is deferred while the hero is mid-transition; the door-exit handler or the
             // trigger starts it later.
-            if (AutoStart && Gameplay.Instance != null && Gameplay.Instance.Hero.TransitionState == HeroTransitionState.Idle)
+            if (AutoStart && Gameplay.Instance != null && Gameplay.Instance.Hero.TransitionState == Hero.TransitionType.None)
             {
                 TryBeginBattle();
             }
@@ -527,6 +527,8 @@ namespace BELTENIX.Battles
                 }
                 
                 RuntimeObject = SpawnPool.Spawn(Prefab, spawner.transform.position, spawner.transform.rotation).gameObject;
+                // Tells the entity its pool, so it is despawned there when it dies.
+                RuntimeObject.GetComponent<Entity>().Setup(SPAWN_POOL_NAME);
                 spawner.Setup(RuntimeObject);
 
                 if (GameUtil.IsSeenByMainCamera(spawner.transform))

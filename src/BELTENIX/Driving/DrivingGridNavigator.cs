@@ -173,7 +173,7 @@ namespace BELTENIX.Driving
 			// would fight.
 			if(IsTweeningY)
 			{
-				transform.localPosition = new Vector3(UnityEngine.Mathf.MoveTowards(transform.localPosition.x + driftOffsetX, targetLocalPosition.x, Speed.x * Time.deltaTime), transform.localPosition.y, transform.localPosition.z);
+				transform.localPosition = new Vector3(UnityEngine.Mathf.MoveTowards(transform.localPosition.x, targetLocalPosition.x + driftOffsetX, Speed.x * Time.deltaTime), transform.localPosition.y, transform.localPosition.z);
 			}
 			else
 			{
@@ -184,7 +184,7 @@ namespace BELTENIX.Driving
 		private void OnDisable()
 		{
 			// Frees the cell so a disabled or pooled car leaves no stale occupant behind.
-			drivingTarget.ClearOccupant(Lane, Slot);
+			if(IsInDrivingGrid) { drivingTarget.ClearOccupant(Lane, Slot); }
 		}
 		private void OnDestroy()
 		{
@@ -206,17 +206,19 @@ namespace BELTENIX.Driving
 		{
 			var newLane = UnityEngine.Mathf.Clamp(StartingLane, 0, DrivingTarget.LaneCount - 1);
 			var newSlot = UnityEngine.Mathf.Clamp(StartingSlot, 0, DrivingTarget.SlotCount - 1);
+			// A new life holds no cell yet; its old one was freed in OnDisable.
+			if(spawning) { isInDrivingGrid = false; }
 			TrySetGridPosition(newLane, newSlot, spawning);
 
 			if(isBossTruck) { Lane = newLane; }
 
 			//so the projectiles don't clip on the left, we're going to move the object to the left as much as possible.
-			if(Slot == 0)
+			if(newSlot == 0)
 			{
 				transform.localPosition = transform.localPosition.WithX(transform.localPosition.x - (DrivingTarget.Instance.SlotWidth + SpawnOffsetX));
 			}
 
-			else if(Slot == 3)
+			else if(newSlot == 3)
 			{
 				transform.localPosition = transform.localPosition.WithX(transform.localPosition.x + (2 * DrivingTarget.Instance.SlotWidth));
 			}

@@ -304,7 +304,7 @@ namespace BELTENIX.Driving
 
 		private void OnMoveGestureChanged(EventGestureHandler.GestureType oldType, EventGestureHandler.GestureType newType, EventGestureHandler.GestureState state, TouchInfo touchInfo)
 		{
-			if (state == EventGestureHandler.GestureState.Began && newType == EventGestureHandler.GestureType.Swipe)
+			if (state == EventGestureHandler.GestureState.Detected && newType == EventGestureHandler.GestureType.Swipe)
 			{
 				if (Gameplay.Instance.MergedInventory[LaneChangeItemID] > 0)
 				{
@@ -343,7 +343,7 @@ namespace BELTENIX.Driving
 				// machine-gun fire.
 				machinegunShotRequested = false;
 			}
-			else if (state == EventGestureHandler.GestureState.Began)
+			else if (state == EventGestureHandler.GestureState.Detected)
 			{
 				// Machine-gun shooting when pressing screen
 				if (newType == EventGestureHandler.GestureType.Tap || newType == EventGestureHandler.GestureType.DoubleTap)
@@ -356,16 +356,16 @@ namespace BELTENIX.Driving
 		protected override void SetupStates()
 		{
 			base.SetupStates();
-			State_LaneChange = new AnimationState(this, LaneChangeAnimation, 0, durationed: false, slipForward: true);
+			State_LaneChange = new AnimationState(this, LaneChangeAnimation, 0, false, true);
 			State_LaneChange.Transition = GoTo_State_Idle;
-			State_Boost = new AnimationState(this, BoostAnimation, BoostDuration, durationed: false);
+			State_Boost = new AnimationState(this, BoostAnimation, BoostDuration, false);
 			State_Boost.Transition = GoTo_State_Idle;
-			State_Rocket = new HeroCarProjectileAttackState(this, RocketAttackData, RocketAttackData.ProjectileSource, flinched:false);
+			State_Rocket = new HeroCarProjectileAttackState(this, RocketAttackData, RocketAttackData.ProjectileSource, false);
 			State_Rocket.Transition = GoTo_State_Idle;
 			// The left offset is written into the shared attack data and the right offset is
 			// passed separately, so shots alternate between the two barrels.
 			MachinegunAttackData.ProjectileSource = LeftBulletOffset;
-			State_MachineGun = new HeroCarProjectileAttackState(this, MachinegunAttackData, RightBulletOffset, lastShotTopSpawn: true);
+			State_MachineGun = new HeroCarProjectileAttackState(this, MachinegunAttackData, RightBulletOffset, true, lastShotTopSpawn: true);
 			State_MachineGun.OnExited += delegate {
 				MachineGunParticlesOver.Stop();
 				MachineGunParticlesUnder.Stop();
@@ -493,10 +493,10 @@ namespace BELTENIX.Driving
 		public override int Hurt(GameObject attacker, int damage, DamageType damageType, ImpactSound impactSound, Hero.AttackType heroAttackType = Hero.AttackType.None, float knockbackForce = 0, bool forceHurt = false, bool spawnDeathSpawns = true)
 		{
 			int hurt = 0;
-			if (!IsInvincible)
+			if (!IsInvincible && !IsDead())
 			{
 				// forceHurt is always passed as true here, because this override has already done
-				// its own invincibility check.
+				// its own invincibility and death checks.
 				hurt = base.Hurt(attacker, damage, damageType, impactSound, heroAttackType, knockbackForce, true, spawnDeathSpawns);
 				if (hurt > 0)
 				{
@@ -525,7 +525,7 @@ namespace BELTENIX.Driving
 			Gameplay.Instance.Hero.Health.Set(heroHealth);
 			Gameplay.Instance.Hero.HeroProfile.Statistics[Statistic.TimesKilledByCar]++;
 			Gameplay.Instance.Quests.SetFailureStatus("Failure_Reason_MCDeath");
-			QuestController.ActiveQuestRuntime.End(false);
+			QuestController.ActiveQuestRuntime?.End(false);
 			ReturnToStart(true);
 		}
 		

@@ -100,7 +100,7 @@ namespace BELTENIX.Driving
 			var enemies = FindObjectsOfType<Enemy>();
 			foreach(var enemy in enemies)
 			{
-				enemy.Kill(Gameplay.Instance.Hero.gameObject);
+				enemy.Kill(Gameplay.Instance.Hero.gameObject, DamageType.None, ImpactSound.None);
 				yield return new WaitForSeconds(EnemyKillDelay);
 			}
 

@@ -12,6 +12,11 @@ namespace BELTENIX.Driving
         protected ProjectileAttackState State_Shoot;
 		protected MaterialPropertyBlock materialProperties;
 
+		/// <summary>
+		/// Slot the truck drives to, one slot at a time; -1 for none.
+		/// </summary>
+		public int TargetSlot { get; set; } = -1;
+
 		protected override void Awake()
 		{
 			base.Awake();
@@ -38,6 +43,7 @@ namespace BELTENIX.Driving
 			base.OnSpawned();
 
 			PostSoundEventWithPrefix("Motor");
+			TargetSlot = -1;
 
 			if (materialProperties != null)
 			{
@@ -53,6 +59,15 @@ namespace BELTENIX.Driving
             State_Shoot.Transition = GoTo_State_Idle;
             StatesByKey.Add(ATTACK_KEY_SHOOT, State_Shoot);
         }
+
+		protected override void Update()
+		{
+			base.Update();
+
+			int slot = drivingGridNavigator.Slot;
+			if (TargetSlot >= 0 && TargetSlot != slot && drivingGridNavigator.IsInDrivingGrid && CanMove())
+				drivingGridNavigator.TryMove(TargetSlot < slot ? DirectionType.Left : DirectionType.Right);
+		}
 
 		/// <summary>
 		/// It cannot attack while moving between lanes.

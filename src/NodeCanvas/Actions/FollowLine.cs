@@ -15,7 +15,7 @@ namespace NodeCanvas.Actions {
 
 		private bool isGoingForward;
 
-		private RiderPath path;
+		public RiderPath path;
 
 		private int pathIndex;
 

@@ -4,7 +4,6 @@ using BELTENIX;
 using BELTENIX.Items;
 using BELTENIX.UI;
 using BELTENIX.Items.Pickups;
-using BELTENIX.Items.Weapons;
 using UnityEngine;
 
 namespace NodeCanvas.Actions

@@ -19,7 +19,7 @@ namespace NodeCanvas.Actions
 			FreeWheelAdCallback.AdError += FreeWheelAdCallback_AdError;
 		}
 
-		protected void Destroy ()
+		protected void OnDestroy ()
 		{
 			FreeWheelAdCallback.AdSlotLoaded -= FreeWheelAdCallback_AdSlotLoaded;
 			FreeWheelAdCallback.AdRequestFailed -= FreeWheelAdCallback_AdError;

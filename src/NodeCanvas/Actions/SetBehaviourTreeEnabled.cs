@@ -19,7 +19,7 @@ namespace NodeCanvas.Actions {
 		
         protected override void OnExecute()
 		{
-            (agent as Enemy).IsBehaviourTreeEnabled = Enabled;
+            (agent as Entity).IsBehaviourTreeEnabled = Enabled;
             EndAction(true);
         }
     }

@@ -20,7 +20,7 @@ namespace NodeCanvas.Actions
 			FreeWheelAdCallback.AdError += FreeWheelAdCallback_AdError;
 		}
 
-		protected void Destroy()
+		protected void OnDestroy()
 		{
 			FreeWheelAdCallback.AdShowEnded -= FreeWheelAdCallback_AdShowEnded;
 			FreeWheelAdCallback.AdError -= FreeWheelAdCallback_AdError;
@@ -54,6 +54,9 @@ namespace NodeCanvas.Actions
 
 		private void FreeWheelAdCallback_AdShowEnded()
 		{
+			// Only a running show answers: AdError also fires for RequestAd's requests.
+			if (!isRunning)
+				return;
 			this.stopwatch.Stop();
 
 			// Only a view longer than one second counts and succeeds. Exactly 1000 ms takes the
@@ -77,6 +80,8 @@ namespace NodeCanvas.Actions
 
 		private void FreeWheelAdCallback_AdError()
 		{
+			if (!isRunning)
+				return;
 			OnAdError();
 		}
 		

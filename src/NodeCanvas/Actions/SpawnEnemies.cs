@@ -52,6 +52,8 @@ namespace NodeCanvas.Actions {
                 var spawnPosition = availablePositions[Random.Range(0, availablePositions.Count)].position;
                 // Uses the "Enemies" pool, which must exist in PoolManager.
                 Transform clone = PoolManager.Pools["Enemies"].Spawn(agent.gameObject, spawnPosition, Quaternion.identity);
+                // Tells the enemy its pool, so it is despawned there when it dies.
+                clone.GetComponent<Entity>().Setup("Enemies");
                 if (SpawnAnimation)
                 {
                     Enemy cloneEnemyComponent = clone.gameObject.GetComponent<Enemy>();

@@ -29,6 +29,8 @@ namespace NodeCanvas.Actions {
             }
 
             var clone = PoolManager.Pools["Enemies"].Spawn(agent.gameObject, vector2, Quaternion.identity);
+            // Tells the enemy its pool, so it is despawned there when it dies.
+            clone.GetComponent<Entity>().Setup("Enemies");
             if (SpawnAnimation)
             {
                 Enemy cloneEnemyComponent = clone.gameObject.GetComponent<Enemy>();

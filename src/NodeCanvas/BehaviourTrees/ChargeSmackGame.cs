@@ -27,6 +27,7 @@ namespace NodeCanvas.BehaviourTrees
 		{
 			// The 45 threshold at 10 per second takes 4.5 seconds of holding.
 			charge = 0;
+			wasCharging = false;
 		}
 
 		protected override void OnUpdate()

@@ -1,0 +1,153 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: does Unity's part and no more. It registers the scenes the game loads by name, loads the first one,
+    /// then runs frames of 1/60 s driven by typed commands, printing after each what Debug.Log wrote and a status line.
+    /// </summary>
+    public static class Program
+    {
+        public const float FrameTime = 1f / 60f;
+
+        private const string Help =
+@"commands:
+  key <KeyCode> [frames]          hold a key (Escape is the device back key), default 1 frame
+  button <name> [frames]          hold a virtual button: A B X Y LeftShoulder RightShoulder LeftTrigger RightTrigger I J K L 1-4 Space
+  axis <Horizontal|Vertical> <value> [frames]
+  tap <object> [x y]              touch down and up on the named object at a screen point (default: screen centre)
+  drag <object> <x1> <y1> <x2> <y2> [frames]   touch drag across the named object
+  click <button>                  press the named UI button
+  wait <seconds>                  run frames for that long
+  frames <n>                      run n frames
+  status                          print the status line
+  quit";
+
+        public static int Main(string[] args)
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadSceneNow(Scenes.First);
+            Engine.Step(FrameTime);
+            Report();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                if (line == "quit") break;
+                try
+                {
+                    if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries))) Console.WriteLine(Help);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.Message);
+                }
+                Report();
+                if (Application.QuitRequested) break;
+            }
+            return 0;
+        }
+
+        private static int Int(string[] a, int i, int fallback) => a.Length > i ? int.Parse(a[i], CultureInfo.InvariantCulture) : fallback;
+
+        private static float Float(string[] a, int i) => float.Parse(a[i], CultureInfo.InvariantCulture);
+
+        private static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++) Engine.Step(FrameTime);
+        }
+
+        private static bool Run(string[] a)
+        {
+            switch (a[0])
+            {
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
+                    Input.SetKey(key, true);
+                    Frames(Int(a, 2, 1));
+                    Input.SetKey(key, false);
+                    Frames(1);
+                    return true;
+                case "button":
+                    Input.SetButton(a[1], true);
+                    Frames(Int(a, 2, 1));
+                    Input.SetButton(a[1], false);
+                    Frames(1);
+                    return true;
+                case "axis":
+                    Input.SetAxis(a[1], Float(a, 2));
+                    Frames(Int(a, 3, 1));
+                    Input.SetAxis(a[1], 0f);
+                    Frames(1);
+                    return true;
+                case "tap":
+                {
+                    var target = Find(a[1]);
+                    Vector2 at = a.Length > 3 ? new Vector2(Float(a, 2), Float(a, 3)) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    var data = ExecuteEvents.Press(target, at);
+                    Frames(1);
+                    ExecuteEvents.Release(data);
+                    Frames(1);
+                    return true;
+                }
+                case "drag":
+                {
+                    var target = Find(a[1]);
+                    Vector2 from = new Vector2(Float(a, 2), Float(a, 3)), to = new Vector2(Float(a, 4), Float(a, 5));
+                    int n = Math.Max(1, Int(a, 6, 10));
+                    var data = ExecuteEvents.Press(target, from);
+                    Frames(1);
+                    for (int i = 1; i <= n; i++)
+                    {
+                        ExecuteEvents.Move(data, Vector2.Lerp(from, to, i / (float)n));
+                        Frames(1);
+                    }
+                    ExecuteEvents.Release(data);
+                    Frames(1);
+                    return true;
+                }
+                case "click":
+                {
+                    var button = Find(a[1]).GetComponent<Button>();
+                    if (button == null) throw new ArgumentException(a[1] + " has no Button");
+                    button.Press();
+                    Frames(1);
+                    return true;
+                }
+                case "wait":
+                    Engine.Run(Float(a, 1), FrameTime);
+                    return true;
+                case "frames":
+                    Frames(Int(a, 1, 1));
+                    return true;
+                case "status":
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>The active object of that name; with several, the one drawn last (the top overlay's).</summary>
+        public static GameObject Find(string name)
+        {
+            var found = Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).LastOrDefault();
+            if (found == null) throw new ArgumentException("no active object named " + name);
+            return found;
+        }
+
+        private static void Report()
+        {
+            foreach (var (type, message) in Debug.TakeLog())
+                Console.WriteLine((type == LogType.Log ? "log: " : type.ToString().ToLowerInvariant() + ": ") + message);
+            Console.WriteLine(Status.Line());
+        }
+    }
+}
