@@ -25,7 +25,7 @@ public class Agile : Enemy
 		
 		// Only kills credited to a hero attack count toward the statistic; damage with
 		// AttackType.None (hazards, other enemies) never increments it.
-		if (IsDead() && heroAttackType != Hero.AttackType.None)
+		if (result > 0 && IsDead() && heroAttackType != Hero.AttackType.None)
 		{
 			BELTENIX.Gameplay.Instance.Hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.AgilesDefeated]++;
 		}

@@ -35,7 +35,7 @@ public class Brute : Enemy
 		int result = base.Hurt(attacker, damage, damageType, impactSound, heroAttackType, knockbackForce, forceHurt, spawnDeathSpawns);
 		
 		// Only hero-caused kills increment the statistic.
-		if (IsDead() && heroAttackType != Hero.AttackType.None)
+		if (result > 0 && IsDead() && heroAttackType != Hero.AttackType.None)
 		{
 			BELTENIX.Gameplay.Instance.Hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.BruteSlammersDefeated]++;
 		}

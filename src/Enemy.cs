@@ -28,7 +28,7 @@ public class Enemy : Entity, ISpawnable
 
 	[FormerlySerializedAs("EntityInfo")]
 	[FormerlySerializedAs("NpcInfo")]
-	public EnemyInfo EnemyInfo;
+	public EntityInfo EnemyInfo;
 	public float AggroRadius = 5f;
 	public AnimationClip CalmAnimation;
 	public AnimationClip AggroAnimation;
@@ -81,7 +81,7 @@ public class Enemy : Entity, ISpawnable
 		}
 
 
-		if (IsDead())
+		if (damageHurt > 0 && IsDead())
 		{
 			// These checks are independent flags, so one kill can raise both statistics.
 			if (heroAttackType.HasFlag(Hero.AttackType.PowerFist)

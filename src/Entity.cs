@@ -501,8 +501,8 @@ public abstract class Entity : MonoBehaviour, IPausable, IAttackable, IDamageabl
         }
         else
         {
-            // An entity that cannot be thrown still enters the grabbed state, but plays its taunt
-            // sound.
+            // An entity that cannot be thrown plays its taunt sound, and the grabbed state then
+            // refuses it.
             PostSoundEventWithPrefix(STATE_KEY_TAUNT);
         }
 

@@ -10,6 +10,21 @@ public interface IEntityState
     void Update();
     void LateUpdate();
     void OnAnimationTrigger(string key);
+    bool CanEnter();
+    bool CanAbort();
+    bool CanReEnter();
+    bool IsDone();
+    bool IsValidTarget(DamageType damageType);
+    bool CanAttack();
+    bool CanMove();
+    bool CanUpdateAI();
+    bool CanBeHurt(DamageType damageType);
+    bool CanBlock();
+    Action Transition { get; set; }
+    event Action OnEntering;
+    event Action OnEntered;
+    event Action OnExited;
+    event Action OnDone;
 }
 
 /// <summary>

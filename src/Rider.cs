@@ -84,9 +84,9 @@ public class Rider : Enemy
         int amount = base.Hurt(attacker, damage, damageType, impactSound, heroAttackType, knockbackForce, forceHurt, spawnDeathSpawns);
 
         // Only kills made by a hero attack count toward the statistic.
-        if (IsDead() && heroAttackType != Hero.AttackType.None)
+        if (amount > 0 && IsDead() && heroAttackType != Hero.AttackType.None)
         {
-            Gameplay.Instance.Hero.HeroProfile.Statistics[Saves.Statistic.EnemiesDefeated] += 1;
+            Gameplay.Instance.Hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.EnemiesDefeated] += 1;
         }
 
         return amount;

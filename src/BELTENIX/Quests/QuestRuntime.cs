@@ -56,11 +56,12 @@ namespace BELTENIX.Quests
             End(success, Status.Resting);
         }
 
-        private void OnTreeFinished(bool success)
+        private void OnTreeFinished(Status treeStatus)
         {
             if (ended)
                 return;
 
+            bool success = treeStatus == Status.Success;
             End(success, success ? Status.Success : Status.Failure);
 
             // Only a failed objective teleports here: abort and death send the hero back themselves.

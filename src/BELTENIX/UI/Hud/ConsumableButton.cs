@@ -3,7 +3,6 @@ using BELTENIX.Items;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Welleno.Events;
 
 namespace BELTENIX.UI.Hud
 {

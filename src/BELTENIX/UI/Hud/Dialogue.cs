@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Welleno.Events;
 
 namespace BELTENIX.UI.Hud
 {

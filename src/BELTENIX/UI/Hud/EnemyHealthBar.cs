@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Welleno.Events;
 
 namespace BELTENIX.UI.Hud
 {
@@ -22,6 +21,7 @@ namespace BELTENIX.UI.Hud
         private CanvasGroup canvas;
         Sequence fadeOut;
         Sequence whiteFillFade;
+        Enemy lastTarget;
         public float ShowDuration = 3;
         public float FadeDuration = 0.5f;
         public float WhiteFadeDuration = 0.5f;
@@ -57,9 +57,10 @@ namespace BELTENIX.UI.Hud
             float fillAmount = (float)enemy.Health.Value / (float)enemy.Health.MaxValue;
             // Example: max 20, health 10 and damage 4 give fill 0.5 and pre-damage 0.7.
             float preDamageFillAmount = (float)(enemy.Health.Value + damageDealt) / (float)enemy.Health.MaxValue;
-            // Taking the max keeps earlier damage highlighted when hits land before the white fill
-            // has shrunk.
-            preDamageFillAmount = Mathf.Max(preDamageFillAmount, HealthBarWhiteFill.fillAmount);
+            // Taking the max keeps earlier damage highlighted when hits on the same enemy land
+            // before the white fill has shrunk.
+            if (enemy == lastTarget) preDamageFillAmount = Mathf.Max(preDamageFillAmount, HealthBarWhiteFill.fillAmount);
+            lastTarget = enemy;
 
 
             if (whiteFillFade != null) whiteFillFade.Kill();

@@ -2,7 +2,6 @@ using BELTENIX;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Welleno.Events;
 
 namespace BELTENIX.UI.Hud
 {

@@ -330,9 +330,9 @@ namespace BELTENIX.UI.Hud
             }
             
             RedFlashes.alpha = redFlashBaseOpacity;
-            // Kills every tween with this id, including flash fades that would pull alpha toward
-            // the old base and any running show or hide slide.
-            DOTween.Kill(this, false);
+            // Kills running flash fades that would pull alpha toward the old base. They have
+            // their own id, so a running show or hide slide goes on.
+            DOTween.Kill(RedFlashes, false);
         }
 
         private void FlashRed(float delay)
@@ -343,7 +343,7 @@ namespace BELTENIX.UI.Hud
             RedFlashes.alpha = opacity;
 
             var flash = DOTween.Sequence();
-            flash.SetId(this);
+            flash.SetId(RedFlashes);
             // Alpha holds at the peak for delay seconds, then fades over RED_FLASH_FADE_TIME.
             flash.Insert(delay, RedFlashes.DOFade(redFlashBaseOpacity, RED_FLASH_FADE_TIME));
             flash.Play();

@@ -40,12 +40,6 @@ namespace BELTENIX.UI.Hud
             visible = false;
         }
 
-        private void Start()
-        {
-            // The blackboard is read once here, so a quest runtime must exist when this starts.
-            questRuntimeBlackboard = QuestController.ActiveQuestRuntime.GetComponent<Blackboard>();
-        }
-
         private void Show()
         {
             if (!visible)
@@ -98,7 +92,9 @@ namespace BELTENIX.UI.Hud
                 Hide();
                 return;
             }
-            
+
+            // Read every frame: each quest runs on its own runtime object.
+            questRuntimeBlackboard = QuestController.ActiveQuestRuntime.GetComponent<Blackboard>();
             VariableData timeRemaining = questRuntimeBlackboard.GetData("TimeRemaining", typeof(float), false);
             if (timeRemaining == null)
             {

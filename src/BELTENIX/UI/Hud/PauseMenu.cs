@@ -107,6 +107,8 @@ namespace BELTENIX.UI.Hud
 			Gameplay.Instance.Hud.Background.DOFade(BACKGROUND_ALPHA, BACKGROUND_FADE_TIME);
 			// Paired with ForceResumeItemFaders in OnHide.
 			Gameplay.Instance.Hud.ForceShowItemFaders();
+			// Opening the menu is what the pause button's notification asks for.
+			Gameplay.Instance.Hud.PauseButton.ClearNotification();
 
 			bool questActive = QuestController.ActiveQuest != null;
 

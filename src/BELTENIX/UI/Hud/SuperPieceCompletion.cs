@@ -21,8 +21,8 @@ namespace BELTENIX.UI.Hud
 
         private Animator animator;
         private AnimationTriggerHandler animationTriggerHandler;
-        private CompletionAnimationInfo info;
-        private Action<CompletionAnimationInfo> callback;
+        private Hud.CompletionAnimationInfo info;
+        private Action<Hud.CompletionAnimationInfo> callback;
 
         void Awake()
         {
@@ -32,7 +32,7 @@ namespace BELTENIX.UI.Hud
             animationTriggerHandler.OnTrigger += OnTrigger;
         }
 
-        public void PlayCompletionAnimation (CompletionAnimationInfo info, Action<CompletionAnimationInfo> callback)
+        public void PlayCompletionAnimation (Hud.CompletionAnimationInfo info, Action<Hud.CompletionAnimationInfo> callback)
         {
             this.info = info;
             this.callback = callback;

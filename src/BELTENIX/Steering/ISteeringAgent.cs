@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BELTENIX.Steering {
+    public interface ISteeringAgent
+    {
+        Transform transform { get; }
+        float MaxSpeed { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace BELTENIX.Steering {
+    public interface ISteeringBehavior
+    {
+        Steering GetSteering(ISteeringAgent agent);
+    }
+}
