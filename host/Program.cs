@@ -138,7 +138,7 @@ namespace Host
         /// <summary>The active object of that name; with several, the one drawn last (the top overlay's).</summary>
         public static GameObject Find(string name)
         {
-            var found = Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).LastOrDefault();
+            var found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).LastOrDefault();
             if (found == null) throw new ArgumentException("no active object named " + name);
             return found;
         }
