@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using BELTENIX;
+using BELTENIX.Saves;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Beltenix.Tests
+{
+    /// <summary>
+    /// Base of every test: a fresh world each time (the stand-in reset, the game's static state back to how the
+    /// program starts, saves in a new empty folder), and the frame helpers.
+    /// </summary>
+    public abstract class GameTest
+    {
+        private static readonly List<(FieldInfo field, object value)> initialStatics = Snapshot();
+
+        protected GameTest()
+        {
+            Engine.Reset();
+            foreach (var (field, value) in initialStatics) field.SetValue(null, value);
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "beltenix-tests", Guid.NewGuid().ToString("N"));
+            Resources.Clear();
+        }
+
+        /// <summary>The writable static fields of the game and the stand-ins, as they are before anything runs.</summary>
+        private static List<(FieldInfo, object)> Snapshot()
+        {
+            var result = new List<(FieldInfo, object)>();
+            foreach (var assembly in new[] { typeof(Gameplay).Assembly, typeof(Engine).Assembly })
+            {
+                foreach (var type in assembly.GetTypes())
+                {
+                    if (type.IsGenericTypeDefinition) continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsInitOnly && !field.IsLiteral)
+                            result.Add((field, field.GetValue(null)));
+                }
+            }
+            return result;
+        }
+
+        protected static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++) Engine.Step(1f / 60f);
+        }
+
+        protected static void Seconds(float seconds) => Engine.Run(seconds);
+
+        /// <summary>Runs frames until the condition holds; fails the test if it does not within the time.</summary>
+        protected static void RunUntil(Func<bool> condition, float maxSeconds = 10f, string what = "condition")
+        {
+            Assert.True(Engine.RunUntil(condition, maxSeconds), what + " not reached within " + maxSeconds + " s");
+        }
+
+        /// <summary>Errors and exceptions logged so far (and forgets them).</summary>
+        protected static List<string> LoggedErrors()
+            => Debug.TakeLog().Where(e => e.type == LogType.Error || e.type == LogType.Exception).Select(e => e.message).ToList();
+    }
+}
