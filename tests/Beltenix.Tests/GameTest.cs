@@ -48,6 +48,32 @@ namespace Beltenix.Tests
             return result;
         }
 
+        /// <summary>The program's start: the host's scenes registered and the splash scene loaded.</summary>
+        protected static void StartFromSplash()
+        {
+            Host.Scenes.RegisterAll();
+            SceneManager.LoadSceneNow(Host.Scenes.First);
+        }
+
+        /// <summary>
+        /// Into the game as a chosen save slot does it (SaveFileButton.Select): Global up with the main menu, the slot's
+        /// profile created and current, the UI stack cleared and Game loaded; returns once the hero stands in the first room.
+        /// </summary>
+        protected static Hero StartGame(int slot = 0)
+        {
+            Host.Scenes.RegisterAll();
+            SceneManager.LoadSceneNow("Global");
+            RunUntil(() => BeltenixGame.Instance != null && BeltenixGame.Instance.UIStack.Peek() == "MainMenu", 10f, "main menu");
+            SaveSystem.Instance.Create(slot, false);
+            SaveSystem.Instance.Save();
+            SaveSystem.Instance.CurrentSaveProfileIndex = slot;
+            BeltenixGame.Instance.UIStack.Clear();
+            SceneManager.LoadSceneAsync(Host.Scenes.Game, LoadSceneMode.Additive);
+            RunUntil(() => Gameplay.Instance != null && Gameplay.Instance.Navigator.CurrentRoom != null
+                && Gameplay.Instance.Hero.TransitionState == Hero.TransitionType.None, 20f, "hero in the first room");
+            return Gameplay.Instance.Hero;
+        }
+
         protected static void Frames(int count)
         {
             for (int i = 0; i < count; i++) Engine.Step(1f / 60f);
