@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -10,8 +13,16 @@ namespace Host
     {
         public const string First = "Splash";
 
+        /// <summary>
+        /// Rooms (zone "Downtown": "Plaza", the start room, and "Alley"; zone "Harbor": "Docks" and the driving room
+        /// "Highway") are built by the world's builder, which then hands each room's root to these, so the other areas
+        /// can place their objects in a room by its name.
+        /// </summary>
+        public static readonly List<Action<string, Transform>> RoomContent = new List<Action<string, Transform>>();
+
         public static void RegisterAll()
         {
+            RoomContent.Clear();
             SceneManager.SetBuildScenes("Splash", "Global");
             RegisterAssets();
             RegisterFlow();
