@@ -28,6 +28,11 @@ namespace Host
             RegisterFlow();
             RegisterGame();
             RegisterWorld();
+            Enemies.Register();
+            Items.Register();
+            Projectiles.Register();
+            Comics.Register();
+            EnemyAI.Register();
         }
 
         static partial void RegisterAssets();

@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class Comics
+    {
+        public static void Register()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class Enemies
+    {
+        public static void Register()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class EnemyAI
+    {
+        public static void Register()
+        {
+        }
+    }
+}

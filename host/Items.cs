@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class Items
+    {
+        public static void Register()
+        {
+        }
+    }
+}

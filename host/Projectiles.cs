@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class Projectiles
+    {
+        public static void Register()
+        {
+        }
+    }
+}
