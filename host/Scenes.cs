@@ -28,6 +28,8 @@ namespace Host
             RegisterFlow();
             RegisterGame();
             RegisterWorld();
+            HeroAssets.Register();
+            HudOverlays.Register();
             Enemies.Register();
             Items.Register();
             Projectiles.Register();

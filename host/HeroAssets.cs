@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class HeroAssets
+    {
+        public static void Register()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Host
+{
+    public static class HudOverlays
+    {
+        public static void Register()
+        {
+        }
+    }
+}
