@@ -782,7 +782,7 @@ public class Hero : Entity
 
         // The failure reason must be set before the quest ends so the end path can read it.
         BELTENIX.Gameplay.Instance.Quests.SetFailureStatus("Failure_Reason_MCDeath");
-        QuestController.ActiveQuestRuntime.End(false);
+        QuestController.ActiveQuestRuntime?.End(false);
 
         ReturnToStart(true);
     }

@@ -19,6 +19,9 @@ namespace UnityEngine
 
         private static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
+        /// <summary>The layer pairs of the collision matrix that do not touch (both orders stored).</summary>
+        private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
 #pragma warning disable CA2255
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Install()
@@ -26,7 +29,17 @@ namespace UnityEngine
         {
             Engine.FixedStepHooks.Add(Simulate);
             Engine.ResetHooks.Add(touching.Clear);
+            Engine.ResetHooks.Add(ignoredLayers.Clear);
         }
+
+        /// <summary>The collision matrix: trigger messages between the two layers stop (queries are unaffected, as in Unity).</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
+            else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains((layer1, layer2));
 
         #region Overlap queries
 
@@ -234,6 +247,7 @@ namespace UnityEngine
                     Collider2D a = colliders[i], b = colliders[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
                     if (a.gameObject == b.gameObject || (bodies[i] != null && bodies[i] == bodies[j])) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     if (!Overlaps(a, b)) continue;
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now.Add(pair);

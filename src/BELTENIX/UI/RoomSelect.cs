@@ -52,7 +52,8 @@ namespace BELTENIX.UI
 			// Each button is 50 units tall, centred on nextHeight.
 			rect.offsetMax = new Vector2(0, this.nextHeight + 25);
 			rect.offsetMin = new Vector2(0, this.nextHeight - 25);
-			button.GetComponentInChildren<Text>().text = roomNode.name;
+			// The overlay is inactive until pushed, so the label is looked up among inactive children.
+			button.GetComponentInChildren<Text>(true).text = roomNode.name;
 
             this.nextHeight -= OFFSET_Y;
         }

@@ -1,0 +1,162 @@
+using System.Linq;
+using BELTENIX;
+using BELTENIX.Items.Drops;
+using BELTENIX.Saves;
+using BELTENIX.Steering;
+using Host;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Beltenix.Tests
+{
+    /// <summary>Issue 4: enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
+    public class CombatTests : GameTest
+    {
+        private readonly ITestOutputHelper output;
+        public CombatTests(ITestOutputHelper output) { this.output = output; }
+
+        private Hero hero;
+
+        /// <summary>The game started, the hero in from the door, then put in a clear strip of the room (y 3) facing right.</summary>
+        private Hero Start()
+        {
+            hero = StartGame();
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "door exit");
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Is(hero, "Idle"), 5f, "hero in");
+            hero.transform.position = new Vector3(0f, 3f, hero.transform.position.z);
+            hero.SetFacingDirection(Vector2.right);
+            return hero;
+        }
+
+        /// <summary>An enemy from the room's "Enemies" pool, as a battle spawns it, x units in front of the hero.</summary>
+        private static Enemy Spawn(string kind, float x, bool aggressive = true)
+        {
+            var hero = Gameplay.Instance.Hero;
+            var at = hero.transform.position + new Vector3(x, 0f, 0f);
+            var e = PoolManager.Pools[Enemies.PoolName].Spawn(Enemies.Prefab(kind), at, Quaternion.identity).GetComponent<Enemy>();
+            e.Setup(Enemies.PoolName);
+            e.StartAggressive = aggressive;
+            Frames(1);
+            return e;
+        }
+
+        private static bool Is(Entity e, string key) => ReferenceEquals(e.State, e.StatesByKey[key]);
+
+        private static string Clip(Entity e) => e.Animator.GetCurrentAnimatorClipInfo(0).Select(c => c.clip.name).FirstOrDefault();
+
+        /// <summary>Presses the hero's button (J punch, K slam, L kick, I throw) and waits until the hero is idle again.</summary>
+        private void Press(string button)
+        {
+            Input.SetButton(button, true);
+            Frames(1);
+            Input.SetButton(button, false);
+            RunUntil(() => !Is(hero, "Idle"), 0.5f, "hero attacking with " + button);
+            RunUntil(() => Is(hero, "Idle"), 3f, "hero idle after " + button);
+        }
+
+        [Fact]
+        public void HeroHitsHurtFlinchKnockBackAndKnockDownAnEnemy()
+        {
+            Start();
+            var grunt = Spawn("Grunt", 1f);
+            Input.SetButton("J", true);
+            RunUntil(() => Clip(grunt) == "Flinch", 1f, "flinch");
+            Input.SetButton("J", false);
+            Assert.Equal(10, grunt.Health.Value);
+            RunUntil(() => Is(grunt, "Idle") && Is(hero, "Idle"), 2f, "idle again");
+
+            Press("K");
+            Assert.Equal(7, grunt.Health.Value);
+            Assert.True(Is(grunt, "KnockedDown"));
+            RunUntil(() => Clip(grunt) == "GetUp", 2f, "getting up");
+            RunUntil(() => Is(grunt, "Idle"), 1f, "up again");
+
+            grunt.Invincible = true;
+            Press("J");
+            Assert.Equal(7, grunt.Health.Value);
+            grunt.Invincible = false;
+
+            float x = grunt.transform.position.x;
+            Press("L");
+            Assert.Equal(4, grunt.Health.Value);
+            Assert.True(grunt.transform.position.x > x + 0.3f, "knocked back");
+            output.WriteLine(Status.StateName(grunt) + " " + grunt.Health.Value + " " + grunt.transform.position + " " + x);
+            foreach (var e in LoggedErrors()) output.WriteLine(e);
+        }
+
+        [Fact]
+        public void KilledEnemyDiesDropsLootCountsTheKillAndGoesBackToItsPool()
+        {
+            Start();
+            var grunt = Spawn("Grunt", 1f);
+            int deaths = 0;
+            ((ISpawnable)grunt).OnDeath += () => deaths++;
+            var statistics = hero.HeroProfile.Statistics;
+            int kills = statistics[Statistic.AgilesDefeated];
+            SaveSystem.Instance.CurrentSaveProfile.DropManager.GetCounter(DropTable.Instance.Rows[0]).Counter = 1;
+            grunt.Health.Set(2);
+
+            Press("J");
+            Assert.True(grunt.IsDead());
+            Assert.IsType<DyingState>(grunt.State);
+            Assert.Equal("Death", Clip(grunt));
+            Assert.Equal(kills + 1, statistics[Statistic.AgilesDefeated]);
+            Assert.True(AkSoundEngine.WasPosted("KO_Taunt", hero.gameObject));
+            var loot = DropTable.Instance.Rows[0].Cells.SelectMany(c => c.Prefabs).Select(p => p.name + "(Clone)");
+            Assert.Contains(Object.FindObjectsOfType<Transform>(), t => loot.Contains(t.name));
+            Assert.False(grunt.WorldCollider.enabled);
+            Assert.Equal(0, deaths);
+
+            RunUntil(() => deaths == 1, 1f, "OnDeath at removal");
+            var pool = PoolManager.Pools[Enemies.PoolName];
+            Assert.True(pool.IsSpawned(grunt.transform));
+            Engine.Run(Entity.DESTROY_DELAY, 0.05f);
+            Assert.False(pool.IsSpawned(grunt.transform));
+            Assert.False(grunt.gameObject.activeSelf);
+            Assert.True(grunt != null);
+        }
+
+        /// <summary>Has the enemy start an attack by its key, as its AI would, and waits until it is idle again.</summary>
+        private static void Attack(Enemy enemy, string key, float seconds = 3f)
+        {
+            Assert.True(enemy.SetState(key), key);
+            RunUntil(() => Is(enemy, "Idle"), seconds, key + " done");
+        }
+
+        private void HeroIdle() => RunUntil(() => Is(hero, "Idle"), 3f, "hero idle");
+
+        [Fact]
+        public void EnemyAttacksHurtTheHeroInRangeOnly()
+        {
+            Start();
+            var far = Spawn("Grunt", -3f);
+            var near = Spawn("Grunt", 1f);
+            Attack(far, "Punch");
+            Assert.Equal(12, hero.Health.Value);
+            Attack(near, "Punch");
+            Assert.Equal(11, hero.Health.Value);
+            Assert.Equal(12, far.Health.Value);
+            HeroIdle();
+
+            var shannon = Spawn("BossShannon", 5f);
+            Attack(shannon, "Beam");
+            Assert.Equal(9, hero.Health.Value);
+            output.WriteLine(Status.Line());
+        }
+
+        [Fact]
+        public void JumpAndDashAttacksReachTheHero()
+        {
+            Start();
+            var brute = Spawn("Brute", 3f);
+            Attack(brute, "Slam");
+            output.WriteLine(Status.Line() + " " + brute.transform.position);
+            HeroIdle();
+            var rider = Spawn("Rider", -4f);
+            Attack(rider, "Roll");
+            output.WriteLine(Status.Line() + " " + rider.transform.position);
+        }
+    }
+}

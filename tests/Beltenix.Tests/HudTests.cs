@@ -1,0 +1,355 @@
+using System.Linq;
+using BELTENIX;
+using BELTENIX.Items;
+using BELTENIX.Quests;
+using BELTENIX.Saves;
+using BELTENIX.UI.Hud;
+using BELTENIX.UI.Map;
+using NodeCanvas;
+using NodeCanvas.Actions;
+using NodeCanvas.BehaviourTrees;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Beltenix.Tests
+{
+    /// <summary>Issue 9: the HUD, the pause and cheats menus, and the dialogue box, in the Game scene the host builds.</summary>
+    public class HudTests : GameTest
+    {
+        private Hero hero;
+
+        private static Hud Hud => Gameplay.Instance.Hud;
+
+        private Inventory Profile => hero.HeroProfile.Inventory;
+
+        private static string Top => BeltenixGame.Instance.UIStack.Peek();
+
+        private static UnityGuid Id(int n) => Host.Items.Id(n);
+
+        /// <summary>A new game, the hero standing in the Plaza.</summary>
+        private void Begin()
+        {
+            hero = StartGame();
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Host.Status.StateName(hero) == "Idle"
+                && Top == null && Hud.PauseButton.enabled, 5f, "hero in");
+        }
+
+        private static void Click(string name)
+        {
+            Host.Program.Find(name).GetComponent<Button>().Press();
+            Frames(1);
+        }
+
+        private static T Find<T>(string name) where T : Component => Host.Program.Find(name).GetComponent<T>();
+
+        private static string Label(string name) => Find<Text>(name).text;
+
+        private static float[] Fills(HealthBar bar)
+            => bar.GetComponentsInChildren<HealthContainer>().Select(c => c.Fill.fillAmount).ToArray();
+
+        /// <summary>The hero walks (is put) onto the Plaza pick-up of that name.</summary>
+        private void PickUp(string name)
+        {
+            hero.transform.position = GameObject.Find(name).transform.position;
+            Frames(3);
+        }
+
+        [Fact]
+        public void HealthBarFollowsHero_FlashesRedOnHit_EnemyBarShowsLastEnemyHit()
+        {
+            Begin();
+            Assert.Equal(new[] { 1f, 1f, 1f }, Fills(Hud.HealthBar));
+
+            var enemy = Object.Instantiate(Host.Enemies.Prefab("Grunt"), new Vector3(-8f, -4f, 0f), Quaternion.identity).GetComponent<Enemy>();
+            enemy.IsBehaviourTreeEnabled = false;
+            Frames(2);
+            hero.Hurt(enemy.gameObject, 5, DamageType.None, ImpactSound.None);
+            Assert.Equal(new[] { 1f, 0.75f, 0f }, Fills(Hud.HealthBar));
+            Assert.Equal(0.5f, Hud.RedFlashes.alpha, 2);
+            Seconds(1.1f);
+            Assert.Equal(0f, Hud.RedFlashes.alpha, 2);
+
+            int max = enemy.Health.MaxValue;
+            enemy.Hurt(hero.gameObject, 2, DamageType.None, ImpactSound.None, Hero.AttackType.Punch);
+            Frames(1);
+            var bar = Hud.EnemyHealthBar;
+            Assert.Equal(1f, bar.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal((max - 2f) / max, bar.HealthBar.value, 3);
+            Assert.Equal(1f, bar.HealthBarWhiteFill.fillAmount, 3);
+            Assert.Equal(enemy.EnemyInfo.NameKey.ToString(), bar.NameLabel.Key);
+            Seconds(1.1f);
+            Assert.Equal((max - 2f) / max, bar.HealthBarWhiteFill.fillAmount, 3);
+            Seconds(2.5f);
+            Assert.Equal(0f, bar.GetComponent<CanvasGroup>().alpha);
+            Assert.Empty(LoggedErrors());
+        }
+
+        /// <summary>Hud.cs:317-349 tint by health ratio; a hit during the slide-in must not stop the corners (3a F1).</summary>
+        [Fact]
+        public void RedTint_BaseFollowsHealthRatio_AndAHitDuringTheSlideLeavesTheCornersHome()
+        {
+            Begin();
+            Hud.Hide();
+            Seconds(1.1f);
+            Assert.False(Hud.gameObject.activeSelf);
+            Hud.Show();
+            Frames(5);
+            hero.Hurt(hero.gameObject, 6, DamageType.None, ImpactSound.None);
+            Assert.Equal(0.75f, Hud.RedFlashes.alpha, 2);
+            Seconds(1.1f);
+            Assert.Equal(0.25f, Hud.RedFlashes.alpha, 2);
+            Assert.Equal(Vector2.zero, Hud.TopLeft.offsetMin);
+            Assert.Equal(Vector2.zero, Hud.BottomRight.offsetMax);
+            hero.Hurt(hero.gameObject, 3, DamageType.None, ImpactSound.None);
+            Assert.Equal(1f, Hud.RedFlashes.alpha, 2);
+            Seconds(1.1f);
+            Assert.Equal(0.5f, Hud.RedFlashes.alpha, 2);
+        }
+
+        /// <summary>EnemyHealthBar.cs:62: the white pre-damage fill of one enemy is not carried to the next (3a F2).</summary>
+        [Fact]
+        public void EnemyBar_ANewTargetStartsItsOwnWhiteFill()
+        {
+            Begin();
+            var a = Object.Instantiate(Host.Enemies.Prefab("Grunt"), new Vector3(-8f, -4f, 0f), Quaternion.identity).GetComponent<Enemy>();
+            var b = Object.Instantiate(Host.Enemies.Prefab("Grunt"), new Vector3(-10f, -4f, 0f), Quaternion.identity).GetComponent<Enemy>();
+            a.IsBehaviourTreeEnabled = b.IsBehaviourTreeEnabled = false;
+            Frames(2);
+            int max = b.Health.MaxValue;
+            b.Hurt(hero.gameObject, 2, DamageType.None, ImpactSound.None, Hero.AttackType.Punch);
+            Seconds(1.1f);
+            a.Hurt(hero.gameObject, 1, DamageType.None, ImpactSound.None, Hero.AttackType.Punch);
+            b.Hurt(hero.gameObject, 1, DamageType.None, ImpactSound.None, Hero.AttackType.Punch);
+            Frames(1);
+            Assert.Equal((max - 2f) / max, Hud.EnemyHealthBar.HealthBarWhiteFill.fillAmount, 3);
+        }
+
+        [Fact]
+        public void SuperBarAndButtonsFollowSuper_TheButtonStartsSuperMode()
+        {
+            Begin();
+            Profile[Id(8)] = 2;
+            Profile[Id(0x13)] = 1;
+            Frames(1);
+            var tanks = GameObject.Find("SuperBar").GetComponentsInChildren<SuperTank>();
+            Assert.Equal(2, tanks.Length);
+            hero.Super.FillTanks(1.5f);
+            Assert.Equal(new[] { 1f, 0.5f }, tanks.Select(t => t.FillAmount));
+            Assert.Null(GameObject.Find("SuperModeButton"));
+            hero.Super.FillTanks(0.5f);
+            Frames(1);
+            Click("SuperModeButton");
+            Assert.True(hero.Super.IsSuperModeActive);
+            Assert.Null(GameObject.Find("SuperModeButton"));
+            Assert.Equal("FaceSuper", Find<Image>("HeroFace").sprite.name);
+            Click("PowerFistButton");
+            for (int i = 0; i < 10; i++) { System.Console.WriteLine("DBG " + Host.Status.StateName(hero)); Frames(3); }
+            RunUntil(() => Host.Status.StateName(hero) == "PowerFist", 1f, "power fist");
+            Assert.Null(GameObject.Find("BattleCryButton"));
+        }
+
+        [Fact]
+        public void ItemPanels_CountCoinsAndQuestItems_ShowANewItem_ConsumableButtonsUseTheirItem()
+        {
+            Begin();
+            System.Console.WriteLine($"DBG0 state={Host.Status.StateName(hero)} pos={hero.transform.position}");
+            PickUp("Coins");
+            System.Console.WriteLine($"DBG1 state={Host.Status.StateName(hero)} pos={hero.transform.position}");
+            int coins = Profile[Id(1)];
+            Assert.True(coins > 0);
+            Assert.Equal(coins.ToString(), Label("CoinsPanelAmount"));
+            Profile[Id(1)] -= 1;
+            Assert.Equal((coins - 1).ToString(), Label("CoinsPanelAmount"));
+
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
+            Frames(2);
+            System.Console.WriteLine($"DBG quest={QuestController.ActiveQuest} state={Host.Status.StateName(hero)} errs={string.Join("|", LoggedErrors())}");
+            Frames(30);
+            System.Console.WriteLine($"DBG quest={QuestController.ActiveQuest} state={Host.Status.StateName(hero)} errs={string.Join("|", LoggedErrors())}");
+            Assert.Equal("0/1", Label("QuestItemAmount"));
+            Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Id(Host.Items.Package)] = 1;
+            Assert.Equal("1/1", Label("QuestItemAmount"));
+            Assert.Equal(Color.green, Find<Text>("QuestItemAmount").color);
+
+            PickUp("Keycard");
+            System.Console.WriteLine($"DBG flags={PauseStack.Instance.ActiveFlags} state={Host.Status.StateName(hero)} disc={Profile[Id(0x2a)]} db={ItemDatabase.Instance.GetItem(Id(0x2a))?.ResourcePath}");
+            System.Console.WriteLine($"DBG key={Profile[Id(Host.Items.Keycard)]} merged={Gameplay.Instance.MergedInventory[Id(Host.Items.Keycard)]} {GameObject.Find("Keycard")?.transform.position} {hero.transform.position}");
+            Assert.True(Hud.NewItemPanel.gameObject.activeSelf);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
+            Click("NewItemPanel");
+            Seconds(0.5f);
+            Assert.False(Hud.NewItemPanel.gameObject.activeSelf);
+            Assert.False(PauseStack.Instance.IsPaused(PauseFlags.Entities));
+
+            hero.Hurt(hero.gameObject, 5, DamageType.None, ImpactSound.None);
+            Profile[Id(Host.Items.HealthConsumable)] = 1;
+            Click("HealthConsumableButton");
+            Assert.True(hero.Health.Value > 7);
+            Assert.Equal("0", Label("HealthConsumableButtonAmount"));
+            Click("HealthConsumableButton");
+            Assert.Equal("0", Label("HealthConsumableButtonAmount"));
+        }
+
+        /// <summary>The piece completion animations on screen, by the clip each plays.</summary>
+        private static string[] Completions()
+            => Object.FindObjectsOfType<Animator>().Where(a => a.GetComponent<IPieceCompletion>() != null)
+                .Select(a => a.GetCurrentAnimatorClipInfo(0).Select(c => c.clip.name).FirstOrDefault()).ToArray();
+
+        [Fact]
+        public void PieceCompletions_PlayOneAfterAnother_ThenConvertThePieces()
+        {
+            Begin();
+            Profile[Id(6)] = 3;
+            PickUp("HeartPiece");
+            var superPiece = new Inventory();
+            superPiece[Id(9)] = 1;
+            Profile.Add(superPiece);
+            Assert.Equal(new[] { "HeartPiece4" }, Completions());
+            RunUntil(() => Profile[Id(4)] == 16, 1.5f, "heart container from the pieces");
+            Assert.Equal(0, Profile[Id(6)]);
+            Assert.Equal(16, hero.Health.MaxValue);
+            Assert.Equal(4, Fills(Hud.HealthBar).Length);
+            Assert.Empty(Completions());
+            Seconds(0.3f);
+            Assert.Equal(new[] { "SuperPiece1" }, Completions());
+            Seconds(1.1f);
+            Assert.Empty(Completions());
+            Assert.Equal(1, Profile[Id(9)]);
+        }
+
+        [Fact]
+        public void TitleBarsForQuestStartCompletion_GoArrowAfterTheBanner_QuestTimerCountsDown()
+        {
+            Begin();
+            var step = new GameObject("QuestStep").AddComponent<BehaviourTreeOwner>();
+            step.BT = step.gameObject.AddComponent<BehaviourTree>();
+            step.BT.primeNode = new BTAction(new PlayTitleBar { TitleType = TitleBarType.Start, Arrow = GoArrow.Direction.Right });
+            step.runForever = false;
+            step.StartBehaviour();
+            Frames(1);
+            var bar = Hud.GetComponentInChildren<TitleBar>();
+            Assert.Equal("UI.Quest_Start", bar.Text2.Key);
+            RunUntil(() => Hud.GetComponentInChildren<GoArrow>() != null, 2.5f, "go arrow");
+            Assert.Null(Hud.GetComponentInChildren<TitleBar>());
+            Assert.Equal("GoArrowRight(Clone)", Hud.GetComponentInChildren<GoArrow>().name);
+            RunUntil(() => Hud.GetComponentInChildren<GoArrow>() == null, 2f, "go arrow gone");
+
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest02"));
+            Frames(2);
+            Assert.Equal(GameUtil.FormatTimeString(20), Label("TimerLabel"));
+            Seconds(1.05f);
+            Assert.Equal(GameUtil.FormatTimeString(19), Label("TimerLabel"));
+            Assert.Equal(1f, Find<CanvasGroup>("Timer").alpha);
+
+            Cheats.CompleteQuest();
+            Frames(1);
+            Assert.Equal("UI.Quest_Complete", Hud.GetComponentInChildren<TitleBar>().Text2.Key);
+            Seconds(0.6f);
+            Assert.Equal(0f, Find<CanvasGroup>("Timer").alpha);
+        }
+
+        [Fact]
+        public void PauseButtonOrBackPauses_MapShowsRooms_OptionsResume_AbortShowsTheFailedBanner()
+        {
+            Begin();
+            Click("PauseButton");
+            Assert.Equal("PauseMenu", Top);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
+            var plaza = Find<MapRoom>("MapRoomPlaza");
+            var alley = Find<MapRoom>("MapRoomAlley");
+            System.Console.WriteLine($"DBG {plaza.Room?.name} {Gameplay.Instance.Navigator.CurrentRoom?.name} {ReferenceEquals(plaza.Room, Gameplay.Instance.Navigator.CurrentRoom)} {plaza.HeroMarker.activeSelf} {plaza.QuestMarker.activeSelf} {plaza.Room.IsDiscovered}");
+            Assert.True(plaza.HeroMarker.activeSelf);
+            Assert.False(alley.HeroMarker.activeSelf);
+            Assert.True(plaza.Background.transform.Find("Doodads").gameObject.activeSelf);
+            Assert.Equal(Color.gray, alley.Background.GetComponent<Image>().color);
+
+            Click("OptionsTab");
+            Find<Toggle>("MusicToggle").isOn = false;
+            Assert.False(SaveSystem.Instance.GameSettings.PlayMusic);
+            Click("ResumeButton");
+            Assert.Null(Top);
+            Assert.False(PauseStack.Instance.IsPaused(PauseFlags.All));
+
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
+            Frames(2);
+            Input.SetKey(KeyCode.Escape, true);
+            Frames(1);
+            Input.SetKey(KeyCode.Escape, false);
+            Frames(1);
+            Assert.Equal("PauseMenu", Top);
+            Click("CurrentQuestButton");
+            Assert.Equal("QuestDetails", Top);
+            Click("AbortQuest");
+            Frames(1);
+            Assert.Null(Top);
+            var failed = Hud.GetComponentInChildren<TitleBarQuestFailed>();
+            Assert.Equal("Failure_Reason_Aborted", failed.Reason.Key);
+            Assert.Null(QuestController.ActiveQuest);
+        }
+
+        /// <summary>PauseMenu.cs:145-154: only the popup's null answer (its No, "Quit") quits, clearing every pause.</summary>
+        [Fact]
+        public void PauseQuit_AsksFirst_OnlyTheQuitAnswerLeavesForTheMainMenu()
+        {
+            Begin();
+            Click("PauseButton");
+            Click("QuitButton");
+            Assert.Equal("ConfirmationPopup", Top);
+            Click("YesButton");
+            Assert.Equal("PauseMenu", Top);
+            Click("QuitButton");
+            Click("NoButton");
+            RunUntil(() => Top == "MainMenu", 5f, "main menu");
+            Assert.Null(Gameplay.Instance);
+            Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
+        }
+
+        [Fact]
+        public void Cheats_GodModeAndMaxDamage_AndTheScreensTheyOpen()
+        {
+            Begin();
+            Click("PauseButton");
+            Click("CheatsButton");
+            Assert.Equal("CheatsMenu", Top);
+            Assert.Equal("Room: Plaza", Label("RoomLabel"));
+            Click("GodModeButton");
+            Assert.True(hero.Health.Invincible);
+            Assert.Equal(Color.yellow, Find<Image>("GodModeButton").color);
+            Click("MaxDamageButton");
+            Assert.True(hero.HasMaxDamage);
+            Assert.Equal(Color.yellow, Find<Image>("MaxDamageButton").color);
+            Click("RoomSelectButton");
+            Assert.Equal("RoomSelect", Top);
+            BeltenixGame.Instance.UIStack.Clear();
+            Frames(1);
+            hero.Hurt(hero.gameObject, 5, DamageType.None, ImpactSound.None);
+            Assert.Equal(hero.Health.MaxValue, hero.Health.Value);
+        }
+
+        [Fact]
+        public void Dialogue_LinesOfATreeShowInOrder_WithTheSpeakersNameAndFace()
+        {
+            Begin();
+            Profile[Id(Host.Items.Quest01)] = 1;
+            Profile[Id(Host.Items.Quest02)] = 1;
+            Profile[Id(Host.Items.QuestGiverIntro)] = 1;
+            var giver = GameObject.Find("QuestGiver").GetComponent<QuestGiver>();
+            giver.OnHeroInteraction(hero);
+            Frames(1);
+            var dialogue = Hud.Dialogue;
+            Assert.True(dialogue.gameObject.activeSelf);
+            Assert.Equal("Dialogue_QuestGiver_1", dialogue.Text.Key);
+            Assert.Equal("Char_Name_Shannon", dialogue.Speaker.Key);
+            Assert.Equal(giver.EntityInfo.Portrait, dialogue.Face.sprite);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
+            Click("Dialogue");
+            Assert.Equal("Dialogue_QuestGiver_2", dialogue.Text.Key);
+            Click("Dialogue");
+            Seconds(0.5f);
+            Assert.False(dialogue.gameObject.activeSelf);
+            Assert.False(dialogue.IsActive());
+            Assert.False(PauseStack.Instance.IsPaused(PauseFlags.World));
+        }
+    }
+}

@@ -1,0 +1,293 @@
+using System.Linq;
+using BELTENIX;
+using BELTENIX.Depth;
+using BELTENIX.Driving;
+using BELTENIX.Hazards;
+using BELTENIX.Items;
+using BELTENIX.Steering;
+using BELTENIX.Quests;
+using BELTENIX.World;
+using UnityEngine;
+using Xunit;
+
+namespace Beltenix.Tests
+{
+    /// <summary>Issue 6: projectiles, beams, hazards, gates, totem, dolly cart, effects and depth.</summary>
+    public class ProjectilesTests : GameTest
+    {
+        private static T Make<T>(string name, float x = 0f, float y = 0f, float z = 0f) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.position = new Vector3(x, y, z);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        private static Animator Animated(GameObject go, params AnimationClip[] clips)
+        {
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
+            return animator;
+        }
+
+        /// <summary>From the start through the Plaza's east door into the Alley, where this area's objects stand.</summary>
+        private static Hero InAlley()
+        {
+            var hero = StartGame();
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley");
+            return hero;
+        }
+
+        /// <summary>Out through the Alley's west door and back in (the room is built anew).</summary>
+        private static void BackIntoAlley(Hero hero)
+        {
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Alley West"));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Plaza" && hero.TransitionState == Hero.TransitionType.None, 10f, "the Plaza");
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley again");
+        }
+
+        /// <summary>Presses a virtual button for a frame (J punch, K slam, 1 power fist, 3 spirit strike), then waits.</summary>
+        private static void Press(string button, float wait = 0.5f)
+        {
+            Input.SetButton(button, true);
+            Frames(1);
+            Input.SetButton(button, false);
+            Seconds(wait);
+        }
+
+        private static void StandBeside(Hero hero, Component target, float dx = -1f, float dy = -0.5f)
+        {
+            hero.transform.position = target.transform.position + new Vector3(dx, dy, 0f);
+            hero.SetFacingDirection(new Vector2(-dx, 0f));
+            Frames(2);
+        }
+
+        // Job 5: hits charge the gate, it drains after ResetTime without a hit, a full gate is kept and tells the quest; its bar follows.
+        [Fact]
+        public void ChargeGateChargesDrainsAndIsKept()
+        {
+            var hero = InAlley();
+            var gate = Object.FindObjectOfType<ChargeGate>();
+            var bar = gate.GetComponentInChildren<ChargeGateBar>().transform;
+            int notices = 0;
+            Gameplay.Instance.Quests.OnProgress += (s, e) => notices += e.QuestType == QuestEventType.FillCharge ? 1 : 0;
+            StandBeside(hero, gate);
+
+            Press("J");
+            Press("J");
+            Assert.Equal(2, gate.Hits);
+            Assert.Equal(55f * 2 / 5, bar.localScale.y, 2);
+            Seconds(3f);
+            Assert.Equal(0, gate.Hits);
+            Assert.Equal(0f, bar.localScale.y, 2);
+
+            for (int i = 0; i < 5; i++) Press("J");
+            Assert.True(gate.IsFull);
+            Assert.Equal(1, notices);
+            Seconds(4f);
+            Assert.True(gate.IsFull);
+
+            BackIntoAlley(hero);
+            Assert.True(Object.FindObjectOfType<ChargeGate>().IsFull);
+        }
+
+        // Job 6: only a slam opens the slam gate, once, and that is kept.
+        [Fact]
+        public void SlamGateOpensToASlamOnceAndStaysOpen()
+        {
+            var hero = InAlley();
+            var gate = Object.FindObjectOfType<SlamGate>();
+            var item = Resources.Load<Item>(Host.Projectiles.SlamGateItem).Data;
+            int notices = 0;
+            Gameplay.Instance.Quests.OnProgress += (s, e) => notices += e.QuestType == QuestEventType.SlamGate ? 1 : 0;
+            StandBeside(hero, gate);
+
+            Press("J");
+            Assert.True(gate.UpState.activeSelf);
+            Press("K", 1f);
+            Assert.False(gate.UpState.activeSelf);
+            Assert.True(gate.DownState.activeSelf);
+            Press("K", 1f);
+            Assert.Equal(1, notices);
+            Assert.Equal(1, hero.HeroProfile.Inventory[item]);
+
+            BackIntoAlley(hero);
+            Assert.True(Object.FindObjectOfType<SlamGate>().DownState.activeSelf);
+        }
+
+        // Job 4: the landmine wakes on aggro, explodes, leaves a hole, is gone.
+        [Fact]
+        public void LandmineWakesExplodesAndLeavesAHole()
+        {
+            var hero = InAlley();
+            var mine = Object.FindObjectOfType<Landmine>();
+            int hp = hero.Health.Value, removed = 0;
+            Gameplay.Instance.Quests.OnProgress += (s, e) => removed += e.QuestType == QuestEventType.Destroy && (Object)s == mine ? 1 : 0;
+            Seconds(1f);
+            Assert.Equal(hp, hero.Health.Value);
+
+            StandBeside(hero, mine, -1.5f, 0f);
+            RunUntil(() => removed == 1, 3f, "the mine exploded and removed");
+            Assert.Equal(hp - 2, hero.Health.Value);
+            Assert.Single(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name.StartsWith("Hole"));
+            Assert.Equal(0, hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.TilesDestroyedCar]);
+        }
+
+        // Job 8: hazards deal damage over time and over distance, and slow (the speed restored on leaving).
+        [Fact]
+        public void HazardsHurtAndSlow()
+        {
+            var hero = InAlley();
+            var agent = hero.GetComponent<SteeringAgent>();
+            float speed = agent.MaxSpeed;
+            int hp = hero.Health.Value;
+
+            StandBeside(hero, Object.FindObjectOfType<DamageOverTime>(), 0f, 0f);
+            Assert.Equal(hp - 1, hero.Health.Value);
+            Seconds(2.05f);
+            Assert.Equal(hp - 3, hero.Health.Value);
+
+            var mud = Object.FindObjectOfType<Slow>();
+            StandBeside(hero, mud, 0f, 0f);
+            Assert.Equal(speed * mud.SlowRate, agent.MaxSpeed);
+            StandBeside(hero, mud, 0f, 2f);
+            Assert.Equal(speed, agent.MaxSpeed);
+            Seconds(1f);
+
+            var glass = Object.FindObjectOfType<DamageOverDistance>();
+            StandBeside(hero, glass, -0.6f, 0f);
+            Assert.Equal(hp - 4, hero.Health.Value);
+            Seconds(1f);
+            for (int i = 0; i < 10; i++)
+            {
+                hero.transform.position += new Vector3(0.11f, 0f, 0f);
+                Frames(1);
+            }
+            Assert.Equal(hp - 5, hero.Health.Value);
+        }
+
+        // Job 9: registered objects get their z from their y within the band; the skewer places its target.
+        [Fact]
+        public void DepthFollowsYAndSkewerPlacesTarget()
+        {
+            DepthInfo low, high, mid;
+            Transform target;
+            using (Engine.BuildScope())
+            {
+                Make<DepthSorter>("DepthSorter");
+                low = Make<DepthInfo>("Low", 10f, 0f);
+                high = Make<DepthInfo>("High", 0f, 10f);
+                mid = Make<DepthInfo>("Mid", 3f, 5f);
+                var skewer = Make<DepthSkewer>("Skewer", 5f);
+                target = skewer.Target = new GameObject("Wall").transform;
+                skewer.TopLeft = high;
+                skewer.BottomRight = low;
+            }
+            Frames(2);
+
+            Assert.Equal(40.01f, low.transform.position.z, 3);
+            Assert.Equal(59.99f, high.transform.position.z, 3);
+            Assert.Equal(50f, mid.transform.position.z, 3);
+            Assert.Equal(50f, target.position.z, 3);
+            // Corners 10 apart in x and 19.98 in z: stretched by 1 / cos(atan(1.998)).
+            Assert.Equal(Mathf.Sqrt(1f + 1.998f * 1.998f), target.localScale.x, 2);
+
+            mid.transform.position = new Vector3(3f, 20f, mid.transform.position.z);
+            Frames(1);
+            Assert.Equal(59.99f, mid.transform.position.z, 3);
+            Assert.Equal(40.01f + 19.98f * 10f / 20f, high.transform.position.z, 3);
+        }
+
+        // DepthSorter.Start: Back and Front are placed once beyond the middle band (scaled by the middle objects' z range).
+        [Fact]
+        public void DepthSorterPlacesBackAndFrontOnce()
+        {
+            Transform back, front, child;
+            using (Engine.BuildScope())
+            {
+                Make<DepthSorter>("DepthSorter");
+                Make<DepthInfo>("Near", 0f, 0f, 45f);
+                Make<DepthInfo>("Far", 0f, 1f, 55f);
+                var info = Make<DepthInfo>("Back", 0f, 0f, 77.5f);
+                info.Layer = DepthInfo.DepthLayer.Back;
+                back = info.transform;
+                info = Make<DepthInfo>("Front", 0f, 0f, 22.5f);
+                info.Layer = DepthInfo.DepthLayer.Front;
+                front = info.transform;
+                child = new GameObject("Child").transform;
+                child.SetParent(front, false);
+                Make<DepthInfo>("Low", 0f, 2f, 30f);
+            }
+            Frames(1);
+
+            Assert.Equal(Mathf.Lerp(60.01f, 99.99f, 0.5f), back.position.z, 3);
+            Assert.Equal(Mathf.Lerp(0.01f, 39.99f, 0.75f), front.position.z, 3);
+            Assert.Equal(22.5f, child.position.z, 3);
+            Assert.True(back.GetComponent<DepthInfo>() == null && front.GetComponent<DepthInfo>() == null);
+        }
+
+        // Job 11: the explosions overlay, blink-out and fade-out, drift, scrolling backgrounds, FollowRoad falling back.
+        [Fact]
+        public void EffectsPlayOut()
+        {
+            var clip = new AnimationClip { name = "Explode", length = 0.3f };
+            var explosion = Animated(Engine.NewPrefab("Explosion"), clip);
+            ExplosionsOverlay overlay;
+            GameObject blink, fade;
+            Rigidbody2D drifting;
+            Transform tile;
+            FollowRoad road;
+            DrivingTarget drivingTarget;
+            using (Engine.BuildScope())
+            {
+                overlay = Make<ExplosionsOverlay>("Overlay");
+                overlay.Explosion = explosion;
+                overlay.ExplosionClip = clip;
+                overlay.Duration = 1f;
+                overlay.Count = 10;
+                blink = Make<BlinkOut>("Coin").gameObject;
+                blink.AddComponent<SpriteRenderer>();
+                fade = Make<FadeOut>("Heart").gameObject;
+                fade.AddComponent<SpriteRenderer>();
+                drifting = Make<CircleCollider2D>("Feather").gameObject.AddComponent<Drift>().GetComponent<Rigidbody2D>();
+                drivingTarget = Make<DrivingTarget>("DrivingTarget");
+                var background = Make<ScrollingDrivingBackground>("Background");
+                background.Extents = new Vector3(10f, 1f, 1f);
+                background.BaseSpeed = -4f;
+                tile = new GameObject("Tile").transform;
+                tile.SetParent(background.transform, false);
+                road = Make<FollowRoad>("Crater", 3f);
+            }
+            overlay.Begin();
+            road.FallBack();
+            Frames(1);
+            Assert.Single(overlay.GetComponentsInChildren<Animator>());
+
+            Seconds(0.5f);
+            int alive = overlay.GetComponentsInChildren<Animator>().Length;
+            Assert.InRange(alive, 2, 5);
+            Assert.True(drifting.velocity != Vector2.zero);
+            Assert.Equal(3f - 10f * (31f / 60f), road.transform.position.x, 2);
+            drivingTarget.ScrollSpeed = 15f;
+            float before = tile.localPosition.x;
+            Frames(1);
+            Assert.Equal(before - 6f / 60f, tile.localPosition.x, 3);
+
+            Seconds(2f);
+            Assert.False(overlay.enabled);
+            Assert.Empty(overlay.GetComponentsInChildren<Animator>());
+            Assert.InRange(tile.localPosition.x, -5f, 5f);
+            Seconds(3f);
+            Assert.True(blink != null && fade != null);
+            var shown = Enumerable.Range(0, 20).Select(_ => { Frames(1); return blink.GetComponent<SpriteRenderer>().enabled; }).ToList();
+            Assert.Contains(true, shown);
+            Assert.Contains(false, shown);
+            Seconds(1.5f);
+            Assert.True(blink == null);
+            Assert.True(fade != null && fade.GetComponent<SpriteRenderer>().color.a < 1f);
+            Seconds(1f);
+            Assert.True(fade == null);
+        }
+    }
+}
