@@ -259,7 +259,7 @@ namespace Host
             enemy.SoundPrefix = name;
             enemy.DamagePriority = AutoTargetDamageKey.Enemy;
             enemy.gameObject.AddComponent<BehaviourTreeOwner>();
-            if (!(enemy is Bomber)) enemy.gameObject.AddComponent<FollowRoad>();
+            if (!(enemy is Bomber)) enemy.gameObject.AddComponent<FollowRoad>().AccelerationTime = 2f;
             // Facing left, toward the hero's car.
             enemy.transform.localScale = new Vector3(-1f, 1f, 1f);
             Navigator(enemy.gameObject, new Vector2(8f, 4f), 0, !(enemy is BossTruck));

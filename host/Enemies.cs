@@ -227,7 +227,7 @@ namespace Host
             {
                 var go = new GameObject(name);
                 go.layer = LayerMask.NameToLayer("Enemies");
-                go.AddComponent<Rigidbody2D>().drag = 8f;
+                go.AddComponent<Rigidbody2D>();
                 go.AddComponent<Health>().MaxValue = health;
                 go.AddComponent<SteeringAgent>().MaxSpeed = speed;
                 go.AddComponent<Animator>();

@@ -94,6 +94,7 @@ namespace Host
             {
                 HeroAttackType = type, Order = order, Damage = damage, DamageType = damageType, KnockbackForce = 300f,
                 AutoTargetRangeX = autoTargetRange, AutoTargetRangeY = autoTargetRange / 3f, SuperTankCost = tanks,
+                Effects = new GameObject[0], SuperEffects = new GameObject[0],
                 AnimationDataList = Animation(name, 0.2f, "Damage", extra),
             };
             return move;
@@ -106,7 +107,7 @@ namespace Host
             {
                 HeroAttackType = type, Damage = 3, DamageType = DamageType.Knockback, KnockbackForce = 300f,
                 DirectionOverride = new Vector2(direction, 0f), DashDuration = 0.25f, DashSpeed = 6f,
-                DashAccelerationTime = 0.05f, DashDecelerationTime = 0.05f, DashDistance = 1.5f,
+                DashAccelerationTime = 0.05f, DashDecelerationTime = 0.05f, DashDistance = 1.5f, Effects = new GameObject[0],
                 AnimationDataList = Animation(name, 0.25f, "DamageStart"),
             };
         }
@@ -119,6 +120,7 @@ namespace Host
                 HeroAttackType = AttackType.Throw, Damage = 4, DamageType = DamageType.Throw | DamageType.Knockdown,
                 AirDamageType = DamageType.ThrowAirImpact, AutoTargetRangeX = 1.5f, AutoTargetRangeY = 0.5f,
                 ContactPoint = new Vector2(0.6f, 0f), AnimationDataList = new AttackAnimationData[0],
+                Effects = new GameObject[0], SuperEffects = new GameObject[0],
                 ThrowAnimation = Clip("Throw", 0.5f, false, (0.1f, "Grab"), (0.3f, "Throw")),
                 ThrowFailAnimation = Clip("ThrowFail", 0.4f),
                 ThrowMissAnimation = Clip("ThrowMiss", 0.3f),
@@ -156,6 +158,7 @@ namespace Host
                 var projectile = go.AddComponent<FriendlyProjectile>();
                 projectile.Speed = 12f;
                 projectile.TimeOut = 1.5f;
+                projectile.ExplodeSoundKey = "Hero_PowerFist_Explode";
                 projectile.ExplodeAnim = new AnimationClip { name = "PowerFistExplode", length = 0.2f };
                 projectile.ExplodeAnim.AddEvent(new AnimationEvent { functionName = "Trigger", time = 0.2f, stringParameter = "Done" });
                 go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { projectile.ExplodeAnim } };

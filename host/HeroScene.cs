@@ -68,6 +68,9 @@ namespace Host
 
             hero.WorldCollider = Box(go, "WorldCollider", new Vector2(0.6f, 0.2f), Vector2.zero);
             hero.DamageCollider = Box(go, "DamageCollider", new Vector2(0.7f, 1.2f), new Vector2(0f, 1f));
+            // The collision matrix: doors and pick-ups (HeroTrigger) meet the hero's feet, not its body.
+            hero.DamageCollider.gameObject.layer = LayerMask.NameToLayer("CharacterTrigger");
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("HeroTrigger"), hero.DamageCollider.gameObject.layer);
             var shadow = Child(go, "Shadow").AddComponent<Shadow>();
             shadow.gameObject.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("HeroShadow", 60, 20);
             body.AddComponent<ShadowController>().shadow = shadow;
@@ -88,7 +91,7 @@ namespace Host
             hero.CanBeThrown = false;
             hero.SoundPrefix = "Hero";
             hero.QuestKey = "Hero";
-            hero.AutoTargetRangeNpc = new Bounds(Vector3.zero, new Vector3(3f, 1f, 1f));
+            hero.AutoTargetRangeNpc = new Bounds(new Vector3(0.75f, 0f, 0f), new Vector3(1.5f, 1.2f, 1f));
 
             hero.HeartContainerPieceID = Id(Ids.HeartPiece);
             hero.HeartContainerID = Id(Ids.HeartContainer);

@@ -10,6 +10,7 @@
 //                TeleportButton, DrivingShortcutButton, RoomSelectButton, ComicsButton, CheatsCloseButton
 using System.Linq;
 using BELTENIX;
+using BELTENIX.Quests;
 using BELTENIX.UI;
 using BELTENIX.UI.Hud;
 using BELTENIX.UI.Map;
@@ -39,6 +40,10 @@ namespace Host
                 ((RectTransform)Img("ArrowImage", arrow.transform).transform).sizeDelta = new Vector2(40f, 40f);
                 Resources.Register("Prefabs/UI/Map/Arrow", arrow.gameObject);
             }
+            // The map marks the Alley, where Quest01's enemy is found, as that quest's target.
+            var alley = Resources.Load<DoorGraph>("Data/DoorGraph")?.Rooms.FirstOrDefault(r => r.name == "Alley");
+            if (alley != null && alley.TargetConditions.Count == 0)
+                alley.TargetConditions.Add(new QuestCondition { Requirement = QuestCondition.ConditionType.CurrentQuestIs, ItemOrQuestID = Items.Id(Items.Quest01) });
             SceneManager.RegisterScene("PauseMenu", BuildPauseMenu);
             SceneManager.RegisterScene("CheatsMenu", BuildCheatsMenu);
         }

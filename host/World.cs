@@ -102,11 +102,11 @@ namespace Host
                 door.LocalOutsideLocation = new Vector2(side * 1.5f, 0f);
                 door.LocalInsideLocation = new Vector2(-side * 2f, 0f);
             }
-            if (room.GameMode == GameMode.Driving)
-                DrivingScene.BuildRoom(root.transform);
             foreach (var content in RoomContent)
                 content(room.name, root.transform);
-            // Last, so the battles wake after the room's "Enemies" pool and spawn from it.
+            // Battles last, so they wake after the room's "Enemies" pool and spawn from it.
+            if (room.GameMode == GameMode.Driving)
+                DrivingScene.BuildRoom(root.transform);
             WorldContent(room.name, root.transform);
         }
 

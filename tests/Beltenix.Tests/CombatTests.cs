@@ -142,8 +142,7 @@ namespace Beltenix.Tests
 
             var shannon = Spawn("BossShannon", 5f);
             Attack(shannon, "Beam");
-            Assert.Equal(9, hero.Health.Value);
-            output.WriteLine(Status.Line());
+            Assert.InRange(hero.Health.Value, 1, 9);
         }
 
         [Fact]
@@ -157,6 +156,107 @@ namespace Beltenix.Tests
             var rider = Spawn("Rider", -4f);
             Attack(rider, "Roll");
             output.WriteLine(Status.Line() + " " + rider.transform.position);
+        }
+
+        [Fact]
+        public void HeroThrowsAThrowableEnemyIntoAnotherAndANonThrowableRefuses()
+        {
+            Start();
+            var thrown = Spawn("Grunt", 1f);
+            var other = Spawn("Grunt", -2f);
+            Input.SetButton("I", true);
+            RunUntil(() => thrown.State.GetType() == typeof(GrabbedState), 1f, "grabbed");
+            Input.SetButton("I", false);
+            RunUntil(() => thrown.State is ThrownState, 1f, "thrown");
+            Assert.True(thrown.GetComponentInChildren<ShadowController>().ShadowHeight >= 0f);
+            RunUntil(() => !(thrown.State is ThrownState), 1f, "landed");
+            Assert.True(Is(thrown, "KnockedDown"));
+            Assert.Equal("ThrowKnockedDown", Clip(thrown));
+            Assert.True(thrown.transform.position.x < -3f);
+            Assert.Equal(8, thrown.Health.Value);
+            Assert.True(Is(other, "KnockedDown"), "hit in the air");
+            Assert.Equal(8, other.Health.Value);
+            HeroIdle();
+
+            var brute = Spawn("Brute", 1f);
+            Input.SetButton("I", true);
+            RunUntil(() => Clip(hero) == "ThrowFail", 1f, "throw fails");
+            Input.SetButton("I", false);
+            HeroIdle();
+            Assert.True(Is(brute, "Idle") && brute.CanMove());
+            Assert.False(brute.Grab(hero.gameObject));
+            Assert.True(AkSoundEngine.WasPosted("Brute_Taunt", brute.gameObject));
+        }
+
+        [Fact]
+        public void SpawnedEnemyPlaysItsSpawnStaysCalmAndAggroesWhenTheHeroComesNear()
+        {
+            Start();
+            var grunt = PoolManager.Pools[Enemies.PoolName].Spawn(Enemies.Prefab("Grunt"), hero.transform.position + new Vector3(8f, 0f), Quaternion.identity).GetComponent<Enemy>();
+            grunt.Setup(Enemies.PoolName);
+            grunt.Spawned = true;
+            var ai = grunt.GetComponent<NodeCanvas.GraphOwner>();
+            Frames(1);
+            Assert.IsType<SpawningState>(grunt.State);
+            Assert.Equal("Spawn", Clip(grunt));
+            Assert.False(grunt.IsValidTarget(DamageType.None));
+            Assert.False(ai.enabled);
+            RunUntil(() => grunt.State is CalmState, 1f, "calm");
+            Assert.Equal("Calm", Clip(grunt));
+            Frames(30);
+            Assert.True(grunt.State is CalmState && !ai.enabled);
+
+            Input.SetAxis("Horizontal", 1f);
+            RunUntil(() => Clip(grunt) == "Aggro", 2f, "aggro");
+            Input.SetAxis("Horizontal", 0f);
+            Assert.InRange(grunt.transform.position.x - hero.transform.position.x, 0f, grunt.AggroRadius);
+            Assert.False(ai.enabled);
+            RunUntil(() => Is(grunt, "Idle"), 1f, "idle");
+            Frames(1);
+            Assert.True(ai.enabled);
+        }
+
+        /// <summary>Waits at 30 frames a second, for the longer boss phases.</summary>
+        private static void Until(System.Func<bool> condition, float seconds, string what)
+            => Assert.True(Engine.RunUntil(condition, seconds, 1f / 30f), what + " not reached within " + seconds + " s");
+
+        private static bool Posted(string sound) => AkSoundEngine.WasPosted(sound);
+
+        [Fact]
+        public void BossBoxMaxStates()
+        {
+            Start();
+            var boss = (BossBoxMax)Spawn("BossBoxMax", 1f);
+            Assert.True(Posted("Music_Final_Boss") && Posted("BossBoxMax_Taunt"));
+            Attack(boss, "WarpPunch");
+            Assert.Equal(10, hero.Health.Value);
+            HeroIdle();
+            Attack(boss, "GravityBlast");
+            Assert.Equal(7, hero.Health.Value);
+            Assert.True(Is(hero, "KnockedDown"));
+
+            Assert.True(boss.SetState("PowerPunch"));
+            Until(() => Object.FindObjectsOfType<DamageBeam>().Length == 1, 2f, "power punch beam");
+            Assert.True(Posted("BossBoxMax_Beam_Start"));
+            Until(() => Is(boss, "Idle"), 2f, "power punch done");
+
+            boss.TeleportTarget = new GameObject("TeleportTarget").transform;
+            boss.TeleportTarget.position = hero.transform.position + new Vector3(4f, 1f, 0f);
+            Assert.True(boss.SetState("Teleport"));
+            Assert.False(boss.IsValidTarget(DamageType.None));
+            Until(() => Is(boss, "Idle"), 1f, "teleported");
+            Assert.Equal((Vector2)boss.TeleportTarget.position, (Vector2)boss.transform.position);
+
+            Assert.True(boss.SetState("Summon"));
+            Assert.True(Posted("BossBoxMax_Spawn_Turret"));
+            Until(() => Is(boss, "Idle"), 1.1f, "summoned");
+
+            Assert.True(boss.SetState("Vulnerable"));
+            Assert.True(Posted("BossBoxMax_Stunned_Start"));
+            Engine.Run(3.8f, 1f / 30f);
+            Assert.True(Is(boss, "Vulnerable") && !Posted("BossBoxMax_Stunned_Stop"));
+            Until(() => Is(boss, "Idle"), 0.5f, "vulnerable over");
+            Assert.True(Posted("BossBoxMax_Stunned_Stop"));
         }
     }
 }

@@ -14,6 +14,8 @@ namespace Beltenix.Tests
     /// <summary>Issue 3: the start, the main-menu screens, options, saves and the direct start, through the host's scenes.</summary>
     public class FlowTests : GameTest
     {
+        public FlowTests() => Debug.TakeLog(); // the log outlives the reset of the stand-in
+
         private static UIStack Stack => BeltenixGame.Instance.UIStack;
 
         private static void Click(string name)
@@ -51,7 +53,7 @@ namespace Beltenix.Tests
         }
 
         /// <summary>The start after the splash: Global up, the main menu shown with its buttons raised.</summary>
-        private static void MainMenu()
+        private static void ToMainMenu()
         {
             Host.Scenes.RegisterAll();
             SceneManager.LoadSceneNow("Global");
@@ -96,7 +98,7 @@ namespace Beltenix.Tests
         [Fact]
         public void SaveSlots_NewSlotPlays_UsedSlotShowsPercent_DeleteOnlyOnTheAffirmative()
         {
-            MainMenu();
+            ToMainMenu();
             var saves = SaveSystem.Instance;
             saves.Create(1, false);
             saves.Save();
@@ -131,7 +133,7 @@ namespace Beltenix.Tests
         [Fact]
         public void ConfirmationPopup_HandsItsAnswerToTheCaller_BackAnswersYes()
         {
-            MainMenu();
+            ToMainMenu();
             object answer = "none";
             var info = new ConfirmationInfo { TitleKey = "UI.AreYouSure", YesKey = "UI.Yes", NoKey = "UI.No", YesSoundKey = "Yes_Sound", NoSoundKey = "No_Sound" };
 
@@ -159,7 +161,7 @@ namespace Beltenix.Tests
         [Fact]
         public void Options_TogglesAreSavedAndPosted_BuildLabelShowsTheNumber()
         {
-            MainMenu();
+            ToMainMenu();
             Open("ExtrasButton", "MainMenuExtras");
             Assert.Equal("Build 83", Label("VersionLabel"));
             Assert.True(Host.Program.Find("MusicToggle").GetComponent<Toggle>().isOn);
@@ -183,7 +185,7 @@ namespace Beltenix.Tests
 
             // Saved: the next start mutes the music after Game_Start.
             Restart();
-            MainMenu();
+            ToMainMenu();
             Assert.False(SaveSystem.Instance.GameSettings.PlayMusic);
             var names = AkSoundEngine.PostedEvents.Select(e => e.EventName).ToList();
             Assert.True(names.IndexOf("Game_Start") < names.IndexOf("Game_Start_Mute_Music"));
@@ -194,7 +196,7 @@ namespace Beltenix.Tests
         [Fact]
         public void LanguageSelect_RelabelsEveryLocalizeText_AndIsKeptAtTheNextStart()
         {
-            MainMenu();
+            ToMainMenu();
             Open("ExtrasButton", "MainMenuExtras");
             Open("LanguageButton", "LanguageSelect");
             Assert.False(Object.FindObjectOfType<MainMenu>() != null, "the language screen covers the menus");
@@ -209,7 +211,7 @@ namespace Beltenix.Tests
             Assert.Equal("Version 83", Label("VersionLabel"));
 
             Restart();
-            MainMenu();
+            ToMainMenu();
             Assert.Equal("fr", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal("Jouer", Label("PlayButton"));
             Assert.Empty(LoggedErrors());
@@ -218,7 +220,7 @@ namespace Beltenix.Tests
         [Fact]
         public void LocalizeText_OutsideEnglishTakesTheSafeBoldFontAndHalfOutline_BulletproofIsUpperCased()
         {
-            MainMenu();
+            ToMainMenu();
             var go = new GameObject("Label", typeof(RectTransform));
             ((RectTransform)go.transform).sizeDelta = new Vector2(20f, 20f);
             var text = go.AddComponent<Text>();
@@ -249,7 +251,7 @@ namespace Beltenix.Tests
         public void LanguageLoader_FirstStartTakesASupportedSystemLanguage_ElseEnglish()
         {
             Application.systemLanguage = SystemLanguage.French;
-            MainMenu();
+            ToMainMenu();
             Assert.Equal("fr", SaveSystem.Instance.GameSettings.LanguageCode);
 
             // A saved language no longer supported falls back to English, whatever the system says.
@@ -257,13 +259,13 @@ namespace Beltenix.Tests
             SaveSystem.Instance.Save();
             Restart();
             Application.systemLanguage = SystemLanguage.French;
-            MainMenu();
+            ToMainMenu();
             Assert.Equal("en", LanguageManager.Instance.LoadedLanguage);
 
             Restart();
             Application.systemLanguage = SystemLanguage.German;
             PlayerPrefs.DeleteAll();
-            MainMenu();
+            ToMainMenu();
             Assert.Equal("en", LanguageManager.Instance.LoadedLanguage);
             Assert.Empty(LoggedErrors());
         }
@@ -271,7 +273,7 @@ namespace Beltenix.Tests
         [Fact]
         public void Saves_AreReadBackAtTheNextStart()
         {
-            MainMenu();
+            ToMainMenu();
             var saves = SaveSystem.Instance;
             saves.Create(2, false);
             var profile = saves.SaveProfiles[2].HeroProfile;
@@ -282,7 +284,7 @@ namespace Beltenix.Tests
             float percent = saves.SaveProfiles[2].GetSavePercentCompletion();
 
             Restart();
-            MainMenu();
+            ToMainMenu();
             Assert.Null(SaveSystem.Instance.SaveProfiles[0]);
             var read = SaveSystem.Instance.SaveProfiles[2];
             Assert.Equal(42, read.HeroProfile.Inventory[Host.Status.CoinsID]);
@@ -296,7 +298,7 @@ namespace Beltenix.Tests
         [Fact]
         public void Extras_CreditsScrollThenClose_AgreementsOpenTheWebView()
         {
-            MainMenu();
+            ToMainMenu();
             Open("ExtrasButton", "MainMenuExtras");
             Click("TermsButton");
             Frames(2);
@@ -349,12 +351,13 @@ namespace Beltenix.Tests
             Vector2 inside = Object.FindObjectsOfType<Door>().Single(d => d.Node == door).InsideLocation;
             Assert.True(Vector2.Distance(inside, Gameplay.Instance.Hero.transform.position) < 0.5f, "the hero came out of that door");
             Assert.Null(Stack.Peek());
+            { var e = string.Join("\n", LoggedErrors()); Assert.True(e.Length == 0, e); }
         }
 
         [Fact]
         public void Quit_FromTheMainMenuAsks_ThenQuitsOnTheAffirmative()
         {
-            MainMenu();
+            ToMainMenu();
             Back();
             Assert.Equal("ConfirmationPopup", Stack.Peek());
             Assert.True(AkSoundEngine.WasPosted("Main_Menu_Quit"));

@@ -11,11 +11,13 @@ using Ids = Host.HeroAssets.Ids;
 namespace Beltenix.Tests
 {
     /// <summary>The hero (issue 5): moving, attacking from input, moves from items, damage, super mode, hurt and death, pieces.</summary>
-    public class HeroTests : GameTest
+    public class HeroTests : GameTest, System.IDisposable
     {
         private Hero hero;
         private readonly Xunit.Abstractions.ITestOutputHelper output;
         public HeroTests(Xunit.Abstractions.ITestOutputHelper output) { this.output = output; Application.logMessageReceived += (m, st, t) => output.WriteLine(t + ": " + m); }
+
+        public void Dispose() { foreach (var (t, m) in Debug.TakeLog()) output.WriteLine("LOG " + t + ": " + m); }
 
         private Inventory Profile => hero.HeroProfile.Inventory;
 

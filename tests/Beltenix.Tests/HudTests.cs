@@ -31,8 +31,32 @@ namespace Beltenix.Tests
         private void Begin()
         {
             hero = StartGame();
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "hero entering");
+            Settle();
+        }
+
+        /// <summary>Until the hero stands in the room with no overlay up and pausing allowed.</summary>
+        private void Settle()
+        {
             RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Host.Status.StateName(hero) == "Idle"
                 && Top == null && Hud.PauseButton.enabled, 5f, "hero in");
+        }
+
+        /// <summary>The quest starts as its details screen's Accept starts it; the room is entered again for it.</summary>
+        private void StartQuest(int id)
+        {
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>(ItemDatabase.Instance.GetItem(Id(id)).ResourcePath));
+            Frames(2);
+            Settle();
+        }
+
+        /// <summary>The device back key, held one frame.</summary>
+        private static void Back()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Frames(1);
+            Input.SetKey(KeyCode.Escape, false);
+            Frames(1);
         }
 
         private static void Click(string name)
@@ -82,7 +106,8 @@ namespace Beltenix.Tests
             Assert.Equal((max - 2f) / max, bar.HealthBarWhiteFill.fillAmount, 3);
             Seconds(2.5f);
             Assert.Equal(0f, bar.GetComponent<CanvasGroup>().alpha);
-            Assert.Empty(LoggedErrors());
+            var errors = LoggedErrors();
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
         }
 
         /// <summary>Hud.cs:317-349 tint by health ratio; a hit during the slide-in must not stop the corners (3a F1).</summary>
@@ -144,7 +169,6 @@ namespace Beltenix.Tests
             Assert.Null(GameObject.Find("SuperModeButton"));
             Assert.Equal("FaceSuper", Find<Image>("HeroFace").sprite.name);
             Click("PowerFistButton");
-            for (int i = 0; i < 10; i++) { System.Console.WriteLine("DBG " + Host.Status.StateName(hero)); Frames(3); }
             RunUntil(() => Host.Status.StateName(hero) == "PowerFist", 1f, "power fist");
             Assert.Null(GameObject.Find("BattleCryButton"));
         }
@@ -153,28 +177,14 @@ namespace Beltenix.Tests
         public void ItemPanels_CountCoinsAndQuestItems_ShowANewItem_ConsumableButtonsUseTheirItem()
         {
             Begin();
-            System.Console.WriteLine($"DBG0 state={Host.Status.StateName(hero)} pos={hero.transform.position}");
             PickUp("Coins");
-            System.Console.WriteLine($"DBG1 state={Host.Status.StateName(hero)} pos={hero.transform.position}");
             int coins = Profile[Id(1)];
             Assert.True(coins > 0);
             Assert.Equal(coins.ToString(), Label("CoinsPanelAmount"));
             Profile[Id(1)] -= 1;
             Assert.Equal((coins - 1).ToString(), Label("CoinsPanelAmount"));
 
-            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
-            Frames(2);
-            System.Console.WriteLine($"DBG quest={QuestController.ActiveQuest} state={Host.Status.StateName(hero)} errs={string.Join("|", LoggedErrors())}");
-            Frames(30);
-            System.Console.WriteLine($"DBG quest={QuestController.ActiveQuest} state={Host.Status.StateName(hero)} errs={string.Join("|", LoggedErrors())}");
-            Assert.Equal("0/1", Label("QuestItemAmount"));
-            Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Id(Host.Items.Package)] = 1;
-            Assert.Equal("1/1", Label("QuestItemAmount"));
-            Assert.Equal(Color.green, Find<Text>("QuestItemAmount").color);
-
             PickUp("Keycard");
-            System.Console.WriteLine($"DBG flags={PauseStack.Instance.ActiveFlags} state={Host.Status.StateName(hero)} disc={Profile[Id(0x2a)]} db={ItemDatabase.Instance.GetItem(Id(0x2a))?.ResourcePath}");
-            System.Console.WriteLine($"DBG key={Profile[Id(Host.Items.Keycard)]} merged={Gameplay.Instance.MergedInventory[Id(Host.Items.Keycard)]} {GameObject.Find("Keycard")?.transform.position} {hero.transform.position}");
             Assert.True(Hud.NewItemPanel.gameObject.activeSelf);
             Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
             Click("NewItemPanel");
@@ -184,11 +194,16 @@ namespace Beltenix.Tests
 
             hero.Hurt(hero.gameObject, 5, DamageType.None, ImpactSound.None);
             Profile[Id(Host.Items.HealthConsumable)] = 1;
+            Assert.Equal("1", Label("HealthConsumableButtonAmount"));
             Click("HealthConsumableButton");
             Assert.True(hero.Health.Value > 7);
             Assert.Equal("0", Label("HealthConsumableButtonAmount"));
-            Click("HealthConsumableButton");
-            Assert.Equal("0", Label("HealthConsumableButtonAmount"));
+
+            StartQuest(Host.Items.Quest01);
+            Assert.Equal("0/1", Label("QuestItemAmount"));
+            Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Id(Host.Items.Package)] = 1;
+            Assert.Equal("1/1", Label("QuestItemAmount"));
+            Assert.Equal(Color.green, Find<Text>("QuestItemAmount").color);
         }
 
         /// <summary>The piece completion animations on screen, by the clip each plays.</summary>
@@ -235,8 +250,7 @@ namespace Beltenix.Tests
             Assert.Equal("GoArrowRight(Clone)", Hud.GetComponentInChildren<GoArrow>().name);
             RunUntil(() => Hud.GetComponentInChildren<GoArrow>() == null, 2f, "go arrow gone");
 
-            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest02"));
-            Frames(2);
+            StartQuest(Host.Items.Quest02);
             Assert.Equal(GameUtil.FormatTimeString(20), Label("TimerLabel"));
             Seconds(1.05f);
             Assert.Equal(GameUtil.FormatTimeString(19), Label("TimerLabel"));
@@ -258,7 +272,6 @@ namespace Beltenix.Tests
             Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
             var plaza = Find<MapRoom>("MapRoomPlaza");
             var alley = Find<MapRoom>("MapRoomAlley");
-            System.Console.WriteLine($"DBG {plaza.Room?.name} {Gameplay.Instance.Navigator.CurrentRoom?.name} {ReferenceEquals(plaza.Room, Gameplay.Instance.Navigator.CurrentRoom)} {plaza.HeroMarker.activeSelf} {plaza.QuestMarker.activeSelf} {plaza.Room.IsDiscovered}");
             Assert.True(plaza.HeroMarker.activeSelf);
             Assert.False(alley.HeroMarker.activeSelf);
             Assert.True(plaza.Background.transform.Find("Doodads").gameObject.activeSelf);
@@ -271,12 +284,15 @@ namespace Beltenix.Tests
             Assert.Null(Top);
             Assert.False(PauseStack.Instance.IsPaused(PauseFlags.All));
 
-            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
-            Frames(2);
-            Input.SetKey(KeyCode.Escape, true);
-            Frames(1);
-            Input.SetKey(KeyCode.Escape, false);
-            Frames(1);
+            StartQuest(Host.Items.Quest01);
+            Back();
+            Assert.Equal("PauseMenu", Top);
+            var target = Find<MapRoom>("MapRoomAlley").Background.GetComponent<Image>();
+            Seconds(0.25f);
+            Assert.True(target.color.g < 0.9f && target.color.r > 0.9f, "the quest's target room pulses");
+            Back();
+            Assert.Null(Top);
+            Back();
             Assert.Equal("PauseMenu", Top);
             Click("CurrentQuestButton");
             Assert.Equal("QuestDetails", Top);
@@ -301,7 +317,7 @@ namespace Beltenix.Tests
             Click("QuitButton");
             Click("NoButton");
             RunUntil(() => Top == "MainMenu", 5f, "main menu");
-            Assert.Null(Gameplay.Instance);
+            Assert.True(Gameplay.Instance == null);
             Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
         }
 

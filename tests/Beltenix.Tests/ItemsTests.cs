@@ -40,7 +40,7 @@ namespace Beltenix.Tests
             System.Action done = () => arrived = true;
             navigator.DoorExitFinished += done;
             navigator.ExitDoor(Gameplay.Instance.Hero, DoorGraph.Instance.Rooms.First(r => r.name == room).Doors[0]);
-            RunUntil(() => { var e = LoggedErrors(); if (e.Count > 0) System.Console.WriteLine($"DBG frame {Time.frameCount} {navigator.CurrentRoom?.name} {Gameplay.Instance.Hero.transform.position} {BeltenixGame.Instance.UIStack.Peek()} {string.Join(",", e)}"); return arrived; }, 10f, room);
+            RunUntil(() => { var e = LoggedErrors(); System.Console.WriteLine($"DBG frame {Time.frameCount} {navigator.CurrentRoom?.name} {Gameplay.Instance.Hero.transform.position} {BeltenixGame.Instance.UIStack.Peek()} {string.Join(",", e)}"); return arrived; }, 10f, room);
             navigator.DoorExitFinished -= done;
         }
 

@@ -5,6 +5,7 @@ using BELTENIX.Driving;
 using BELTENIX.Hazards;
 using BELTENIX.Items;
 using BELTENIX.Steering;
+using PathologicalGames;
 using BELTENIX.Quests;
 using BELTENIX.World;
 using UnityEngine;
@@ -29,10 +30,20 @@ namespace Beltenix.Tests
             return animator;
         }
 
+        /// <summary>The game started, the hero standing idle in the Plaza.</summary>
+        private static Hero Started()
+        {
+            var hero = StartGame();
+            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
+            Frames(30);
+            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
+            return hero;
+        }
+
         /// <summary>From the start through the Plaza's east door into the Alley, where this area's objects stand.</summary>
         private static Hero InAlley()
         {
-            var hero = StartGame();
+            var hero = Started();
             Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
             RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley");
             return hero;
@@ -61,6 +72,82 @@ namespace Beltenix.Tests
             hero.transform.position = target.transform.position + new Vector3(dx, dy, 0f);
             hero.SetFacingDirection(new Vector2(-dx, 0f));
             Frames(2);
+        }
+
+        /// <summary>
+        /// Shannon, standing <paramref name="dx"/> to the right of the hero and facing him, with her AI off: her "Beam" attack
+        /// (a ProjectileAttackState) shoots the given projectile straight ahead.
+        /// </summary>
+        private static BossShannon Gunner(Hero hero, BaseProjectile projectile, float dx = 4f)
+        {
+            BossShannon boss;
+            using (Engine.BuildScope())
+            {
+                boss = Object.Instantiate(Host.Enemies.Prefab("BossShannon"), hero.transform.position + new Vector3(dx, 0f), Quaternion.identity).GetComponent<BossShannon>();
+                boss.BeamAttackData.Projectile = projectile;
+                boss.BeamAttackData.DamageType = DamageType.Knockback;
+                boss.StartAggressive = true;
+                boss.IsBehaviourTreeEnabled = false;
+            }
+            boss.SetFacingDirection(Vector2.left);
+            Frames(1);
+            return boss;
+        }
+
+        private static T Shot<T>(string pool) where T : Component
+            => Object.FindObjectsOfType<T>().SingleOrDefault(p => PoolManager.Pools[pool].IsSpawned(p.transform));
+
+        // Job 1: shot by a state, a projectile flies, hurts what it hits, explodes and goes back to its pool; a punch sends
+        // the next one back at its shooter.
+        [Fact]
+        public void TurretShotHitsExplodesAndIsPunchedBack()
+        {
+            var hero = Started();
+            var boss = Gunner(hero, Host.Projectiles.TurretShot());
+            int hp = hero.Health.Value;
+
+            Assert.True(boss.SetState("Beam"));
+            RunUntil(() => Shot<TurretProjectile>("Projectiles") != null, 1f, "the shot");
+            var shot = Shot<TurretProjectile>("Projectiles");
+            float x = shot.transform.position.x;
+            Frames(6);
+            Assert.True(shot.transform.position.x < x - 0.4f);
+            RunUntil(() => hero.Health.Value < hp, 1f, "the hero hit");
+            Assert.Equal(Vector2.zero, shot.GetComponent<Rigidbody2D>().velocity);
+            RunUntil(() => !shot.gameObject.activeSelf, 0.5f, "the shot back in its pool");
+
+            Seconds(2f);
+            hero.SetFacingDirection(Vector2.right);
+            hp = hero.Health.Value;
+            int bossHp = boss.Health.Value;
+            boss.SetState("Beam");
+            RunUntil(() => Shot<TurretProjectile>("Projectiles") != null && Shot<TurretProjectile>("Projectiles").transform.position.x < hero.transform.position.x + 1.3f, 2f, "the second shot near");
+            Press("J", 0f);
+            RunUntil(() => boss.Health.Value < bossHp, 2f, "the shooter hit by its own shot");
+            Assert.Equal(hp, hero.Health.Value);
+        }
+
+        // Job 2: a beam's damage ticks from the first tick, its width ramps, the stop effect shows at the end.
+        [Fact]
+        public void BeamTicksRampsAndStops()
+        {
+            var hero = Started();
+            var boss = Gunner(hero, Host.Projectiles.Beam(), 3f);
+            int hp = hero.Health.Value;
+
+            boss.SetState("Beam");
+            RunUntil(() => Shot<DamageBeam>("HeroProjectiles") != null, 1f, "the beam");
+            var beam = Shot<DamageBeam>("HeroProjectiles");
+            var effect = beam.GetComponentInChildren<BELTENIX.Effects.BeamEffect>();
+            Frames(1);
+            Assert.True(hero.Health.Value < hp);
+            Assert.InRange(effect.Width, 0.01f, 0.2f);
+            Seconds(0.5f);
+            Assert.Equal(beam.FinalBeamWidth, effect.Width);
+            RunUntil(() => !beam.gameObject.activeSelf, 1f, "the beam's end");
+            Assert.True(effect.Width < 0.1f);
+            var stop = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("PowerFistStop"));
+            Assert.Equal(effect.transform.position.x, stop.position.x, 3);
         }
 
         // Job 5: hits charge the gate, it drains after ResetTime without a hit, a full gate is kept and tells the quest; its bar follows.

@@ -5,7 +5,10 @@ using BELTENIX.Battles;
 using BELTENIX.Items;
 using BELTENIX.Saves;
 using BELTENIX.UI.Hud;
+using BELTENIX.World;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Beltenix.Tests
@@ -55,8 +58,38 @@ namespace Beltenix.Tests
             return seen;
         }
 
+        /// <summary>Presses the named button once it is up and interactable (as the host's click does).</summary>
+        private static void Click(string name, string label = null)
+        {
+            Button button = null;
+            RunUntil(() => (button = Object.FindObjectsOfType<Button>().LastOrDefault(b => b.IsInteractable()
+                && (label == null ? b.name == name : b.GetComponentInChildren<Text>().text == label))) != null, 3f, "button " + (label ?? name));
+            button.Press();
+            Frames(1);
+        }
+
+        /// <summary>Takes the hero out of a door (as room select and respawns do) and on until he stands inside.</summary>
+        private static void ExitAt(Hero hero, DoorNode node)
+        {
+            Game.Navigator.ExitDoor(hero, node);
+            RunUntil(() => Game.Navigator.CurrentRoom == node.Room && hero.TransitionState == Hero.TransitionType.None
+                && Vector2.Distance(hero.transform.position, DoorOf(node).InsideLocation) < 0.5f, 4f, "hero out of " + node.name);
+        }
+
         /// <summary>The battle of the Alley counts as won for the zone, so its doors stay open.</summary>
-        private static void AlleyBattleWon() => Game.Navigator.ZoneInventory[ItemDatabase.Instance.GetItem(Host.Scenes.AlleyBattleID)] = 1;
+        private static void AlleyBattleWon() => Game.Navigator.ZoneInventory[AlleyBattleItem] = 1;
+
+        private static ItemData AlleyBattleItem => ItemDatabase.Instance.GetItem(Host.Scenes.AlleyBattleID);
+
+        /// <summary>Walks from Plaza into Alley and into its battle's trigger.</summary>
+        private static Battle StartAlleyBattle(Hero hero, Battle battle)
+        {
+            hero.transform.position = new Vector3(-2f, 0f, hero.transform.position.z);
+            Input.SetAxis("Horizontal", 1f);
+            RunUntil(() => battle.State == DefeatableState.Activated, 2f, "battle started by its trigger");
+            Input.SetAxis("Horizontal", 0f);
+            return battle;
+        }
 
         private static void KillSpawned(Battle battle, Hero hero)
         {
@@ -97,35 +130,234 @@ namespace Beltenix.Tests
         }
 
         [Fact]
-        public void AlleyBattleLocksSpawnsWithinItsGroupAndEndsWithTheGoArrow()
+        public void AlleyBattleLocksSpawnsAtFreeSpawnersWithinItsGroupAndEndsWithTheGoArrow()
         {
             var hero = Enter();
             WalkThrough(hero);
             var battle = Object.FindObjectOfType<Battle>();
             var barriers = battle.GetComponentsInChildren<EdgeCollider2D>();
             Assert.All(barriers, b => Assert.False(b.enabled));
+            // Three spawners taken: the first enemy comes out of the free one.
+            var spawners = Object.FindObjectsOfType<Spawner>();
+            foreach (var taken in spawners.Skip(1)) taken.Reserved = true;
 
             hero.transform.position = new Vector3(-2f, 0f, hero.transform.position.z);
             Input.SetAxis("Horizontal", 1f);
             RunUntil(() => battle.State == DefeatableState.Activated, 2f, "battle started by its trigger");
             Input.SetAxis("Horizontal", 0f);
             Assert.All(barriers, b => Assert.True(b.enabled));
+            Frames(1);
+            Assert.Equal((Vector2)spawners[0].transform.position, (Vector2)battle.Combatants[0].RuntimeObject.transform.position);
             Seconds(1.5f);
             Assert.Single(battle.Combatants.Where(c => c.State == DefeatableState.Activated));
 
             // The doors are locked while it runs.
             hero.transform.position = DoorOf(RoomNode("Alley").Doors[1]).transform.position;
             Frames(5);
-            Assert.Equal(DefeatableState.Activated, battle.State);
             Assert.Equal("Alley", Room);
 
             KillSpawned(battle, hero);
-            RunUntil(() => battle.Combatants.Count(c => c.State == DefeatableState.Activated) == 1
-                && battle.Combatants[0].State == DefeatableState.Defeated, 5f, "second enemy");
+            RunUntil(() => battle.Combatants[0].State == DefeatableState.Defeated && battle.Combatants[1].State == DefeatableState.Activated, 5f, "second enemy");
             KillSpawned(battle, hero);
             RunUntil(() => battle.State == DefeatableState.Defeated, 5f, "battle won");
             Assert.NotEmpty(Object.FindObjectsOfType<GoArrow>());
-            Assert.Equal(1, Game.Navigator.ZoneInventory[ItemDatabase.Instance.GetItem(Host.Scenes.AlleyBattleID)]);
+            Assert.All(barriers, b => Assert.False(b.enabled));
+            Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
+            hero.transform.position = DoorOf(RoomNode("Alley").Doors[1]).transform.position + Vector3.left;
+            WalkThrough(hero);
+            Assert.Equal("Docks", Room);
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
+        public void BattleEndsAtItsCompletionWeightAndAnInfiniteOneStartsAgain()
+        {
+            var hero = Enter();
+            // Two enemies of weight 1: once one is down, the weight left (1) is at most CompletionWeight.
+            WalkThrough(hero);
+            var battle = Object.FindObjectOfType<Battle>();
+            battle.CompletionWeight = 1;
+            battle.Infinite = true;
+            battle = StartAlleyBattle(hero, battle);
+            KillSpawned(battle, hero);
+            RunUntil(() => battle.Combatants[0].RuntimeObject != null && battle.Combatants[0].State == DefeatableState.Activated
+                && battle.Combatants[1].State == DefeatableState.NotActivated, 3f, "infinite battle started again");
+            Assert.Equal(DefeatableState.Activated, battle.State);
+            Assert.Equal(0, Game.Navigator.ZoneInventory[AlleyBattleItem]);
+
+            battle.Infinite = false;
+            KillSpawned(battle, hero);
+            RunUntil(() => battle.State == DefeatableState.Defeated, 3f, "battle over at its completion weight");
+            Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
+        }
+
+        [Fact]
+        public void BattleStartsOnTheNextDoorExitOnly()
+        {
+            var hero = Enter();
+            var go = new GameObject("DoorBattle");
+            go.SetActive(false);
+            go.AddComponent<Persistable>();
+            var battle = go.AddComponent<Battle>();
+            var spawner = new GameObject("Spawner").AddComponent<Spawner>();
+            battle.Combatants.Add(new Battle.Combatant { Prefab = Host.Enemies.Prefab("Grunt"), Location = spawner });
+            go.SetActive(true);
+            Frames(2);
+            Assert.Equal(DefeatableState.NotActivated, battle.State);
+            ExitAt(hero, DoorGraph.Instance.StartNode);
+            Assert.Equal(DefeatableState.Activated, battle.State);
+            Assert.Equal(spawner.transform.position, battle.Combatants[0].RuntimeObject.transform.position);
+        }
+
+        [Fact]
+        public void TotemStartsItsBattleAndGivesItsRewardOnceWon()
+        {
+            var hero = Enter();
+            ExitAt(hero, RoomNode("Docks").Doors[0]);
+            var totem = Object.FindObjectOfType<BattleTotem>();
+            totem.PrePanDuration = totem.PanDuration = totem.HoldBeforeDropDuration = 0.2f;
+            totem.HoldAfterDropDuration = 0.6f;
+            hero.transform.position = totem.transform.position + new Vector3(-0.8f, 0f, 0f);
+            Frames(1);
+            hero.AttackQueue.TryAddAttack(Hero.AttackType.Punch);
+            RunUntil(() => totem.Battle.State == DefeatableState.Activated, 1f, "totem battle started by a hit");
+
+            KillSpawned(totem.Battle, hero);
+            RunUntil(() => totem.Battle.Combatants[1].State == DefeatableState.Activated, 3f, "second enemy");
+            KillSpawned(totem.Battle, hero);
+            RunUntil(() => Game.CameraController.Mode == CameraMode.FollowTarget, 3f, "pan to the totem");
+            RunUntil(() => Game.CameraController.Mode == CameraMode.Gameplay, 3f, "pan back");
+            Assert.Equal(1, hero.HeroProfile.Inventory[Host.Scenes.DocksTotemID]);
+            Assert.Null(totem.GetComponent<Persistable>());
+            Assert.False(totem.WorldCollider.enabled);
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
+        public void GameModeSwitchesFollowTheModeOfTheRoomExited()
+        {
+            var hero = Enter();
+            var switches = Game.Hud.GetComponentsInChildren<GameModeSwitch>(true);
+            Assert.Contains(switches, s => s.ActiveMode == GameMode.Driving);
+            Assert.All(switches, s => Assert.Equal(s.ActiveMode == GameMode.Free, s.gameObject.activeSelf));
+            // Only a door exit re-evaluates them.
+            Game.GameMode = GameMode.Driving;
+            Frames(2);
+            Assert.All(switches, s => Assert.Equal(s.ActiveMode == GameMode.Free, s.gameObject.activeSelf));
+
+            ExitAt(hero, RoomNode("Docks").Doors[1]);
+            Assert.Equal(GameMode.Free, Game.GameMode);
+            WalkThrough(hero);
+            Assert.Equal("Highway", Room);
+            Assert.Equal(GameMode.Driving, Game.GameMode);
+            Assert.All(switches, s => Assert.Equal(s.ActiveMode == GameMode.Driving, s.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void CameraKeepsTheHeroInItsDeadzoneFollowsATargetAndShakes()
+        {
+            var hero = Enter();
+            var camera = Game.CameraController;
+            camera.DeadzoneBottomLeft = new Vector2(-1f, -1f);
+            camera.DeadzoneTopRight = new Vector2(3f, 1f);
+            Frames(1);
+            Vector3 start = camera.transform.position;
+            Assert.Equal(-10f, start.z);
+
+            // Within the deadzone the camera stays; past its edge it follows just enough.
+            hero.transform.position = (Vector2)start + new Vector2(2.5f, 0.5f);
+            Frames(1);
+            Assert.Equal(start, camera.transform.position);
+            hero.transform.position = (Vector2)start + new Vector2(-3f, 2f);
+            Frames(1);
+            Assert.Equal(new Vector3(start.x - 2f, start.y + 1f, -10f), camera.transform.position);
+
+            var target = new GameObject("Target").transform;
+            target.position = new Vector3(20f, 5f, 0f);
+            camera.Target = target;
+            camera.Mode = CameraMode.FollowTarget;
+            Frames(1);
+            Assert.Equal(new Vector3(19f, 5f, -10f), camera.transform.position);
+
+            camera.Shake(0.5f, 0.2f);
+            Frames(1);
+            Assert.NotEqual(new Vector3(19f, 5f, -10f), camera.transform.position);
+            Seconds(0.25f);
+            Assert.Equal(new Vector3(19f, 5f, -10f), camera.transform.position);
+        }
+
+        [Fact]
+        public void TakenWonAndOpenedStaySoWhenTheirRoomLoadsAgain()
+        {
+            var hero = Enter();
+            var heartPiece = GameObject.Find("HeartPiece");
+            hero.transform.position = heartPiece.transform.position;
+            RunUntil(() => heartPiece == null, 2f, "heart piece taken");
+
+            WalkThrough(hero);
+            var battle = Object.FindObjectOfType<Battle>();
+            var gates = new MonoBehaviour[] { Object.FindObjectOfType<SlamGate>(), Object.FindObjectOfType<ChargeGate>() };
+            // What a won battle and opened gates do.
+            foreach (var kept in gates.Select(g => g.GetComponent<Persistable>()).Append(battle.GetComponent<Persistable>()))
+                kept.PersistToInventory();
+
+            WalkThrough(hero, east: false);
+            Assert.Null(GameObject.Find("HeartPiece"));
+            WalkThrough(hero);
+            Assert.Null(Object.FindObjectOfType<Battle>());
+            Assert.NotNull(Object.FindObjectOfType<SlamGate>());
+            Assert.Null(Object.FindObjectOfType<SlamGate>().GetComponent<Persistable>());
+            Assert.Null(Object.FindObjectOfType<ChargeGate>().GetComponent<Persistable>());
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
+        public void QuitFromThePauseMenuGoesToTheMainMenuAndASlotStartsAgain()
+        {
+            Enter();
+            Click("PauseButton");
+            Click("QuitButton");
+            Click("NoButton");
+            RunUntil(() => Top == "MainMenu" && Gameplay.Instance == null, 5f, "main menu");
+            Assert.Equal(-1, SaveSystem.Instance.CurrentSaveProfileIndex);
+            Assert.Null(Object.FindObjectOfType<Hero>());
+
+            Click("PlayButton");
+            Click("SaveSlot0");
+            RunUntil(() => Gameplay.Instance != null && Room == "Plaza" && Game.Hero.TransitionState == Hero.TransitionType.None
+                && Vector2.Distance(Game.Hero.transform.position, DoorOf(DoorGraph.Instance.StartNode).InsideLocation) < 0.5f, 8f, "back in the game");
+            Assert.Null(Top);
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
+        public void RoomSelectTakesTheHeroToTheFirstDoorOfTheRoom()
+        {
+            var hero = Enter();
+            Click("PauseButton");
+            Click("CheatsButton");
+            Click("RoomSelectButton");
+            var seen = new HashSet<string>();
+            Click(null, "Alley");
+            // A teleport loads its room behind the loading screen, even within a zone.
+            RunUntil(() => { seen.Add(Top); return Room == "Alley"; }, 3f, "Alley loaded");
+            Assert.Contains("LoadingScreen", seen);
+            Click("CheatsCloseButton");
+            Click("ResumeButton");
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.None, 3f, "hero in");
+            Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(RoomNode("Alley").Doors[0]).InsideLocation), 0f, 0.5f);
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
+        public void RoomOpenedDirectlyBootstrapsThroughItsFirstDoorOnce()
+        {
+            Host.Scenes.RegisterAll();
+            SceneManager.LoadSceneNow("Docks");
+            RunUntil(() => Gameplay.Instance != null && Room == "Docks" && Game.Hero.TransitionState == Hero.TransitionType.None
+                && Vector2.Distance(Game.Hero.transform.position, DoorOf(RoomNode("Docks").Doors[0]).InsideLocation) < 0.5f, 5f, "hero in Docks");
+            Assert.Equal(0, SaveSystem.Instance.CurrentSaveProfileIndex);
+            Assert.Null(Bootstrapper.BootstrappedDoor);
             Assert.Empty(LoggedErrors());
         }
     }

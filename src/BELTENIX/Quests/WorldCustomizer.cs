@@ -60,7 +60,9 @@ namespace BELTENIX.Quests
 
         void OnDestroy()
         {
-            Gameplay.Instance.MergedInventory.Changed -= OnInventoryChanged;
+            // A room opened directly is unloaded by the Bootstrapper before any Gameplay exists.
+            if (Gameplay.Instance != null)
+                Gameplay.Instance.MergedInventory.Changed -= OnInventoryChanged;
         }
 
         private void OnInventoryChanged(Inventory inventory, ItemData item, int newAmount, InventoryChangedType type)
