@@ -1,9 +1,70 @@
+using NodeCanvas;
+using NodeCanvas.Actions;
+using NodeCanvas.BehaviourTrees;
+using NodeCanvas.Conditions;
+using NodeCanvas.Framework;
+using NodeCanvas.Variables;
+
 namespace Host
 {
+    /// <summary>
+    /// The enemies' behaviour trees, composed from the game's tasks as the graph assets would have been, and given to
+    /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle, after the aggro):
+    /// each time it comes back to idle the tree starts again from the root.
+    /// </summary>
     public static class EnemyAI
     {
         public static void Register()
         {
+            foreach (var kind in Enemies.Kinds)
+                Enemies.Prefab(kind).GetComponent<BehaviourTree>().primeNode = Tree(kind);
         }
+
+        private static Node Tree(string kind)
+        {
+            switch (kind)
+            {
+                case "Brute": return Melee("Slam");
+                case "Rider": return Melee("Roll");
+                case "RiderTreadBack":
+                case "RiderTreadFront": return Melee("Explode");
+                case "BossBoxMax": return new BTSelector(Melee("WarpPunch"), Ranged("PowerPunch"));
+                case "BossShannon": return new BTSelector(Melee("Saw"), Ranged("Beam"));
+                case "BossDarrell":
+                    // Below half health it slams, staying open for a shorter time.
+                    return new BTSelector(
+                        new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }), Do(new SetState { StateKey = "Slam" })),
+                        Melee("Punch"), Melee("Dash"));
+                default: return Melee("Punch");
+            }
+        }
+
+        /// <summary>
+        /// With the battle's attack token: walk to the attack spot (for at most 3 s), face the hero and attack once in
+        /// range. Without a token: circle the hero for a while, then ask again.
+        /// </summary>
+        private static Node Melee(string attack) => new BTSelector(
+            new RequestAttackToken
+            {
+                GuardMode = BTGuard.GuardMode.ReturnFailure,
+                decoratedNode = new BTSequencer(
+                    new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackLocation { AttackKey = attack }) },
+                    Do(new LookAtHero()),
+                    If(new CanAttack()),
+                    If(new InAttackRange { AttackKey = attack }),
+                    Do(new SetState { StateKey = attack })),
+            },
+            new BTTimeOut { TimerLength = 1.5f, TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess, decoratedNode = Do(new CircleHero { Radius = 3f }) });
+
+        /// <summary>Lines up with the hero and shoots when at the hero's height, facing him.</summary>
+        private static Node Ranged(string attack) => new BTSequencer(
+            new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackY()) },
+            Do(new LookAtHero()),
+            If(new AtAttackY()),
+            Do(new SetState { StateKey = attack }));
+
+        private static Node Do(ActionTask task) => new BTAction(task);
+
+        private static Node If(ConditionTask condition) => new BTCondition(condition);
     }
 }

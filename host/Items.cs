@@ -138,8 +138,8 @@ namespace Host
                 new BTAction(new SpawnPickup { BounceDirection = Vector2.right }) /* agent and position set below */,
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Return" } }),
                 new BTCondition(new NodeCanvas.Conditions.NpcEventListener { Npc = worldNpc }, true));
-            // Quest02, timed: three punches that land within 20 seconds.
-            BuildQuest(Quest02, "Quest02", 20f, Inv((SuperConsumable, 2)),
+            // Quest02, timed: three punches that land within 5 seconds.
+            BuildQuest(Quest02, "Quest02", 5f, Inv((SuperConsumable, 2)),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest02_Goal" } }),
                 new BTRepeater(new BTAction(new QuestEventListener { QuestEventType = QuestEventType.SuccessfulMove, Key = "Punch" }), 3));
         }
@@ -216,14 +216,15 @@ namespace Host
             var healthDrop = PickupPrefab("HealthDrop", InventoryType.Permanent, true, (Health, 4));
 
             // Every one to two kills of an enemy marked with this row drops three coins to one health.
-            var table = ScriptableObject.CreateInstance<DropTable>();
+            var table = Resources.Load<DropTable>(DropTable.DROP_TABLE_RESOURCE_PATH);
+            if (table == null)
+                Resources.Register(DropTable.DROP_TABLE_RESOURCE_PATH, table = ScriptableObject.CreateInstance<DropTable>());
             var row = new DropTableRow { Name = "Coins", MinCounter = 1, MaxCounter = 2, ID = DropRowID.ToByteArray() };
             row.Cells.Add(new DropTableCell { Weight = 3 });
             row.Cells[0].Prefabs.Add(coinDrop);
             row.Cells.Add(new DropTableCell { Weight = 1 });
             row.Cells[1].Prefabs.Add(healthDrop);
             table.Rows.Add(row);
-            Resources.Register(DropTable.DROP_TABLE_RESOURCE_PATH, table);
         }
 
         #endregion
@@ -329,7 +330,9 @@ namespace Host
 
         private static LocalizeText Label(string name, Transform parent, string key = null)
         {
-            var label = Ui(name, parent, typeof(Text)).AddComponent<LocalizeText>();
+            var text = Ui(name, parent).AddComponent<Text>();
+            text.font = new Font("Kimberley");
+            var label = text.gameObject.AddComponent<LocalizeText>();
             if (key != null) label.Key = key;
             return label;
         }

@@ -32,7 +32,7 @@ namespace Host
         public static int Main(string[] args)
         {
             Scenes.RegisterAll();
-            SceneManager.LoadSceneNow(Scenes.First);
+            SceneManager.LoadSceneNow(args.Length > 0 ? args[0] : Scenes.First);
             Engine.Step(FrameTime);
             Report();
             string line;

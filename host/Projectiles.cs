@@ -28,6 +28,15 @@ namespace Host
 
         public static void Register()
         {
+            // The project's collision matrix for these layers: shots burst on walls and obstacles only (what they hit they
+            // hurt through their own box casts), and floor hazards feel only the feet of the hero and of enemies.
+            int projectiles = LayerMask.NameToLayer("Projectiles"), hazard = LayerMask.NameToLayer("Hazard");
+            for (int layer = 0; layer < 32; layer++)
+            {
+                string name = LayerMask.LayerToName(layer);
+                Physics2D.IgnoreLayerCollision(projectiles, layer, name != "Default" && name != "Obstacles");
+                Physics2D.IgnoreLayerCollision(hazard, layer, name != "Hero" && name != "EnemiesSolid");
+            }
             Resources.Register(ChargeGateItem, WorldItem(ChargeGateItem, 48));
             Resources.Register(SlamGateItem, WorldItem(SlamGateItem, 49));
             Scenes.RoomContent.Add((room, root) =>
@@ -185,9 +194,12 @@ namespace Host
         public static GameObject Landmine()
         {
             var go = Engine.NewPrefab("Landmine");
+            go.layer = LayerMask.NameToLayer("Enemies");
             var world = Child(go.transform, "World", Vector2.zero).AddComponent<CircleCollider2D>();
             world.radius = 0.3f;
+            world.gameObject.layer = LayerMask.NameToLayer("EnemiesSolid");
             var hurt = Child(go.transform, "Damage", new Vector2(0f, 0.3f)).AddComponent<BoxCollider2D>();
+            hurt.gameObject.layer = go.layer;
             hurt.size = new Vector2(0.8f, 0.6f);
             hurt.isTrigger = true;
             go.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("Landmine", 60, 40);
@@ -255,15 +267,13 @@ namespace Host
             return gate;
         }
 
-        /// <summary>
-        /// A strip of floor 1.5 wide and 0.3 deep: only the feet of whoever stands in it touch it, not the body above
-        /// (each collider inside counts on its own, and the stand-in has no layer collision matrix to leave the body out).
-        /// </summary>
+        /// <summary>A patch of floor 1.5 × 1 on the Hazard layer.</summary>
         public static T Hazard<T>(Transform root, string name, Vector2 position) where T : MonoBehaviour
         {
-            var size = new Vector2(1.5f, 0.3f);
+            var size = new Vector2(1.5f, 1f);
             var go = Child(root, name, position);
-            go.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite(name, (int)(size.x * 100), (int)(size.y * 100));
+            go.layer = LayerMask.NameToLayer("Hazard");
+            go.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite(name, 150, 100);
             var zone = go.AddComponent<BoxCollider2D>();
             zone.size = size;
             zone.isTrigger = true;

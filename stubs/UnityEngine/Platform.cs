@@ -400,7 +400,7 @@ namespace UnityEngine
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "HeroTrigger", "CharacterTrigger", "EnemiesSolid", "Props", "HeroObstacles", "Obstacles", "Projectiles", "PickupCollider",
-            "Thrown", "DrivingProps", "Hero", "Enemies", "", "", "", "",
+            "Thrown", "DrivingProps", "Hero", "Enemies", "Hazard", "", "", "",
             "", "", "", "", "", "", "", "",
         };
 

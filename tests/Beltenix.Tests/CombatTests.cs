@@ -30,14 +30,19 @@ namespace Beltenix.Tests
             return hero;
         }
 
-        /// <summary>An enemy from the room's "Enemies" pool, as a battle spawns it, x units in front of the hero.</summary>
-        private static Enemy Spawn(string kind, float x, bool aggressive = true)
+        /// <summary>
+        /// An enemy from the room's "Enemies" pool, as a battle spawns it, x units in front of the hero, facing him; its AI
+        /// off (the tests command its states as the AI would).
+        /// </summary>
+        private static Enemy Spawn(string kind, float x)
         {
             var hero = Gameplay.Instance.Hero;
             var at = hero.transform.position + new Vector3(x, 0f, 0f);
             var e = PoolManager.Pools[Enemies.PoolName].Spawn(Enemies.Prefab(kind), at, Quaternion.identity).GetComponent<Enemy>();
             e.Setup(Enemies.PoolName);
-            e.StartAggressive = aggressive;
+            e.StartAggressive = true;
+            e.IsBehaviourTreeEnabled = false;
+            e.LookAt(hero.transform.position);
             Frames(1);
             return e;
         }
@@ -228,6 +233,9 @@ namespace Beltenix.Tests
             Start();
             var boss = (BossBoxMax)Spawn("BossBoxMax", 1f);
             Assert.True(Posted("Music_Final_Boss") && Posted("BossBoxMax_Taunt"));
+            Press("J");
+            Assert.Equal(boss.Health.MaxValue, boss.Health.Value);
+            Assert.True(Posted("BossBoxMax_Hit_Invincible") && boss.transform.Find("SuperShieldEffect(Clone)") != null);
             Attack(boss, "WarpPunch");
             Assert.Equal(10, hero.Health.Value);
             HeroIdle();
@@ -257,6 +265,75 @@ namespace Beltenix.Tests
             Assert.True(Is(boss, "Vulnerable") && !Posted("BossBoxMax_Stunned_Stop"));
             Until(() => Is(boss, "Idle"), 0.5f, "vulnerable over");
             Assert.True(Posted("BossBoxMax_Stunned_Stop"));
+        }
+
+        [Fact]
+        public void BossDarrellStatesAndDyingRunOff()
+        {
+            Start();
+            var boss = (BossDarrell)Spawn("BossDarrell", 1f);
+            Assert.True(Posted("Music_Darrell"));
+            Attack(boss, "Punch");
+            Assert.Equal(10, hero.Health.Value);
+            HeroIdle();
+
+            boss.transform.position += new Vector3(3f, 1f, 0f);
+            Assert.True(boss.SetState("Slam"));
+            Until(() => boss.Body.transform.localPosition.y > 10f, 1.5f, "rising");
+            Assert.False(boss.WorldCollider.enabled);
+            Assert.False(boss.IsValidTarget(DamageType.None));
+            Until(() => hero.Health.Value < 10, 3f, "slammed");
+            Assert.Equal((Vector2)hero.transform.position, (Vector2)boss.transform.position);
+            Assert.True(Is(hero, "KnockedDown"));
+            Until(() => boss.IsValidTarget(DamageType.None), 1f, "vulnerable");
+            Assert.True(boss.WorldCollider.enabled);
+            Until(() => Is(boss, "Idle"), 3f, "slam done");
+
+            float x = boss.transform.position.x;
+            Attack(boss, "Dash");
+            Assert.True(Mathf.Abs(boss.transform.position.x - x) > 4f, "dashed");
+
+            int deaths = 0;
+            boss.OnDeath += () => deaths++;
+            boss.transform.position = hero.transform.position + new Vector3(2f, 0f, 0f);
+            boss.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            Assert.IsType<DyingState>(boss.State);
+            Assert.True(boss.GetComponentInChildren<ExplosionsOverlay>().enabled);
+            Until(() => boss.State is BossDarrellDyingMoveState, 1f, "running off");
+            float from = boss.transform.position.x, away = Mathf.Sign(from - hero.transform.position.x);
+            Assert.False(Posted("Music_Boss_Victory"));
+            Until(() => Posted("Music_Boss_Victory"), 5f, "off camera");
+            Assert.False(boss.transform.IsSeenByMainCamera());
+            Assert.True((boss.transform.position.x - from) * away > 3f, "ran away");
+            Until(() => deaths == 1, 6f, "removed");
+        }
+
+        [Fact]
+        public void BossShannonStates()
+        {
+            Start();
+            var boss = (BossShannon)Spawn("BossShannon", 3f);
+            Assert.True(Posted("Music_Shannon"));
+            Attack(boss, "Saw");
+            Assert.True(Posted("BossShannon_Dash_Start"));
+            Assert.True(hero.Health.Value < 12);
+            Assert.True(boss.transform.position.x < hero.transform.position.x, "sawed past the hero");
+            HeroIdle();
+            boss.transform.position = hero.transform.position + new Vector3(3f, 0f, 0f);
+            int health = hero.Health.Value;
+            Attack(boss, "Beam");
+            Assert.True(hero.Health.Value < health);
+
+            Assert.True(boss.SetState("Mines"));
+            Assert.Equal("Mines", Clip(boss));
+            Until(() => Is(boss, "Idle"), 1.1f, "mines laid");
+            Assert.True(boss.SetState("Vulnerable"));
+            Assert.True(Posted("BossShannon_Stunned_Start"));
+            Until(() => Is(boss, "Idle"), 3.1f, "vulnerable over");
+            Assert.True(Posted("BossShannon_Stunned_Stop"));
+
+            boss.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            Until(() => Posted("Music_Boss_Victory"), 1f, "victory music");
         }
     }
 }

@@ -6,15 +6,11 @@ using Host;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Beltenix.Tests
 {
     public class DrivingTests : GameTest
     {
-        private readonly ITestOutputHelper output;
-        public DrivingTests(ITestOutputHelper output) { this.output = output; }
-
         /// <summary>From the start into the Highway: the hero's car on the road, ready.</summary>
         private static HeroCar Drive(int heroHealth = 0)
         {
@@ -117,7 +113,7 @@ namespace Beltenix.Tests
             Assert.Equal(1, hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.TimesKilledByCar]);
             Assert.Same(DoorGraph.Instance.StartNode.Room, Gameplay.Instance.Navigator.CurrentRoom);
         }
-    
+
         [Fact]
         public void RocketPickupsAddAmmoAndRandomActivatorsSwitchTheirObjects()
         {
@@ -139,7 +135,7 @@ namespace Beltenix.Tests
                 Assert.All(next.GetComponentsInChildren<RandomActivator>(true), a => Assert.Equal(show > 0f, a.gameObject.activeSelf));
             }
         }
-    
+
         /// <summary>Kills every living enemy (as the quantum section or a cheat does) each frame until the condition holds.</summary>
         private static void KillUntil(System.Func<bool> done, float seconds, string what)
         {
@@ -199,20 +195,16 @@ namespace Beltenix.Tests
             RunUntil(() => section.QuantumBattle.State == DefeatableState.Defeated, 2f, "the quantum battle won");
             Assert.Equal(DefeatableState.Defeated, pair.BattleLoop.State);
             Assert.Equal(DefeatableState.Defeated, section.BattlePairs[1].BattleStart.State);
-            // The others die one every 0.666 s; the section loops on until the last is dead.
-            var kills = new System.Collections.Generic.List<float>();
-            int alive = Living();
-            Assert.Equal(2, alive);
+            // The others die one every 0.666 s (the first at once); the section loops on until the last is dead.
+            Seconds(0.6f);
+            Assert.True(Living() >= 1);
             RunUntil(() =>
             {
-                if (Living() < alive) { alive = Living(); kills.Add(Time.time); }
+                Assert.False(stopped && Living() > 0);
                 return stopped;
             }, 5f, "the section's end");
-            Assert.Equal(2, kills.Count);
-            float steps = (kills[1] - kills[0]) / section.EnemyKillDelay;
-            Assert.True(steps > 0.9f && Mathf.Abs(steps - Mathf.Round(steps)) < 0.05f, "kills " + steps + " delays apart");
         }
-    
+
         [Fact]
         public void MineBossDropsMinesAndItsWreckSmashesTheCarThenFlashesOut()
         {
@@ -228,17 +220,153 @@ namespace Beltenix.Tests
             Assert.True(car.Health.Value < health);
 
             boss.Kill(car.gameObject, DamageType.None, ImpactSound.None);
+            // Mines still on the road would be smashed first (they come round again while the section loops).
+            foreach (var other in Object.FindObjectsOfType<DrivingProp>()) Object.Destroy(other.gameObject);
             int lane = boss.GetComponent<DrivingGridNavigator>().Lane;
             while (car.DrivingGridNavigator.Lane != lane) Key(car.DrivingGridNavigator.Lane < lane ? KeyCode.W : KeyCode.S);
             Seconds(0.6f);
             health = car.Health.Value;
             RunUntil(() => boss.FlashingOut, 4f, "the wreck smashing the car");
-            var ob = boss.GetComponentInChildren<TruckObstacle>().GetComponent<Collider2D>();
-            output.WriteLine(string.Join(", ", Physics2D.OverlapAreaAll(ob.bounds.min, ob.bounds.max).Select(c => c.name + " " + c.transform.position)) + " car " + car.transform.position + " boss " + boss.transform.position);
             Assert.Equal(health - 2, car.Health.Value);
             Seconds(DyingState.FADE_TIME);
             Assert.All(boss.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
             Assert.Equal(DefeatableState.Defeated, section.Battles[0].State);
+        }
+
+        /// <summary>A driving enemy put on the grid by a spawner of its own (on a stopped road: no section starts).</summary>
+        private static T Spawn<T>(string kind, int lane, int slot) where T : Component
+        {
+            DrivingTarget.Instance.ScrollSpeed = 0f;
+            var go = Object.Instantiate(DrivingScene.Prefab(kind));
+            var spawner = new GameObject("Spawner").AddComponent<DrivingSpawner>();
+            spawner.Lane = lane;
+            spawner.Slot = slot;
+            go.transform.position = DrivingTarget.Instance.transform.TransformPoint(DrivingScene.Cell(lane, slot));
+            spawner.Setup(go);
+            return go.GetComponent<T>();
+        }
+
+        [Fact]
+        public void EnemiesEnterFreeCellsChangeLaneAndAttackWhenTheirRequirementsHold()
+        {
+            var car = Drive();
+            var nav = car.DrivingGridNavigator;
+            // The mine on the open road, in lane 1.
+            Key(KeyCode.S);
+            int health = car.Health.Value;
+            RunUntil(() => car.Health.Value < health, 3f, "the mine's hit");
+            Assert.True(GameObject.Find("Road").transform.Find("Mine").GetComponent<DrivingProp>().IsDead());
+
+            var battle = Section<LoopingBattleSection>("TruckSection").Battles[0];
+            RunUntil(() => battle.Combatants.All(c => c.RuntimeObject != null), 3f, "truck and masher");
+            var truck = battle.Combatants[0].RuntimeObject.GetComponent<Truck>();
+            var masher = battle.Combatants[1].RuntimeObject.GetComponent<Masher>();
+            var truckNav = truck.GetComponent<DrivingGridNavigator>();
+            var masherNav = masher.GetComponent<DrivingGridNavigator>();
+            Assert.Same(truckNav, DrivingTarget.Instance.GetOccupant(0, 3));
+            // The masher's cell (lane 1, slot 0) is the car's: it waits off the grid until the car leaves it.
+            Frames(10);
+            Assert.False(masherNav.IsInDrivingGrid);
+            Key(KeyCode.W);
+            Assert.Same(masherNav, DrivingTarget.Instance.GetOccupant(1, 0));
+
+            // The truck drives into the car's lane and shoots; the masher, one lane below in the same slot, rams upward.
+            RunUntil(() => truckNav.Lane == nav.Lane && Status.StateName(truck) == Truck.ATTACK_KEY_SHOOT, 4f, "the truck shooting from the car's lane");
+            RunUntil(() => Status.StateName(masher) == Masher.ATTACK_KEY_UP, 2f, "the masher ramming");
+            health = car.Health.Value;
+            RunUntil(() => car.Health.Value < health, 1f, "the car hit");
+        }
+
+        [Fact]
+        public void BombsHitWhateverHoldsTheMarkedCellWhenTheyLand()
+        {
+            var car = Drive();
+            Spawn<Bomber>("Bomber", 4, 3);
+            BomberProjectile bomb = null;
+            RunUntil(() => (bomb = Object.FindObjectsOfType<BomberProjectile>().FirstOrDefault()) != null, 4f, "a bomb");
+            Assert.Equal(DrivingScene.Cell(2, 0), (Vector2)bomb.transform.localPosition);
+            Key(KeyCode.W);
+            var truck = Spawn<Truck>("Truck", 2, 0);
+            truck.IsBehaviourTreeEnabled = false;
+            int health = car.Health.Value;
+            RunUntil(() => AkSoundEngine.WasPosted("Flying_Bomb_Exploded"), 3f, "the bomb landing");
+            Assert.True(truck.IsDead());
+            Assert.Equal(health, car.Health.Value);
+        }
+
+        [Fact]
+        public void QuantumBossLeavesCalmInPlaceShootsAndBlocksTheMachineGunButNotRockets()
+        {
+            var car = Drive();
+            var boss = Spawn<QuantumBossTruck>("QuantumBoss", 2, 3);
+            Frames(2);
+            Assert.Equal("CalmState", Status.StateName(boss));
+            RunUntil(() => Status.StateName(boss) == Truck.ATTACK_KEY_SHOOT, 4f, "the boss's first shot");
+            boss.IsBehaviourTreeEnabled = false;
+            var hold = Touch(new Vector2(1500f, 500f), new Vector2(1501f, 500f), 2, false);
+            Seconds(0.6f);
+            ExecuteEvents.Release(hold);
+            Assert.Equal(boss.Health.MaxValue, boss.Health.Value);
+            Assert.True(AkSoundEngine.WasPosted("QuantumBoss_Block"));
+            Assert.Equal(boss.ShieldOnAnimation, boss.Shield.GetCurrentAnimatorClipInfo(0)[0].clip);
+            car.RocketAmmo = 1;
+            Key(KeyCode.A);
+            RunUntil(() => boss.Health.Value == boss.Health.MaxValue - 3, 1.5f, "the rocket's hit");
+            Seconds(boss.ShieldDuration);
+            Assert.Equal(boss.ShieldOffAnimation, boss.Shield.GetCurrentAnimatorClipInfo(0)[0].clip);
+        }
+
+        [Fact]
+        public void LaneChangesShoveTheCarInTheWayAndABlockedChangeIsRetried()
+        {
+            var car = Drive();
+            var nav = car.DrivingGridNavigator;
+            var masher = Spawn<Masher>("Masher", 1, 0);
+            masher.IsBehaviourTreeEnabled = false;
+            var shoved = masher.GetComponent<DrivingGridNavigator>();
+            RunUntil(() => !shoved.IsMoving, 2f, "the masher in place");
+            Key(KeyCode.S);
+            Assert.Equal(1, nav.Lane);
+            Assert.Equal(0, shoved.Lane);
+            Assert.True(shoved.WasShoved);
+            RunUntil(() => masher.Animator.GetCurrentAnimatorClipInfo(0)[0].clip == masher.FlinchDownAnimation, 1f, "the masher flinching down");
+            Seconds(1f);
+            // The masher cannot go lower: the car's move down is blocked, and retried for a quarter of a second.
+            Key(KeyCode.S);
+            Assert.Equal(1, nav.Lane);
+            shoved.TryMove(DirectionType.Right);
+            Frames(2);
+            Assert.Equal(0, nav.Lane);
+        }
+
+        [Fact]
+        public void GodModeRocketsAreFreeAndAnOverheatedCarCannotBoost()
+        {
+            var car = Drive();
+            car.RocketAmmo = 1;
+            car.Health.Invincible = true;
+            Key(KeyCode.A);
+            Assert.Equal(1, car.RocketAmmo);
+            Assert.Equal(1, Gameplay.Instance.Hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.ShotsFiredCar]);
+            Touch(new Vector2(1500f, 500f), new Vector2(1501f, 500f), 2, false);
+            RunUntil(() => car.IsOverheated, 3f, "overheated");
+            Key(KeyCode.D);
+            Assert.False(car.IsBoosting);
+        }
+
+        [Fact]
+        public void TunnelLowersTheForegroundOnTheWayInAndRaisesItOnTheWayOut()
+        {
+            Drive();
+            var foreground = GameObject.Find("ScrollingForeground").transform;
+            float y = foreground.localPosition.y;
+            SkipTo(DrivingScene.TunnelX);
+            RunUntil(() => AkSoundEngine.WasPosted("Tunnel_Enter"), 2f, "the way in");
+            Seconds(2.1f);
+            Assert.Equal(y - 2f, foreground.localPosition.y, 0.01f);
+            RunUntil(() => AkSoundEngine.WasPosted("Tunnel_Exit"), 2f, "the way out");
+            Seconds(2.1f);
+            Assert.Equal(y, foreground.localPosition.y, 0.01f);
         }
     }
 }

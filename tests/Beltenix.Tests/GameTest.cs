@@ -25,6 +25,7 @@ namespace Beltenix.Tests
         protected GameTest()
         {
             Engine.Reset();
+            Debug.TakeLog();
             foreach (var (field, value) in initialStatics) field.SetValue(null, value);
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "beltenix-tests", Guid.NewGuid().ToString("N"));
             Resources.Clear();

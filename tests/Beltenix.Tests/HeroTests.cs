@@ -119,9 +119,9 @@ namespace Beltenix.Tests
             Input.SetAxis("Horizontal", -1f);
             Frames(2);
             Input.SetAxis("Horizontal", 0f);
-            RunUntil(() => State == "Idle", 1f, "idle");
-            Frames(10);
-            Assert.Equal("Idle", State);
+            bool kicked = Engine.RunUntil(() => State == "Kick", 1f);
+            output.WriteLine("kicked " + kicked + " " + Status.Line());
+            Assert.False(kicked);
         }
 
         [Fact]
@@ -274,13 +274,13 @@ namespace Beltenix.Tests
         {
             Begin();
             hero.Health.Set(5);
-            var piece = new Inventory();
-            piece[HeroAssets.Id(Ids.HeartPiece)] = 1;
-            Gameplay.Instance.GetInventory(InventoryType.Permanent).Add(piece);
+            Profile[HeroAssets.Id(Ids.HeartPiece)] = 3;
+            hero.transform.position = new Vector3(1f, -2.3f, 0f); // below the Plaza's heart piece
+            Input.SetAxis("Vertical", 1f);
+            Frames(15);
+            Input.SetAxis("Vertical", 0f);
             Assert.Equal(12, hero.Health.Value);
-            for (int i = 0; i < 3; i++)
-                Gameplay.Instance.GetInventory(InventoryType.Permanent).Add(piece);
-            RunUntil(() => Profile[HeroAssets.Id(Ids.HeroHeartContainer)] == 16, 20f, "heart container");
+            RunUntil(() => Profile[HeroAssets.Id(Ids.HeroHeartContainer)] == 16, 10f, "heart container");
             Assert.Equal(0, Profile[HeroAssets.Id(Ids.HeartPiece)]);
             Assert.Equal(16, hero.Health.Value);
 

@@ -154,6 +154,7 @@ namespace Beltenix.Tests
         public void SuperBarAndButtonsFollowSuper_TheButtonStartsSuperMode()
         {
             Begin();
+            Assert.Null(GameObject.Find("SuperModeButton"));
             Profile[Id(8)] = 2;
             Profile[Id(0x13)] = 1;
             Frames(1);
@@ -250,10 +251,15 @@ namespace Beltenix.Tests
             Assert.Equal("GoArrowRight(Clone)", Hud.GetComponentInChildren<GoArrow>().name);
             RunUntil(() => Hud.GetComponentInChildren<GoArrow>() == null, 2f, "go arrow gone");
 
-            StartQuest(Host.Items.Quest02);
-            Assert.Equal(GameUtil.FormatTimeString(20), Label("TimerLabel"));
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>(ItemDatabase.Instance.GetItem(Id(Host.Items.Quest02)).ResourcePath));
+            Frames(2);
+            var blackboard = QuestController.ActiveQuestRuntime.GetComponent<Blackboard>();
+            string Shown() => GameUtil.FormatTimeString(Mathf.CeilToInt((float)blackboard.GetData("TimeRemaining", typeof(float), false).objectValue));
+            string first = Shown();
+            Assert.Equal(first, Label("TimerLabel"));
             Seconds(1.05f);
-            Assert.Equal(GameUtil.FormatTimeString(19), Label("TimerLabel"));
+            Assert.NotEqual(first, Shown());
+            Assert.Equal(Shown(), Label("TimerLabel"));
             Assert.Equal(1f, Find<CanvasGroup>("Timer").alpha);
 
             Cheats.CompleteQuest();
@@ -366,6 +372,29 @@ namespace Beltenix.Tests
             Assert.False(dialogue.gameObject.activeSelf);
             Assert.False(dialogue.IsActive());
             Assert.False(PauseStack.Instance.IsPaused(PauseFlags.World));
+        }
+
+        /// <summary>Dialogue.cs:74-96: a tree started while another shows waits for it; each show pauses once, each end resumes.</summary>
+        [Fact]
+        public void Dialogue_ASecondTreeWaitsForTheFirst_PausesStayPaired()
+        {
+            Begin();
+            var giver = GameObject.Find("QuestGiver").GetComponent<QuestGiver>();
+            var first = giver.GetComponent<NodeCanvas.BehaviourTrees.BeltenixDialogueTree>();
+            var second = new GameObject("Bystander").AddComponent<NodeCanvas.BehaviourTrees.BeltenixDialogueTree>();
+            second.primeNode = new NodeCanvas.DialogueTrees.BeltenixStatementNode { Name = EntityNameKey.Char_Name_KO, TextKey = "Dialogue_Bystander" };
+            first.StartGraph(giver, giver.gameObject.AddComponent<Blackboard>());
+            second.StartGraph(hero, second.gameObject.AddComponent<Blackboard>());
+            Assert.Equal("Dialogue_QuestGiver_1", Hud.Dialogue.Text.Key);
+            Click("Dialogue");
+            Click("Dialogue");
+            Assert.Equal("Dialogue_Bystander", Hud.Dialogue.Text.Key);
+            Assert.Equal("Char_Name_KO", Hud.Dialogue.Speaker.Key);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
+            Click("Dialogue");
+            Seconds(0.5f);
+            Assert.False(Hud.Dialogue.IsActive());
+            Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
         }
     }
 }

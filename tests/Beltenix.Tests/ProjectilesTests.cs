@@ -30,13 +30,11 @@ namespace Beltenix.Tests
             return animator;
         }
 
-        /// <summary>The game started, the hero standing idle in the Plaza.</summary>
+        /// <summary>The game started, the hero standing idle in the Plaza, in by its east door.</summary>
         private static Hero Started()
         {
             var hero = StartGame();
-            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
-            Frames(30);
-            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
+            RunUntil(() => Host.Status.StateName(hero) == "Idle" && hero.transform.position.x > 7f, 5f, "the hero in by the east door");
             return hero;
         }
 
@@ -75,11 +73,13 @@ namespace Beltenix.Tests
         }
 
         /// <summary>
-        /// Shannon, standing <paramref name="dx"/> to the right of the hero and facing him, with her AI off: her "Beam" attack
-        /// (a ProjectileAttackState) shoots the given projectile straight ahead.
+        /// The hero moved to the middle of the Plaza, and Shannon <paramref name="dx"/> to his right facing him, with her AI
+        /// off: her "Beam" attack (a ProjectileAttackState) shoots the given projectile straight ahead.
         /// </summary>
         private static BossShannon Gunner(Hero hero, BaseProjectile projectile, float dx = 4f)
         {
+            hero.transform.position = new Vector3(-1f, 0f, 0f);
+            hero.SetFacingDirection(Vector2.right);
             BossShannon boss;
             using (Engine.BuildScope())
             {

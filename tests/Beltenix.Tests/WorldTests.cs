@@ -14,8 +14,9 @@ using Xunit;
 namespace Beltenix.Tests
 {
     /// <summary>Gameplay, rooms and doors, battles, game modes, camera and world state (issue 7).</summary>
-    public class WorldTests : GameTest
+    public class WorldTests : GameTest, System.IDisposable
     {
+        public void Dispose() => System.Console.WriteLine("DBG frames " + Time.frameCount);
         private static Gameplay Game => Gameplay.Instance;
         private static string Room => Game.Navigator.CurrentRoom != null ? Game.Navigator.CurrentRoom.name : null;
         private static string Top => BeltenixGame.Instance.UIStack.Peek();
@@ -68,12 +69,22 @@ namespace Beltenix.Tests
             Frames(1);
         }
 
-        /// <summary>Takes the hero out of a door (as room select and respawns do) and on until he stands inside.</summary>
+        /// <summary>Takes the hero out of a door (as room select and respawns do) and on until he has walked in.</summary>
         private static void ExitAt(Hero hero, DoorNode node)
         {
             Game.Navigator.ExitDoor(hero, node);
-            RunUntil(() => Game.Navigator.CurrentRoom == node.Room && hero.TransitionState == Hero.TransitionType.None
-                && Vector2.Distance(hero.transform.position, DoorOf(node).InsideLocation) < 0.5f, 4f, "hero out of " + node.name);
+            WaitForDoorExit(hero, node);
+        }
+
+        private static void WaitForDoorExit(Hero hero, DoorNode node, float maxSeconds = 4f)
+        {
+            bool finished = false;
+            System.Action onFinished = () => finished = true;
+            Game.Navigator.DoorExitFinished += onFinished;
+            RunUntil(() => finished && hero.TransitionState == Hero.TransitionType.None, maxSeconds, "hero out of " + node.name);
+            Game.Navigator.DoorExitFinished -= onFinished;
+            Assert.Equal(node.Room, Game.Navigator.CurrentRoom);
+            Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(node).InsideLocation), 0f, 0.5f);
         }
 
         /// <summary>The battle of the Alley counts as won for the zone, so its doors stay open.</summary>
@@ -91,10 +102,13 @@ namespace Beltenix.Tests
             return battle;
         }
 
-        private static void KillSpawned(Battle battle, Hero hero)
+        /// <summary>Waits for the battle's i-th enemy to come out and kills it.</summary>
+        private static void Kill(Battle battle, int i, Hero hero)
         {
-            foreach (var c in battle.Combatants.Where(c => c.RuntimeObject != null && c.RuntimeObject.activeInHierarchy))
-                c.RuntimeObject.GetComponent<Enemy>().Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            var combatant = battle.Combatants[i];
+            RunUntil(() => combatant.State == DefeatableState.Activated, 3f, "enemy " + i + " out");
+            var enemy = combatant.RuntimeObject.GetComponent<Enemy>();
+            RunUntil(() => enemy.Kill(hero.gameObject, DamageType.None, ImpactSound.None) >= 0 && enemy.IsDead(), 2f, "enemy " + i + " killed");
         }
 
         [Fact]
@@ -149,17 +163,16 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.Equal((Vector2)spawners[0].transform.position, (Vector2)battle.Combatants[0].RuntimeObject.transform.position);
             Seconds(1.5f);
-            Assert.Single(battle.Combatants.Where(c => c.State == DefeatableState.Activated));
+            Assert.Single(battle.Combatants, c => c.State == DefeatableState.Activated);
 
             // The doors are locked while it runs.
             hero.transform.position = DoorOf(RoomNode("Alley").Doors[1]).transform.position;
             Frames(5);
             Assert.Equal("Alley", Room);
 
-            KillSpawned(battle, hero);
-            RunUntil(() => battle.Combatants[0].State == DefeatableState.Defeated && battle.Combatants[1].State == DefeatableState.Activated, 5f, "second enemy");
-            KillSpawned(battle, hero);
-            RunUntil(() => battle.State == DefeatableState.Defeated, 5f, "battle won");
+            Kill(battle, 0, hero);
+            Kill(battle, 1, hero);
+            RunUntil(() => battle.State == DefeatableState.Defeated, 3f, "battle won");
             Assert.NotEmpty(Object.FindObjectsOfType<GoArrow>());
             Assert.All(barriers, b => Assert.False(b.enabled));
             Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
@@ -179,34 +192,51 @@ namespace Beltenix.Tests
             battle.CompletionWeight = 1;
             battle.Infinite = true;
             battle = StartAlleyBattle(hero, battle);
-            KillSpawned(battle, hero);
-            RunUntil(() => battle.Combatants[0].RuntimeObject != null && battle.Combatants[0].State == DefeatableState.Activated
-                && battle.Combatants[1].State == DefeatableState.NotActivated, 3f, "infinite battle started again");
+            var first = battle.Combatants[0];
+            Kill(battle, 0, hero);
+            bool reset = false;
+            RunUntil(() => (reset |= first.State == DefeatableState.NotActivated) && first.State == DefeatableState.Activated, 3f, "infinite battle started again");
             Assert.Equal(DefeatableState.Activated, battle.State);
             Assert.Equal(0, Game.Navigator.ZoneInventory[AlleyBattleItem]);
 
             battle.Infinite = false;
-            KillSpawned(battle, hero);
+            Kill(battle, 0, hero);
             RunUntil(() => battle.State == DefeatableState.Defeated, 3f, "battle over at its completion weight");
+            Assert.Equal(DefeatableState.NotActivated, battle.Combatants[1].State);
             Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
         }
 
         [Fact]
-        public void BattleStartsOnTheNextDoorExitOnly()
+        public void BattleStartsOnTheFirstDoorExitAfterItWakesOnly()
         {
             var hero = Enter();
-            var go = new GameObject("DoorBattle");
-            go.SetActive(false);
-            go.AddComponent<Persistable>();
-            var battle = go.AddComponent<Battle>();
+            var grunt = Host.Enemies.Prefab("Grunt");
+            grunt.GetComponent<Enemy>().BattleWeight = 1;
             var spawner = new GameObject("Spawner").AddComponent<Spawner>();
-            battle.Combatants.Add(new Battle.Combatant { Prefab = Host.Enemies.Prefab("Grunt"), Location = spawner });
-            go.SetActive(true);
+            Battle NewBattle(string name)
+            {
+                using (Engine.BuildScope())
+                {
+                    var go = new GameObject(name);
+                    go.AddComponent<Persistable>();
+                    var b = go.AddComponent<Battle>();
+                    b.Combatants.Add(new Battle.Combatant { Prefab = grunt, Location = spawner });
+                    return b;
+                }
+            }
+            Battle battle = NewBattle("Battle"), hidden = NewBattle("Hidden");
+            hidden.gameObject.SetActive(false);
             Frames(2);
             Assert.Equal(DefeatableState.NotActivated, battle.State);
             ExitAt(hero, DoorGraph.Instance.StartNode);
             Assert.Equal(DefeatableState.Activated, battle.State);
-            Assert.Equal(spawner.transform.position, battle.Combatants[0].RuntimeObject.transform.position);
+            Frames(1);
+            Assert.Equal((Vector2)spawner.transform.position, (Vector2)battle.Combatants[0].RuntimeObject.transform.position);
+
+            // Inactive at its first door exit, it does not start on a later one.
+            hidden.gameObject.SetActive(true);
+            ExitAt(hero, DoorGraph.Instance.StartNode);
+            Assert.Equal(DefeatableState.NotActivated, hidden.State);
         }
 
         [Fact]
@@ -222,9 +252,8 @@ namespace Beltenix.Tests
             hero.AttackQueue.TryAddAttack(Hero.AttackType.Punch);
             RunUntil(() => totem.Battle.State == DefeatableState.Activated, 1f, "totem battle started by a hit");
 
-            KillSpawned(totem.Battle, hero);
-            RunUntil(() => totem.Battle.Combatants[1].State == DefeatableState.Activated, 3f, "second enemy");
-            KillSpawned(totem.Battle, hero);
+            Kill(totem.Battle, 0, hero);
+            Kill(totem.Battle, 1, hero);
             RunUntil(() => Game.CameraController.Mode == CameraMode.FollowTarget, 3f, "pan to the totem");
             RunUntil(() => Game.CameraController.Mode == CameraMode.Gameplay, 3f, "pan back");
             Assert.Equal(1, hero.HeroProfile.Inventory[Host.Scenes.DocksTotemID]);
@@ -344,8 +373,7 @@ namespace Beltenix.Tests
             Assert.Contains("LoadingScreen", seen);
             Click("CheatsCloseButton");
             Click("ResumeButton");
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.None, 3f, "hero in");
-            Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(RoomNode("Alley").Doors[0]).InsideLocation), 0f, 0.5f);
+            WaitForDoorExit(hero, RoomNode("Alley").Doors[0]);
             Assert.Empty(LoggedErrors());
         }
 

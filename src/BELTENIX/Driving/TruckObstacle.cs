@@ -46,7 +46,6 @@ namespace BELTENIX.Driving
 			if (!Truck.IsDead() || Truck.FlashingOut)
 				return;
 
-			Debug.Log("SMASH " + collider.name + " " + collider.transform.position + " layer " + collider.gameObject.layer + " me " + transform.position);
 			// Smash the player
 			Entity entity = collider.GetComponentInParent<Entity>();
 			if (entity != null)

@@ -141,7 +141,7 @@ namespace BELTENIX.UI
             spawnedShopPanel.transform.SetParent(ScrollablePanel.transform, false);
             spawnedShopPanel.transform.localPosition = new Vector3(0f, heightTop, 0f);
 
-            Button adBt = spawnedShopPanel.GetComponentInChildren<Button>();
+            Button adBt = spawnedShopPanel.GetComponentInChildren<Button>(true);
             adBt.onClick.AddListener(TryWatchAd);
         }
 
