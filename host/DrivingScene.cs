@@ -197,9 +197,10 @@ namespace Host
                         foreach (var data in new[] { masher.AttackUpData.AnimationDataList[0], masher.AttackDownData.AnimationDataList[0] })
                             AddClips(masher.Animator, data.Attack, data.Recover);
                         AddClips(masher.Animator, masher.FlinchUpAnimation, masher.FlinchDownAnimation);
+                        // After each ram it idles a moment (the car can shove it then), unless it is shoved first.
                         AI(masher, new BTSelector(
-                            new BTSequencer(Check(new CanAttack()), Check(new IsBelowHero()), Do(new SetState { StateKey = Masher.ATTACK_KEY_UP })),
-                            new BTSequencer(Check(new CanAttack()), Check(new IsAboveHero()), Do(new SetState { StateKey = Masher.ATTACK_KEY_DOWN })),
+                            new BTSequencer(Check(new CanAttack()), Check(new IsBelowHero()), Do(new SetState { StateKey = Masher.ATTACK_KEY_UP }), Pause(1.5f)),
+                            new BTSequencer(Check(new CanAttack()), Check(new IsAboveHero()), Do(new SetState { StateKey = Masher.ATTACK_KEY_DOWN }), Pause(1.5f)),
                             new BTSequencer(Check(new WasShoved()), Do(new MoveUpDown())),
                             Do(new MoveTowardsHeroLane { Offset = new BBInt { value = 1 } })));
                         return masher.gameObject;
@@ -317,6 +318,13 @@ namespace Host
         private static BTAction Do(ActionTask task) => new BTAction(task);
 
         private static BTCondition Check(ConditionTask task, bool wait = false) => new BTCondition(task, wait);
+
+        private static BTTimeOut Pause(float seconds) => new BTTimeOut
+        {
+            TimerLength = new BBFloat { value = seconds },
+            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
+            decoratedNode = Check(new WasShoved(), true),
+        };
 
         #endregion
 

@@ -3,7 +3,7 @@ using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
 using NodeCanvas.Framework;
-using NodeCanvas.Variables;
+using UnityEngine;
 
 namespace Host
 {
@@ -18,6 +18,8 @@ namespace Host
         {
             foreach (var kind in Enemies.Kinds)
                 Enemies.Prefab(kind).GetComponent<BehaviourTree>().primeNode = Tree(kind);
+            // Every room has the navigation map the AI's paths keep to.
+            Scenes.RoomContent.Add((room, root) => new GameObject("PolyNav2D").AddComponent<PolyNav2D>().transform.SetParent(root, false));
         }
 
         private static Node Tree(string kind)

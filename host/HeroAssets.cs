@@ -28,9 +28,6 @@ namespace Host
             PowerBands = 23, CarbonFiberLegwarmers = 24, HealthConsumable = 25, SuperConsumable = 26, ReviveConsumable = 27;
         }
 
-        /// <summary>The moves a new game starts with.</summary>
-        public static readonly int[] BasicMoves = { Ids.Punch, Ids.Kick, Ids.KickLeft, Ids.KickRight, Ids.Slam, Ids.Throw };
-
         public static void Register()
         {
             Clips.Clear();
@@ -42,16 +39,27 @@ namespace Host
             ThrowMove();
             Melee<BattleCryMove>(Ids.BattleCry1, "BattleCry1", AttackType.BattleCry, 5, DamageType.Knockdown, 0f, 1, 1);
             Melee<BattleCryMove>(Ids.BattleCry2, "BattleCry2", AttackType.BattleCry, 8, DamageType.Knockdown, 0f, 2, 1, "BattleCryMk2").AttackData.ImpactSound = ImpactSound.BattleCry_Mk2;
-            Shooter<PowerFistMove>(Ids.PowerFist1, "PowerFist1", AttackType.PowerFist, 10, 1, PowerFistProjectile());
-            Shooter<PowerFistMove>(Ids.PowerFist2, "PowerFist2", AttackType.PowerFist, 16, 2, PowerFistProjectile(), "PowerFistMk2");
-            Shooter<SpiritStrikeMove>(Ids.SpiritStrike1, "SpiritStrike1", AttackType.SpiritStrike, 3, 1, SpiritProjectile(false));
-            Shooter<SpiritStrikeMove>(Ids.SpiritStrike2, "SpiritStrike2", AttackType.SpiritStrike, 5, 2, SpiritProjectile(true), "SpiritStrikeMk2");
+            Shooter<PowerFistMove>(Ids.PowerFist1, "PowerFist1", AttackType.PowerFist, 10, 1, Shot(true, false));
+            Shooter<PowerFistMove>(Ids.PowerFist2, "PowerFist2", AttackType.PowerFist, 16, 2, Shot(true, false), "PowerFistMk2");
+            Shooter<SpiritStrikeMove>(Ids.SpiritStrike1, "SpiritStrike1", AttackType.SpiritStrike, 3, 1, Shot(false, false));
+            Shooter<SpiritStrikeMove>(Ids.SpiritStrike2, "SpiritStrike2", AttackType.SpiritStrike, 5, 2, Shot(false, true), "SpiritStrikeMk2");
             Boost(Ids.PowerBands, "PowerBands", AttackType.Punch | AttackType.PowerFist, 1.5f, 0);
             Boost(Ids.CarbonFiberLegwarmers, "CarbonFiberLegwarmers", AttackType.Kick | AttackType.KickLeft | AttackType.KickRight, 1f, 2);
+            Scenes.RoomContent.Add((room, root) => { if (room == "Plaza") SuperTankPickup(root, new Vector2(-7f, -3f)); });
+        }
+
+        /// <summary>A full super tank to pick up (the items area's pick-up, holding a super tank instead of a heart piece).</summary>
+        private static void SuperTankPickup(Transform room, Vector2 at)
+        {
+            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/HeartPiece"), at, Quaternion.identity, room);
+            go.name = "SuperTank";
+            var pickup = go.GetComponentInChildren<BELTENIX.Items.Pickups.Pickup>();
+            pickup.Inventory = new Inventory();
+            pickup.Inventory[Id(Ids.SuperTank)] = 1;
         }
 
         /// <summary>A blank clip sending the AnimationTriggerHandler's Trigger(key) at each (time, key).</summary>
-        public static AnimationClip Clip(string name, float length, bool loop = false, params (float time, string key)[] triggers)
+        private static AnimationClip Clip(string name, float length, bool loop = false, params (float time, string key)[] triggers)
         {
             var clip = new AnimationClip { name = name, length = length, isLooping = loop };
             foreach (var (time, key) in triggers)
@@ -147,40 +155,11 @@ namespace Host
             boost.DamageAdder = adder;
         }
 
-        /// <summary>The power fist's shot: a friendly projectile that explodes on its first hit.</summary>
-        private static BaseProjectile PowerFistProjectile()
+        /// <summary>The shots of the super moves: the projectiles area's power fist beam and spirit.</summary>
+        private static BaseProjectile Shot(bool powerFist, bool level2)
         {
             using (Engine.PrefabScope())
-            {
-                var go = new GameObject("PowerFistProjectile", typeof(Rigidbody2D), typeof(CircleCollider2D));
-                go.layer = LayerMask.NameToLayer("Projectiles");
-                go.GetComponent<CircleCollider2D>().radius = 0.4f;
-                var projectile = go.AddComponent<FriendlyProjectile>();
-                projectile.Speed = 12f;
-                projectile.TimeOut = 1.5f;
-                projectile.ExplodeSoundKey = "Hero_PowerFist_Explode";
-                projectile.ExplodeAnim = new AnimationClip { name = "PowerFistExplode", length = 0.2f };
-                projectile.ExplodeAnim.AddEvent(new AnimationEvent { functionName = "Trigger", time = 0.2f, stringParameter = "Done" });
-                go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { projectile.ExplodeAnim } };
-                go.AddComponent<AnimationTriggerHandler>();
-                return projectile;
-            }
-        }
-
-        /// <summary>The spirit strike's spirit, which circles the hero and strikes the enemies near it.</summary>
-        private static BaseProjectile SpiritProjectile(bool level2)
-        {
-            using (Engine.PrefabScope())
-            {
-                var go = new GameObject(level2 ? "SpiritStrikeProjectile2" : "SpiritStrikeProjectile", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BELTENIX.Steering.SteeringAgent));
-                go.layer = LayerMask.NameToLayer("Projectiles");
-                go.GetComponent<CircleCollider2D>().radius = 0.3f;
-                var spirit = go.AddComponent<SpiritStrikeProjectile>();
-                spirit.Level2 = level2;
-                spirit.Sprite = go.AddComponent<SpriteRenderer>();
-                spirit.Speed = 6f;
-                return spirit;
-            }
+                return powerFist ? (BaseProjectile)Projectiles.Beam() : Projectiles.Spirit(level2);
         }
 
         /// <summary>A prefab holding one component of that type (effects the hero instantiates).</summary>

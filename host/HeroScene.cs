@@ -28,7 +28,9 @@ namespace Host
             go.GetComponent<Rigidbody2D>().drag = 8f;
             go.AddComponent<Health>();
             go.AddComponent<SteeringAgent>().MaxSpeed = 4f;
-            go.AddComponent<Super>().SuperTankItemID = Id(Ids.HeroSuperTank);
+            var super = go.AddComponent<Super>();
+            super.SuperTankItemID = Id(Ids.HeroSuperTank);
+            super.FillPerDamage = 0.05f;
             var depth = go.AddComponent<DepthInfo>();
             depth.ChildrenFollow = true;
             var hero = go.AddComponent<Hero>();

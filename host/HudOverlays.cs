@@ -4,7 +4,9 @@
 //   PauseMenu:   ResumeButton, KOTab, ItemsTab, MapTab, OptionsTab, CurrentQuestButton (quest details and abort),
 //                ComicSelectButton, CheatsButton, QuitButton (then the popup's button that answers null quits),
 //                LanguageButton, GameCenterButton; toggles (tap): MusicToggle, SoundToggle, VoicesToggle, VibrateToggle,
-//                item slots (tap): CoinsSlot, HealthConsumableSlot, SuperConsumableSlot, HeartPieceSlot, SuperPieceSlot
+//                item slots (tap): CoinsSlot, HealthConsumableSlot, SuperConsumableSlot, HeartPieceSlot, SuperPieceSlot,
+//                PunchSlot, KickSlot, SlamSlot, ThrowSlot, PowerFist1Slot, BattleCry1Slot, SpiritStrike1Slot
+//   ComicSelect: Read<comic> (owned comics only), ComicSelectBackButton
 //   CheatsMenu:  GodModeButton, MaxDamageButton, TurboButton, FillSuperButton, GiveCoinsButton, GiveSuperDiscsButton,
 //                UnlockAllItemsButton, ResetDataButton, CompleteQuestButton, FailQuestButton, SuicideButton,
 //                TeleportButton, DrivingShortcutButton, RoomSelectButton, ComicsButton, CheatsCloseButton
@@ -28,6 +30,11 @@ namespace Host
         private static readonly (string room, Vector2 at)[] MapLayout =
             { ("Plaza", new Vector2(-450f, 0f)), ("Alley", new Vector2(-150f, 0f)), ("Docks", new Vector2(150f, 0f)), ("Highway", new Vector2(450f, 0f)) };
 
+        /// <summary>The comic items 0x22..0x26, each comic's scene named as its item.</summary>
+        private static readonly string[] Comics = { "00_PlazaDestruction", "05_HeroTonicDiscovered", "06_BrainVacuumObtained", "11_DarrellShannonBoxMan", "16_BoxManRevealed" };
+
+        private static readonly string[] Moves = { "Punch", "Kick", "Slam", "Throw", "PowerFist1", "BattleCry1", "SpiritStrike1" };
+
         public static void Register()
         {
             using (Engine.PrefabScope())
@@ -44,8 +51,23 @@ namespace Host
             var alley = Resources.Load<DoorGraph>("Data/DoorGraph")?.Rooms.FirstOrDefault(r => r.name == "Alley");
             if (alley != null && alley.TargetConditions.Count == 0)
                 alley.TargetConditions.Add(new QuestCondition { Requirement = QuestCondition.ConditionType.CurrentQuestIs, ItemOrQuestID = Items.Id(Items.Quest01) });
+            // The KO tab shows the moves: their prefabs get the interface info the tab reads, if they have none.
+            foreach (var move in Moves)
+            {
+                var prefab = Resources.Load<GameObject>("Prefabs/Items/Moves/" + move);
+                if (prefab != null && prefab.GetComponent<BELTENIX.Items.UIInfo>() == null)
+                {
+                    var info = prefab.AddComponent<BELTENIX.Items.UIInfo>();
+                    info.NameKey = "Move_" + move;
+                    info.TypeKey = "UI.Move";
+                    info.DescriptionKey = "Move_" + move + "_Description";
+                    info.Icon = Scenes.BlankSprite(move);
+                }
+            }
             SceneManager.RegisterScene("PauseMenu", BuildPauseMenu);
             SceneManager.RegisterScene("CheatsMenu", BuildCheatsMenu);
+            // Until the comics area registers its own (later, so it replaces this one): the comics of the database.
+            SceneManager.RegisterScene("ComicSelect", BuildComicSelect);
         }
 
         private static T Overlay<T>(string scene) where T : UIOverlay
@@ -79,8 +101,7 @@ namespace Host
 
             // KO: the hero's moves; Items: wallet, consumables and pieces. Each slot fills the tab's info panel.
             var hero = Gameplay.Instance.Hero;
-            menu.KOTabContent = Tab("KOTab", t, new[] { "Punch", "Kick", "Slam", "Throw", "PowerFist1", "BattleCry1", "SpiritStrike1" }
-                .Select(m => (m + "Slot", "Prefabs/Items/Moves/" + m)).ToArray());
+            menu.KOTabContent = Tab("KOTab", t, Moves.Select(m => (m + "Slot", "Prefabs/Items/Moves/" + m)).ToArray());
             menu.ItemsTabContent = Tab("ItemsTab", t, ("CoinsSlot", "Prefabs/Items/Coins"),
                 ("HealthConsumableSlot", "Prefabs/Items/Consumables/HealthConsumable"), ("SuperConsumableSlot", "Prefabs/Items/Consumables/SuperConsumable"),
                 ("HeartPieceSlot", "Prefabs/Items/HeartContainerPiece"), ("SuperPieceSlot", "Prefabs/Items/SuperTankPiece"));
@@ -185,6 +206,24 @@ namespace Host
             Button("RoomSelectButton", t, () => menu.PushScene("RoomSelect"));
             Button("ComicsButton", t, () => menu.PushScene("ComicSelect"));
             Button("CheatsCloseButton", t, menu.Close);
+        }
+
+        private static void BuildComicSelect()
+        {
+            var menu = Overlay<ComicSelectMenu>("ComicSelect");
+            for (int i = 0; i < Comics.Length; i++)
+            {
+                var panel = Node("Comic" + i, menu.transform).AddComponent<ComicSelectPanel>();
+                panel.ComicUnlockItemID = Items.Id(0x22 + i);
+                panel.Screenshot = Img("Screenshot", panel.transform);
+                panel.QuestionMark = Label("QuestionMark", panel.transform, "?");
+                panel.QuestionMark.gameObject.SetActive(false);
+                panel.NameLabel = Localized("ComicName", panel.transform, "Comic_" + Comics[i]);
+                panel.DescriptionLabel = Localized("ComicDescription", panel.transform);
+                string key = Comics[i];
+                panel.ReadButton = Button("Read" + key, panel.transform, () => menu.PlayComic(key));
+            }
+            Button("ComicSelectBackButton", menu.transform, menu.Close);
         }
     }
 }

@@ -55,6 +55,11 @@ namespace Host
 
         public static void Register()
         {
+            // The project's collision matrix: pick-ups, doors, battle areas and the other hero triggers meet the hero's
+            // feet (and, driving, the pick-ups' own layer) only.
+            int heroTrigger = LayerMask.NameToLayer("HeroTrigger");
+            for (int layer = 0; layer < 32; layer++)
+                Physics2D.IgnoreLayerCollision(heroTrigger, layer, LayerMask.LayerToName(layer) != "Hero" && LayerMask.LayerToName(layer) != "PickupCollider");
             RegisterItemPrefabs();
             RegisterPickups();
             RegisterQuests();
@@ -134,7 +139,7 @@ namespace Host
             BuildQuest(Quest01, "Quest01", 0f, Inv((Coins, 20), (HealthConsumable, 1)),
                 new BTAction(new SetObjectiveInventory { Inventory = Inv((Package, 1)) }),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Beat" } }),
-                new BTAction(new QuestEventListener { QuestEventType = QuestEventType.Destroy, Key = "Entity" }),
+                new BTAction(new QuestEventListener { QuestEventType = QuestEventType.Destroy, Key = "Grunt" }),
                 new BTAction(new SpawnPickup { BounceDirection = Vector2.right }) /* agent and position set below */,
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Return" } }),
                 new BTCondition(new NodeCanvas.Conditions.NpcEventListener { Npc = worldNpc }, true));
@@ -231,8 +236,42 @@ namespace Host
 
         #region Plaza
 
+        /// <summary>Host output, on the Gameplay object: each change of what the hero holds, quest events, quest start and end.</summary>
+        private class ItemsLog : MonoBehaviour
+        {
+            private Quest quest;
+
+            void Start()
+            {
+                GetComponent<Gameplay>().MergedInventory.Changed += Log;
+                GetComponent<Gameplay>().Quests.OnProgress += Progress;
+            }
+
+            void OnDestroy()
+            {
+                GetComponent<Gameplay>().MergedInventory.Changed -= Log;
+                GetComponent<Gameplay>().Quests.OnProgress -= Progress;
+            }
+
+            void Update()
+            {
+                if (QuestController.ActiveQuest == quest) return;
+                string status = GetComponent<Gameplay>().Quests.StatusKey;
+                Debug.Log(quest == null ? "quest " + QuestController.ActiveQuest.name + " started"
+                    : "quest " + quest.name + " ended" + (status != null ? " (" + status + ")" : ""));
+                quest = QuestController.ActiveQuest;
+            }
+
+            private static void Log(Inventory inventory, ItemData item, int amount, InventoryChangedType type)
+                => Debug.Log("item " + System.IO.Path.GetFileName(item.ResourcePath) + " = " + amount);
+
+            private static void Progress(object sender, QuestProgressEventArgs e) => Debug.Log("quest event " + e.QuestType + " " + e.Key);
+        }
+
         private static void BuildPlaza(Transform room)
         {
+            if (Gameplay.Instance.GetComponent<ItemsLog>() == null)
+                Gameplay.Instance.gameObject.AddComponent<ItemsLog>();
             foreach (var (name, prefab, at) in PlazaPickups)
             {
                 var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/" + prefab), at, Quaternion.identity);

@@ -182,7 +182,7 @@ namespace Host
             var spirit = Projectile<SpiritStrikeProjectile>(level2 ? "SpiritStrike2" : "SpiritStrike", 0.4f);
             spirit.Level2 = level2;
             spirit.Speed = 8f;
-            spirit.Sprite = spirit.GetComponentInChildren<SpriteRenderer>();
+            spirit.Sprite = spirit.GetComponentInChildren<SpriteRenderer>(true);
             return spirit;
         }
 
@@ -286,6 +286,7 @@ namespace Host
             var go = Engine.NewPrefab("DollyCart");
             go.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("DollyCart", 120, 60);
             go.AddComponent<SteeringAgent>().MaxSpeed = 4f;
+            go.GetComponent<Rigidbody2D>().drag = 8f;
             var dolly = go.AddComponent<FollowHeroPlatform>();
             dolly.WakeRadius = 1.5f;
             dolly.PackageSprite = Child(go.transform, "Package", new Vector2(0f, 0.5f), 40).GetComponent<SpriteRenderer>();

@@ -10,7 +10,6 @@ using BELTENIX.UI.Hud;
 using BELTENIX.World;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -133,7 +132,7 @@ namespace Host
             if (room == "Alley")
             {
                 // Walking into the middle of the alley starts it; the doors lock and two barriers rise.
-                var battle = NewBattle(root, "Battle", alleyBattle, 0f);
+                var battle = NewBattle(root, "Battle", alleyBattle);
                 var box = battle.gameObject.AddComponent<BoxCollider2D>();
                 box.isTrigger = true;
                 box.size = new Vector2(2f, 8f);
@@ -148,8 +147,8 @@ namespace Host
             else if (room == "Docks")
             {
                 // Hitting the totem starts its battle; once won, the totem drops its reward (its own item).
-                var battle = NewBattle(root, "TotemBattle", null, 0f);
-                var totem = Child(root, "BattleTotem", 0f, 2f);
+                var battle = NewBattle(root, "TotemBattle", null);
+                var totem = Child(root, "BattleTotem", 0f, 0f);
                 var collider = totem.AddComponent<BoxCollider2D>();
                 collider.size = new Vector2(1f, 1f);
                 totem.AddComponent<Persistable>().Node = docksTotem;
@@ -176,9 +175,9 @@ namespace Host
         /// A battle of two enemies at four spawners (x ±4): a group of at most one alive, the second due 1 s in;
         /// it is done when all are dead. Kept in the zone inventory when it has an item.
         /// </summary>
-        private static Battle NewBattle(Transform root, string name, Item item, float x)
+        private static Battle NewBattle(Transform root, string name, Item item)
         {
-            var go = Child(root, name, x, 0f);
+            var go = Child(root, name, 0f, 0f);
             go.layer = LayerMask.NameToLayer("HeroTrigger");
             var persistable = go.AddComponent<Persistable>();
             persistable.Node = item;
@@ -195,7 +194,7 @@ namespace Host
                 battle.Combatants.Add(new Battle.Combatant { Prefab = prefab, Delay = delay });
             }
             foreach (var (sx, sy) in new[] { (-4f, -1f), (-4f, 1f), (4f, -1f), (4f, 1f) })
-                Child(root, "Spawner", x + sx, sy).AddComponent<Spawner>();
+                Child(root, "Spawner", sx, sy).AddComponent<Spawner>();
             return battle;
         }
 

@@ -851,8 +851,7 @@ public abstract class Entity : MonoBehaviour, IPausable, IAttackable, IDamageabl
     {
         isRemoving = false;
         this.spawnPoolName = spawnPoolName;
-        if (!ReferenceEquals(State, EntityState<Entity>.Empty))
-            GoTo_State_Idle();
+        GoTo_State_Idle();
 
         // Reenable shadow.
         Shadow shadow = GetComponentInChildren<Shadow>();

@@ -734,7 +734,7 @@ public class Hero : Entity
         // The queued attack is cancelled when steering input starts from rest, or when it turns by
         // more than AttackCancelDegrees. Releasing input or steering steadily keeps the queue
         // intact.
-        if (!oldHasInput && newHasInput || oldHasInput && newHasInput && Vector2.Angle(oldSteering.Velocity.Value, newSteering.Velocity.Value) > 360)
+        if (!oldHasInput && newHasInput || oldHasInput && newHasInput && Vector2.Angle(oldSteering.Velocity.Value, newSteering.Velocity.Value) > AttackCancelDegrees)
         {
             AttackQueue.Clear();
         }

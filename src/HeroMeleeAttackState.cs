@@ -148,9 +148,10 @@ public class HeroMeleeAttackState : MeleeAttackState<Hero, HeroMeleeAttackData>
                 break;
             }
 
-            // Every collider on the projectile layer is assumed to carry a TurretProjectile.
+            // Only turret shots reflect; the hero's own shots share the projectile layer.
             var projectile = reflectHit.GetComponent<TurretProjectile>();
-            projectile.Reflect(Owner.gameObject);
+            if (projectile != null)
+                projectile.Reflect(Owner.gameObject);
         }
 
         System.Array.Clear(reflectHits, 0, reflectHits.Length);

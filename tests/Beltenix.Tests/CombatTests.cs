@@ -7,16 +7,12 @@ using Host;
 using PathologicalGames;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Beltenix.Tests
 {
     /// <summary>Issue 4: enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
     public class CombatTests : GameTest
     {
-        private readonly ITestOutputHelper output;
-        public CombatTests(ITestOutputHelper output) { this.output = output; }
-
         private Hero hero;
 
         /// <summary>The game started, the hero in from the door, then put in a clear strip of the room (y 3) facing right.</summary>
@@ -87,8 +83,6 @@ namespace Beltenix.Tests
             Press("L");
             Assert.Equal(4, grunt.Health.Value);
             Assert.True(grunt.transform.position.x > x + 0.3f, "knocked back");
-            output.WriteLine(Status.StateName(grunt) + " " + grunt.Health.Value + " " + grunt.transform.position + " " + x);
-            foreach (var e in LoggedErrors()) output.WriteLine(e);
         }
 
         [Fact]
@@ -156,11 +150,14 @@ namespace Beltenix.Tests
             Start();
             var brute = Spawn("Brute", 3f);
             Attack(brute, "Slam");
-            output.WriteLine(Status.Line() + " " + brute.transform.position);
+            Assert.Equal(hero.transform.position.x, brute.transform.position.x, 1);
+            Assert.Equal(10, hero.Health.Value);
+            Assert.True(Is(hero, "KnockedDown"));
             HeroIdle();
             var rider = Spawn("Rider", -4f);
             Attack(rider, "Roll");
-            output.WriteLine(Status.Line() + " " + rider.transform.position);
+            Assert.Equal(8, hero.Health.Value);
+            Assert.True(rider.transform.position.x > hero.transform.position.x - 2f, "rolled up to the hero");
         }
 
         [Fact]
@@ -334,6 +331,124 @@ namespace Beltenix.Tests
 
             boss.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
             Until(() => Posted("Music_Boss_Victory"), 1f, "victory music");
+        }
+
+        [Fact]
+        public void PauseMenuStopsEnemiesAndResumesThemAsTheyWere()
+        {
+            Start();
+            var grunt = Spawn("Grunt", 2f);
+            grunt.SteeringBehaviourSlots[(int)Enemy.SteeringSlots.Approach].Target = new ApproachLocationSteering { TargetLocation = new Vector2(8f, 3f) };
+            Frames(5);
+            Vector2 velocity = grunt.rigidbody2D.velocity;
+            Assert.True(velocity.x > 1f);
+            Assert.Equal("Run", Clip(grunt));
+
+            Input.SetKey(KeyCode.Escape, true);
+            Frames(1);
+            Input.SetKey(KeyCode.Escape, false);
+            Assert.Equal("PauseMenu", BeltenixGame.Instance.UIStack.Peek());
+            Assert.False(grunt.enabled);
+            Assert.Equal(Vector2.zero, grunt.rigidbody2D.velocity);
+            Assert.Equal("Idle", Clip(grunt));
+            float x = grunt.transform.position.x;
+            Frames(30);
+            Assert.Equal(x, grunt.transform.position.x);
+
+            Program.Find("ResumeButton").GetComponent<UnityEngine.UI.Button>().Press();
+            Assert.True(grunt.enabled);
+            Assert.Equal(velocity, grunt.rigidbody2D.velocity);
+            Frames(5);
+            Assert.True(grunt.transform.position.x > x);
+            Assert.Equal("Run", Clip(grunt));
+        }
+
+        private int Hit(Entity target, Hero.AttackType type, int damage = 1, DamageType damageType = DamageType.None)
+            => target.Hurt(hero.gameObject, damage, damageType, ImpactSound.None, type);
+
+        [Fact]
+        public void ThresholdBlockStopsTheFourthSameAttackUntilTheAttackChanges()
+        {
+            Start();
+            var agile = Spawn("Agile", 1f);
+            Assert.Equal(new[] { 1, 1, 1, 0 }, Enumerable.Range(0, 4).Select(i => Hit(agile, Hero.AttackType.Punch)));
+            Assert.Equal("Block", Clip(agile));
+            float x = agile.transform.position.x;
+            Assert.Equal(1, Hit(agile, Hero.AttackType.Kick));
+            Assert.Equal(1, Hit(agile, Hero.AttackType.Punch));
+            agile.BlockedDamage = Hero.AttackType.Kick;
+            Assert.Equal(0, Hit(agile, Hero.AttackType.Kick));
+            Assert.Equal(agile.Health.MaxValue - 5, agile.Health.Value);
+            Frames(5);
+            Assert.True(agile.transform.position.x > x, "pushed back by the block");
+        }
+
+        [Fact]
+        public void DamageFromOthersIsTenfoldCappedAtWhatIsLeftAndFriendlyFireIsRefused()
+        {
+            Start();
+            var a = Spawn("Grunt", 1f);
+            var b = Spawn("Grunt", 3f);
+            int kills = hero.HeroProfile.Statistics[Statistic.AgilesDefeated];
+            Assert.Equal(0, a.Hurt(b.gameObject, 1, DamageType.NoFriendlyFire, ImpactSound.None));
+            Assert.Equal(10, a.Hurt(b.gameObject, 1, DamageType.None, ImpactSound.None));
+            Assert.Equal(2, a.Hurt(b.gameObject, 1, DamageType.None, ImpactSound.None));
+            Assert.True(a.IsDead());
+            Assert.Equal(0, a.Kill(hero.gameObject, DamageType.None, ImpactSound.None));
+
+            b.Invincible = true;
+            Assert.Equal(0, Hit(b, Hero.AttackType.Punch, 3));
+            Assert.Equal(12, b.Kill(hero.gameObject, DamageType.None, ImpactSound.None));
+            Assert.IsType<DyingState>(b.State);
+            Assert.Equal(kills, hero.HeroProfile.Statistics[Statistic.AgilesDefeated]);
+        }
+
+        [Fact]
+        public void RapidHitsKnockDownAndASlamOnTheGroundIsACriticalKill()
+        {
+            Start();
+            var grunt = Spawn("Grunt", 1f);
+            int crits = hero.HeroProfile.Statistics[Statistic.HaveANiceCrit];
+            for (int i = 0; i < 4; i++)
+                Hit(grunt, Hero.AttackType.Punch);
+            Assert.Equal("Flinch", Clip(grunt));
+            Hit(grunt, Hero.AttackType.Punch);
+            Assert.True(Is(grunt, "KnockedDown"));
+            Assert.Equal(0, Hit(grunt, Hero.AttackType.Kick));
+            Assert.Equal(7, Hit(grunt, Hero.AttackType.Slam, 1, DamageType.Ground));
+            Assert.True(grunt.IsDead());
+            Assert.Equal(crits + 1, hero.HeroProfile.Statistics[Statistic.HaveANiceCrit]);
+        }
+
+        [Fact]
+        public void RiderDeathThrowsItsTreadsAndLeavesAThugDownAtHalfHealth()
+        {
+            Start();
+            var rider = ((GameObject)Object.Instantiate(Enemies.Prefab("Rider"), hero.transform.position + new Vector3(2f, 0f), Quaternion.identity)).GetComponent<Rider>();
+            rider.IsBehaviourTreeEnabled = false;
+            Frames(1);
+            GameObject thug = null;
+            rider.DeathSpawned += spawn => thug = spawn;
+            int kills = hero.HeroProfile.Statistics[Statistic.EnemiesDefeated];
+            Hit(rider, Hero.AttackType.Punch, 100);
+            Assert.Equal(kills + 1, hero.HeroProfile.Statistics[Statistic.EnemiesDefeated]);
+            Assert.True(Posted("Rider_Destroyed"));
+            var treads = Object.FindObjectsOfType<RiderTread>();
+            Assert.Equal(2, treads.Length);
+            Assert.True(treads[0].rigidbody2D.velocity.y * treads[1].rigidbody2D.velocity.y < 0f, "treads split apart");
+
+            RunUntil(() => thug != null, 0.5f, "death spawn");
+            var grunt = thug.GetComponent<Enemy>();
+            Assert.True(Is(grunt, "KnockedDown"));
+            Assert.Equal(6, grunt.Health.Value);
+
+            var tread = treads[0];
+            tread.IsBehaviourTreeEnabled = false;
+            Assert.True(tread.SetState("Explode"));
+            RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded and back in its pool");
+            Assert.False(PoolManager.Pools[RiderTread.TREAD_POOL_NAME].IsSpawned(tread.transform));
+            Engine.Run(Entity.DESTROY_DELAY, 0.05f);
+            Assert.True(rider == null, "destroyed after the delay");
         }
     }
 }

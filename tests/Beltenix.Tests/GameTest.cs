@@ -70,8 +70,8 @@ namespace Beltenix.Tests
             SaveSystem.Instance.CurrentSaveProfileIndex = slot;
             BeltenixGame.Instance.UIStack.Clear();
             SceneManager.LoadSceneAsync(Host.Scenes.Game, LoadSceneMode.Additive);
-            RunUntil(() => Gameplay.Instance != null && Gameplay.Instance.Navigator.CurrentRoom != null
-                && Gameplay.Instance.Hero.TransitionState == Hero.TransitionType.None, 20f, "hero in the first room");
+            RunUntil(() => Gameplay.Instance != null && Gameplay.Instance.Hero.TransitionState == Hero.TransitionType.Entering, 20f, "hero entering the first room");
+            RunUntil(() => Gameplay.Instance.Hero.TransitionState == Hero.TransitionType.None, 5f, "hero in the first room");
             return Gameplay.Instance.Hero;
         }
 

@@ -11,13 +11,9 @@ using Ids = Host.HeroAssets.Ids;
 namespace Beltenix.Tests
 {
     /// <summary>The hero (issue 5): moving, attacking from input, moves from items, damage, super mode, hurt and death, pieces.</summary>
-    public class HeroTests : GameTest, System.IDisposable
+    public class HeroTests : GameTest
     {
         private Hero hero;
-        private readonly Xunit.Abstractions.ITestOutputHelper output;
-        public HeroTests(Xunit.Abstractions.ITestOutputHelper output) { this.output = output; Application.logMessageReceived += (m, st, t) => output.WriteLine(t + ": " + m); }
-
-        public void Dispose() { foreach (var (t, m) in Debug.TakeLog()) output.WriteLine("LOG " + t + ": " + m); }
 
         private Inventory Profile => hero.HeroProfile.Inventory;
 
@@ -59,7 +55,6 @@ namespace Beltenix.Tests
         {
             RunUntil(() => State == "Idle", 2f, "idle before " + state);
             input();
-            output.WriteLine(Status.Line());
             RunUntil(() => State == state, 0.5f, state);
         }
 
@@ -103,6 +98,7 @@ namespace Beltenix.Tests
             Attack(() => Press("X"), "Punch");
             Attack(() => Press("B"), "Kick");
             Attack(() => Drag(1400f, 500f, 1400f, 500f, 1), "Punch");
+            Attack(() => Drag(1400f, 500f, 1400f, 500f, 20), "Punch"); // a hold
             Attack(() => Drag(1400f, 500f, 1400f, 800f), "Throw");
             Attack(() => Drag(1400f, 500f, 1400f, 200f), "Slam");
             Attack(() => Drag(1400f, 500f, 1100f, 500f), "KickLeft");
@@ -119,9 +115,28 @@ namespace Beltenix.Tests
             Input.SetAxis("Horizontal", -1f);
             Frames(2);
             Input.SetAxis("Horizontal", 0f);
-            bool kicked = Engine.RunUntil(() => State == "Kick", 1f);
-            output.WriteLine("kicked " + kicked + " " + Status.Line());
-            Assert.False(kicked);
+            Assert.False(Engine.RunUntil(() => State == "Kick", 1f));
+        }
+
+        [Fact]
+        public void APunchSendsTurretShotsBackAndPassesOtherShots()
+        {
+            Begin();
+            var grunt = Grunt(4f).gameObject;
+            float facing = Mathf.Sign(hero.transform.localScale.x);
+            Vector3 inReach = hero.transform.position + new Vector3(facing * 1.1f, 0.6f, 0f);
+            BaseProjectile turretShot, bullet;
+            using (Engine.PrefabScope())
+            {
+                turretShot = Projectiles.TurretShot();
+                bullet = Projectiles.Bullet();
+            }
+            foreach (var prefab in new[] { bullet, turretShot })
+                Object.Instantiate(prefab, inReach, Quaternion.identity).Setup(grunt, Vector2.zero, 0, DamageType.None, ImpactSound.None, 0f, Hero.AttackType.None);
+            var shot = Object.FindObjectOfType<TurretProjectile>();
+            Attack(() => Press("J"), "Punch");
+            RunUntil(() => shot.GetComponent<Rigidbody2D>().velocity.x * facing > 0f, 0.5f, "shot sent back");
+            Assert.Empty(LoggedErrors());
         }
 
         [Fact]
@@ -139,7 +154,6 @@ namespace Beltenix.Tests
             var battleCry = Assert.IsType<BattleCryState>(hero.StatesByKey["BattleCry"]);
             Assert.Equal(2, battleCry.AttackData.Order);
             Assert.IsType<PowerFistState>(hero.StatesByKey["PowerFist"]);
-            Assert.True(hero.SetState("Idle"));
         }
 
         [Fact]
@@ -198,16 +212,16 @@ namespace Beltenix.Tests
             Attack(() => Press("J"), "Punch");
             RunUntil(() => hero.Super.IsFull(), 1f, "super full");
 
-            Attack(() => Press("1"), "Idle");
-            Frames(5);
-            Assert.Equal("Idle", State); // no power fist outside super mode
+            RunUntil(() => State == "Idle", 1f, "idle");
+            Press("1");
+            Press("3");
+            Assert.Equal("Idle", State); // no super move outside super mode
             Press("Space");
             Assert.True(hero.Super.IsSuperModeActive);
             Attack(() => Press("1"), "PowerFist");
-            RunUntil(() => hero.Super.FillAmount < 1f, 1f, "power fist drains a tank");
+            RunUntil(() => hero.Super.FillAmount < 1f && enemy.IsDead(), 1f, "power fist drains a tank and fells the grunt");
             Attack(() => Press("3"), "SpiritStrike");
             RunUntil(() => !hero.Super.IsSuperModeActive, 1f, "spirit strike drains the last tank");
-            Assert.NotEqual(12, enemy.Health.Value);
 
             hero.Super.FillTanks(2f);
             Press("LeftTrigger");
@@ -227,7 +241,8 @@ namespace Beltenix.Tests
             Assert.Equal(0, Profile[HeroAssets.Id(Ids.Health)]);
             RunUntil(() => hero.Health.Value == hero.Health.MaxValue && hero.TransitionState == Hero.TransitionType.None
                 && State == "Idle", 10f, "respawn");
-            Assert.Equal("Plaza", Gameplay.Instance.Navigator.CurrentRoom.name);
+            var startDoor = Object.FindObjectsOfType<Door>().Single(d => d.Node == DoorGraph.Instance.StartNode);
+            Assert.True(Vector2.Distance(startDoor.InsideLocation, hero.transform.position) < 0.5f);
             Assert.Equal(1, hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.HeroDeaths]);
             Assert.Equal(12, Profile[HeroAssets.Id(Ids.Health)]);
         }

@@ -286,6 +286,10 @@ namespace Beltenix.Tests
             Click("OptionsTab");
             Find<Toggle>("MusicToggle").isOn = false;
             Assert.False(SaveSystem.Instance.GameSettings.PlayMusic);
+            Click("ComicSelectButton");
+            Assert.Equal("ComicSelect", Top);
+            Back();
+            Assert.Equal("PauseMenu", Top);
             Click("ResumeButton");
             Assert.Null(Top);
             Assert.False(PauseStack.Instance.IsPaused(PauseFlags.All));

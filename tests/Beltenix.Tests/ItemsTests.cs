@@ -235,9 +235,9 @@ namespace Beltenix.Tests
             Assert.Equal(QuestOf(Items.Quest01), QuestController.ActiveQuest);
             Assert.Equal(1, Gameplay.Instance.QuestTargetInventory[Items.Id(Items.Package)]);
 
-            // An enemy beaten (Entity.Remove reports it) drops the package, which goes to the quest's inventory.
+            // A grunt beaten (Entity.Remove reports it) drops the package, which goes to the quest's inventory.
             Frames(2);
-            Gameplay.Instance.Quests.NotifyProgress(hero, QuestEventType.Destroy, "Entity");
+            Gameplay.Instance.Quests.NotifyProgress(hero, QuestEventType.Destroy, "Grunt");
             RunUntil(() => GameObject.Find("QuestItem(Clone)") != null && !GameObject.Find("QuestItem(Clone)").GetComponent<Bouncer>().enabled, 3f, "package landed");
             Touch("Pickup");
             Assert.Equal(1, Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Items.Id(Items.Package)]);

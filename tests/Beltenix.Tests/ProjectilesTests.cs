@@ -1,5 +1,6 @@
 using System.Linq;
 using BELTENIX;
+using BELTENIX.Battles;
 using BELTENIX.Depth;
 using BELTENIX.Driving;
 using BELTENIX.Hazards;
@@ -148,6 +149,132 @@ namespace Beltenix.Tests
             Assert.True(effect.Width < 0.1f);
             var stop = Object.FindObjectsOfType<Transform>().Single(t => t.name.StartsWith("PowerFistStop"));
             Assert.Equal(effect.transform.position.x, stop.position.x, 3);
+        }
+
+        /// <summary>An enemy of that kind standing there, its AI off.</summary>
+        private static Enemy Idler(string kind, Vector3 at)
+        {
+            Enemy enemy;
+            using (Engine.BuildScope())
+            {
+                enemy = Object.Instantiate(Host.Enemies.Prefab(kind), at, Quaternion.identity).GetComponent<Enemy>();
+                enemy.IsBehaviourTreeEnabled = false;
+            }
+            return enemy;
+        }
+
+        // Job 3: the spirit strike circles the hero, attacks hurtable enemies, then heals and fills super by its hits and despawns.
+        [Fact]
+        public void SpiritStrikeCirclesAttacksAndRewards()
+        {
+            var hero = Started();
+            hero.transform.position = new Vector3(-1f, 0f, 0f);
+            hero.HeroProfile.Inventory[Resources.Load<Item>("Prefabs/Items/Moves/SpiritStrike1").Data] = 1;
+            hero.HeroProfile.Inventory[hero.Super.SuperTankItemID] = 2;
+            hero.Super.FillTanks(2f);
+            Assert.True(hero.Super.TryStart());
+            hero.Health.Hurt(6);
+            int hp = hero.Health.Value;
+            var dbg = new System.Collections.Generic.List<string>();
+            hero.Health.OnChanged += d => dbg.Add(d + "@" + Time.time + " " + System.Environment.StackTrace.Split('\n').Skip(3).Take(5).Aggregate((a, b) => a + "|" + b));
+
+            Press("3", 0f);
+            RunUntil(() => Shot<SpiritStrikeProjectile>("HeroProjectiles") != null, 1f, "the spirit");
+            var spirit = Shot<SpiritStrikeProjectile>("HeroProjectiles");
+            RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Circling, 2f, "circling");
+            Frames(10);
+            Assert.Equal(spirit.CircleRadius, (spirit.transform.position - hero.transform.position).XY().magnitude, 2);
+
+            var grunt = Idler("Grunt", hero.transform.position + new Vector3(2.5f, 0f));
+            RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Attacking, 0.5f, "attacking");
+            RunUntil(() => grunt.Health.Value < grunt.Health.MaxValue, 2f, "the grunt struck");
+            float fill = 0f;
+            RunUntil(() => { if (!spirit.gameObject.activeSelf) return true; fill = hero.Super.FillAmount; return false; }, 6f, "the spirit gone");
+            int healed = hero.Health.Value - hp;
+            Assert.True(healed <= 5, string.Join("\n", dbg));
+            Assert.Equal(fill + healed * spirit.SuperPerHit, hero.Super.FillAmount, 2);
+        }
+
+        // Job 7: a hit on the battle totem starts its battle; the battle defeated, the totem gives its reward.
+        [Fact]
+        public void BattleTotemStartsItsBattleAndRewards()
+        {
+            var hero = Started();
+            hero.transform.position = new Vector3(-1f, 0f, 0f);
+            hero.SetFacingDirection(Vector2.right);
+            var item = Resources.Load<Item>("Prefabs/Items/WorldObjects/Docks/BattleTotem");
+            var reward = Engine.NewPrefab("TotemReward");
+            reward.AddComponent<SpriteRenderer>();
+            Battle battle;
+            BattleTotem totem;
+            using (Engine.BuildScope())
+            {
+                battle = new GameObject("TotemBattle").AddComponent<Battle>();
+                battle.AutoStart = false;
+                battle.BattleGroups.Add(new Battle.BattleGroup { Name = "Thugs", MaxAlive = 1, TokenCount = 1 });
+                battle.Combatants.Add(new Battle.Combatant { Prefab = Host.Enemies.Prefab("Grunt") });
+                Make<Spawner>("Spawner", 4f, 1f);
+                var go = new GameObject("Totem", typeof(BoxCollider2D));
+                go.transform.position = new Vector3(0.5f, 0.5f);
+                go.AddComponent<Persistable>().Node = item;
+                var deactivating = Host.Projectiles.Clip("Deactivating", 0.5f, false, (0.3f, "SpawnReward"), (0.4f, "DisableWorldCollision"));
+                var clips = new[] { "Inactive", "Activating", "Defeated", "Disabled" }.Select(n => Host.Projectiles.Clip(n, 1f, true)).Append(deactivating).ToArray();
+                totem = go.AddComponent<BattleTotem>();
+                totem.Animator = Host.Projectiles.Animate(new GameObject("Sprite"), clips);
+                totem.Animator.transform.SetParent(go.transform, false);
+                totem.Battle = battle;
+                totem.WorldCollider = go.GetComponent<Collider2D>();
+                totem.Rewards.Add(reward);
+            }
+            Frames(2);
+            Assert.True(totem.Animator.GetCurrentAnimatorStateInfo(0).IsName("Inactive"));
+
+            Press("J");
+            Assert.Equal(DefeatableState.Activated, battle.State);
+            Assert.True(totem.Animator.GetCurrentAnimatorStateInfo(0).IsName("Activating"));
+            RunUntil(() => Object.FindObjectOfType<Enemy>() != null, 1f, "the battle's enemy");
+            Object.FindObjectOfType<Enemy>().Kill(hero.gameObject, DamageType.None, ImpactSound.None, Hero.AttackType.Punch);
+            RunUntil(() => battle.State == DefeatableState.Defeated, 2f, "the battle won");
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
+            RunUntil(() => !PauseStack.Instance.IsPaused(PauseFlags.World), 8f, "the totem's cutscene over");
+            Assert.Equal(1, hero.HeroProfile.Inventory[item.Data]);
+            Assert.Single(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name.StartsWith("TotemReward"));
+            Assert.False(totem.WorldCollider.enabled);
+        }
+
+        // Job 10: the dolly cart wakes near the hero, follows, drops when he is hurt, goes through doors with him, and
+        // delivers when it arrives.
+        [Fact]
+        public void DollyCartFollowsDropsTravelsAndDelivers()
+        {
+            var hero = Started();
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley");
+            var dolly = Object.FindObjectOfType<FollowHeroPlatform>();
+            Assert.Equal(FollowHeroPlatform.State.Waiting, dolly.CurrentState);
+
+            StandBeside(hero, dolly, 1f, 0f);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "following");
+            hero.transform.position += new Vector3(0f, 2.5f, 0f);
+            Seconds(1f);
+            Assert.InRange((hero.transform.position - dolly.transform.position).XY().magnitude, 1.5f, 2.5f);
+
+            StandBeside(hero, Object.FindObjectOfType<DamageOverTime>(), 0f, 0f);
+            Assert.Equal(FollowHeroPlatform.State.Transition, dolly.CurrentState);
+            StandBeside(hero, dolly, 1f, 0f);
+            Seconds(1f);
+            Assert.NotEqual(FollowHeroPlatform.State.Following, dolly.CurrentState);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 2f, "following again");
+
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Alley West"));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Plaza" && Host.Status.StateName(hero) == "Idle", 10f, "the Plaza");
+            Assert.True(dolly.gameObject.activeInHierarchy);
+            Assert.InRange((hero.transform.position - dolly.transform.position).XY().magnitude, 0f, 2.5f);
+
+            dolly.ArriveAt(new Vector2(3f, 0f));
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Arrived, 5f, "delivered");
+            Assert.True(AkSoundEngine.WasPosted("Quest_Cart_Delivered"));
         }
 
         // Job 5: hits charge the gate, it drains after ResetTime without a hit, a full gate is kept and tells the quest; its bar follows.

@@ -14,9 +14,8 @@ using Xunit;
 namespace Beltenix.Tests
 {
     /// <summary>Gameplay, rooms and doors, battles, game modes, camera and world state (issue 7).</summary>
-    public class WorldTests : GameTest, System.IDisposable
+    public class WorldTests : GameTest
     {
-        public void Dispose() => System.Console.WriteLine("DBG frames " + Time.frameCount);
         private static Gameplay Game => Gameplay.Instance;
         private static string Room => Game.Navigator.CurrentRoom != null ? Game.Navigator.CurrentRoom.name : null;
         private static string Top => BeltenixGame.Instance.UIStack.Peek();
@@ -87,19 +86,15 @@ namespace Beltenix.Tests
             Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(node).InsideLocation), 0f, 0.5f);
         }
 
-        /// <summary>The battle of the Alley counts as won for the zone, so its doors stay open.</summary>
-        private static void AlleyBattleWon() => Game.Navigator.ZoneInventory[AlleyBattleItem] = 1;
-
         private static ItemData AlleyBattleItem => ItemDatabase.Instance.GetItem(Host.Scenes.AlleyBattleID);
 
-        /// <summary>Walks from Plaza into Alley and into its battle's trigger.</summary>
-        private static Battle StartAlleyBattle(Hero hero, Battle battle)
+        /// <summary>Walks the hero into the Alley battle's trigger.</summary>
+        private static void StartAlleyBattle(Hero hero, Battle battle)
         {
             hero.transform.position = new Vector3(-2f, 0f, hero.transform.position.z);
             Input.SetAxis("Horizontal", 1f);
             RunUntil(() => battle.State == DefeatableState.Activated, 2f, "battle started by its trigger");
             Input.SetAxis("Horizontal", 0f);
-            return battle;
         }
 
         /// <summary>Waits for the battle's i-th enemy to come out and kills it.</summary>
@@ -124,7 +119,7 @@ namespace Beltenix.Tests
         public void DoorsLeadToTheirTargetsWithLoadingAndBanksBetweenZonesAndSave()
         {
             var hero = Enter();
-            AlleyBattleWon();
+            Game.Navigator.ZoneInventory[AlleyBattleItem] = 1; // the Alley battle won: its doors stay open
             var seen = WalkThrough(hero);
             Assert.Equal("Alley", Room);
             Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(RoomNode("Alley").Doors[0]).InsideLocation), 0f, 0.5f);
@@ -136,6 +131,7 @@ namespace Beltenix.Tests
             Assert.Contains("LoadingScreen", seen);
             Assert.Contains("Harbor", AkSoundEngine.LoadedBanks);
             Assert.DoesNotContain("Downtown", AkSoundEngine.LoadedBanks);
+            Assert.Equal(0, Game.Navigator.ZoneInventory[AlleyBattleItem]);
 
             var saved = new SaveProfile();
             Assert.True(AdvancedPlayerPrefs.GetSaveData("SaveProfile0", saved));
@@ -155,10 +151,7 @@ namespace Beltenix.Tests
             var spawners = Object.FindObjectsOfType<Spawner>();
             foreach (var taken in spawners.Skip(1)) taken.Reserved = true;
 
-            hero.transform.position = new Vector3(-2f, 0f, hero.transform.position.z);
-            Input.SetAxis("Horizontal", 1f);
-            RunUntil(() => battle.State == DefeatableState.Activated, 2f, "battle started by its trigger");
-            Input.SetAxis("Horizontal", 0f);
+            StartAlleyBattle(hero, battle);
             Assert.All(barriers, b => Assert.True(b.enabled));
             Frames(1);
             Assert.Equal((Vector2)spawners[0].transform.position, (Vector2)battle.Combatants[0].RuntimeObject.transform.position);
@@ -186,12 +179,12 @@ namespace Beltenix.Tests
         public void BattleEndsAtItsCompletionWeightAndAnInfiniteOneStartsAgain()
         {
             var hero = Enter();
-            // Two enemies of weight 1: once one is down, the weight left (1) is at most CompletionWeight.
             WalkThrough(hero);
+            // Two enemies of weight 1: once one is down, the weight left (1) is at most CompletionWeight.
             var battle = Object.FindObjectOfType<Battle>();
             battle.CompletionWeight = 1;
             battle.Infinite = true;
-            battle = StartAlleyBattle(hero, battle);
+            StartAlleyBattle(hero, battle);
             var first = battle.Combatants[0];
             Kill(battle, 0, hero);
             bool reset = false;
@@ -350,6 +343,7 @@ namespace Beltenix.Tests
             RunUntil(() => Top == "MainMenu" && Gameplay.Instance == null, 5f, "main menu");
             Assert.Equal(-1, SaveSystem.Instance.CurrentSaveProfileIndex);
             Assert.Null(Object.FindObjectOfType<Hero>());
+            foreach (var e in LoggedErrors()) System.Console.WriteLine("DBG " + e);
 
             Click("PlayButton");
             Click("SaveSlot0");

@@ -1,5 +1,6 @@
 using System.Linq;
 using BELTENIX;
+using BELTENIX.Items;
 using PathologicalGames;
 using UnityEngine;
 using Xunit;
@@ -13,29 +14,24 @@ namespace Beltenix.Tests
         {
             var log = new System.Collections.Generic.List<string>();
             var hero = StartGame();
-            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
-            Frames(30);
-            RunUntil(() => Host.Status.StateName(hero) == "Idle", 5f, "the hero idle");
+            RunUntil(() => Host.Status.StateName(hero) == "Idle" && hero.transform.position.x > 7f, 5f, "the hero in by the east door");
             hero.transform.position = new Vector3(-1f, 0f, 0f);
-            hero.SetFacingDirection(Vector2.right);
-            BossShannon boss;
-            using (Engine.BuildScope())
-            {
-                boss = Object.Instantiate(Host.Enemies.Prefab("BossShannon"), hero.transform.position + new Vector3(4f, 0f), Quaternion.identity).GetComponent<BossShannon>();
-                boss.BeamAttackData.Projectile = Host.Projectiles.TurretShot();
-                boss.BeamAttackData.DamageType = DamageType.Knockback;
-                boss.StartAggressive = true;
-                boss.IsBehaviourTreeEnabled = false;
-            }
-            boss.SetFacingDirection(Vector2.left);
-            Frames(1);
-            log.Add("boss " + boss.transform.position + " " + Host.Status.StateName(boss));
-            log.Add("set " + boss.SetState("Beam"));
-            for (int i = 0; i < 40; i++)
+            hero.HeroProfile.Inventory[Resources.Load<Item>("Prefabs/Items/Moves/SpiritStrike1").Data] = 1;
+            hero.HeroProfile.Inventory[hero.Super.SuperTankItemID] = 2;
+            hero.Super.FillTanks(2f);
+            Assert.True(hero.Super.TryStart());
+            hero.Health.Hurt(6);
+            hero.Health.OnChanged += d => log.Add("changed " + d + " " + System.Environment.StackTrace.Split('\n').Skip(2).Take(6).Aggregate((a, b) => a + "|" + b));
+            Input.SetButton("3", true); Frames(1); Input.SetButton("3", false);
+            SpiritStrikeProjectile spirit = null;
+            Enemy grunt = null;
+            for (int i = 0; i < 200; i++)
             {
                 Frames(2);
-                var shot = Object.FindObjectsOfType<TurretProjectile>().FirstOrDefault();
-                log.Add(Time.time.ToString("0.00") + " boss=" + boss.transform.position.x + Host.Status.StateName(boss) + " hero=" + hero.transform.position + Host.Status.StateName(hero) + hero.Health.Value + hero.IsInvincible + (shot == null ? "" : " shot=" + shot.transform.position + shot.gameObject.activeSelf + shot.GetComponent<Rigidbody2D>().velocity));
+                spirit = spirit ?? Object.FindObjectOfType<SpiritStrikeProjectile>();
+                if (i == 40) using (Engine.BuildScope()) { grunt = Object.Instantiate(Host.Enemies.Prefab("Grunt"), hero.transform.position + new Vector3(2.5f, 0f), Quaternion.identity).GetComponent<Enemy>(); grunt.IsBehaviourTreeEnabled = false; }
+                log.Add(Time.time.ToString("0.00") + " hero=" + Host.Status.StateName(hero) + hero.Health.Value + " super=" + hero.Super.FillAmount + (spirit == null ? "" : " spirit=" + spirit.gameObject.activeSelf + spirit.SpiritMode)
+                    + (grunt == null ? "" : " grunt=" + grunt.Health.Value + Host.Status.StateName(grunt)));
             }
             System.IO.File.WriteAllLines("/tmp/pj/probe.txt", log.Concat(LoggedErrors()));
         }

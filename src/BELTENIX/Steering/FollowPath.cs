@@ -10,6 +10,7 @@ namespace BELTENIX.Steering {
     public class FollowPath : ApproachSteering
     {
         private Vector2? destination;
+        private Action<bool> finished;
 
         public void SetDestination(Vector2 from, Vector2 to, Action<bool> onFinished = null)
         {
@@ -19,14 +20,23 @@ namespace BELTENIX.Steering {
                 to = map.GetCloserEdgePoint(to);
             }
             destination = to;
+            finished = onFinished;
             if (onFinished != null && (to - from).sqrMagnitude <= ArriveRadius * ArriveRadius)
             {
+                finished = null;
                 onFinished(true);
             }
         }
 
         protected override Vector2? GetTargetLocation(ISteeringAgent agent)
         {
+            // A destination set once (not every tick) still hears of the arrival.
+            if (finished != null && (destination.Value - agent.transform.position.XY()).sqrMagnitude <= ArriveRadius * ArriveRadius)
+            {
+                var onFinished = finished;
+                finished = null;
+                onFinished(true);
+            }
             return destination;
         }
     }

@@ -1,0 +1,258 @@
+using System.Linq;
+using BELTENIX;
+using BELTENIX.Battles;
+using NodeCanvas;
+using NodeCanvas.Actions;
+using NodeCanvas.BehaviourTrees;
+using NodeCanvas.Conditions;
+using NodeCanvas.Framework;
+using NodeCanvas.Variables;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+using Enemies = Host.Enemies;
+
+namespace Beltenix.Tests
+{
+    /// <summary>Issue 11: the game's tasks in trees composed here as a graph asset would hold them, run on the game's own agents.</summary>
+    public class NodeCanvasTests : GameTest
+    {
+        private const Status S = Status.Success, F = Status.Failure;
+        private Hero hero;
+
+        /// <summary>The game started and the hero in, put in a clear strip of the start room (0, 3) facing right.</summary>
+        private Hero Begin()
+        {
+            hero = StartGame();
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "door exit");
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Is(hero, "Idle"), 5f, "hero in");
+            hero.transform.position = new Vector3(0f, 3f, hero.transform.position.z);
+            hero.SetFacingDirection(Vector2.right);
+            return hero;
+        }
+
+        /// <summary>An enemy from the room's pool at hero + (x, y), its own tree off.</summary>
+        private Enemy Spawn(string kind, float x, float y = 0f)
+        {
+            var e = PoolManager.Pools[Enemies.PoolName].Spawn(Enemies.Prefab(kind), hero.transform.position + new Vector3(x, y), Quaternion.identity).GetComponent<Enemy>();
+            e.Setup(Enemies.PoolName);
+            e.StartAggressive = true;
+            e.IsBehaviourTreeEnabled = false;
+            Frames(1);
+            return e;
+        }
+
+        private static bool Is(Entity e, string key) => ReferenceEquals(e.State, e.StatesByKey[key]);
+
+        /// <summary>A tree of the steps in sequence, run once for the agent with the agent's blackboard (or a new one).</summary>
+        private static BehaviourTree Run(Component agent, params Node[] steps)
+        {
+            var bt = new GameObject("Tree").AddComponent<BehaviourTree>();
+            bt.runForever = false;
+            bt.primeNode = steps.Length == 1 ? steps[0] : new BTSequencer(steps);
+            bt.StartGraph(agent, agent.GetComponent<Blackboard>() ?? bt.gameObject.AddComponent<Blackboard>());
+            return bt;
+        }
+
+        private static Status Result(BehaviourTree bt, float seconds)
+        {
+            RunUntil(() => !bt.isRunning, seconds, "tree " + bt.primeNode);
+            return bt.rootStatus;
+        }
+
+        private static Node Do(ActionTask task) => new BTAction(task);
+
+        private static Node If(ConditionTask condition, bool wait = false) => new BTCondition(condition, wait);
+
+        private static BBGameObject Var(string name) => new BBGameObject { dataName = name };
+
+        private static BBVector2 Out(string name) => new BBVector2 { dataName = name };
+
+        private static Vector2 XY(Component c) => c.transform.position;
+
+        [Fact]
+        public void AlleyEnemiesFightTheHeroThroughTheirTrees()
+        {
+            hero = StartGame();
+            Input.SetAxis("Horizontal", 1f);
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley", 4f, "the alley");
+            Input.SetAxis("Horizontal", 0f);
+            RunUntil(() => hero.TransitionState == Hero.TransitionType.None, 3f, "hero in the alley");
+            hero.transform.position = new Vector3(0f, 2f, hero.transform.position.z);
+            Enemy grunt = null;
+            RunUntil(() => (grunt = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.name.StartsWith("Grunt"))) != null, 2f, "the battle's grunt");
+            RunUntil(() => grunt.GetComponent<GraphOwner>().isRunning, 3f, "its tree running");
+            Assert.NotNull(grunt.TokenHolder);
+            RunUntil(() => Is(grunt, "Punch"), 4f, "the grunt's punch");
+            RunUntil(() => hero.Health.Value < hero.Health.MaxValue, 1f, "the hero hit");
+            Assert.True(Vector2.Distance(XY(grunt), new Vector2(0f, 2f)) < 1.5f);
+        }
+
+        [Fact]
+        public void MovementAndAimingTasksSteerAndPlaceTheEnemy()
+        {
+            Begin();
+            var e = Spawn("Grunt", 3f);
+            Vector2 h = XY(hero), point = h + new Vector2(2f, -1.5f);
+            Assert.Equal(S, Result(Run(e, Do(new SetMaxSpeed { NewMax = 4f }), Do(new GoToLocation { LocationPoint = point })), 2f));
+            Assert.Equal(4f, e.Steering.MaxSpeed);
+            Assert.True(Vector2.Distance(XY(e), point) <= 0.15f);
+            Assert.Equal(S, Result(Run(e, Do(new GoToAttackY()), Do(new GoToAttackLocation()), If(new InAttackRange()), Do(new LookAtHero())), 3f));
+            Assert.InRange(e.transform.position.y - h.y, -0.5f, 0.5f);
+            Assert.False(e.IsFacingRight());
+            // A state that is no melee attack: the approach fails at once.
+            Assert.Equal(F, Result(Run(e, Do(new GoToAttackLocation { AttackKey = "Taunt" })), 0.1f));
+
+            var circle = Run(e, new BTTimeOut { TimerLength = 1f, TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess, decoratedNode = Do(new CircleHero { Radius = 2f }) });
+            Frames(2);
+            Assert.IsType<BELTENIX.Steering.CircleSteering>(e.SteeringBehaviourSlots[1].Target);
+            Assert.Equal(S, Result(circle, 1.2f));
+            Assert.Null(e.SteeringBehaviourSlots[1].Target);
+            Assert.InRange(Vector2.Distance(XY(e), h), 1.5f, 2.5f);
+
+            var spots = new GameObject("AILocations");
+            foreach (var x in new[] { 1f, 12f })
+            {
+                var spot = new GameObject("Spot" + x).AddComponent<AILocation>();
+                spot.transform.SetParent(spots.transform, false);
+                spot.transform.position = h + new Vector2(x, 0f);
+            }
+            Vector2 me = XY(e);
+            var bb = e.GetComponent<Blackboard>();
+            Assert.Equal(S, Result(Run(e,
+                Do(new ChangeSide { Target = Var("Hero"), MinRadius = 2f, MaxRadius = 2f, SaveAs = Out("Side") }),
+                Do(new HorizontalNearObject { Target = Var("Hero"), MinRadius = 1.5f, MaxRadius = 1.5f, VerticalDistance = 0f, SaveAs = Out("Near") }),
+                Do(new PointNearObject { Target = Var("Hero"), MinRadius = 1f, MaxRadius = 2f, SaveAs = Out("Ring") }),
+                Do(new FindAILocation { AILocationsParent = new BBGameObject { value = spots }, FilterMode = FindAILocation.Mode.NearHero, SaveAs = Var("Spot") }),
+                Do(new SetFacingDirection { Character = new BBGameObject { value = e.gameObject }, Direction = Vector2.right, CharacterMode = SetFacingDirection.CharacterType.Entity })), 0.1f));
+            float side = h.x - me.x > 0f ? 1f : -1f;
+            Assert.Equal(new Vector2(h.x + side * 2f, me.y * 0.8f + h.y * 0.2f), bb.GetDataValue<Vector2>("Side"));
+            Assert.Equal(new Vector2(1.5f, 0f), Abs(bb.GetDataValue<Vector2>("Near") - h));
+            Assert.InRange(Vector2.Distance(bb.GetDataValue<Vector2>("Ring"), h), 1f, 2f);
+            Assert.Equal("Spot1", bb.GetDataValue<GameObject>("Spot").name);
+            Assert.True(e.IsFacingRight());
+            // Nothing left after the filter: Failure, and nothing written.
+            Assert.Equal(F, Result(Run(e, Do(new FindAILocation { AILocationsParent = new BBGameObject { value = spots }, FilterMode = FindAILocation.Mode.AwayFromMe, MeRadius = 50f, SaveAs = Var("None") })), 0.1f));
+            Assert.Null(bb.GetData("None", null, false));
+        }
+
+        private static Vector2 Abs(Vector2 v) => new Vector2(Mathf.Abs(v.x), Mathf.Abs(v.y));
+
+        [Fact]
+        public void StateAndCombatTasksGateAttacksOnTokensStatesAndTargets()
+        {
+            Begin();
+            var a = Spawn("Grunt", 0.9f);
+            var b = Spawn("Agile", -3f);
+            a.LookAt(XY(hero));
+            var group = new Battle.BattleGroup { TokenCount = 1 };
+            a.TokenHolder = b.TokenHolder = group;
+            Node Attack() => new RequestAttackToken
+            {
+                GuardMode = BTGuard.GuardMode.ReturnFailure,
+                decoratedNode = new BTSequencer(If(new CanAttack()), If(new InAttackRange()), If(new AtAttackY()), If(new IsInState { StateKey = "Idle" }),
+                    If(new IsOnScreen()), If(new CheckHealth { Value = 1f, Comparator = CheckHealth.ComparisonMode.IsEqual }), Do(new SetState { StateKey = "Taunt" })),
+            };
+            var first = Run(a, Attack());
+            Frames(2);
+            Assert.True(Is(a, "Taunt") && group.TokensUsed == 1);
+            Assert.True(AkSoundEngine.WasPosted("Grunt_Taunt", a.gameObject));
+            // The token is taken: the other enemy's request fails; the first succeeds when its state ends and gives it back.
+            Assert.Equal(F, Result(Run(b, Attack()), 0.1f));
+            Assert.Equal(S, Result(first, 1f));
+            Assert.True(Is(a, "Idle") && group.TokensUsed == 0);
+            // Left before its end (knocked down), the state fails the task.
+            var left = Run(a, Do(new SetState { StateKey = "Taunt" }));
+            Frames(2);
+            a.SetState("KnockedDown");
+            Assert.Equal(F, Result(left, 0.1f));
+
+            a.Health.Set(5);
+            b.transform.position += new Vector3(-40f, 0f);
+            Assert.Equal(S, Result(Run(a, If(new CheckHealth()), new BTInverter { decoratedNode = If(new CheckHealth { Comparator = CheckHealth.ComparisonMode.IsGreaterThan }) },
+                new BTInverter { decoratedNode = Offscreen(b) }, Do(new SetEnemyTarget { EnemyTarget = new BBGameObject { value = b.gameObject } })), 0.1f));
+            Assert.Same(b, Gameplay.Instance.EnemyTarget);
+            Assert.Equal(S, Result(Run(a, Do(new SetEnemyTarget())), 0.1f));
+            Assert.Same(hero, Gameplay.Instance.EnemyTarget);
+
+            // The time-out fails a child still running when its time is up, its time left mirrored to the blackboard.
+            var bb = a.GetComponent<Blackboard>();
+            var timed = Run(a, new BTTimeOut { TimerLength = 0.5f, TimeRemainingOutput = new BBFloat { dataName = "TimeRemaining" }, decoratedNode = Do(new CircleHero()) });
+            Seconds(0.25f);
+            Assert.InRange(bb.GetDataValue<float>("TimeRemaining"), 0.2f, 0.3f);
+            Assert.Equal(F, Result(timed, 0.4f));
+            Assert.Equal(0f, bb.GetDataValue<float>("TimeRemaining"));
+            Assert.Null(a.SteeringBehaviourSlots[1].Target);
+
+            var prop = Crate();
+            Assert.Equal(S, Result(Run(prop, If(new FriendlyIsAlive())), 0.1f));
+            prop.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            Assert.Equal(F, Result(Run(prop, If(new FriendlyIsAlive())), 0.1f));
+        }
+
+        [Fact]
+        public void SpawningAndBattleTasksFillTheAlleyAndClearIt()
+        {
+            Begin();
+            bool arrived = false;
+            Gameplay.Instance.Navigator.DoorExitFinished += () => arrived = true;
+            Gameplay.Instance.Navigator.ExitDoor(hero, DoorGraph.Instance.Rooms.First(r => r.name == "Alley").Doors[0]);
+            RunUntil(() => arrived, 10f, "the alley");
+            var battle = GameObject.Find("Battle").GetComponent<Battle>();
+            var points = new GameObject("Points");
+            Vector2 at = new Vector2(4f, 1f), free = new Vector2(4f, -2f);
+            foreach (var p in new[] { at, free })
+                new GameObject("Point").transform.SetParent(points.transform, false);
+            points.transform.GetChild(0).position = at;
+            points.transform.GetChild(1).position = free;
+            var director = new GameObject("Director").AddComponent<Blackboard>();
+            var bouncer = Resources.Load<BELTENIX.Items.Pickups.Bouncer>("Prefabs/Pickups/QuestItem");
+            Node SpawnAgile() => Do(new SpawnEnemies { overrideAgent = Enemies.Prefab("Agile").transform, PositionsParent = new BBGameObject { value = points }, saveCloneAs = Var("Agile") });
+            Assert.Equal(S, Result(Run(director,
+                Do(new StartBattle { Battle = new BBGameObject { value = battle.gameObject } }),
+                Do(new SpawnEnemy { overrideAgent = Enemies.Prefab("Brute").transform, Position = at, saveCloneAs = Var("Brute"), SpawnAnimation = true }),
+                SpawnAgile(),
+                Do(new SpawnPickup { overrideAgent = bouncer, SpawnPosition = new BBGameObject { value = hero.gameObject }, BounceDirection = Vector2.left })), 0.1f));
+            Assert.Equal(DefeatableState.Activated, battle.State);
+            var brute = director.GetDataValue<GameObject>("Brute").GetComponent<Enemy>();
+            var agile = director.GetDataValue<GameObject>("Agile").GetComponent<Enemy>();
+            Frames(1);
+            Assert.True(brute.State is SpawningState && XY(brute) == at && brute.name.StartsWith("Brute"));
+            Assert.True(XY(agile) == free && agile.name.StartsWith("Agile"));
+            Assert.Equal(Vector2.left, Object.FindObjectsOfType<BELTENIX.Items.Pickups.Bouncer>().Single(b => b.name.StartsWith("QuestItem")).SpreadDirection);
+            // Every point taken: no spawn.
+            Assert.Equal(F, Result(Run(director, SpawnAgile()), 0.1f));
+            Assert.Contains("Failed to spawn enemy.", LoggedErrors());
+
+            // Dropped at the enemy's drop point: its row drops every one or two calls.
+            Assert.Equal(S, Result(Run(brute, new BTRepeater(Do(new DropItems { Mask = brute.DropMask }), 2)), 0.1f));
+            Assert.True(false, string.Join(";", Object.FindObjectsOfType<BELTENIX.Items.Pickups.Pickup>().Select(p => p.name + XY(p))) + " drop " + (at + brute.DropOffset));
+            RunUntil(() => Object.FindObjectsOfType<Enemy>().Any(e => e.name.StartsWith("Grunt")), 2f, "the battle's grunt");
+            var all = Object.FindObjectsOfType<Enemy>();
+            Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies())), 0.1f));
+            Assert.All(all, e => Assert.True(e.IsDead()));
+            Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies { Instant = true })), 0.1f));
+            Frames(1);
+            Assert.Empty(Object.FindObjectsOfType<Enemy>());
+        }
+
+        /// <summary>IsOnScreen of an enemy far off the camera.</summary>
+        private static Node Offscreen(Enemy offscreen) => new BTCondition(new IsOnScreen { overrideAgent = offscreen });
+
+        /// <summary>A breakable prop beside the hero.</summary>
+        private Prop Crate()
+        {
+            Prop prop;
+            using (Engine.BuildScope())
+            {
+                var go = new GameObject("Crate", typeof(Rigidbody2D), typeof(Health), typeof(Animator), typeof(AnimationTriggerHandler));
+                go.transform.position = hero.transform.position + new Vector3(-2f, 0f);
+                prop = go.AddComponent<Prop>();
+                prop.WorldCollider = prop.DamageCollider = go.AddComponent<BoxCollider2D>();
+                prop.ExplodeAttackData = new MeleeAttackData();
+            }
+            Frames(1);
+            return prop;
+        }
+    }
+}
