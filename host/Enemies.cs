@@ -147,6 +147,9 @@ namespace Host
             var r = new Rig("BossDarrell");
             var e = r.Body<BossDarrell>(60, 3f, EntityNameKey.Char_Name_Darrel);
             e.CanBeThrown = false;
+            // No drag: his dying run-off coasts on after it has sped up; no knockback either, so nothing else slides him.
+            e.GetComponent<Rigidbody2D>().drag = 0f;
+            e.CanBeKnockedBack = false;
             e.Body = e.transform.Find("Body").gameObject;
             e.PunchAttackData = r.Melee<MeleeAttackData>("Punch", 2, EnemyHit, new Vector2(0.8f, 0.7f), new Vector2(1f, 0.8f), 0.4f, 0.2f);
             e.SlamAttackData = r.Melee<MeleeAttackData>("Slam", 3, EnemyHit | DamageType.Knockdown, Vector2.zero, new Vector2(3f, 1.6f), 0.5f, 0.05f, "Shake");
@@ -180,12 +183,13 @@ namespace Host
             r.Done(e);
         }
 
-        /// <summary>A dash of that length and speed, a fifth of it speeding up and a fifth slowing down.</summary>
+        /// <summary>A dash of that length and top speed, speeding up for its first half and slowing down for the second (the
+        /// body's drag would eat a coasting stretch between).</summary>
         private static DashAttackData Dash(DashAttackData data, float duration, float speed, float distance)
         {
             data.DashDuration = duration;
             data.DashSpeed = speed;
-            data.DashAccelerationTime = data.DashDecelerationTime = duration / 5f;
+            data.DashAccelerationTime = data.DashDecelerationTime = duration / 2f;
             data.DashDistance = distance;
             return data;
         }
@@ -227,7 +231,7 @@ namespace Host
             {
                 var go = new GameObject(name);
                 go.layer = LayerMask.NameToLayer("Enemies");
-                go.AddComponent<Rigidbody2D>();
+                go.AddComponent<Rigidbody2D>().drag = 8f;
                 go.AddComponent<Health>().MaxValue = health;
                 go.AddComponent<SteeringAgent>().MaxSpeed = speed;
                 go.AddComponent<Animator>();

@@ -45,7 +45,10 @@ namespace Host
             });
         }
 
-        /// <summary>The Alley's interactables, west of its battle: gates on the north side, hazards on the south, a mine between.</summary>
+        /// <summary>
+        /// The Alley's interactables, off the path along y 0 from door to door: west of its battle the gates on the north side
+        /// and the hazards on the south, east of it a mine in the south-east corner.
+        /// </summary>
         private static void BuildAlley(Transform root)
         {
             ChargeGate(root, new Vector2(-5.5f, 2.5f), Resources.Load<Item>(ChargeGateItem));
@@ -53,7 +56,7 @@ namespace Host
             Hazard<DamageOverTime>(root, "AcidPuddle", new Vector2(-6.5f, -2.5f));
             Hazard<Slow>(root, "Mud", new Vector2(-4.5f, -2.5f));
             Hazard<DamageOverDistance>(root, "Glass", new Vector2(-2.5f, -2.5f));
-            Place(Landmine(), root, new Vector2(-2.5f, 0f));
+            Place(Landmine(), root, new Vector2(5f, -3.2f));
             var dolly = Place(DollyCart(), root, new Vector2(-6f, -1f));
             dolly.SetActive(false);
             // The cart belongs to Quest01: the room's customizer shows it only while that quest runs.

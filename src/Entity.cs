@@ -851,7 +851,8 @@ public abstract class Entity : MonoBehaviour, IPausable, IAttackable, IDamageabl
     {
         isRemoving = false;
         this.spawnPoolName = spawnPoolName;
-        GoTo_State_Idle();
+        if (!ReferenceEquals(State, EntityState<Entity>.Empty))
+            GoTo_State_Idle();
 
         // Reenable shadow.
         Shadow shadow = GetComponentInChildren<Shadow>();

@@ -31,7 +31,7 @@ namespace BELTENIX
 
 	/// <summary>
 	/// Each Pause pushes a frame of flags and each Resume pops one. A pausable is paused while any
-	/// frame shares a flag with it, and is told only when that changes.
+	/// frame shares a flag with it, and is told only when a Pause or Resume changes that.
 	/// </summary>
 	public class PauseStack
 	{
@@ -63,10 +63,10 @@ namespace BELTENIX
 
 		public void AddPausable(IPausable pausable)
 		{
-			if (pausables.Contains(pausable))
-				return;
-			pausables.Add(pausable);
-			Refresh();
+			// A newcomer is told of pauses from the next Pause or Resume on, not at once: many
+			// register in Awake, before their OnPause has what it saves.
+			if (!pausables.Contains(pausable))
+				pausables.Add(pausable);
 		}
 
 		public void RemovePausable(IPausable pausable)

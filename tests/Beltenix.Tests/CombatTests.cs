@@ -11,16 +11,16 @@ using Xunit;
 namespace Beltenix.Tests
 {
     /// <summary>Issue 4: enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
-    public class CombatTests : GameTest
+    public class CombatTests : GameTest, System.IDisposable
     {
+        public void Dispose() { foreach (var e in LoggedErrors()) System.Console.WriteLine("ERR " + e.Split('\n')[0] + " | " + string.Join(" ", e.Split('\n').Skip(1).Take(3))); }
         private Hero hero;
 
-        /// <summary>The game started, the hero in from the door, then put in a clear strip of the room (y 3) facing right.</summary>
+        /// <summary>The game started, the hero in from the door, then put in a clear strip of the start room (y 3) facing right.</summary>
         private Hero Start()
         {
             hero = StartGame();
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "door exit");
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Is(hero, "Idle"), 5f, "hero in");
+            RunUntil(() => Is(hero, "Idle"), 1f, "hero in");
             hero.transform.position = new Vector3(0f, 3f, hero.transform.position.z);
             hero.SetFacingDirection(Vector2.right);
             return hero;

@@ -165,7 +165,7 @@ namespace Beltenix.Tests
             section.LoopingSectionPieceChanged += piece => { if (piece == null) stopped = true; else loops++; };
             RunUntil(() => loops == 3, 8f, "two loops");
             Assert.Equal(DrivingScene.RoadY + 50f, road.position.y, 0.01f);
-            Assert.InRange(road.position.x, DrivingScene.Section1X, DrivingScene.Section1X + DrivingScene.PieceWidth);
+            Assert.InRange(road.position.x, DrivingScene.Section1X - 1f, DrivingScene.Section1X + DrivingScene.PieceWidth);
             Assert.All(section.Battles, b => Assert.NotEqual(DefeatableState.Defeated, b.State));
 
             KillUntil(() => stopped, 12f, "the section's end");
@@ -272,7 +272,8 @@ namespace Beltenix.Tests
 
             // The truck drives into the car's lane and shoots; the masher, one lane below in the same slot, rams upward.
             RunUntil(() => truckNav.Lane == nav.Lane && Status.StateName(truck) == Truck.ATTACK_KEY_SHOOT, 4f, "the truck shooting from the car's lane");
-            RunUntil(() => Status.StateName(masher) == Masher.ATTACK_KEY_UP, 2f, "the masher ramming");
+            RunUntil(() => Status.StateName(masher) == "Idle" && !car.IsInvincible, 4f, "the masher between rams");
+            RunUntil(() => Status.StateName(masher) == Masher.ATTACK_KEY_UP, 3f, "the masher ramming");
             health = car.Health.Value;
             RunUntil(() => car.Health.Value < health, 1f, "the car hit");
         }

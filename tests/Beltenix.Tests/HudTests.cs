@@ -31,7 +31,6 @@ namespace Beltenix.Tests
         private void Begin()
         {
             hero = StartGame();
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "hero entering");
             Settle();
         }
 

@@ -24,8 +24,8 @@ namespace Beltenix.Tests
         private Hero Begin()
         {
             hero = StartGame();
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "door exit");
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && Is(hero, "Idle"), 5f, "hero in");
+            // In from the east door: placed outside it, then walked in to x 7.5.
+            RunUntil(() => hero.transform.position.x > 5f && hero.transform.position.x < 8f && hero.TransitionState == Hero.TransitionType.None && Is(hero, "Idle"), 5f, "hero in");
             hero.transform.position = new Vector3(0f, 3f, hero.transform.position.z);
             hero.SetFacingDirection(Vector2.right);
             return hero;
@@ -226,7 +226,7 @@ namespace Beltenix.Tests
 
             // Dropped at the enemy's drop point: its row drops every one or two calls.
             Assert.Equal(S, Result(Run(brute, new BTRepeater(Do(new DropItems { Mask = brute.DropMask }), 2)), 0.1f));
-            Assert.True(false, string.Join(";", Object.FindObjectsOfType<BELTENIX.Items.Pickups.Pickup>().Select(p => p.name + XY(p))) + " drop " + (at + brute.DropOffset));
+            Assert.Contains(Object.FindObjectsOfType<BELTENIX.Items.Pickups.Pickup>(), p => Vector2.Distance(XY(p), at + brute.DropOffset) < 0.01f);
             RunUntil(() => Object.FindObjectsOfType<Enemy>().Any(e => e.name.StartsWith("Grunt")), 2f, "the battle's grunt");
             var all = Object.FindObjectsOfType<Enemy>();
             Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies())), 0.1f));
@@ -234,6 +234,89 @@ namespace Beltenix.Tests
             Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies { Instant = true })), 0.1f));
             Frames(1);
             Assert.Empty(Object.FindObjectsOfType<Enemy>());
+        }
+
+        [Fact]
+        public void ScreenAndCameraTasksTweenSetAndWait()
+        {
+            Begin();
+            var transitions = BeltenixGame.Instance.Transitions;
+            var camera = Gameplay.Instance.CameraController;
+            var panel = new GameObject("Panel", typeof(RectTransform)).transform;
+            T Ui<T>(string name) where T : Component
+            {
+                var go = new GameObject(name, typeof(RectTransform));
+                go.transform.SetParent(panel, false);
+                return go.GetComponent<T>() ?? go.AddComponent<T>();
+            }
+            CanvasGroup fade = Ui<CanvasGroup>("Fade"), fadeIn = Ui<CanvasGroup>("FadeIn"), fadeOut = Ui<CanvasGroup>("FadeOut"), popIn = Ui<CanvasGroup>("PopIn"),
+                popOut = Ui<CanvasGroup>("PopOut"), slideIn = Ui<CanvasGroup>("SlideIn"), slideOut = Ui<CanvasGroup>("SlideOut");
+            Transform node = Ui<Transform>("Node"), spin = Ui<Transform>("Spin"), shaken = Ui<Transform>("Shaken"), target = Ui<Transform>("Target");
+            target.position = new Vector3(3f, 2f);
+            var image = Ui<UnityEngine.UI.Image>("Image");
+            var text = Ui<UnityEngine.UI.Text>("Text");
+            var label = Ui<UnityEngine.UI.Text>("Label").gameObject.AddComponent<LocalizeText>();
+            var button = Ui<UnityEngine.UI.Button>("Button");
+            var sprite = Host.Scenes.BlankSprite("Panel", 40, 20);
+            var center = new GameObject("Center").transform;
+            center.SetParent(transitions.transform, false);
+            center.localPosition = new Vector3(0f, -30f);
+            var director = new GameObject("Director").AddComponent<Blackboard>();
+            director.SetDataValue("Timer", 3.5f);
+
+            var rotate = Run(director, Do(new Rotate { Node = spin, TargetAngle = 270f, Length = 0.2f }));
+            var timer = Run(director, new BTTimeOut { TimerLength = 0.3f, TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
+                decoratedNode = Do(new UpdateTextLabelTimer { TextLabel = text, TimerValue = new BBFloat { dataName = "Timer" } }) });
+            var pressed = Run(director, Do(new WaitForButtonPressed { Button = button }));
+            var title = Run(director, Do(new PlayTitleBar { TitleType = BELTENIX.UI.Hud.TitleBarType.Start, Arrow = BELTENIX.UI.Hud.GoArrow.Direction.Right }));
+            Frames(6);
+            // Absolute angle, the short way: 0 to 270 turns through -45.
+            Assert.InRange(spin.eulerAngles.z, 305f, 325f);
+            Assert.Equal("3.50s", text.text);
+            Assert.True(pressed.isRunning);
+            button.Press();
+            Assert.Equal(S, Result(pressed, 0.1f));
+            Assert.Equal(S, Result(rotate, 0.2f));
+            Assert.Equal(270f, spin.eulerAngles.z, 2);
+            Assert.Equal(S, Result(timer, 0.3f));
+
+            Assert.Equal(S, Result(Run(director,
+                Do(new FadeIn { CanvasGroup = fadeIn, Length = 0.1f }), If(new CheckCanvasGroupAlpha { CanvasGroup = fadeIn, Value = 1f }),
+                Do(new Fade { CanvasGroup = fade, AlphaInitial = 1f, AlphaTarget = 0f, Length = 0.1f }), Do(new NodeCanvas.Actions.FadeOut { CanvasGroup = fadeOut, Length = 0.1f }),
+                Do(new PopFadeIn { CanvasGroup = popIn, Length = 0.1f }), Do(new PopFadeOut { CanvasGroup = popOut, Length = 0.1f }),
+                Do(new SlideFadeIn { CanvasGroup = slideIn, Length = 0.1f }), Do(new SlideFadeOut { CanvasGroup = slideOut, Length = 0.1f }),
+                Do(new Slide { Node = node, Target = target, Length = 0.1f }), Do(new Scale { Node = node, ScaleTarget = 2f, Delay = 0.1f, WaitUntilDone = false }),
+                Do(new Shake { Node = shaken, Length = 0.1f }), Do(new ColorGraphic { TargetGraphic = image, NewColor = Color.red, Length = 0.1f }),
+                Do(new SetGraphicColor { TargetGraphic = text, NewColor = Color.blue }), Do(new SetImageSprite { TargetImage = image, NewSprite = sprite, SetNativeSize = true }),
+                Do(new SetText { TargetText = label, NewKey = "UI.OK" }), Do(new MoveBlackBars { Center = center, Height = 10f, Length = 0.1f }),
+                Do(new SetCameraMode { CameraMode = CameraMode.FollowTarget, Target = new BBGameObject { value = target.gameObject }, Blurry = true }),
+                Do(new ShakeCamera()), Do(new SetPaused { PauseFlags = PauseFlags.World })), 1.5f));
+            Assert.Equal(1f, fadeIn.alpha);
+            Assert.True(fade != null && !fade.gameObject.activeSelf && fade.alpha == 0f);
+            Assert.True(fadeOut == null && popOut == null && slideOut == null);
+            Assert.True(popIn.alpha == 1f && popIn.transform.localScale == Vector3.one);
+            Assert.True(slideIn.alpha == 1f && slideIn.transform.localPosition == Vector3.zero);
+            Assert.Equal(target.position, node.position);
+            Assert.Equal(new Color[] { Color.red, Color.blue }, new[] { image.color, text.color });
+            Assert.True(image.sprite == sprite && image.rectTransform.sizeDelta == new Vector2(40f, 20f));
+            Assert.Equal("UI.OK", label.Key);
+            // Bars framing the centre 30 below the middle: the top one 30 - 10/2, the bottom one held at the 16:9 minimum.
+            float min = (transitions.GetComponent<RectTransform>().rect.height - transitions.GetComponent<RectTransform>().rect.width * 9f / 16f) / 2f;
+            Assert.Equal(new Vector2(0f, -25f), transitions.BarTop.offsetMin);
+            Assert.Equal(new Vector2(0f, min), transitions.BarBottom.offsetMax);
+            Assert.True(AkSoundEngine.WasPosted("Comic_Sequence_Start") && !transitions.BlackBarsMoving);
+            Assert.True(camera.Mode == CameraMode.FollowTarget && camera.Target == target && camera.GetComponent<CameraPostProcess>().enabled);
+            Frames(1);
+            Assert.NotEqual((Vector2)target.position + camera.TargetOffset, XY(camera));
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
+            Seconds(0.2f);
+            Assert.Equal(Vector3.one * 2f, node.localScale);
+
+            Assert.Equal(S, Result(Run(director, Do(new SetPaused { PauseMode = SetPaused.Mode.Resume }), Do(new ResetBlackBars { Duration = 0.1f })), 0.2f));
+            Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
+            Assert.True(transitions.BarTop.offsetMin == Vector2.zero && transitions.BarBottom.offsetMax == Vector2.zero);
+            Assert.Equal(S, Result(title, 3f));
+            Assert.NotNull(Gameplay.Instance.Hud.GetComponentInChildren<BELTENIX.UI.Hud.GoArrow>());
         }
 
         /// <summary>IsOnScreen of an enemy far off the camera.</summary>

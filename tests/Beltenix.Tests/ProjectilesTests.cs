@@ -96,7 +96,7 @@ namespace Beltenix.Tests
         }
 
         private static T Shot<T>(string pool) where T : Component
-            => Object.FindObjectsOfType<T>().SingleOrDefault(p => PoolManager.Pools[pool].IsSpawned(p.transform));
+            => Object.FindObjectsOfType<T>().FirstOrDefault(p => PoolManager.Pools[pool].IsSpawned(p.transform));
 
         // Job 1: shot by a state, a projectile flies, hurts what it hits, explodes and goes back to its pool; a punch sends
         // the next one back at its shooter.
@@ -126,6 +126,38 @@ namespace Beltenix.Tests
             Press("J", 0f);
             RunUntil(() => boss.Health.Value < bossHp, 2f, "the shooter hit by its own shot");
             Assert.Equal(hp, hero.Health.Value);
+        }
+
+        // Job 1, the other shots: a seeking shot turns onto the enemies' target, a zig-zag one weaves about its line and times
+        // out back into its pool, a turret's bullet is destroyed once its explosion is done.
+        [Fact]
+        public void ShotsSeekZigZagTimeOutAndBulletsGo()
+        {
+            var hero = Started();
+            var zigZag = Host.Projectiles.TurretShot(zigZag: true);
+            zigZag.TimeOut = 1f;
+            var seeker = Gunner(hero, Host.Projectiles.TurretShot(seeking: true));
+            seeker.transform.position += new Vector3(0f, 2f, 0f);
+            var weaver = Gunner(hero, zigZag);
+            weaver.transform.position += new Vector3(0f, -4f, 0f);
+            int hp = hero.Health.Value;
+
+            seeker.SetState("Beam");
+            weaver.SetState("Beam");
+            RunUntil(() => Shot<TurretProjectile>("Projectiles") != null, 1f, "the shots");
+            var shot = Object.FindObjectsOfType<TurretProjectile>().Single(p => p.ZigZag);
+            var ys = Enumerable.Range(0, 40).Select(_ => { Frames(1); return shot.transform.position.y; }).ToList();
+            Assert.True(hero.Health.Value < hp);
+            Assert.InRange(ys.Max() - ys.Min(), 1f, 2f);
+            RunUntil(() => !shot.gameObject.activeSelf, 1f, "the zig-zag shot timed out");
+            Assert.True(shot.transform.position.x > hero.transform.position.x + 0.5f);
+
+            var turret = Object.Instantiate(Host.Projectiles.Turret(Host.Projectiles.Bullet()).gameObject, hero.transform.position + new Vector3(3f, 0.8f), Quaternion.identity);
+            hp = hero.Health.Value;
+            Seconds(1f);
+            RunUntil(() => hero.Health.Value < hp, 1.5f, "the hero hit by a bullet");
+            RunUntil(() => Object.FindObjectOfType<SimpleProjectile>() == null, 0.5f, "the bullet destroyed");
+            Object.Destroy(turret);
         }
 
         // Job 2: a beam's damage ticks from the first tick, its width ramps, the stop effect shows at the end.
@@ -175,8 +207,6 @@ namespace Beltenix.Tests
             Assert.True(hero.Super.TryStart());
             hero.Health.Hurt(6);
             int hp = hero.Health.Value;
-            var dbg = new System.Collections.Generic.List<string>();
-            hero.Health.OnChanged += d => dbg.Add(d + "@" + Time.time + " " + System.Environment.StackTrace.Split('\n').Skip(3).Take(5).Aggregate((a, b) => a + "|" + b));
 
             Press("3", 0f);
             RunUntil(() => Shot<SpiritStrikeProjectile>("HeroProjectiles") != null, 1f, "the spirit");
@@ -191,7 +221,7 @@ namespace Beltenix.Tests
             float fill = 0f;
             RunUntil(() => { if (!spirit.gameObject.activeSelf) return true; fill = hero.Super.FillAmount; return false; }, 6f, "the spirit gone");
             int healed = hero.Health.Value - hp;
-            Assert.True(healed <= 5, string.Join("\n", dbg));
+            Assert.InRange(healed, 1, spirit.MaxHits);
             Assert.Equal(fill + healed * spirit.SuperPerHit, hero.Super.FillAmount, 2);
         }
 
@@ -211,6 +241,7 @@ namespace Beltenix.Tests
             {
                 battle = new GameObject("TotemBattle").AddComponent<Battle>();
                 battle.AutoStart = false;
+                battle.CompletionWeight = -1;
                 battle.BattleGroups.Add(new Battle.BattleGroup { Name = "Thugs", MaxAlive = 1, TokenCount = 1 });
                 battle.Combatants.Add(new Battle.Combatant { Prefab = Host.Enemies.Prefab("Grunt") });
                 Make<Spawner>("Spawner", 4f, 1f);

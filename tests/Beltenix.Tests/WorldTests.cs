@@ -25,19 +25,6 @@ namespace Beltenix.Tests
         private static RoomNode RoomNode(string name) => DoorGraph.Instance.Rooms.Single(r => r.name == name);
 
         /// <summary>
-        /// Into the game (GameTest.StartGame), then on until the hero has walked in through the start door: StartGame
-        /// already returns while the loading screen still hides, before the hero is placed.
-        /// </summary>
-        private static Hero Enter()
-        {
-            var hero = StartGame();
-            var start = DoorGraph.Instance.StartNode;
-            RunUntil(() => Game.Navigator.CurrentRoom == start.Room && hero.TransitionState == Hero.TransitionType.None
-                && Vector2.Distance(hero.transform.position, DoorOf(start).InsideLocation) < 0.5f, 3f, "hero in through the start door");
-            return hero;
-        }
-
-        /// <summary>
         /// Puts the hero a step from the room's east (or west) door and holds the stick towards it until the hero
         /// stands idle in the room it leads to; returns the UI screens seen meanwhile.
         /// </summary>
@@ -109,7 +96,10 @@ namespace Beltenix.Tests
         [Fact]
         public void ChosenSlotStartsAtTheStartDoorWithTheHud()
         {
-            var hero = Enter();
+            var hero = StartGame();
+            var start = DoorGraph.Instance.StartNode;
+            Assert.Equal(start.Room, Game.Navigator.CurrentRoom);
+            Assert.InRange(Vector2.Distance(hero.transform.position, DoorOf(start).InsideLocation), 0f, 0.5f);
             Assert.True(hero.gameObject.activeInHierarchy && Game.Hud.gameObject.activeInHierarchy);
             Assert.Null(Top);
             Assert.Empty(LoggedErrors());
@@ -118,7 +108,7 @@ namespace Beltenix.Tests
         [Fact]
         public void DoorsLeadToTheirTargetsWithLoadingAndBanksBetweenZonesAndSave()
         {
-            var hero = Enter();
+            var hero = StartGame();
             Game.Navigator.ZoneInventory[AlleyBattleItem] = 1; // the Alley battle won: its doors stay open
             var seen = WalkThrough(hero);
             Assert.Equal("Alley", Room);
@@ -142,7 +132,7 @@ namespace Beltenix.Tests
         [Fact]
         public void AlleyBattleLocksSpawnsAtFreeSpawnersWithinItsGroupAndEndsWithTheGoArrow()
         {
-            var hero = Enter();
+            var hero = StartGame();
             WalkThrough(hero);
             var battle = Object.FindObjectOfType<Battle>();
             var barriers = battle.GetComponentsInChildren<EdgeCollider2D>();
@@ -178,7 +168,7 @@ namespace Beltenix.Tests
         [Fact]
         public void BattleEndsAtItsCompletionWeightAndAnInfiniteOneStartsAgain()
         {
-            var hero = Enter();
+            var hero = StartGame();
             WalkThrough(hero);
             // Two enemies of weight 1: once one is down, the weight left (1) is at most CompletionWeight.
             var battle = Object.FindObjectOfType<Battle>();
@@ -202,7 +192,7 @@ namespace Beltenix.Tests
         [Fact]
         public void BattleStartsOnTheFirstDoorExitAfterItWakesOnly()
         {
-            var hero = Enter();
+            var hero = StartGame();
             var grunt = Host.Enemies.Prefab("Grunt");
             grunt.GetComponent<Enemy>().BattleWeight = 1;
             var spawner = new GameObject("Spawner").AddComponent<Spawner>();
@@ -235,7 +225,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TotemStartsItsBattleAndGivesItsRewardOnceWon()
         {
-            var hero = Enter();
+            var hero = StartGame();
             ExitAt(hero, RoomNode("Docks").Doors[0]);
             var totem = Object.FindObjectOfType<BattleTotem>();
             totem.PrePanDuration = totem.PanDuration = totem.HoldBeforeDropDuration = 0.2f;
@@ -258,7 +248,7 @@ namespace Beltenix.Tests
         [Fact]
         public void GameModeSwitchesFollowTheModeOfTheRoomExited()
         {
-            var hero = Enter();
+            var hero = StartGame();
             var switches = Game.Hud.GetComponentsInChildren<GameModeSwitch>(true);
             Assert.Contains(switches, s => s.ActiveMode == GameMode.Driving);
             Assert.All(switches, s => Assert.Equal(s.ActiveMode == GameMode.Free, s.gameObject.activeSelf));
@@ -278,7 +268,7 @@ namespace Beltenix.Tests
         [Fact]
         public void CameraKeepsTheHeroInItsDeadzoneFollowsATargetAndShakes()
         {
-            var hero = Enter();
+            var hero = StartGame();
             var camera = Game.CameraController;
             camera.DeadzoneBottomLeft = new Vector2(-1f, -1f);
             camera.DeadzoneTopRight = new Vector2(3f, 1f);
@@ -311,7 +301,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TakenWonAndOpenedStaySoWhenTheirRoomLoadsAgain()
         {
-            var hero = Enter();
+            var hero = StartGame();
             var heartPiece = GameObject.Find("HeartPiece");
             hero.transform.position = heartPiece.transform.position;
             RunUntil(() => heartPiece == null, 2f, "heart piece taken");
@@ -336,14 +326,13 @@ namespace Beltenix.Tests
         [Fact]
         public void QuitFromThePauseMenuGoesToTheMainMenuAndASlotStartsAgain()
         {
-            Enter();
+            StartGame();
             Click("PauseButton");
             Click("QuitButton");
             Click("NoButton");
             RunUntil(() => Top == "MainMenu" && Gameplay.Instance == null, 5f, "main menu");
             Assert.Equal(-1, SaveSystem.Instance.CurrentSaveProfileIndex);
             Assert.Null(Object.FindObjectOfType<Hero>());
-            foreach (var e in LoggedErrors()) System.Console.WriteLine("DBG " + e);
 
             Click("PlayButton");
             Click("SaveSlot0");
@@ -356,7 +345,7 @@ namespace Beltenix.Tests
         [Fact]
         public void RoomSelectTakesTheHeroToTheFirstDoorOfTheRoom()
         {
-            var hero = Enter();
+            var hero = StartGame();
             Click("PauseButton");
             Click("CheatsButton");
             Click("RoomSelectButton");
