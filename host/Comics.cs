@@ -1,7 +1,7 @@
 // What drives the comics (touches are screen pixels on the 1920x1080 screen, centre 960 540: `tap TouchPanel x y`,
 // `drag TouchPanel x1 y1 x2 y2 [frames]`; `key Escape` is back):
-//   Plaza        ComicTrigger at the east end (x 7.5 y 3, walk up into it): comic 00, then the hero walks out through
-//                the east door; ComicNpc at the west end (x -8 y 2.5, punch it facing left): comic 00, then through
+//   Plaza        ComicTrigger at the east end (x 7.5 y 3, walk up into it): comic 00, then the hero is walked back
+//                down out of it; ComicNpc at the west end (x -8 y 2.5, punch it facing left): comic 00, then through
 //                its door into the Alley (and comic 00 is owned from then on)
 //   any comic    click SkipButton (or key Escape): ConfirmationPopup NoButton skips to the end, YesButton goes on; key K closes
 //   00_PlazaDestruction      bars, two subtitles (shown unless English with voices on), fades to its end after 2 s
@@ -236,7 +236,7 @@ namespace Host
 
         private static void BuildPlaza(Transform room)
         {
-            // By the east door, off the way in: the hero walking into it is walked out through that door.
+            // At the east end, off the way in from the door; the hero is walked back out of it.
             var trigger = new GameObject("ComicTrigger");
             trigger.transform.SetParent(room, false);
             trigger.transform.localPosition = new Vector3(7.5f, 3f, 0f);
@@ -246,7 +246,7 @@ namespace Host
             box.size = Vector2.one;
             var comicTrigger = trigger.AddComponent<ComicTrigger>();
             comicTrigger.ComicKey = Story;
-            comicTrigger.TargetLocation = trigger.transform.position + new Vector3(2f, 0f, 0f);
+            comicTrigger.TargetLocation = trigger.transform.position + new Vector3(0f, -1.5f, 0f);
 
             // The NPC's tree: spoken to, it plays comic 00 (owned from then on), which ends through the Alley's door.
             var go = new GameObject("ComicNpc");

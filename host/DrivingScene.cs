@@ -29,7 +29,7 @@ namespace Host
         /// <summary>Project layers of the loop detectors and of the road's marker that they alone see.</summary>
         public const int LoopDetectorLayer = 20, LoopTargetLayer = 21;
 
-        public static readonly UnityGuid HealthID = Id(0x05), LaneChangeID = Id(0x1c), BoostID = Id(0x1d), MachineGunID = Id(0x1e), RocketID = Id(0x1f);
+        private static readonly UnityGuid HealthID = Id(0x05), LaneChangeID = Id(0x1c), BoostID = Id(0x1d), MachineGunID = Id(0x1e), RocketID = Id(0x1f);
 
         private static UnityGuid Id(int n) => UnityGuid.FromGuid(new Guid(n.ToString("x8") + "-0000-0000-0000-000000000000"));
 
@@ -97,7 +97,7 @@ namespace Host
         /// Unity's layer collision matrix, for the layers whose triggers must meet one kind only: a looping piece
         /// gathers pick-ups (HeroTrigger), and a loop detector sees the road's marker alone.
         /// </summary>
-        public static void SetCollisionMatrix()
+        private static void SetCollisionMatrix()
         {
             int pickups = Layer("PickupCollider"), heroTrigger = Layer("HeroTrigger");
             for (int i = 0; i < 32; i++)
@@ -115,7 +115,7 @@ namespace Host
 
         #region The grid and the car
 
-        public static DrivingTarget BuildGrid(Transform parent)
+        private static DrivingTarget BuildGrid(Transform parent)
         {
             var go = Child(parent, "DrivingTarget", new Vector2(0f, RoadY));
             var target = go.AddComponent<DrivingTarget>();
@@ -124,7 +124,7 @@ namespace Host
             return target;
         }
 
-        public static HeroCar BuildCar(Transform target)
+        private static HeroCar BuildCar(Transform target)
         {
             var explode = Trigger(0.1f, "Explode");
             var car = Body<HeroCar>(target, "HeroCar", Cell(2, 0),

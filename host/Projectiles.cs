@@ -137,6 +137,8 @@ namespace Host
             var shot = Projectile<TurretProjectile>(seeking ? "SeekingShot" : zigZag ? "ZigZagShot" : "TurretShot");
             shot.Seeking = seeking;
             shot.ZigZag = zigZag;
+            shot.ZigzagFrequency = 8f;
+            shot.ZigzagAmplitude = 0.5f;
             shot.TimeOut = 4f;
             shot.ExplodeAnim = Clip("Explode", 0.25f, false, (0.25f, "Done"));
             Animate(shot.transform.GetChild(0).gameObject, Clip("Fly", 0.5f, true), shot.ExplodeAnim);

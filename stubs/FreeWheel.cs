@@ -7,7 +7,7 @@ public static class FreeWheel
     private static string callbackObjectName;
     private static string callbackMethodName;
     private static bool adReady;
-    private static readonly List<string> pendingMessages = new List<string>();
+    private static readonly List<(string message, int frame)> pendingMessages = new List<(string, int)>();
 
     /// <summary>Stand-in: every call made, in order, e.g. "Init(Global,onFreeWheelMessage)", "RequestAds", "ShowAds".</summary>
     public static readonly List<string> Calls = new List<string>();
@@ -58,23 +58,22 @@ public static class FreeWheel
     public static void RequestAds()
     {
         Calls.Add("RequestAds");
-        pendingMessages.Add("REQUEST_STARTED");
-        pendingMessages.Add("REQUEST_RESULT");
+        pendingMessages.Add(("REQUEST_STARTED", Time.frameCount));
+        pendingMessages.Add(("REQUEST_RESULT", Time.frameCount));
     }
 
     /// <summary>With an ad ready: uses it up and sends "SHOW_STARTED" next frame. Without one: sends "ERROR" next frame.</summary>
     public static void ShowAds()
     {
         Calls.Add("ShowAds");
-        pendingMessages.Add(adReady ? "SHOW_STARTED" : "ERROR");
+        pendingMessages.Add((adReady ? "SHOW_STARTED" : "ERROR", Time.frameCount));
         adReady = false;
     }
 
     private static void DeliverPending()
     {
-        if (pendingMessages.Count == 0) return;
-        var batch = pendingMessages.ToArray();
-        pendingMessages.Clear();
+        var batch = pendingMessages.FindAll(p => p.frame < Time.frameCount).ConvertAll(p => p.message);
+        pendingMessages.RemoveAll(p => p.frame < Time.frameCount);
         foreach (var message in batch)
             Send(message == "REQUEST_RESULT" ? (adReady ? "SLOT_LOADED" : "REQUEST_FAILED") : message);
     }

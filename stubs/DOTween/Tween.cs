@@ -87,8 +87,6 @@ namespace DG.Tweening
             playing = true;
         }
 
-        public bool IsPlaying() => !killed && playing && !complete;
-
         /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
         public YieldInstruction WaitForCompletion() => new TweenWait(this);
 
@@ -317,6 +315,9 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
+        /// <summary>As DOTween's: false for a null tween, instead of throwing.</summary>
+        public static bool IsPlaying(this Tween t) => t != null && !t.killed && t.playing && !t.complete;
+
         public static T Pause<T>(this T t) where T : Tween
         {
             t.playing = false;

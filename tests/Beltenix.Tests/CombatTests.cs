@@ -11,9 +11,8 @@ using Xunit;
 namespace Beltenix.Tests
 {
     /// <summary>Issue 4: enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
-    public class CombatTests : GameTest, System.IDisposable
+    public class CombatTests : GameTest
     {
-        public void Dispose() { foreach (var e in LoggedErrors()) System.Console.WriteLine("ERR " + e.Split('\n')[0] + " | " + string.Join(" ", e.Split('\n').Skip(1).Take(3))); }
         private Hero hero;
 
         /// <summary>The game started, the hero in from the door, then put in a clear strip of the start room (y 3) facing right.</summary>
@@ -435,6 +434,8 @@ namespace Beltenix.Tests
             Assert.True(Posted("Rider_Destroyed"));
             var treads = Object.FindObjectsOfType<RiderTread>();
             Assert.Equal(2, treads.Length);
+            foreach (var t in treads)
+                t.IsBehaviourTreeEnabled = false;
             Assert.True(treads[0].rigidbody2D.velocity.y * treads[1].rigidbody2D.velocity.y < 0f, "treads split apart");
 
             RunUntil(() => thug != null, 0.5f, "death spawn");
@@ -443,7 +444,6 @@ namespace Beltenix.Tests
             Assert.Equal(6, grunt.Health.Value);
 
             var tread = treads[0];
-            tread.IsBehaviourTreeEnabled = false;
             Assert.True(tread.SetState("Explode"));
             RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded and back in its pool");
             Assert.False(PoolManager.Pools[RiderTread.TREAD_POOL_NAME].IsSpawned(tread.transform));

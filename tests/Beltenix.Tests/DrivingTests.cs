@@ -369,5 +369,22 @@ namespace Beltenix.Tests
             Seconds(2.1f);
             Assert.Equal(y, foreground.localPosition.y, 0.01f);
         }
+    
+        [Fact]
+        public void PauseStopsTheRoadAndDropsTheCarsHeldFire()
+        {
+            var car = Drive();
+            Touch(new Vector2(1500f, 500f), new Vector2(1501f, 500f), 2, false);
+            Seconds(0.3f);
+            Gameplay.Instance.OpenPauseMenu();
+            float x = DrivingTarget.Instance.transform.position.x;
+            int shots = Posted("Car_Shoot");
+            Seconds(0.5f);
+            Assert.Equal(x, DrivingTarget.Instance.transform.position.x);
+            Program.Find("ResumeButton").GetComponent<UnityEngine.UI.Button>().Press();
+            Seconds(0.5f);
+            Assert.True(DrivingTarget.Instance.transform.position.x > x);
+            Assert.Equal(shots, Posted("Car_Shoot"));
+        }
     }
 }

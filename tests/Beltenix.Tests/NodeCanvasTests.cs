@@ -56,7 +56,8 @@ namespace Beltenix.Tests
 
         private static Status Result(BehaviourTree bt, float seconds)
         {
-            RunUntil(() => !bt.isRunning, seconds, "tree " + bt.primeNode);
+            if (!Engine.RunUntil(() => !bt.isRunning, seconds))
+                Assert.Fail(string.Join(", ", bt.primeNode.outConnections.Select(c => c.targetNode + " " + c.targetNode.status).Prepend(bt.primeNode + " still running").Concat(LoggedErrors())));
             return bt.rootStatus;
         }
 
@@ -255,7 +256,9 @@ namespace Beltenix.Tests
             target.position = new Vector3(3f, 2f);
             var image = Ui<UnityEngine.UI.Image>("Image");
             var text = Ui<UnityEngine.UI.Text>("Text");
-            var label = Ui<UnityEngine.UI.Text>("Label").gameObject.AddComponent<LocalizeText>();
+            var labelText = Ui<UnityEngine.UI.Text>("Label");
+            labelText.font = new Font("Kimberley");
+            var label = labelText.gameObject.AddComponent<LocalizeText>();
             var button = Ui<UnityEngine.UI.Button>("Button");
             var sprite = Host.Scenes.BlankSprite("Panel", 40, 20);
             var center = new GameObject("Center").transform;
@@ -280,23 +283,26 @@ namespace Beltenix.Tests
             Assert.Equal(270f, spin.eulerAngles.z, 2);
             Assert.Equal(S, Result(timer, 0.3f));
 
-            Assert.Equal(S, Result(Run(director,
+            var big = (Run(director,
                 Do(new FadeIn { CanvasGroup = fadeIn, Length = 0.1f }), If(new CheckCanvasGroupAlpha { CanvasGroup = fadeIn, Value = 1f }),
                 Do(new Fade { CanvasGroup = fade, AlphaInitial = 1f, AlphaTarget = 0f, Length = 0.1f }), Do(new NodeCanvas.Actions.FadeOut { CanvasGroup = fadeOut, Length = 0.1f }),
                 Do(new PopFadeIn { CanvasGroup = popIn, Length = 0.1f }), Do(new PopFadeOut { CanvasGroup = popOut, Length = 0.1f }),
                 Do(new SlideFadeIn { CanvasGroup = slideIn, Length = 0.1f }), Do(new SlideFadeOut { CanvasGroup = slideOut, Length = 0.1f }),
-                Do(new Slide { Node = node, Target = target, Length = 0.1f }), Do(new Scale { Node = node, ScaleTarget = 2f, Delay = 0.1f, WaitUntilDone = false }),
+                Do(new Slide { Node = node, Target = target, Length = 0.1f }), Do(new Scale { Node = node, ScaleTarget = 2f, Length = 0.1f, Delay = 0.5f, WaitUntilDone = false }),
                 Do(new Shake { Node = shaken, Length = 0.1f }), Do(new ColorGraphic { TargetGraphic = image, NewColor = Color.red, Length = 0.1f }),
                 Do(new SetGraphicColor { TargetGraphic = text, NewColor = Color.blue }), Do(new SetImageSprite { TargetImage = image, NewSprite = sprite, SetNativeSize = true }),
                 Do(new SetText { TargetText = label, NewKey = "UI.OK" }), Do(new MoveBlackBars { Center = center, Height = 10f, Length = 0.1f }),
                 Do(new SetCameraMode { CameraMode = CameraMode.FollowTarget, Target = new BBGameObject { value = target.gameObject }, Blurry = true }),
-                Do(new ShakeCamera()), Do(new SetPaused { PauseFlags = PauseFlags.World })), 1.5f));
+                Do(new ShakeCamera()), Do(new SetPaused { PauseFlags = PauseFlags.World })));
+            Assert.Equal(S, Result(big, 1.5f));
             Assert.Equal(1f, fadeIn.alpha);
             Assert.True(fade != null && !fade.gameObject.activeSelf && fade.alpha == 0f);
             Assert.True(fadeOut == null && popOut == null && slideOut == null);
             Assert.True(popIn.alpha == 1f && popIn.transform.localScale == Vector3.one);
             Assert.True(slideIn.alpha == 1f && slideIn.transform.localPosition == Vector3.zero);
             Assert.Equal(target.position, node.position);
+            // The scale did not hold up the sequence: snapped to its start, it waits out its delay.
+            Assert.Equal(Vector3.zero, node.localScale);
             Assert.Equal(new Color[] { Color.red, Color.blue }, new[] { image.color, text.color });
             Assert.True(image.sprite == sprite && image.rectTransform.sizeDelta == new Vector2(40f, 20f));
             Assert.Equal("UI.OK", label.Key);
@@ -309,7 +315,7 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.NotEqual((Vector2)target.position + camera.TargetOffset, XY(camera));
             Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
-            Seconds(0.2f);
+            Seconds(0.4f);
             Assert.Equal(Vector3.one * 2f, node.localScale);
 
             Assert.Equal(S, Result(Run(director, Do(new SetPaused { PauseMode = SetPaused.Mode.Resume }), Do(new ResetBlackBars { Duration = 0.1f })), 0.2f));

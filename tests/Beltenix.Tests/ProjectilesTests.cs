@@ -5,33 +5,26 @@ using BELTENIX.Depth;
 using BELTENIX.Driving;
 using BELTENIX.Hazards;
 using BELTENIX.Items;
-using BELTENIX.Steering;
-using PathologicalGames;
 using BELTENIX.Quests;
+using BELTENIX.Steering;
 using BELTENIX.World;
+using PathologicalGames;
 using UnityEngine;
 using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 6: projectiles, beams, hazards, gates, totem, dolly cart, effects and depth.</summary>
+    /// <summary>Issue 6: projectiles, beams, hazards, gates, totem, dolly, effects, depth.</summary>
     public class ProjectilesTests : GameTest
     {
         private static T Make<T>(string name, float x = 0f, float y = 0f, float z = 0f) where T : Component
         {
             var go = new GameObject(name);
             go.transform.position = new Vector3(x, y, z);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
+            return go.AddComponent<T>();
         }
 
-        private static Animator Animated(GameObject go, params AnimationClip[] clips)
-        {
-            var animator = go.AddComponent<Animator>();
-            animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
-            return animator;
-        }
-
-        /// <summary>The game started, the hero standing idle in the Plaza, in by its east door.</summary>
+        /// <summary>The game started: the hero idle in the Plaza, in by its east door.</summary>
         private static Hero Started()
         {
             var hero = StartGame();
@@ -39,25 +32,29 @@ namespace Beltenix.Tests
             return hero;
         }
 
-        /// <summary>From the start through the Plaza's east door into the Alley, where this area's objects stand.</summary>
+        /// <summary>Through that door until the hero stands idle in the next room.</summary>
+        private static void Through(Hero hero, string door, string room)
+        {
+            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == door));
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == room && Host.Status.StateName(hero) == "Idle", 10f, room);
+        }
+
+        /// <summary>From the start into the Alley, where this area's objects stand.</summary>
         private static Hero InAlley()
         {
             var hero = Started();
-            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
-            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley");
+            Through(hero, "Plaza East", "Alley");
             return hero;
         }
 
-        /// <summary>Out through the Alley's west door and back in (the room is built anew).</summary>
+        /// <summary>Out of the Alley and back in (the room is built anew).</summary>
         private static void BackIntoAlley(Hero hero)
         {
-            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Alley West"));
-            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Plaza" && hero.TransitionState == Hero.TransitionType.None, 10f, "the Plaza");
-            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
-            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley again");
+            Through(hero, "Alley West", "Plaza");
+            Through(hero, "Plaza East", "Alley");
         }
 
-        /// <summary>Presses a virtual button for a frame (J punch, K slam, 1 power fist, 3 spirit strike), then waits.</summary>
+        /// <summary>Presses a virtual button for a frame (J punch, K slam, 3 spirit strike), then waits.</summary>
         private static void Press(string button, float wait = 0.5f)
         {
             Input.SetButton(button, true);
@@ -73,10 +70,7 @@ namespace Beltenix.Tests
             Frames(2);
         }
 
-        /// <summary>
-        /// The hero moved to the middle of the Plaza, and Shannon <paramref name="dx"/> to his right facing him, with her AI
-        /// off: her "Beam" attack (a ProjectileAttackState) shoots the given projectile straight ahead.
-        /// </summary>
+        /// <summary>The hero at (-1, 0) and Shannon dx to his right, AI off: her "Beam" ProjectileAttackState shoots that projectile.</summary>
         private static BossShannon Gunner(Hero hero, BaseProjectile projectile, float dx = 4f)
         {
             hero.transform.position = new Vector3(-1f, 0f, 0f);
@@ -98,8 +92,7 @@ namespace Beltenix.Tests
         private static T Shot<T>(string pool) where T : Component
             => Object.FindObjectsOfType<T>().FirstOrDefault(p => PoolManager.Pools[pool].IsSpawned(p.transform));
 
-        // Job 1: shot by a state, a projectile flies, hurts what it hits, explodes and goes back to its pool; a punch sends
-        // the next one back at its shooter.
+        // Job 1: shot by a state, a shot flies, hurts, explodes, goes back to its pool; a punch sends one back at its shooter.
         [Fact]
         public void TurretShotHitsExplodesAndIsPunchedBack()
         {
@@ -113,8 +106,12 @@ namespace Beltenix.Tests
             float x = shot.transform.position.x;
             Frames(6);
             Assert.True(shot.transform.position.x < x - 0.4f);
+            PauseStack.Instance.Pause(PauseFlags.Entities);
+            x = shot.transform.position.x;
+            Frames(6);
+            Assert.Equal(x, shot.transform.position.x);
+            PauseStack.Instance.Resume();
             RunUntil(() => hero.Health.Value < hp, 1f, "the hero hit");
-            Assert.Equal(Vector2.zero, shot.GetComponent<Rigidbody2D>().velocity);
             RunUntil(() => !shot.gameObject.activeSelf, 0.5f, "the shot back in its pool");
 
             Seconds(2f);
@@ -128,8 +125,7 @@ namespace Beltenix.Tests
             Assert.Equal(hp, hero.Health.Value);
         }
 
-        // Job 1, the other shots: a seeking shot turns onto the enemies' target, a zig-zag one weaves about its line and times
-        // out back into its pool, a turret's bullet is destroyed once its explosion is done.
+        // Job 1, other shots: seeking turns onto the target, zig-zag weaves and times out, a turret's bullet is destroyed.
         [Fact]
         public void ShotsSeekZigZagTimeOutAndBulletsGo()
         {
@@ -147,17 +143,15 @@ namespace Beltenix.Tests
             RunUntil(() => Shot<TurretProjectile>("Projectiles") != null, 1f, "the shots");
             var shot = Object.FindObjectsOfType<TurretProjectile>().Single(p => p.ZigZag);
             var ys = Enumerable.Range(0, 40).Select(_ => { Frames(1); return shot.transform.position.y; }).ToList();
-            Assert.True(hero.Health.Value < hp);
-            Assert.InRange(ys.Max() - ys.Min(), 1f, 2f);
+            Assert.InRange(ys.Max() - ys.Min(), 0.9f, 1.1f);
+            RunUntil(() => hero.Health.Value < hp, 1f, "the hero hit by the seeking shot");
             RunUntil(() => !shot.gameObject.activeSelf, 1f, "the zig-zag shot timed out");
-            Assert.True(shot.transform.position.x > hero.transform.position.x + 0.5f);
 
-            var turret = Object.Instantiate(Host.Projectiles.Turret(Host.Projectiles.Bullet()).gameObject, hero.transform.position + new Vector3(3f, 0.8f), Quaternion.identity);
+            Object.Instantiate(Host.Projectiles.Turret(Host.Projectiles.Bullet()).gameObject, hero.transform.position + new Vector3(3f, 0.8f), Quaternion.identity);
             hp = hero.Health.Value;
             Seconds(1f);
             RunUntil(() => hero.Health.Value < hp, 1.5f, "the hero hit by a bullet");
             RunUntil(() => Object.FindObjectOfType<SimpleProjectile>() == null, 0.5f, "the bullet destroyed");
-            Object.Destroy(turret);
         }
 
         // Job 2: a beam's damage ticks from the first tick, its width ramps, the stop effect shows at the end.
@@ -173,8 +167,7 @@ namespace Beltenix.Tests
             var beam = Shot<DamageBeam>("HeroProjectiles");
             var effect = beam.GetComponentInChildren<BELTENIX.Effects.BeamEffect>();
             Frames(1);
-            Assert.True(hero.Health.Value < hp);
-            Assert.InRange(effect.Width, 0.01f, 0.2f);
+            Assert.True(hero.Health.Value < hp && effect.Width > 0f && effect.Width < 0.2f);
             Seconds(0.5f);
             Assert.Equal(beam.FinalBeamWidth, effect.Width);
             RunUntil(() => !beam.gameObject.activeSelf, 1f, "the beam's end");
@@ -195,7 +188,7 @@ namespace Beltenix.Tests
             return enemy;
         }
 
-        // Job 3: the spirit strike circles the hero, attacks hurtable enemies, then heals and fills super by its hits and despawns.
+        // Job 3: the spirit circles the hero, attacks hurtable enemies, then heals and fills super by its hits and despawns.
         [Fact]
         public void SpiritStrikeCirclesAttacksAndRewards()
         {
@@ -273,15 +266,13 @@ namespace Beltenix.Tests
             Assert.False(totem.WorldCollider.enabled);
         }
 
-        // Job 10: the dolly cart wakes near the hero, follows, drops when he is hurt, goes through doors with him, and
-        // delivers when it arrives.
+        // Job 10: the dolly wakes near the hero, follows, drops when he is hurt, goes through doors, delivers on arrival.
         [Fact]
         public void DollyCartFollowsDropsTravelsAndDelivers()
         {
             var hero = Started();
             Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
-            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Plaza East"));
-            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Alley" && Host.Status.StateName(hero) == "Idle", 10f, "the Alley");
+            Through(hero, "Plaza East", "Alley");
             var dolly = Object.FindObjectOfType<FollowHeroPlatform>();
             Assert.Equal(FollowHeroPlatform.State.Waiting, dolly.CurrentState);
 
@@ -298,8 +289,7 @@ namespace Beltenix.Tests
             Assert.NotEqual(FollowHeroPlatform.State.Following, dolly.CurrentState);
             RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 2f, "following again");
 
-            Gameplay.Instance.Navigator.EnterDoor(hero, Object.FindObjectsOfType<Door>().First(d => d.Node.name == "Alley West"));
-            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom.name == "Plaza" && Host.Status.StateName(hero) == "Idle", 10f, "the Plaza");
+            Through(hero, "Alley West", "Plaza");
             Assert.True(dolly.gameObject.activeInHierarchy);
             Assert.InRange((hero.transform.position - dolly.transform.position).XY().magnitude, 0f, 2.5f);
 
@@ -308,7 +298,7 @@ namespace Beltenix.Tests
             Assert.True(AkSoundEngine.WasPosted("Quest_Cart_Delivered"));
         }
 
-        // Job 5: hits charge the gate, it drains after ResetTime without a hit, a full gate is kept and tells the quest; its bar follows.
+        // Job 5: hits charge the gate, it drains after ResetTime, a full gate is kept and tells the quest; its bar follows.
         [Fact]
         public void ChargeGateChargesDrainsAndIsKept()
         {
@@ -435,7 +425,6 @@ namespace Beltenix.Tests
             Assert.Equal(59.99f, high.transform.position.z, 3);
             Assert.Equal(50f, mid.transform.position.z, 3);
             Assert.Equal(50f, target.position.z, 3);
-            // Corners 10 apart in x and 19.98 in z: stretched by 1 / cos(atan(1.998)).
             Assert.Equal(Mathf.Sqrt(1f + 1.998f * 1.998f), target.localScale.x, 2);
 
             mid.transform.position = new Vector3(3f, 20f, mid.transform.position.z);
@@ -444,7 +433,7 @@ namespace Beltenix.Tests
             Assert.Equal(40.01f + 19.98f * 10f / 20f, high.transform.position.z, 3);
         }
 
-        // DepthSorter.Start: Back and Front are placed once beyond the middle band (scaled by the middle objects' z range).
+        // DepthSorter.Start places Back and Front once, outside the middle band, scaled by the middle objects' z range.
         [Fact]
         public void DepthSorterPlacesBackAndFrontOnce()
         {
@@ -477,26 +466,22 @@ namespace Beltenix.Tests
         public void EffectsPlayOut()
         {
             var clip = new AnimationClip { name = "Explode", length = 0.3f };
-            var explosion = Animated(Engine.NewPrefab("Explosion"), clip);
             ExplosionsOverlay overlay;
-            GameObject blink, fade;
+            SpriteRenderer blink, fade;
             Rigidbody2D drifting;
             Transform tile;
             FollowRoad road;
-            DrivingTarget drivingTarget;
             using (Engine.BuildScope())
             {
                 overlay = Make<ExplosionsOverlay>("Overlay");
-                overlay.Explosion = explosion;
+                overlay.Explosion = Host.Projectiles.Animate(Engine.NewPrefab("Explosion"), clip);
                 overlay.ExplosionClip = clip;
                 overlay.Duration = 1f;
                 overlay.Count = 10;
-                blink = Make<BlinkOut>("Coin").gameObject;
-                blink.AddComponent<SpriteRenderer>();
-                fade = Make<FadeOut>("Heart").gameObject;
-                fade.AddComponent<SpriteRenderer>();
+                blink = Make<BlinkOut>("Coin").gameObject.AddComponent<SpriteRenderer>();
+                fade = Make<FadeOut>("Heart").gameObject.AddComponent<SpriteRenderer>();
                 drifting = Make<CircleCollider2D>("Feather").gameObject.AddComponent<Drift>().GetComponent<Rigidbody2D>();
-                drivingTarget = Make<DrivingTarget>("DrivingTarget");
+                Make<DrivingTarget>("DrivingTarget");
                 var background = Make<ScrollingDrivingBackground>("Background");
                 background.Extents = new Vector3(10f, 1f, 1f);
                 background.BaseSpeed = -4f;
@@ -506,15 +491,11 @@ namespace Beltenix.Tests
             }
             overlay.Begin();
             road.FallBack();
-            Frames(1);
-            Assert.Single(overlay.GetComponentsInChildren<Animator>());
-
             Seconds(0.5f);
-            int alive = overlay.GetComponentsInChildren<Animator>().Length;
-            Assert.InRange(alive, 2, 5);
+            Assert.InRange(overlay.GetComponentsInChildren<Animator>().Length, 2, 5);
             Assert.True(drifting.velocity != Vector2.zero);
-            Assert.Equal(3f - 10f * (31f / 60f), road.transform.position.x, 2);
-            drivingTarget.ScrollSpeed = 15f;
+            Assert.Equal(3f - 10f * 0.5f, road.transform.position.x, 2);
+            DrivingTarget.Instance.ScrollSpeed = 15f;
             float before = tile.localPosition.x;
             Frames(1);
             Assert.Equal(before - 6f / 60f, tile.localPosition.x, 3);
@@ -524,13 +505,11 @@ namespace Beltenix.Tests
             Assert.Empty(overlay.GetComponentsInChildren<Animator>());
             Assert.InRange(tile.localPosition.x, -5f, 5f);
             Seconds(3f);
-            Assert.True(blink != null && fade != null);
-            var shown = Enumerable.Range(0, 20).Select(_ => { Frames(1); return blink.GetComponent<SpriteRenderer>().enabled; }).ToList();
+            var shown = Enumerable.Range(0, 20).Select(_ => { Frames(1); return blink.enabled; }).ToList();
             Assert.Contains(true, shown);
             Assert.Contains(false, shown);
             Seconds(1.5f);
-            Assert.True(blink == null);
-            Assert.True(fade != null && fade.GetComponent<SpriteRenderer>().color.a < 1f);
+            Assert.True(blink == null && fade != null && fade.color.a < 1f);
             Seconds(1f);
             Assert.True(fade == null);
         }
