@@ -2,7 +2,8 @@
 // `drag TouchPanel x1 y1 x2 y2 [frames]`; `key Escape` is back):
 //   Plaza        ComicTrigger at the east end (x 7.5 y 3, walk up into it): comic 00, then the hero is walked back
 //                down out of it; ComicNpc at the west end (x -8 y 2.5, punch it facing left): comic 00, then through
-//                its door into the Alley (and comic 00 is owned from then on)
+//                its door into the Alley (and comic 00 is owned from then on); ComicFan (x -8 y -2.5): comics 05, 06
+//                and 11 in turn, one a talk (each owned from then on)
 //   any comic    click SkipButton (or key Escape): ConfirmationPopup NoButton skips to the end, YesButton goes on; key K closes
 //   00_PlazaDestruction      bars, two subtitles (shown unless English with voices on), fades to its end after 2 s
 //   05_HeroTonicDiscovered   a touch repels the Tonic (screen 1000 540): push it right into the goal (x > 1200) to end
@@ -22,6 +23,7 @@ using BELTENIX.UI;
 using BELTENIX.UI.Comics;
 using BELTENIX.UI.Hud;
 using BELTENIX.World;
+using NodeCanvas;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
@@ -47,7 +49,7 @@ namespace Host
 
         public const int FirstComicItem = 0x22;
 
-        private static WorldNpc comicNpc;
+        private static WorldNpc comicNpc, comicFan;
 
         public static void Register()
         {
@@ -63,6 +65,7 @@ namespace Host
             using (Engine.PrefabScope())
                 Resources.Register("Prefabs/Comics/Pusher", Img("Pusher", null).gameObject);
             comicNpc = Engine.NewPrefab("ComicNpc").AddComponent<WorldNpc>();
+            comicFan = Engine.NewPrefab("ComicFan").AddComponent<WorldNpc>();
             SceneManager.RegisterScene(Story, BuildStory);
             SceneManager.RegisterScene(Pusher, BuildPusher);
             SceneManager.RegisterScene(Smack, BuildSmack);
@@ -248,29 +251,35 @@ namespace Host
             comicTrigger.ComicKey = Story;
             comicTrigger.TargetLocation = trigger.transform.position + new Vector3(0f, -1.5f, 0f);
 
-            // The NPC's tree: spoken to, it plays comic 00 (owned from then on), which ends through the Alley's door.
-            var go = new GameObject("ComicNpc");
+            // Spoken to, ComicNpc plays comic 00 (owned from then on), which ends through the Alley's door; ComicFan plays
+            // the mini-game comics in turn, one a talk.
+            var alley = DoorGraph.Instance.Rooms.First(r => r.name == "Alley").Doors[0];
+            Npc(room, "ComicNpc", -8f, 2.5f, comicNpc, Listen(comicNpc), Play(Story, alley));
+            Npc(room, "ComicFan", -8f, -2.5f, comicFan, Listen(comicFan), Play(Pusher), Listen(comicFan), Play(Smack), Listen(comicFan), Play(Transmitter));
+        }
+
+        private static void Npc(Transform room, string name, float x, float y, WorldNpc node, params Node[] tree)
+        {
+            var go = new GameObject(name);
             go.transform.SetParent(room, false);
-            go.transform.localPosition = new Vector3(-8f, 2.5f, 0f);
+            go.transform.localPosition = new Vector3(x, y, 0f);
             var sprite = new GameObject("Sprite", typeof(AnimationTriggerHandler));
             sprite.transform.SetParent(go.transform, false);
-            sprite.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("ComicNpc", 60, 120);
+            sprite.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite(name, 60, 120);
             var npc = go.AddComponent<Npc>();
             npc.SpriteTransform = sprite.transform;
-            npc.SoundPrefix = "ComicNpc";
-            npc.EntityInfo = new EntityInfo { Portrait = Scenes.BlankSprite("ComicNpcPortrait"), NameKey = EntityNameKey.Char_Name_Agile };
-            npc.Node = comicNpc;
+            npc.SoundPrefix = name;
+            npc.EntityInfo = new EntityInfo { Portrait = Scenes.BlankSprite(name + "Portrait"), NameKey = EntityNameKey.Char_Name_Agile };
+            npc.Node = node;
             var owner = go.AddComponent<BehaviourTreeOwner>();
             owner.BT = go.AddComponent<BehaviourTree>();
-            owner.BT.primeNode = new BTSequencer(
-                new BTCondition(new NpcEventListener { Npc = comicNpc }, true),
-                new BTAction(new PlayComic
-                {
-                    ComicKey = Story,
-                    ComicItemID = Items.Id(FirstComicItem),
-                    NextDoorNode = DoorGraph.Instance.Rooms.First(r => r.name == "Alley").Doors[0],
-                }));
+            owner.BT.primeNode = new BTSequencer(tree);
         }
+
+        private static Node Listen(WorldNpc npc) => new BTCondition(new NpcEventListener { Npc = npc }, true);
+
+        private static Node Play(string key, DoorNode door = null)
+            => new BTAction(new PlayComic { ComicKey = key, ComicItemID = Items.Id(FirstComicItem + System.Array.IndexOf(Keys, key)), NextDoorNode = door });
 
         #region PNG bytes
 

@@ -50,7 +50,6 @@ namespace Host
             hud.CarRocketPanel.RocketFill1 = Img("RocketFill1", hud.CarRocketPanel.transform);
             hud.CarRocketPanel.RocketFill2 = Img("RocketFill2", hud.CarRocketPanel.transform);
             hud.CarRocketPanel.RocketFill3 = Img("RocketFill3", hud.CarRocketPanel.transform);
-            car.gameObject.SetActive(false);
 
             // Top right: pause button, coins, quest item and quest timer.
             hud.PauseButton = Node("PauseButton", hud.TopRight).AddComponent<PauseButton>();

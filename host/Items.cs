@@ -309,7 +309,7 @@ namespace Host
             {
                 Sale(shop, "HealthConsumable", Inv((Coins, 10)), Inv((HealthConsumable, 1))),
                 Sale(shop, "SuperConsumable", Inv((Coins, 15)), Inv((SuperConsumable, 1))),
-                Sale(shop, "ReviveConsumable", Inv((Coins, 30)), Inv((ReviveConsumable, 1))),
+                Sale(shop, "ReviveConsumable", Inv((Coins, 20)), Inv((ReviveConsumable, 1))),
                 HeartRefill(shop),
             };
 

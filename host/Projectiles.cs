@@ -46,17 +46,17 @@ namespace Host
         }
 
         /// <summary>
-        /// The Alley's interactables, off the path along y 0 from door to door: west of its battle the gates on the north side
-        /// and the hazards on the south, east of it a mine in the south-east corner.
+        /// The Alley's interactables, west of its battle and off the path along y 0 from door to door: the gates on the north
+        /// side, a mine in the north-west corner (it wakes only to a hero coming within 2.5), the hazards on the south side.
         /// </summary>
         private static void BuildAlley(Transform root)
         {
-            ChargeGate(root, new Vector2(-5.5f, 2.5f), Resources.Load<Item>(ChargeGateItem));
-            SlamGate(root, new Vector2(-3f, 2.5f), Resources.Load<Item>(SlamGateItem));
+            ChargeGate(root, new Vector2(-4.5f, 2.5f), Resources.Load<Item>(ChargeGateItem));
+            SlamGate(root, new Vector2(-2f, 2.5f), Resources.Load<Item>(SlamGateItem));
             Hazard<DamageOverTime>(root, "AcidPuddle", new Vector2(-6.5f, -2.5f));
             Hazard<Slow>(root, "Mud", new Vector2(-4.5f, -2.5f));
             Hazard<DamageOverDistance>(root, "Glass", new Vector2(-2.5f, -2.5f));
-            Place(Landmine(), root, new Vector2(5f, -3.2f));
+            Place(Landmine(), root, new Vector2(-8.2f, 3.4f));
             var dolly = Place(DollyCart(), root, new Vector2(-6f, -1f));
             dolly.SetActive(false);
             // The cart belongs to Quest01: the room's customizer shows it only while that quest runs.
@@ -229,6 +229,7 @@ namespace Host
             mine.FlinchAnimation = clips[4];
             mine.DeathAnimation = clips[5];
             mine.AggroRadius = 2.5f;
+            mine.SoundPrefix = mine.QuestKey = "Landmine";
             mine.ExplodeAttackData = new MeleeAttackData
             {
                 Damage = 2, EffectRequiresDamage = false, Effects = new GameObject[0],

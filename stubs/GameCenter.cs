@@ -15,6 +15,7 @@ namespace UnityEngine
             public void Authenticate(Action<bool> callback)
             {
                 AuthenticateRequests++;
+                Debug.Log("Social: sign-in refused");
                 callback?.Invoke(false);
             }
         }

@@ -37,5 +37,6 @@ public static class Upsight
     public static void sendContentRequest(string placementID, bool showsOverlayImmediately, bool shouldAnimate, Dictionary<string, object> dimensions)
     {
         ContentRequests.Add(placementID);
+        Debug.Log("Upsight: content request " + placementID);
     }
 }

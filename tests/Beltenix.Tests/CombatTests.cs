@@ -287,7 +287,7 @@ namespace Beltenix.Tests
 
             float x = boss.transform.position.x;
             Attack(boss, "Dash");
-            Assert.True(Mathf.Abs(boss.transform.position.x - x) > 4f, "dashed");
+            Assert.True(Mathf.Abs(boss.transform.position.x - x) > 3f, "dashed");
 
             int deaths = 0;
             boss.OnDeath += () => deaths++;

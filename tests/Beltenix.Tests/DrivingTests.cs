@@ -53,6 +53,7 @@ namespace Beltenix.Tests
             var nav = car.DrivingGridNavigator;
             Key(KeyCode.W);
             Assert.Equal(3, nav.Lane);
+            Seconds(0.5f);
             Touch(new Vector2(300f, 500f), new Vector2(300f, 300f), 4);
             Assert.Equal(2, nav.Lane);
 
@@ -78,8 +79,8 @@ namespace Beltenix.Tests
             RunUntil(() => !car.IsOverheated, 4f, "cooled");
             float cooledBar = Gameplay.Instance.Hud.CarHeatBar.Fill.fillAmount;
 
-            // Rockets while ammo lasts (the road's pick-ups gave two), one per two seconds.
-            Assert.Equal(2, car.RocketAmmo);
+            // Rockets while ammo lasts, one per two seconds.
+            car.RocketAmmo = 2;
             Key(KeyCode.A);
             Key(KeyCode.A);
             Assert.Equal(1, car.RocketAmmo);

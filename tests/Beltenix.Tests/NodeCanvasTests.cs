@@ -1,11 +1,13 @@
 using System.Linq;
 using BELTENIX;
 using BELTENIX.Battles;
+using BELTENIX.UI.Comics;
 using NodeCanvas;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
 using NodeCanvas.Framework;
+using NodeCanvas.StateMachines;
 using NodeCanvas.Variables;
 using PathologicalGames;
 using UnityEngine;
@@ -47,11 +49,19 @@ namespace Beltenix.Tests
         /// <summary>A tree of the steps in sequence, run once for the agent with the agent's blackboard (or a new one).</summary>
         private static BehaviourTree Run(Component agent, params Node[] steps)
         {
-            var bt = new GameObject("Tree").AddComponent<BehaviourTree>();
+            var bt = Director().gameObject.AddComponent<BehaviourTree>();
             bt.runForever = false;
             bt.primeNode = steps.Length == 1 ? steps[0] : new BTSequencer(steps);
-            bt.StartGraph(agent, agent.GetComponent<Blackboard>() ?? bt.gameObject.AddComponent<Blackboard>());
+            bt.StartGraph(agent, agent.GetComponent<Blackboard>() ?? bt.GetComponent<Blackboard>());
             return bt;
+        }
+
+        /// <summary>An object with a blackboard that outlives room changes, for trees not run by a scene object.</summary>
+        private static Blackboard Director()
+        {
+            var go = new GameObject("Director");
+            Object.DontDestroyOnLoad(go);
+            return go.AddComponent<Blackboard>();
         }
 
         private static Status Result(BehaviourTree bt, float seconds)
@@ -206,7 +216,7 @@ namespace Beltenix.Tests
                 new GameObject("Point").transform.SetParent(points.transform, false);
             points.transform.GetChild(0).position = at;
             points.transform.GetChild(1).position = free;
-            var director = new GameObject("Director").AddComponent<Blackboard>();
+            var director = Director();
             var bouncer = Resources.Load<BELTENIX.Items.Pickups.Bouncer>("Prefabs/Pickups/QuestItem");
             Node SpawnAgile() => Do(new SpawnEnemies { overrideAgent = Enemies.Prefab("Agile").transform, PositionsParent = new BBGameObject { value = points }, saveCloneAs = Var("Agile") });
             Assert.Equal(S, Result(Run(director,
@@ -264,7 +274,7 @@ namespace Beltenix.Tests
             var center = new GameObject("Center").transform;
             center.SetParent(transitions.transform, false);
             center.localPosition = new Vector3(0f, -30f);
-            var director = new GameObject("Director").AddComponent<Blackboard>();
+            var director = Director();
             director.SetDataValue("Timer", 3.5f);
 
             var rotate = Run(director, Do(new Rotate { Node = spin, TargetAngle = 270f, Length = 0.2f }));
@@ -323,6 +333,87 @@ namespace Beltenix.Tests
             Assert.True(transitions.BarTop.offsetMin == Vector2.zero && transitions.BarBottom.offsetMax == Vector2.zero);
             Assert.Equal(S, Result(title, 3f));
             Assert.NotNull(Gameplay.Instance.Hud.GetComponentInChildren<BELTENIX.UI.Hud.GoArrow>());
+        }
+
+        [Fact]
+        public void ComicTasksPlayAComicThatTakesTheHeroOnAndWorldTasksScriptTheAlley()
+        {
+            Begin();
+            var wipe = Engine.NewPrefab("Wipe");
+            wipe.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[4] };
+            var clip = new AnimationClip { name = "Wipe", length = 0.2f };
+            wipe.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } };
+            ComicSlidable slider = null;
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("TestComic", () =>
+            {
+                var comic = new GameObject("TestComic", typeof(RectTransform), typeof(Blackboard)).AddComponent<Comic>();
+                comic.CurrentSceneName = "TestComic";
+                slider = new GameObject("Slider", typeof(BoxCollider2D)).AddComponent<ComicSlidable>();
+                slider.transform.SetParent(comic.transform, false);
+                slider.transform.position = (Vector2)Camera.main.ScreenToWorldPoint(new Vector2(960f, 540f));
+                slider.Direction = Vector2.right;
+                slider.DistanceMax = 2f;
+                var end = new FSMState("End", new EndComic { Comic = comic }, new UpdateComicMovable { Movable = slider, EffectMode = UpdateComicMovable.Mode.Hide });
+                var exit = new FSMState("Exit", new ComicSceneExitDoor { Comic = comic }).AddTransition(end);
+                // The next room loads while the last panel fades in.
+                var panel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup));
+                panel.transform.SetParent(comic.transform, false);
+                var next = new FSMState("Next", new ComicScenePreload { Comic = comic }, new FadeIn { CanvasGroup = panel.GetComponent<CanvasGroup>(), Length = 0.3f }).AddTransition(exit);
+                var open = new FSMState("Open", new ComicSceneUnload { Comic = comic }, new UpdateComicMovable { Movable = slider }, new DisableSkipping(),
+                    new CreateWipeMesh { WipeMeshPrefab = wipe.AddComponent<WipeMesh>(), WipeAnimation = clip, SaveWipeMeshAs = Var("Wipe") },
+                    new SetWipeMeshCenter { WipeMesh = Var("Wipe"), NewCenter = Vector3.one }).AddTransition(next, new CheckSlidableDistance { Slidable = slider });
+                comic.gameObject.AddComponent<FSMOwner>().FSM = comic.gameObject.AddComponent<FSM>();
+                comic.GetComponent<FSM>().startState = open;
+            });
+            var id = Host.Items.Id(Host.Items.Keycard);
+            var inventory = hero.HeroProfile.Inventory;
+            int had = inventory[id];
+            var director = Director();
+            var play = Run(director, Do(new PreloadComic { ComicKey = "TestComic" }),
+                Do(new PlayComic { ComicKey = "TestComic", ComicItemID = id, NextDoorNode = DoorGraph.Instance.Rooms.First(r => r.name == "Alley").Doors[0] }));
+            RunUntil(() => BeltenixGame.Instance.UIStack.Peek() == "TestComic" && slider != null && slider.enabled, 1f, "the comic");
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Comic) && inventory[id] == had + 1);
+            Seconds(0.3f);
+            Assert.False(Gameplay.Instance.Hud.SkipButton.gameObject.activeSelf);
+            var wiped = Camera.main.GetComponentInChildren<WipeMesh>();
+            Assert.True(wiped.WipeScale == 2f && wiped.transform.localPosition == Vector3.zero && wiped.WipeCenter == Vector3.one);
+            // Slid far enough along its direction, the slider moves the comic on.
+            var touches = TouchController.Instance;
+            touches.TouchBegan(7, new Vector2(960f, 540f) / TouchPanel.DPI);
+            for (int i = 1; i <= 10; i++)
+            {
+                Frames(1);
+                touches.TouchMoved(7, new Vector2(960f + 30f * i, 540f) / TouchPanel.DPI);
+            }
+            touches.TouchEnded(7, new Vector2(1260f, 540f) / TouchPanel.DPI);
+            Assert.Equal(S, Result(play, 5f));
+            Assert.True(PauseStack.Instance.ActiveFlags == PauseFlags.None && !slider);
+            RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom?.name == "Alley" && hero.TransitionState == Hero.TransitionType.None, 3f, "the alley");
+
+            var gate = Object.FindObjectOfType<ChargeGate>();
+            gate.Hurt(hero.gameObject, 1, DamageType.None, ImpactSound.None);
+            Assert.Equal(1, gate.Hits);
+            var dolly = Object.Instantiate(Host.Projectiles.DollyCart()).GetComponent<FollowHeroPlatform>();
+            var darrell = (BossDarrell)Spawn("BossDarrell", 3f);
+            var boxMax = (BossBoxMax)Spawn("BossBoxMax", -3f);
+            var package = Host.Scenes.BlankSprite("Package");
+            var popup = Run(director, Do(new NodeCanvas.Actions.ConfirmationPopup()));
+            RunUntil(() => BeltenixGame.Instance.UIStack.Peek() == "ConfirmationPopup", 1f, "the popup");
+            Host.Program.Find("NoButton").GetComponent<UnityEngine.UI.Button>().Press();
+            Assert.Equal(F, Result(popup, 0.2f));
+            float start = Time.time;
+            Assert.Equal(S, Result(Run(director,
+                Do(new ResetChargeGate { ChargeGate = new BBGameObject { value = gate.gameObject } }),
+                Do(new SetDollyPackageSprite { overrideAgent = dolly, NewSprite = package }), Do(new SetDollyToFollow { overrideAgent = dolly }),
+                Do(new PlayAnimation { overrideAgent = dolly.PlatformAnimator, Animation = dolly.RiseAnimation }),
+                Do(new SetSlamVulnerableDuration { overrideAgent = darrell, NewDuration = 0.5f }),
+                Do(new SetTeleportTarget { overrideAgent = boxMax, TeleportTarget = new BBGameObject { value = hero.gameObject } }),
+                Do(new SetBehaviourTreeEnabled { overrideAgent = hero, Enabled = false }), Do(new SetBehaviourTreeEnabled { overrideAgent = darrell, Enabled = true })), 1f));
+            Assert.True(Time.time - start >= dolly.RiseAnimation.length);
+            Assert.True(gate.Hits == 0 && dolly.PackageSprite.sprite == package && dolly.CurrentState != FollowHeroPlatform.State.Waiting);
+            Assert.True(darrell.SlamVulnerableDuration == 0.5f && boxMax.TeleportTarget == hero.transform && !hero.IsBehaviourTreeEnabled);
+            Frames(1);
+            Assert.True(darrell.GetComponent<GraphOwner>().enabled);
         }
 
         /// <summary>IsOnScreen of an enemy far off the camera.</summary>

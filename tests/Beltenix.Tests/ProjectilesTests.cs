@@ -362,9 +362,11 @@ namespace Beltenix.Tests
             Seconds(1f);
             Assert.Equal(hp, hero.Health.Value);
 
-            StandBeside(hero, mine, -1.5f, 0f);
+            StandBeside(hero, mine, 1.5f, 0f);
+            var brute = Idler("Brute", mine.transform.position + new Vector3(0.5f, 0f));
             RunUntil(() => removed == 1, 3f, "the mine exploded and removed");
             Assert.Equal(hp - 2, hero.Health.Value);
+            Assert.Equal(brute.Health.MaxValue - 2 * Enemy.ENEMY_DAMAGE_MULTIPLIER, brute.Health.Value);
             Assert.Single(Object.FindObjectsOfType<SpriteRenderer>(), r => r.name.StartsWith("Hole"));
             Assert.Equal(0, hero.HeroProfile.Statistics[BELTENIX.Saves.Statistic.TilesDestroyedCar]);
         }
