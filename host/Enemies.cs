@@ -39,9 +39,9 @@ namespace Host
                 Darrell();
                 Shannon();
             }
-            // Every enemy drops from the drop table's coins row (the items' part registers the table).
+            // Every enemy but the treads drops from the drop table's coins row (the items' part registers the table).
             var coins = new DropTableRow { ID = Items.DropRowID.ToByteArray() };
-            foreach (var prefab in prefabs.Values)
+            foreach (var prefab in prefabs.Values.Where(p => p.GetComponent<RiderTread>() == null))
                 prefab.GetComponent<Entity>().DropMask.SetRowInMask(coins, true);
             Scenes.RoomContent.Add((room, root) =>
             {
@@ -55,6 +55,8 @@ namespace Host
 
         #region Kinds
 
+        /// <summary>The basic melee enemy (also the Rider's death spawn): the one enemy class with a plain punch, slower than
+        /// the Agile and never blocking.</summary>
         private static Agile Grunt()
         {
             var r = new Rig("Grunt");

@@ -29,14 +29,15 @@ namespace Host
     ///   QuestDetails: AcceptQuest, DeclineQuest (start mode); ResumeQuest, AbortQuest (abort mode, from the pause menu)
     ///   CharacterIntro: CloseIntro    RewardDetails: CloseReward
     /// Plaza objects: QuestGiver, RewardGiver, Shopkeeper, Collector; pick-ups Coins, Health, HeartPiece (kept), Keycard
-    /// (zone), LooseChange (room). Quest01 drops a Package (a quest item) at the DropPoint once an enemy is beaten.
+    /// (zone), LooseChange (room). Quest01 (beat a grunt, take the Package it drops at DropPoint, back to the QuestGiver),
+    /// then Quest02 (three punches that land within 5 s).
     /// </summary>
     public static class Items
     {
         public static UnityGuid Id(int n) => UnityGuid.FromGuid(new Guid(n, 0, 0, new byte[8]));
 
         public const int Coins = 1, WalletUpgrade2 = 2, WalletUpgrade3 = 3, HeroHeartContainer = 4, Health = 5, HeartPiece = 6,
-            SuperTankPiece = 9, HealthConsumable = 25, SuperConsumable = 26, ReviveConsumable = 27, Quest01 = 32, Quest02 = 33,
+            HealthConsumable = 25, SuperConsumable = 26, ReviveConsumable = 27, Quest01 = 32, Quest02 = 33,
             QuestGiverIntro = 39, Reward01 = 40, Keycard = 41, PlazaHeartPiece = 50, Package = 51;
 
         /// <summary>The drop table's only row: enemies whose DropMask holds this ID drop coins (or health).</summary>
@@ -45,12 +46,11 @@ namespace Host
         public static readonly Vector2 QuestGiverAt = new Vector2(-3f, 0f), RewardGiverAt = new Vector2(-6f, 0f),
             ShopkeeperAt = new Vector2(3f, 0f), CollectorAt = new Vector2(5.5f, 0f), DropPoint = new Vector2(0f, -2.5f);
 
-        /// <summary>Plaza pick-ups: name, prefab, position.</summary>
-        private static readonly (string name, string prefab, Vector2 at)[] PlazaPickups =
+        /// <summary>Plaza pick-ups: the pick-up prefab placed (under its own name), and where.</summary>
+        private static readonly (string name, Vector2 at)[] PlazaPickups =
         {
-            ("Coins", "Coins", new Vector2(-2f, -1.5f)), ("Health", "Health", new Vector2(-1f, -1.5f)),
-            ("HeartPiece", "HeartPiece", new Vector2(1f, -1.5f)), ("Keycard", "Keycard", new Vector2(2f, -1.5f)),
-            ("LooseChange", "LooseChange", new Vector2(4f, -1.5f)),
+            ("Coins", new Vector2(-2f, -1.5f)), ("Health", new Vector2(-1f, -1.5f)), ("HeartPiece", new Vector2(1f, -1.5f)),
+            ("Keycard", new Vector2(2f, -1.5f)), ("LooseChange", new Vector2(4f, -1.5f)),
         };
 
         public static void Register()
@@ -136,11 +136,17 @@ namespace Host
         private static void RegisterQuests()
         {
             var worldNpc = Resources.Load<WorldNpc>(((QuestItemData)Data(Quest01)).StartNpcPath);
+            var dropPoint = Engine.NewPrefab("DropPoint");
+            dropPoint.transform.position = DropPoint;
             BuildQuest(Quest01, "Quest01", 0f, Inv((Coins, 20), (HealthConsumable, 1)),
                 new BTAction(new SetObjectiveInventory { Inventory = Inv((Package, 1)) }),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Beat" } }),
                 new BTAction(new QuestEventListener { QuestEventType = QuestEventType.Destroy, Key = "Grunt" }),
-                new BTAction(new SpawnPickup { BounceDirection = Vector2.right }) /* agent and position set below */,
+                new BTAction(new SpawnPickup
+                {
+                    overrideAgent = Resources.Load<Bouncer>("Prefabs/Pickups/QuestItem"),
+                    SpawnPosition = new NodeCanvas.Variables.BBGameObject { value = dropPoint }, BounceDirection = Vector2.right,
+                }),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Return" } }),
                 new BTCondition(new NodeCanvas.Conditions.NpcEventListener { Npc = worldNpc }, true));
             // Quest02, timed: three punches that land within 5 seconds.
@@ -161,15 +167,6 @@ namespace Host
             if (timeLimit > 0f)
                 root = new BTTimeOut { TimerLength = timeLimit, TimeRemainingOutput = new NodeCanvas.Variables.BBFloat { dataName = "TimeRemaining" }, decoratedNode = root };
             go.GetComponent<BehaviourTree>().primeNode = root;
-            var spawn = steps.OfType<BTAction>().Select(a => a.action).OfType<SpawnPickup>().FirstOrDefault();
-            if (spawn != null)
-            {
-                var point = Engine.NewPrefab("DropPoint");
-                point.transform.SetParent(go.transform, false);
-                point.transform.localPosition = DropPoint;
-                spawn.SpawnPosition = new NodeCanvas.Variables.BBGameObject { value = point };
-                spawn.overrideAgent = Resources.Load<Bouncer>("Prefabs/Pickups/QuestItem");
-            }
         }
 
         #endregion
@@ -272,9 +269,9 @@ namespace Host
         {
             if (Gameplay.Instance.GetComponent<ItemsLog>() == null)
                 Gameplay.Instance.gameObject.AddComponent<ItemsLog>();
-            foreach (var (name, prefab, at) in PlazaPickups)
+            foreach (var (name, at) in PlazaPickups)
             {
-                var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/" + prefab), at, Quaternion.identity);
+                var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/" + name), at, Quaternion.identity);
                 go.name = name;
                 go.transform.SetParent(room, true);
             }

@@ -24,6 +24,7 @@ namespace Host
   tap <object> [x y]              touch down and up on the named object at a screen point (default: screen centre)
   drag <object> <x1> <y1> <x2> <y2> [frames]   touch drag across the named object
   click <button>                  press the named UI button
+  app <pause|resume>              the app goes to the background or comes back
   wait <seconds>                  run frames for that long
   frames <n>                      run n frames
   status                          print the status line
@@ -122,6 +123,10 @@ namespace Host
                     Frames(1);
                     return true;
                 }
+                case "app":
+                    Engine.SendApplicationPause(a[1] == "pause");
+                    Frames(1);
+                    return true;
                 case "wait":
                     Engine.Run(Float(a, 1), FrameTime);
                     return true;

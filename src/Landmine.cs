@@ -82,9 +82,8 @@ public class Landmine : Enemy
 
     private void OnTrigger(string key)
     {
-        // Every animation trigger goes to the explode state first; Shake and Hole add their own
+        // Entity already hands every trigger to the current state; Shake and Hole add their own
         // effects on top.
-        State_Explode.OnAnimationTrigger(key);
         if (key == "Shake")
             BELTENIX.Gameplay.Instance.CameraController.Shake(BELTENIX.CameraController.SHAKE_STRENGTH_DEFAULT, 0.25f);
         else if (key == "Hole" && HolePrefab != null)

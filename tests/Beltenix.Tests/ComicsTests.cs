@@ -46,9 +46,12 @@ namespace Beltenix.Tests
             Frames(1);
         }
 
-        /// <summary>The hero one unit right of the NPC, facing it, punches: that talks to it.</summary>
+        /// <summary>The hero turned left, one unit right of the NPC, punches: that talks to it.</summary>
         private static void Talk(string npc)
         {
+            Input.SetAxis("Horizontal", -1f);
+            Frames(2);
+            Input.SetAxis("Horizontal", 0f);
             Hero.transform.position = Program.Find(npc).transform.position + Vector3.right;
             Frames(1);
             Input.SetButton("J", true);
@@ -142,7 +145,7 @@ namespace Beltenix.Tests
             Click("Read" + Comics.Transmitter);
             RunUntil(() => ComicUp, 1f, "the comic");
 
-            Drag(At("Dial", 100f, 0f), At("Dial", 0f, 100f));
+            Drag(At("Dial", 60f, 0f), At("Dial", 0f, 60f));
             Assert.Equal(90f, Find<Transform>("Dial").eulerAngles.z, 0);
             var crate = Find<Transform>("Crate");
             Drag(At("Crate"), At("Crate", 100f, 0f));
@@ -156,8 +159,9 @@ namespace Beltenix.Tests
             Drag(At("ScaleSlider"), At("ScaleSlider", 0f, 250f));
             Assert.Equal(25f, Find<Transform>("PositionWave").localPosition.y, 1); // half way: -100..150
             Assert.Equal(1.25f, Find<Transform>("ScaleWave").localScale.y, 2); // half way: 0.5..2
-            var impact = Object.FindObjectsOfType<ParticleSystem>().FirstOrDefault(p => p.name == "Impact(Clone)");
-            Assert.NotNull(impact);
+            ParticleSystem impact = null;
+            RunUntil(() => (impact = Object.FindObjectsOfType<ParticleSystem>().FirstOrDefault(p => p.name == "Impact(Clone)")) != null, 1f, "the shot's burst");
+            Assert.InRange(impact.transform.localPosition.x, -340f, -320f); // at the target's near edge
             Assert.Equal("UI", impact.GetComponent<Renderer>().sortingLayerName);
             RunUntil(() => impact == null, 1f, "the burst gone");
 

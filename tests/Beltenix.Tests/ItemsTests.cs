@@ -23,17 +23,6 @@ namespace Beltenix.Tests
 
         private static string Top => BeltenixGame.Instance.UIStack.Peek();
 
-        /// <summary>StartGame, then until the hero has walked in through the start door.</summary>
-        private static Hero Begin()
-        {
-            var hero = StartGame();
-            bool entered = false;
-            Gameplay.Instance.Navigator.DoorExitFinished += () => entered = true;
-            RunUntil(() => entered || (Top == null && hero.transform.position.x > 1f && hero.TransitionState == Hero.TransitionType.None), 10f, "entered");
-            Frames(2);
-            return hero;
-        }
-
         /// <summary>The hero put on the object (in its trigger), a few frames run.</summary>
         private static void Touch(string name)
         {
@@ -74,7 +63,7 @@ namespace Beltenix.Tests
         [Fact]
         public void PickupsFillTheirInventoriesAndAKeptOneStaysTaken()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Touch("Coins");
             Touch("LooseChange");
             Touch("HeartPiece");
@@ -103,7 +92,7 @@ namespace Beltenix.Tests
         [Fact]
         public void ConsumablesHealFillSuperAndReviveAndAreUsedUp()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.HealthConsumable, 1);
             Give(Items.SuperConsumable, 1);
             Give(Items.ReviveConsumable, 1);
@@ -125,7 +114,7 @@ namespace Beltenix.Tests
         [Fact]
         public void ConsumablesAreRefusedWhereTheyWouldBeWasted()
         {
-            var hero = Begin();
+            var hero = StartGame();
             var health = Resources.Load<Consumable>("Prefabs/Items/Consumables/HealthConsumable");
             var super = Resources.Load<Consumable>("Prefabs/Items/Consumables/SuperConsumable");
             Assert.False(health.Use(hero)); // none held
@@ -143,7 +132,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TransactionsMoveCostsAndRewardsOnlyWhenPaid()
         {
-            var hero = Begin();
+            var hero = StartGame();
             var shop = GameObject.Find("Shopkeeper").transform;
             var sale = shop.Find("HealthConsumable").GetComponent<Transaction>();
             Give(Items.Coins, 9);
@@ -171,7 +160,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TransactionsRespectCapsRequirementsAndOwnership()
         {
-            Begin();
+            StartGame();
             var sale = GameObject.Find("Shopkeeper").transform.Find("ReviveConsumable").GetComponent<Transaction>();
             Give(Items.Coins, 99);
             Give(Items.ReviveConsumable, 2); // max 3: one more fits
@@ -190,7 +179,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TheShopkeeperSellsAndTheCollectorSellsCollectibles()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.Coins, 60);
             PunchAt("Shopkeeper");
             RunUntil(() => Top == "Shop", 2f, "shop");
@@ -223,10 +212,13 @@ namespace Beltenix.Tests
         [Fact]
         public void AQuestIsOfferedCountsItsEventsAndPaysItsRewards()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.QuestGiverIntro, 1);
             PunchAt("QuestGiver");
             RunUntil(() => Top == "QuestDetails", 2f, "offer");
+            Frames(2);
+            Assert.Equal("Char_Name_Shannon", Program.Find("GiverName").GetComponent<LocalizeText>().Key);
+            Assert.Equal("20", Program.Find("Reward1").transform.Find("Amount").GetComponent<Text>().text);
             Click("DeclineQuest");
             Assert.Null(QuestController.ActiveQuest);
             PunchAt("QuestGiver");
@@ -255,7 +247,7 @@ namespace Beltenix.Tests
         [Fact]
         public void QuestsEndOnAbortDeathAndTimeWithTheirReason()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.Quest01, 1);
             var quests = Gameplay.Instance.Quests;
             var quest = QuestOf(Items.Quest02);
@@ -288,9 +280,11 @@ namespace Beltenix.Tests
         }
 
         [Fact]
-        public void QuestConditionsFollowTheActiveQuestAndTheInventory()
+        public void QuestConditionsAndTheQuestMarkFollowTheActiveQuest()
         {
-            Begin();
+            StartGame();
+            var mark = GameObject.Find("QuestGiver").transform.Find("Exclamation(Clone)").gameObject;
+            Assert.True(mark.activeSelf);
             var quest = new QuestCondition { Requirement = QuestCondition.ConditionType.CurrentQuestIs, ItemOrQuestID = Items.Id(Items.Quest01) };
             var none = new QuestCondition { Requirement = QuestCondition.ConditionType.CurrentQuestIs };
             var keycard = new QuestCondition { Requirement = QuestCondition.ConditionType.InventoryContains, ItemOrQuestID = Items.Id(Items.Keycard) };
@@ -304,12 +298,23 @@ namespace Beltenix.Tests
             Assert.True(quest.IsRequirementMet());
             Assert.False(none.IsRequirementMet());
             Assert.True(keycard.IsRequirementMet());
+            Assert.False(mark.activeSelf);
+        }
+
+        [Fact]
+        public void TheNewItemNoticeShowsForTheFirstCopyOnly()
+        {
+            StartGame();
+            Give(Items.Keycard, 1);
+            Touch("Keycard");
+            Assert.Equal(1, Gameplay.Instance.Navigator.ZoneInventory[Items.Id(Items.Keycard)]);
+            Assert.False(Gameplay.Instance.Hud.NewItemPanel.gameObject.activeSelf);
         }
 
         [Fact]
         public void NpcsTalkIntroduceThemselvesOnceAndRewardOnce()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.Quest01, 1);
             Give(Items.Quest02, 1);
             PunchAt("QuestGiver");
@@ -332,6 +337,7 @@ namespace Beltenix.Tests
             PunchAt("RewardGiver");
             RunUntil(() => Top == "RewardDetails", 2f, "reward");
             Click("CloseReward");
+            Assert.False(GameObject.Find("RewardGiver").transform.Find("Exclamation(Clone)").gameObject.activeSelf);
             PunchAt("RewardGiver");
             Assert.Null(Top);
             Assert.Equal(20, Held(Items.Coins));
@@ -342,7 +348,7 @@ namespace Beltenix.Tests
         [Fact]
         public void FourHeartPiecesBecomeFourHeroHeartContainers()
         {
-            var hero = Begin();
+            var hero = StartGame();
             Give(Items.HeartPiece, 3);
             Touch("HeartPiece");
             RunUntil(() => Held(Items.HeartPiece) == 0, 5f, "converted");
@@ -355,7 +361,7 @@ namespace Beltenix.Tests
         [Fact]
         public void DropsCountDownEveryMatchingRowAndDropOncePerCall()
         {
-            Begin();
+            StartGame();
             var table = DropTable.Instance;
             var coins = table.Rows.First(r => new System.Guid(r.ID) == Items.DropRowID);
             var second = new DropTableRow { MinCounter = 1, MaxCounter = 1 };

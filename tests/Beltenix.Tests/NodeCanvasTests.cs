@@ -397,9 +397,9 @@ namespace Beltenix.Tests
             var darrell = (BossDarrell)Spawn("BossDarrell", 3f);
             var boxMax = (BossBoxMax)Spawn("BossBoxMax", -3f);
             var package = Host.Scenes.BlankSprite("Package");
-            var popup = Run(director, Do(new NodeCanvas.Actions.ConfirmationPopup()));
-            RunUntil(() => BeltenixGame.Instance.UIStack.Peek() == "ConfirmationPopup", 1f, "the popup");
-            Host.Program.Find("NoButton").GetComponent<UnityEngine.UI.Button>().Press();
+            var popup = Run(director, Do(new NodeCanvas.Actions.ConfirmationPopup { ConfirmationInfo = new BELTENIX.UI.ConfirmationInfo { YesKey = "UI.Yes", NoKey = "UI.No" } }));
+            RunUntil(() => GameObject.Find("NoButton") != null, 1f, "the popup");
+            GameObject.Find("NoButton").GetComponent<UnityEngine.UI.Button>().Press();
             Assert.Equal(F, Result(popup, 0.2f));
             float start = Time.time;
             Assert.Equal(S, Result(Run(director,
