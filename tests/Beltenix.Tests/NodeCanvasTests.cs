@@ -1,11 +1,16 @@
 using System.Linq;
 using BELTENIX;
 using BELTENIX.Battles;
+using BELTENIX.Driving;
+using BELTENIX.Items;
+using BELTENIX.Quests;
+using BELTENIX.World;
 using BELTENIX.UI.Comics;
 using NodeCanvas;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
+using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
 using NodeCanvas.StateMachines;
 using NodeCanvas.Variables;
@@ -414,6 +419,147 @@ namespace Beltenix.Tests
             Assert.True(darrell.SlamVulnerableDuration == 0.5f && boxMax.TeleportTarget == hero.transform && !hero.IsBehaviourTreeEnabled);
             Frames(1);
             Assert.True(darrell.GetComponent<GraphOwner>().enabled);
+        }
+
+        [Fact]
+        public void QuestTasksFollowTheQuestAndADialogueTreeTalksThroughTheHud()
+        {
+            Begin();
+            var quests = Gameplay.Instance.Quests;
+            quests.StartQuest(Resources.Load<Quest>(ItemDatabase.Instance.GetItem(Host.Items.Id(Host.Items.Quest01)).ResourcePath));
+            Frames(2);
+            var npc = Resources.Load<WorldNpc>(((QuestItemData)ItemDatabase.Instance.GetItem(Host.Items.Id(Host.Items.Quest01))).StartNpcPath);
+            var talk = Director().gameObject.AddComponent<BeltenixDialogueTree>();
+            talk.primeNode = new BeltenixStatementNode { Name = EntityNameKey.Char_Name_KO, TextKey = "Line_1\r" };
+            talk.primeNode.AddChild(new BeltenixStatementNode { Name = EntityNameKey.Char_Name_KO, TextKey = "Line_2" });
+            var objective = new Inventory();
+            objective[Host.Items.Id(Host.Items.Package)] = 2;
+            var quest = Run(Director(), Do(new SetObjectiveInventory { Inventory = objective }), Do(new UpdateQuestGoal { NewQuestGoalKey = new BBString { value = "Goal_Test" } }),
+                Do(new QuestEventListener { QuestEventType = QuestEventType.Destroy, Key = "Crate" }), If(new NpcEventListener { Npc = npc }, true), new BTDialogue(talk));
+            Frames(1);
+            Assert.Equal(2, BELTENIX.Quests.QuestController.ActiveQuestRuntime.ObjectiveInventory[Host.Items.Id(Host.Items.Package)]);
+            Assert.True(quests.GoalOneLinerKey == "Goal_Test" && Gameplay.Instance.Hud.PauseButton.IsNotificationShowing);
+            quests.NotifyProgress(this, QuestEventType.Destroy, "Other");
+            npc.OnHeroInteracted(hero);
+            Frames(2);
+            Assert.Equal("Quest Event Listener Running", Running(quest));
+            quests.NotifyProgress(this, QuestEventType.Destroy, "Crate");
+            Frames(2);
+            Assert.Equal("NPC Events Running", Running(quest));
+            npc.OnHeroInteracted(hero);
+            Frames(2);
+            var dialogue = Gameplay.Instance.Hud.Dialogue;
+            Assert.True(dialogue.gameObject.activeSelf && dialogue.Text.Key == "Line_1" && dialogue.Speaker.Key == "Char_Name_KO");
+            Host.Program.Find("Dialogue").GetComponent<UnityEngine.UI.Button>().Press();
+            Frames(1);
+            Assert.Equal("Line_2", dialogue.Text.Key);
+            Host.Program.Find("Dialogue").GetComponent<UnityEngine.UI.Button>().Press();
+            Assert.Equal(S, Result(quest, 1f));
+            Assert.False(dialogue.IsActive());
+        }
+
+        private static string Running(BehaviourTree bt) => bt.primeNode.outConnections.Select(c => c.targetNode).Where(n => n.status == Status.Running).Select(n => n + " Running").FirstOrDefault();
+
+        [Fact]
+        public void SoundAndInputTasksPlayAndWaitForTouchesOnTheirTargets()
+        {
+            Begin();
+            Vector2 middle = new Vector2(960f, 540f), aside = new Vector2(200f, 200f);
+            var target = new GameObject("Target").AddComponent<BoxCollider2D>();
+            target.transform.position = (Vector2)Camera.main.ScreenToWorldPoint(middle);
+            Transform inside = new GameObject("In").transform, outside = new GameObject("Out").transform;
+            inside.position = target.transform.position;
+            outside.position = target.transform.position + Vector3.right * 3f;
+            var tree = Run(hero, Do(new PlaySound { EventKey = "Test_Sound" }), Do(new PlayMusic { EventKey = "Music_Test" }), Do(new PlaySound()),
+                If(new ContainsPoint { Collider = target, Point = inside }), new BTInverter { decoratedNode = If(new ContainsPoint { Collider = target, Point = outside }) },
+                If(new InputAny(), true), Do(new InputTarget { TouchTarget = target, HideOnEnd = true }));
+            Frames(2);
+            Assert.True(AkSoundEngine.WasPosted("Test_Sound", hero.gameObject) && AkSoundEngine.WasPosted("Music_Test"));
+            Assert.Equal("Input Any Running", Running(tree));
+            void Touch(int id, Vector2 at)
+            {
+                TouchController.Instance.TouchBegan(id, at / TouchPanel.DPI);
+                TouchController.Instance.TouchEnded(id, at / TouchPanel.DPI);
+                Frames(2);
+            }
+            Touch(1, aside);
+            Assert.Equal("Input Target - Target Running", Running(tree));
+            Touch(2, aside);
+            Assert.True(tree.isRunning);
+            Touch(3, middle);
+            Assert.Equal(S, Result(tree, 0.1f));
+            Assert.False(target.gameObject.activeSelf);
+            var strict = Run(hero, Do(new InputTarget { TouchTarget = target, FailOnMiss = true }));
+            Frames(1);
+            Touch(4, aside);
+            Assert.Equal(F, Result(strict, 0.1f));
+        }
+
+        [Fact]
+        public void DrivingTasksMoveCheckAndLoopOnTheRoadGrid()
+        {
+            hero = StartGame();
+            Gameplay.Instance.Navigator.ExitDoor(hero, DoorGraph.Instance.DendyTeleportDoor);
+            RunUntil(() => HeroCar.Instance != null && HeroCar.Instance.DrivingGridNavigator.IsInDrivingGrid && hero.TransitionState == Hero.TransitionType.None, 10f, "the car on the road");
+            var car = HeroCar.Instance;
+            var road = DrivingTarget.Instance;
+            road.ScrollSpeed = 0f;
+            var go = Object.Instantiate(Host.DrivingScene.Prefab("Truck"));
+            var spawner = new GameObject("Spawner").AddComponent<DrivingSpawner>();
+            spawner.Lane = 1;
+            go.transform.position = road.transform.TransformPoint(Host.DrivingScene.Cell(1, 0));
+            spawner.Setup(go);
+            var truck = go.GetComponent<Truck>();
+            truck.IsBehaviourTreeEnabled = false;
+            var nav = truck.GetComponent<DrivingGridNavigator>();
+            RunUntil(() => nav.IsInDrivingGrid && !nav.IsMoving, 3f, "the truck in place");
+            // The car moving down into its lane shoves it down.
+            car.DrivingGridNavigator.TryMove(DirectionType.Down);
+            RunUntil(() => !nav.IsMoving && nav.Lane == 0, 2f, "shoved");
+            car.RocketAmmo = 2;
+            var block = new GameObject("Block") { layer = LayerMask.NameToLayer("Obstacles") };
+            block.AddComponent<BoxCollider2D>().size = Vector2.one;
+            block.transform.position = road.transform.TransformPoint(Host.DrivingScene.Cell(0, 1));
+            Frames(1);
+            Assert.Equal(S, Result(Run(truck, If(new WasShoved()), If(new IsBelowHero()), new BTInverter { decoratedNode = If(new IsAboveHero()) }, If(new IsObstacleAhead()),
+                new BTInverter { decoratedNode = If(new IsLaneClear { Above = true }) }, If(new CheckRocketAmmo { overrideAgent = car, Threshold = new BBInt { value = 2 } }),
+                new BTInverter { decoratedNode = If(new IsBehindHero()) }, Do(new MoveTowardsHeroLane())), 0.1f));
+            RunUntil(() => !nav.IsMoving && !car.DrivingGridNavigator.IsMoving, 2f, "moved up");
+            Assert.Equal(1, nav.Lane);
+            Assert.Equal(2, car.DrivingGridNavigator.Lane);
+            Object.Destroy(block);
+            Assert.Equal(S, Result(Run(truck, Do(new ChangeLane()), Do(new SetTargetSlot { Slot = new BBInt { value = 2 } })), 0.1f));
+            RunUntil(() => nav.Slot == 2 && nav.Lane == 0 && !nav.IsMoving, 3f, "the truck at its slot");
+            Assert.Equal(S, Result(Run(truck, Do(new MoveUpDown())), 0.1f));
+            Assert.Equal(1, nav.Lane);
+            var loop = Object.FindObjectOfType<BELTENIX.Driving.SimpleLoopingSection>();
+            Assert.Equal(S, Result(Run(truck, Do(new SetShouldLoop { overrideAgent = loop, ShouldLoop = false })), 0.1f));
+            Assert.False(loop.DoLoop);
+        }
+
+        [Fact]
+        public void AdTasksRequestShowAndCountAnAdOnlyWhenOneIsReady()
+        {
+            Begin();
+            var director = Director();
+            Assert.Equal(F, Result(Run(director, new BTSelector(If(new IsAdReady()), Do(new RequestAd { WaitUntilDone = true }))), 0.2f));
+            Assert.Contains("RequestAds", FreeWheel.Calls);
+            var stats = hero.HeroProfile.Statistics;
+            int watched = stats[BELTENIX.Saves.Statistic.TimesWatchedVideos];
+            FreeWheel.SetAdReady(true);
+            var show = Run(director, Do(new RequestAd()), If(new IsAdReady()), Do(new ShowAd()));
+            Frames(2);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.All) && AkSoundEngine.WasPosted("Mute_Music") && Gameplay.Instance.BlockPauseOnResume);
+            Assert.False(FreeWheel.IsReadyToPlayAds());
+            // Watched for more than a second.
+            System.Threading.Thread.Sleep(1050);
+            FreeWheel.Send("SHOW_ENDED");
+            Assert.Equal(S, Result(show, 0.1f));
+            Assert.Equal(watched + 1, stats[BELTENIX.Saves.Statistic.TimesWatchedVideos]);
+            Assert.True(PauseStack.Instance.ActiveFlags == PauseFlags.None && AkSoundEngine.WasPosted("Unmute_Voices") && !Gameplay.Instance.BlockPauseOnResume);
+            // An error while no ad shows leaves the pause alone.
+            FreeWheel.Send("ERROR");
+            Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
         }
 
         /// <summary>IsOnScreen of an enemy far off the camera.</summary>

@@ -24,14 +24,6 @@ namespace Beltenix.Tests
             return go.AddComponent<T>();
         }
 
-        /// <summary>The game started: the hero idle in the Plaza, in by its east door.</summary>
-        private static Hero Started()
-        {
-            var hero = StartGame();
-            RunUntil(() => Host.Status.StateName(hero) == "Idle" && hero.transform.position.x > 7f, 5f, "the hero in by the east door");
-            return hero;
-        }
-
         /// <summary>Through that door until the hero stands idle in the next room.</summary>
         private static void Through(Hero hero, string door, string room)
         {
@@ -42,7 +34,7 @@ namespace Beltenix.Tests
         /// <summary>From the start into the Alley, where this area's objects stand.</summary>
         private static Hero InAlley()
         {
-            var hero = Started();
+            var hero = StartGame();
             Through(hero, "Plaza East", "Alley");
             return hero;
         }
@@ -96,7 +88,7 @@ namespace Beltenix.Tests
         [Fact]
         public void TurretShotHitsExplodesAndIsPunchedBack()
         {
-            var hero = Started();
+            var hero = StartGame();
             var boss = Gunner(hero, Host.Projectiles.TurretShot());
             int hp = hero.Health.Value;
 
@@ -129,7 +121,7 @@ namespace Beltenix.Tests
         [Fact]
         public void ShotsSeekZigZagTimeOutAndBulletsGo()
         {
-            var hero = Started();
+            var hero = StartGame();
             var zigZag = Host.Projectiles.TurretShot(zigZag: true);
             zigZag.TimeOut = 1f;
             var seeker = Gunner(hero, Host.Projectiles.TurretShot(seeking: true));
@@ -158,7 +150,7 @@ namespace Beltenix.Tests
         [Fact]
         public void BeamTicksRampsAndStops()
         {
-            var hero = Started();
+            var hero = StartGame();
             var boss = Gunner(hero, Host.Projectiles.Beam(), 3f);
             int hp = hero.Health.Value;
 
@@ -192,7 +184,7 @@ namespace Beltenix.Tests
         [Fact]
         public void SpiritStrikeCirclesAttacksAndRewards()
         {
-            var hero = Started();
+            var hero = StartGame();
             hero.transform.position = new Vector3(-1f, 0f, 0f);
             hero.HeroProfile.Inventory[Resources.Load<Item>("Prefabs/Items/Moves/SpiritStrike1").Data] = 1;
             hero.HeroProfile.Inventory[hero.Super.SuperTankItemID] = 2;
@@ -222,7 +214,7 @@ namespace Beltenix.Tests
         [Fact]
         public void BattleTotemStartsItsBattleAndRewards()
         {
-            var hero = Started();
+            var hero = StartGame();
             hero.transform.position = new Vector3(-1f, 0f, 0f);
             hero.SetFacingDirection(Vector2.right);
             var item = Resources.Load<Item>("Prefabs/Items/WorldObjects/Docks/BattleTotem");
@@ -270,7 +262,7 @@ namespace Beltenix.Tests
         [Fact]
         public void DollyCartFollowsDropsTravelsAndDelivers()
         {
-            var hero = Started();
+            var hero = StartGame();
             Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
             Through(hero, "Plaza East", "Alley");
             var dolly = Object.FindObjectOfType<FollowHeroPlatform>();
