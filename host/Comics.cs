@@ -13,6 +13,8 @@
 //                            (1260 240) and ScaleSlider (1460 240) up: the waves follow; PositionSlider up 200 with
 //                            ScaleSlider up 167 match the waves and end it; a Shot flies into the Target as it opens
 //   ComicSelect  (pause menu ComicSelectButton) Read<comic key> (owned comics only), ComicSelectBackButton
+//   `dotnet run --project host <comic key>` opens a comic scene directly: its Bootstrapper starts the game and pushes it
+//                (the editor's way: nothing paused)
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;

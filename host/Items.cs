@@ -233,7 +233,7 @@ namespace Host
 
         #region Plaza
 
-        /// <summary>Host output, on the Gameplay object: each change of what the hero holds, quest events, quest start and end.</summary>
+        /// <summary>Host output, on the Gameplay object: each change of what the hero holds (health aside), quest events, quest start and end.</summary>
         private class ItemsLog : MonoBehaviour
         {
             private Quest quest;
@@ -260,7 +260,10 @@ namespace Host
             }
 
             private static void Log(Inventory inventory, ItemData item, int amount, InventoryChangedType type)
-                => Debug.Log("item " + System.IO.Path.GetFileName(item.ResourcePath) + " = " + amount);
+            {
+                if (item.ItemID != Id(Health)) // the status line shows it
+                    Debug.Log("item " + System.IO.Path.GetFileName(item.ResourcePath) + " = " + amount);
+            }
 
             private static void Progress(object sender, QuestProgressEventArgs e) => Debug.Log("quest event " + e.QuestType + " " + e.Key);
         }

@@ -69,11 +69,12 @@ namespace Beltenix.Tests
             return go.AddComponent<Blackboard>();
         }
 
-        private static Status Result(BehaviourTree bt, float seconds)
+        /// <summary>Runs until the tree ends; it must end with that status (else: what each step did, and the errors logged).</summary>
+        private static void Expect(Status expected, BehaviourTree bt, float seconds)
         {
-            if (!Engine.RunUntil(() => !bt.isRunning, seconds))
-                Assert.Fail(string.Join(", ", bt.primeNode.outConnections.Select(c => c.targetNode + " " + c.targetNode.status).Prepend(bt.primeNode + " still running").Concat(LoggedErrors())));
-            return bt.rootStatus;
+            Engine.RunUntil(() => !bt.isRunning, seconds);
+            Assert.True(!bt.isRunning && bt.rootStatus == expected, string.Join(", ", bt.primeNode.outConnections
+                .Select(c => c.targetNode + " " + c.targetNode.status).Prepend(bt.primeNode + " " + bt.rootStatus).Concat(LoggedErrors())));
         }
 
         private static Node Do(ActionTask task) => new BTAction(task);
@@ -110,19 +111,19 @@ namespace Beltenix.Tests
             Begin();
             var e = Spawn("Grunt", 3f);
             Vector2 h = XY(hero), point = h + new Vector2(2f, -1.5f);
-            Assert.Equal(S, Result(Run(e, Do(new SetMaxSpeed { NewMax = 4f }), Do(new GoToLocation { LocationPoint = point })), 2f));
+            Expect(S, Run(e, Do(new SetMaxSpeed { NewMax = 4f }), Do(new GoToLocation { LocationPoint = point })), 2f);
             Assert.Equal(4f, e.Steering.MaxSpeed);
             Assert.True(Vector2.Distance(XY(e), point) <= 0.15f);
-            Assert.Equal(S, Result(Run(e, Do(new GoToAttackY()), Do(new GoToAttackLocation()), If(new InAttackRange()), Do(new LookAtHero())), 3f));
+            Expect(S, Run(e, Do(new GoToAttackY()), Do(new GoToAttackLocation()), If(new InAttackRange()), Do(new LookAtHero())), 3f);
             Assert.InRange(e.transform.position.y - h.y, -0.5f, 0.5f);
             Assert.False(e.IsFacingRight());
             // A state that is no melee attack: the approach fails at once.
-            Assert.Equal(F, Result(Run(e, Do(new GoToAttackLocation { AttackKey = "Taunt" })), 0.1f));
+            Expect(F, Run(e, Do(new GoToAttackLocation { AttackKey = "Taunt" })), 0.1f);
 
             var circle = Run(e, new BTTimeOut { TimerLength = 1f, TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess, decoratedNode = Do(new CircleHero { Radius = 2f }) });
             Frames(2);
             Assert.IsType<BELTENIX.Steering.CircleSteering>(e.SteeringBehaviourSlots[1].Target);
-            Assert.Equal(S, Result(circle, 1.2f));
+            Expect(S, circle, 1.2f);
             Assert.Null(e.SteeringBehaviourSlots[1].Target);
             Assert.InRange(Vector2.Distance(XY(e), h), 1.5f, 2.5f);
 
@@ -135,12 +136,12 @@ namespace Beltenix.Tests
             }
             Vector2 me = XY(e);
             var bb = e.GetComponent<Blackboard>();
-            Assert.Equal(S, Result(Run(e,
+            Expect(S, Run(e,
                 Do(new ChangeSide { Target = Var("Hero"), MinRadius = 2f, MaxRadius = 2f, SaveAs = Out("Side") }),
                 Do(new HorizontalNearObject { Target = Var("Hero"), MinRadius = 1.5f, MaxRadius = 1.5f, VerticalDistance = 0f, SaveAs = Out("Near") }),
                 Do(new PointNearObject { Target = Var("Hero"), MinRadius = 1f, MaxRadius = 2f, SaveAs = Out("Ring") }),
                 Do(new FindAILocation { AILocationsParent = new BBGameObject { value = spots }, FilterMode = FindAILocation.Mode.NearHero, SaveAs = Var("Spot") }),
-                Do(new SetFacingDirection { Character = new BBGameObject { value = e.gameObject }, Direction = Vector2.right, CharacterMode = SetFacingDirection.CharacterType.Entity })), 0.1f));
+                Do(new SetFacingDirection { Character = new BBGameObject { value = e.gameObject }, Direction = Vector2.right, CharacterMode = SetFacingDirection.CharacterType.Entity })), 0.1f);
             float side = h.x - me.x > 0f ? 1f : -1f;
             Assert.Equal(new Vector2(h.x + side * 2f, me.y * 0.8f + h.y * 0.2f), bb.GetDataValue<Vector2>("Side"));
             Assert.Equal(new Vector2(1.5f, 0f), Abs(bb.GetDataValue<Vector2>("Near") - h));
@@ -148,7 +149,7 @@ namespace Beltenix.Tests
             Assert.Equal("Spot1", bb.GetDataValue<GameObject>("Spot").name);
             Assert.True(e.IsFacingRight());
             // Nothing left after the filter: Failure, and nothing written.
-            Assert.Equal(F, Result(Run(e, Do(new FindAILocation { AILocationsParent = new BBGameObject { value = spots }, FilterMode = FindAILocation.Mode.AwayFromMe, MeRadius = 50f, SaveAs = Var("None") })), 0.1f));
+            Expect(F, Run(e, Do(new FindAILocation { AILocationsParent = new BBGameObject { value = spots }, FilterMode = FindAILocation.Mode.AwayFromMe, MeRadius = 50f, SaveAs = Var("None") })), 0.1f);
             Assert.Null(bb.GetData("None", null, false));
         }
 
@@ -174,21 +175,21 @@ namespace Beltenix.Tests
             Assert.True(Is(a, "Taunt") && group.TokensUsed == 1);
             Assert.True(AkSoundEngine.WasPosted("Grunt_Taunt", a.gameObject));
             // The token is taken: the other enemy's request fails; the first succeeds when its state ends and gives it back.
-            Assert.Equal(F, Result(Run(b, Attack()), 0.1f));
-            Assert.Equal(S, Result(first, 1f));
+            Expect(F, Run(b, Attack()), 0.1f);
+            Expect(S, first, 1f);
             Assert.True(Is(a, "Idle") && group.TokensUsed == 0);
             // Left before its end (knocked down), the state fails the task.
             var left = Run(a, Do(new SetState { StateKey = "Taunt" }));
             Frames(2);
             a.SetState("KnockedDown");
-            Assert.Equal(F, Result(left, 0.1f));
+            Expect(F, left, 0.1f);
 
             a.Health.Set(5);
             b.transform.position += new Vector3(-40f, 0f);
-            Assert.Equal(S, Result(Run(a, If(new CheckHealth()), new BTInverter { decoratedNode = If(new CheckHealth { Comparator = CheckHealth.ComparisonMode.IsGreaterThan }) },
-                new BTInverter { decoratedNode = Offscreen(b) }, Do(new SetEnemyTarget { EnemyTarget = new BBGameObject { value = b.gameObject } })), 0.1f));
+            Expect(S, Run(a, If(new CheckHealth()), new BTInverter { decoratedNode = If(new CheckHealth { Comparator = CheckHealth.ComparisonMode.IsGreaterThan }) },
+                new BTInverter { decoratedNode = Offscreen(b) }, Do(new SetEnemyTarget { EnemyTarget = new BBGameObject { value = b.gameObject } })), 0.1f);
             Assert.Same(b, Gameplay.Instance.EnemyTarget);
-            Assert.Equal(S, Result(Run(a, Do(new SetEnemyTarget())), 0.1f));
+            Expect(S, Run(a, Do(new SetEnemyTarget())), 0.1f);
             Assert.Same(hero, Gameplay.Instance.EnemyTarget);
 
             // The time-out fails a child still running when its time is up, its time left mirrored to the blackboard.
@@ -196,14 +197,14 @@ namespace Beltenix.Tests
             var timed = Run(a, new BTTimeOut { TimerLength = 0.5f, TimeRemainingOutput = new BBFloat { dataName = "TimeRemaining" }, decoratedNode = Do(new CircleHero()) });
             Seconds(0.25f);
             Assert.InRange(bb.GetDataValue<float>("TimeRemaining"), 0.2f, 0.3f);
-            Assert.Equal(F, Result(timed, 0.4f));
+            Expect(F, timed, 0.4f);
             Assert.Equal(0f, bb.GetDataValue<float>("TimeRemaining"));
             Assert.Null(a.SteeringBehaviourSlots[1].Target);
 
             var prop = Crate();
-            Assert.Equal(S, Result(Run(prop, If(new FriendlyIsAlive())), 0.1f));
+            Expect(S, Run(prop, If(new FriendlyIsAlive())), 0.1f);
             prop.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
-            Assert.Equal(F, Result(Run(prop, If(new FriendlyIsAlive())), 0.1f));
+            Expect(F, Run(prop, If(new FriendlyIsAlive())), 0.1f);
         }
 
         [Fact]
@@ -224,11 +225,11 @@ namespace Beltenix.Tests
             var director = Director();
             var bouncer = Resources.Load<BELTENIX.Items.Pickups.Bouncer>("Prefabs/Pickups/QuestItem");
             Node SpawnAgile() => Do(new SpawnEnemies { overrideAgent = Enemies.Prefab("Agile").transform, PositionsParent = new BBGameObject { value = points }, saveCloneAs = Var("Agile") });
-            Assert.Equal(S, Result(Run(director,
+            Expect(S, Run(director,
                 Do(new StartBattle { Battle = new BBGameObject { value = battle.gameObject } }),
                 Do(new SpawnEnemy { overrideAgent = Enemies.Prefab("Brute").transform, Position = at, saveCloneAs = Var("Brute"), SpawnAnimation = true }),
                 SpawnAgile(),
-                Do(new SpawnPickup { overrideAgent = bouncer, SpawnPosition = new BBGameObject { value = hero.gameObject }, BounceDirection = Vector2.left })), 0.1f));
+                Do(new SpawnPickup { overrideAgent = bouncer, SpawnPosition = new BBGameObject { value = hero.gameObject }, BounceDirection = Vector2.left })), 0.1f);
             Assert.Equal(DefeatableState.Activated, battle.State);
             var brute = director.GetDataValue<GameObject>("Brute").GetComponent<Enemy>();
             var agile = director.GetDataValue<GameObject>("Agile").GetComponent<Enemy>();
@@ -237,17 +238,17 @@ namespace Beltenix.Tests
             Assert.True(XY(agile) == free && agile.name.StartsWith("Agile"));
             Assert.Equal(Vector2.left, Object.FindObjectsOfType<BELTENIX.Items.Pickups.Bouncer>().Single(b => b.name.StartsWith("QuestItem")).SpreadDirection);
             // Every point taken: no spawn.
-            Assert.Equal(F, Result(Run(director, SpawnAgile()), 0.1f));
+            Expect(F, Run(director, SpawnAgile()), 0.1f);
             Assert.Contains("Failed to spawn enemy.", LoggedErrors());
 
             // Dropped at the enemy's drop point: its row drops every one or two calls.
-            Assert.Equal(S, Result(Run(brute, new BTRepeater(Do(new DropItems { Mask = brute.DropMask }), 2)), 0.1f));
+            Expect(S, Run(brute, new BTRepeater(Do(new DropItems { Mask = brute.DropMask }), 2)), 0.1f);
             Assert.Contains(Object.FindObjectsOfType<BELTENIX.Items.Pickups.Pickup>(), p => Vector2.Distance(XY(p), at + brute.DropOffset) < 0.01f);
             RunUntil(() => Object.FindObjectsOfType<Enemy>().Any(e => e.name.StartsWith("Grunt")), 2f, "the battle's grunt");
             var all = Object.FindObjectsOfType<Enemy>();
-            Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies())), 0.1f));
+            Expect(S, Run(director, Do(new KillAllEnemies())), 0.1f);
             Assert.All(all, e => Assert.True(e.IsDead()));
-            Assert.Equal(S, Result(Run(director, Do(new KillAllEnemies { Instant = true })), 0.1f));
+            Expect(S, Run(director, Do(new KillAllEnemies { Instant = true })), 0.1f);
             Frames(1);
             Assert.Empty(Object.FindObjectsOfType<Enemy>());
         }
@@ -293,10 +294,10 @@ namespace Beltenix.Tests
             Assert.Equal("3.50s", text.text);
             Assert.True(pressed.isRunning);
             button.Press();
-            Assert.Equal(S, Result(pressed, 0.1f));
-            Assert.Equal(S, Result(rotate, 0.2f));
+            Expect(S, pressed, 0.1f);
+            Expect(S, rotate, 0.2f);
             Assert.Equal(270f, spin.eulerAngles.z, 2);
-            Assert.Equal(S, Result(timer, 0.3f));
+            Expect(S, timer, 0.3f);
 
             var big = (Run(director,
                 Do(new FadeIn { CanvasGroup = fadeIn, Length = 0.1f }), If(new CheckCanvasGroupAlpha { CanvasGroup = fadeIn, Value = 1f }),
@@ -309,7 +310,7 @@ namespace Beltenix.Tests
                 Do(new SetText { TargetText = label, NewKey = "UI.OK" }), Do(new MoveBlackBars { Center = center, Height = 10f, Length = 0.1f }),
                 Do(new SetCameraMode { CameraMode = CameraMode.FollowTarget, Target = new BBGameObject { value = target.gameObject }, Blurry = true }),
                 Do(new ShakeCamera()), Do(new SetPaused { PauseFlags = PauseFlags.World })));
-            Assert.Equal(S, Result(big, 1.5f));
+            Expect(S, big, 1.5f);
             Assert.Equal(1f, fadeIn.alpha);
             Assert.True(fade != null && !fade.gameObject.activeSelf && fade.alpha == 0f);
             Assert.True(fadeOut == null && popOut == null && slideOut == null);
@@ -333,10 +334,10 @@ namespace Beltenix.Tests
             Seconds(0.4f);
             Assert.Equal(Vector3.one * 2f, node.localScale);
 
-            Assert.Equal(S, Result(Run(director, Do(new SetPaused { PauseMode = SetPaused.Mode.Resume }), Do(new ResetBlackBars { Duration = 0.1f })), 0.2f));
+            Expect(S, Run(director, Do(new SetPaused { PauseMode = SetPaused.Mode.Resume }), Do(new ResetBlackBars { Duration = 0.1f })), 0.2f);
             Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
             Assert.True(transitions.BarTop.offsetMin == Vector2.zero && transitions.BarBottom.offsetMax == Vector2.zero);
-            Assert.Equal(S, Result(title, 3f));
+            Expect(S, title, 3f);
             Assert.NotNull(Gameplay.Instance.Hud.GetComponentInChildren<BELTENIX.UI.Hud.GoArrow>());
         }
 
@@ -391,7 +392,7 @@ namespace Beltenix.Tests
                 touches.TouchMoved(7, new Vector2(960f + 30f * i, 540f) / TouchPanel.DPI);
             }
             touches.TouchEnded(7, new Vector2(1260f, 540f) / TouchPanel.DPI);
-            Assert.Equal(S, Result(play, 5f));
+            Expect(S, play, 5f);
             Assert.True(PauseStack.Instance.ActiveFlags == PauseFlags.None && !slider);
             RunUntil(() => Gameplay.Instance.Navigator.CurrentRoom?.name == "Alley" && hero.TransitionState == Hero.TransitionType.None, 3f, "the alley");
 
@@ -405,15 +406,15 @@ namespace Beltenix.Tests
             var popup = Run(director, Do(new NodeCanvas.Actions.ConfirmationPopup { ConfirmationInfo = new BELTENIX.UI.ConfirmationInfo { YesKey = "UI.Yes", NoKey = "UI.No" } }));
             RunUntil(() => GameObject.Find("NoButton") != null, 1f, "the popup");
             GameObject.Find("NoButton").GetComponent<UnityEngine.UI.Button>().Press();
-            Assert.Equal(F, Result(popup, 0.2f));
+            Expect(F, popup, 0.2f);
             float start = Time.time;
-            Assert.Equal(S, Result(Run(director,
+            Expect(S, Run(director,
                 Do(new ResetChargeGate { ChargeGate = new BBGameObject { value = gate.gameObject } }),
                 Do(new SetDollyPackageSprite { overrideAgent = dolly, NewSprite = package }), Do(new SetDollyToFollow { overrideAgent = dolly }),
                 Do(new PlayAnimation { overrideAgent = dolly.PlatformAnimator, Animation = dolly.RiseAnimation }),
                 Do(new SetSlamVulnerableDuration { overrideAgent = darrell, NewDuration = 0.5f }),
                 Do(new SetTeleportTarget { overrideAgent = boxMax, TeleportTarget = new BBGameObject { value = hero.gameObject } }),
-                Do(new SetBehaviourTreeEnabled { overrideAgent = hero, Enabled = false }), Do(new SetBehaviourTreeEnabled { overrideAgent = darrell, Enabled = true })), 1f));
+                Do(new SetBehaviourTreeEnabled { overrideAgent = hero, Enabled = false }), Do(new SetBehaviourTreeEnabled { overrideAgent = darrell, Enabled = true })), 1f);
             Assert.True(Time.time - start >= dolly.RiseAnimation.length);
             Assert.True(gate.Hits == 0 && dolly.PackageSprite.sprite == package && dolly.CurrentState != FollowHeroPlatform.State.Waiting);
             Assert.True(darrell.SlamVulnerableDuration == 0.5f && boxMax.TeleportTarget == hero.transform && !hero.IsBehaviourTreeEnabled);
@@ -442,10 +443,10 @@ namespace Beltenix.Tests
             quests.NotifyProgress(this, QuestEventType.Destroy, "Other");
             npc.OnHeroInteracted(hero);
             Frames(2);
-            Assert.Equal("Quest Event Listener Running", Running(quest));
+            Assert.Equal("Destroy Crate Running", Running(quest));
             quests.NotifyProgress(this, QuestEventType.Destroy, "Crate");
             Frames(2);
-            Assert.Equal("NPC Events Running", Running(quest));
+            Assert.Equal("Talk to QuestGiver Running", Running(quest));
             npc.OnHeroInteracted(hero);
             Frames(2);
             var dialogue = Gameplay.Instance.Hud.Dialogue;
@@ -454,7 +455,7 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.Equal("Line_2", dialogue.Text.Key);
             Host.Program.Find("Dialogue").GetComponent<UnityEngine.UI.Button>().Press();
-            Assert.Equal(S, Result(quest, 1f));
+            Expect(S, quest, 1f);
             Assert.False(dialogue.IsActive());
         }
 
@@ -464,9 +465,9 @@ namespace Beltenix.Tests
         public void SoundAndInputTasksPlayAndWaitForTouchesOnTheirTargets()
         {
             Begin();
-            Vector2 middle = new Vector2(960f, 540f), aside = new Vector2(200f, 200f);
             var target = new GameObject("Target").AddComponent<BoxCollider2D>();
-            target.transform.position = (Vector2)Camera.main.ScreenToWorldPoint(middle);
+            target.transform.position = hero.transform.position + Vector3.up;
+            Vector2 middle = target.transform.position, aside = middle + Vector2.left * 3f;
             Transform inside = new GameObject("In").transform, outside = new GameObject("Out").transform;
             inside.position = target.transform.position;
             outside.position = target.transform.position + Vector3.right * 3f;
@@ -476,8 +477,9 @@ namespace Beltenix.Tests
             Frames(2);
             Assert.True(AkSoundEngine.WasPosted("Test_Sound", hero.gameObject) && AkSoundEngine.WasPosted("Music_Test"));
             Assert.Equal("Input Any Running", Running(tree));
-            void Touch(int id, Vector2 at)
+            void Touch(int id, Vector2 world)
             {
+                Vector2 at = Camera.main.WorldToScreenPoint(world);
                 TouchController.Instance.TouchBegan(id, at / TouchPanel.DPI);
                 TouchController.Instance.TouchEnded(id, at / TouchPanel.DPI);
                 Frames(2);
@@ -487,12 +489,12 @@ namespace Beltenix.Tests
             Touch(2, aside);
             Assert.True(tree.isRunning);
             Touch(3, middle);
-            Assert.Equal(S, Result(tree, 0.1f));
+            Expect(S, tree, 0.1f);
             Assert.False(target.gameObject.activeSelf);
             var strict = Run(hero, Do(new InputTarget { TouchTarget = target, FailOnMiss = true }));
             Frames(1);
             Touch(4, aside);
-            Assert.Equal(F, Result(strict, 0.1f));
+            Expect(F, strict, 0.1f);
         }
 
         [Fact]
@@ -515,25 +517,26 @@ namespace Beltenix.Tests
             RunUntil(() => nav.IsInDrivingGrid && !nav.IsMoving, 3f, "the truck in place");
             // The car moving down into its lane shoves it down.
             car.DrivingGridNavigator.TryMove(DirectionType.Down);
+            Expect(S, Run(truck, If(new WasShoved())), 0.1f);
             RunUntil(() => !nav.IsMoving && nav.Lane == 0, 2f, "shoved");
             car.RocketAmmo = 2;
             var block = new GameObject("Block") { layer = LayerMask.NameToLayer("Obstacles") };
             block.AddComponent<BoxCollider2D>().size = Vector2.one;
             block.transform.position = road.transform.TransformPoint(Host.DrivingScene.Cell(0, 1));
             Frames(1);
-            Assert.Equal(S, Result(Run(truck, If(new WasShoved()), If(new IsBelowHero()), new BTInverter { decoratedNode = If(new IsAboveHero()) }, If(new IsObstacleAhead()),
+            Expect(S, Run(truck, If(new IsBelowHero()), new BTInverter { decoratedNode = If(new IsAboveHero()) }, If(new IsObstacleAhead()),
                 new BTInverter { decoratedNode = If(new IsLaneClear { Above = true }) }, If(new CheckRocketAmmo { overrideAgent = car, Threshold = new BBInt { value = 2 } }),
-                new BTInverter { decoratedNode = If(new IsBehindHero()) }, Do(new MoveTowardsHeroLane())), 0.1f));
+                new BTInverter { decoratedNode = If(new IsBehindHero()) }, Do(new MoveTowardsHeroLane())), 0.1f);
             RunUntil(() => !nav.IsMoving && !car.DrivingGridNavigator.IsMoving, 2f, "moved up");
             Assert.Equal(1, nav.Lane);
             Assert.Equal(2, car.DrivingGridNavigator.Lane);
             Object.Destroy(block);
-            Assert.Equal(S, Result(Run(truck, Do(new ChangeLane()), Do(new SetTargetSlot { Slot = new BBInt { value = 2 } })), 0.1f));
+            Expect(S, Run(truck, Do(new ChangeLane()), Do(new SetTargetSlot { Slot = new BBInt { value = 2 } })), 0.1f);
             RunUntil(() => nav.Slot == 2 && nav.Lane == 0 && !nav.IsMoving, 3f, "the truck at its slot");
-            Assert.Equal(S, Result(Run(truck, Do(new MoveUpDown())), 0.1f));
+            Expect(S, Run(truck, Do(new MoveUpDown())), 0.1f);
             Assert.Equal(1, nav.Lane);
             var loop = Object.FindObjectOfType<BELTENIX.Driving.SimpleLoopingSection>();
-            Assert.Equal(S, Result(Run(truck, Do(new SetShouldLoop { overrideAgent = loop, ShouldLoop = false })), 0.1f));
+            Expect(S, Run(truck, Do(new SetShouldLoop { overrideAgent = loop, ShouldLoop = false })), 0.1f);
             Assert.False(loop.DoLoop);
         }
 
@@ -542,7 +545,7 @@ namespace Beltenix.Tests
         {
             Begin();
             var director = Director();
-            Assert.Equal(F, Result(Run(director, new BTSelector(If(new IsAdReady()), Do(new RequestAd { WaitUntilDone = true }))), 0.2f));
+            Expect(F, Run(director, new BTSelector(If(new IsAdReady()), Do(new RequestAd { WaitUntilDone = true }))), 0.2f);
             Assert.Contains("RequestAds", FreeWheel.Calls);
             var stats = hero.HeroProfile.Statistics;
             int watched = stats[BELTENIX.Saves.Statistic.TimesWatchedVideos];
@@ -554,7 +557,7 @@ namespace Beltenix.Tests
             // Watched for more than a second.
             System.Threading.Thread.Sleep(1050);
             FreeWheel.Send("SHOW_ENDED");
-            Assert.Equal(S, Result(show, 0.1f));
+            Expect(S, show, 0.1f);
             Assert.Equal(watched + 1, stats[BELTENIX.Saves.Statistic.TimesWatchedVideos]);
             Assert.True(PauseStack.Instance.ActiveFlags == PauseFlags.None && AkSoundEngine.WasPosted("Unmute_Voices") && !Gameplay.Instance.BlockPauseOnResume);
             // An error while no ad shows leaves the pause alone.
