@@ -237,23 +237,25 @@ namespace Host
         private class ItemsLog : MonoBehaviour
         {
             private Quest quest;
+            private Gameplay gameplay;
 
             void Start()
             {
-                GetComponent<Gameplay>().MergedInventory.Changed += Log;
-                GetComponent<Gameplay>().Quests.OnProgress += Progress;
+                gameplay = GetComponent<Gameplay>();
+                gameplay.MergedInventory.Changed += Log;
+                gameplay.Quests.OnProgress += Progress;
             }
 
             void OnDestroy()
             {
-                GetComponent<Gameplay>().MergedInventory.Changed -= Log;
-                GetComponent<Gameplay>().Quests.OnProgress -= Progress;
+                gameplay.MergedInventory.Changed -= Log;
+                gameplay.Quests.OnProgress -= Progress;
             }
 
             void Update()
             {
                 if (QuestController.ActiveQuest == quest) return;
-                string status = GetComponent<Gameplay>().Quests.StatusKey;
+                string status = gameplay.Quests.StatusKey;
                 Debug.Log(quest == null ? "quest " + QuestController.ActiveQuest.name + " started"
                     : "quest " + quest.name + " ended" + (status != null ? " (" + status + ")" : ""));
                 quest = QuestController.ActiveQuest;

@@ -10,7 +10,6 @@ using BELTENIX.World;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
-using NodeCanvas.Framework;
 using UnityEngine;
 
 namespace Host
@@ -168,7 +167,7 @@ namespace Host
             return shooter;
         }
 
-        /// <summary>The power fist's beam (pool "HeroProjectiles"): 8 units long, 1 s, a tick every 0.3 s, a stop effect.</summary>
+        /// <summary>The power fist's beam (pool "HeroProjectiles"): 8 units long, 1 s, a tick every 0.3 s, a fading stop effect.</summary>
         public static DamageBeam Beam()
         {
             var beam = Engine.NewPrefab("PowerFistBeam").AddComponent<DamageBeam>();
@@ -178,6 +177,9 @@ namespace Host
             effect.AddComponent<BeamEffect>();
             beam.StopEffect = Engine.NewPrefab("PowerFistStop");
             beam.StopEffect.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("PowerFistStop", 60, 60);
+            var fade = beam.StopEffect.AddComponent<FadeOut>();
+            fade.SafeDuration = 0.2f;
+            fade.FadeDuration = 0.3f;
             return beam;
         }
 

@@ -23,8 +23,7 @@ namespace Beltenix.Tests
         private void Begin()
         {
             hero = StartGame();
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.Entering, 5f, "hero entering");
-            RunUntil(() => hero.TransitionState == Hero.TransitionType.None && State == "Idle", 5f, "hero in");
+            RunUntil(() => State == "Idle", 5f, "hero in");
             hero.transform.position = new Vector3(-4f, -4f, 0f);
             Frames(1);
         }

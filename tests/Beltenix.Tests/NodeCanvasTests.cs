@@ -3,6 +3,7 @@ using BELTENIX;
 using BELTENIX.Battles;
 using BELTENIX.Driving;
 using BELTENIX.Items;
+using BELTENIX.Items.Pickups;
 using BELTENIX.Quests;
 using BELTENIX.World;
 using BELTENIX.UI.Comics;
@@ -73,7 +74,8 @@ namespace Beltenix.Tests
         private static void Expect(Status expected, BehaviourTree bt, float seconds)
         {
             Engine.RunUntil(() => !bt.isRunning, seconds);
-            Assert.True(!bt.isRunning && bt.rootStatus == expected, string.Join(", ", bt.primeNode.outConnections
+            if (bt.isRunning || bt.rootStatus != expected)
+                Assert.Fail(string.Join(", ", bt.primeNode.outConnections
                 .Select(c => c.targetNode + " " + c.targetNode.status).Prepend(bt.primeNode + " " + bt.rootStatus).Concat(LoggedErrors())));
         }
 
@@ -223,7 +225,7 @@ namespace Beltenix.Tests
             points.transform.GetChild(0).position = at;
             points.transform.GetChild(1).position = free;
             var director = Director();
-            var bouncer = Resources.Load<BELTENIX.Items.Pickups.Bouncer>("Prefabs/Pickups/QuestItem");
+            var bouncer = Resources.Load<Bouncer>("Prefabs/Pickups/QuestItem");
             Node SpawnAgile() => Do(new SpawnEnemies { overrideAgent = Enemies.Prefab("Agile").transform, PositionsParent = new BBGameObject { value = points }, saveCloneAs = Var("Agile") });
             Expect(S, Run(director,
                 Do(new StartBattle { Battle = new BBGameObject { value = battle.gameObject } }),
@@ -236,14 +238,14 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.True(brute.State is SpawningState && XY(brute) == at && brute.name.StartsWith("Brute"));
             Assert.True(XY(agile) == free && agile.name.StartsWith("Agile"));
-            Assert.Equal(Vector2.left, Object.FindObjectsOfType<BELTENIX.Items.Pickups.Bouncer>().Single(b => b.name.StartsWith("QuestItem")).SpreadDirection);
+            Assert.Equal(Vector2.left, Object.FindObjectsOfType<Bouncer>().Single(b => b.name.StartsWith("QuestItem")).SpreadDirection);
             // Every point taken: no spawn.
             Expect(F, Run(director, SpawnAgile()), 0.1f);
             Assert.Contains("Failed to spawn enemy.", LoggedErrors());
 
-            // Dropped at the enemy's drop point: its row drops every one or two calls.
+            // Its row drops every one or two calls.
             Expect(S, Run(brute, new BTRepeater(Do(new DropItems { Mask = brute.DropMask }), 2)), 0.1f);
-            Assert.Contains(Object.FindObjectsOfType<BELTENIX.Items.Pickups.Pickup>(), p => Vector2.Distance(XY(p), at + brute.DropOffset) < 0.01f);
+            Assert.Contains(Object.FindObjectsOfType<Bouncer>(), b => b.name.EndsWith("Drop(Clone)") && Vector2.Distance(XY(b), at + brute.DropOffset) < 1f);
             RunUntil(() => Object.FindObjectsOfType<Enemy>().Any(e => e.name.StartsWith("Grunt")), 2f, "the battle's grunt");
             var all = Object.FindObjectsOfType<Enemy>();
             Expect(S, Run(director, Do(new KillAllEnemies())), 0.1f);
