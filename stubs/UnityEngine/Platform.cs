@@ -400,8 +400,8 @@ namespace UnityEngine
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "HeroTrigger", "CharacterTrigger", "EnemiesSolid", "Props", "HeroObstacles", "Obstacles", "Projectiles", "PickupCollider",
-            "Thrown", "DrivingProps", "Hero", "Enemies", "Hazard", "", "", "",
-            "", "", "", "", "", "", "", "",
+            "Thrown", "DrivingProps", "Hero", "Enemies", "", "", "", "",
+            "", "", "", "", "", "", "", "Hazard",
         };
 
         private int m_Mask;
