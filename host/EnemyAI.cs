@@ -26,37 +26,43 @@ namespace Host
         {
             switch (kind)
             {
-                case "Brute": return Melee("Slam");
-                case "Rider": return Melee("Roll");
+                case "Brute": return new BTSelector(Attack("Slam"), Circle());
+                case "Rider": return new BTSelector(Attack("Roll", true), Circle());
                 case "RiderTreadBack":
-                case "RiderTreadFront": return Melee("Explode");
-                case "BossBoxMax": return new BTSelector(Melee("WarpPunch"), Ranged("PowerPunch"));
-                case "BossShannon": return new BTSelector(Melee("Saw"), Ranged("Beam"));
+                case "RiderTreadFront": return new BTSelector(Attack("Explode"), Circle());
+                case "BossBoxMax": return new BTSelector(Attack("WarpPunch"), Ranged("PowerPunch"), Circle());
+                case "BossShannon": return new BTSelector(Attack("Saw", true), Ranged("Beam"), Circle());
                 case "BossDarrell":
                     // Below half health it slams, staying open for a shorter time.
                     return new BTSelector(
                         new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }), Do(new SetState { StateKey = "Slam" })),
-                        Melee("Punch"), Melee("Dash"));
-                default: return Melee("Punch");
+                        Attack("Punch"), Attack("Dash", true), Circle());
+                default: return new BTSelector(Attack("Punch"), Circle());
             }
         }
 
         /// <summary>
         /// With the battle's attack token: walk to the attack spot (for at most 3 s), face the hero and attack once in
-        /// range. Without a token: circle the hero for a while, then ask again.
+        /// range (a dash, from its start, once lined up).
         /// </summary>
-        private static Node Melee(string attack) => new BTSelector(
-            new RequestAttackToken
-            {
-                GuardMode = BTGuard.GuardMode.ReturnFailure,
-                decoratedNode = new BTSequencer(
-                    new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackLocation { AttackKey = attack }) },
-                    Do(new LookAtHero()),
-                    If(new CanAttack()),
-                    If(new InAttackRange { AttackKey = attack }),
-                    Do(new SetState { StateKey = attack })),
-            },
-            new BTTimeOut { TimerLength = 1.5f, TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess, decoratedNode = Do(new CircleHero { Radius = 3f }) });
+        private static Node Attack(string attack, bool dash = false) => new RequestAttackToken
+        {
+            GuardMode = BTGuard.GuardMode.ReturnFailure,
+            decoratedNode = new BTSequencer(
+                new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackLocation { AttackKey = attack }) },
+                Do(new LookAtHero()),
+                If(new CanAttack()),
+                dash ? If(new AtAttackY()) : If(new InAttackRange { AttackKey = attack }),
+                Do(new SetState { StateKey = attack })),
+        };
+
+        /// <summary>No attack to be had (no token, out of reach): circle the hero for a while, then try again.</summary>
+        private static Node Circle() => new BTTimeOut
+        {
+            TimerLength = 1.5f,
+            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
+            decoratedNode = Do(new CircleHero { Radius = 3f }),
+        };
 
         /// <summary>Lines up with the hero and shoots when at the hero's height, facing him.</summary>
         private static Node Ranged(string attack) => new BTSequencer(
