@@ -28,7 +28,8 @@ namespace Host
             var hero = gameplay.Hero;
             var room = gameplay.Navigator.CurrentRoom;
             Vector3 p = hero.transform.position;
-            int enemies = UnityEngine.Object.FindObjectsOfType<Enemy>().Count(e => !e.IsDead());
+            // Transforms, since a paused enemy disables itself and FindObjectsOfType skips disabled components.
+            int enemies = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.GetComponent<Enemy>()).Count(e => e != null && !e.IsDead());
             return string.Format(CultureInfo.InvariantCulture,
                 "[frame {0} t={1:0.00}] ui={2} room={3} hero=({4:0.00},{5:0.00}) hp={6}/{7} state={8} enemies={9} coins={10}",
                 Time.frameCount, Time.time, ui, room != null ? room.name : "-", p.x, p.y, hero.Health.Value, hero.Health.MaxValue,
