@@ -121,6 +121,15 @@ namespace Host
                 inventory[Item(new Guid(move, 0, 0, new byte[8]))] = 1;
             Resources.Register(SaveSystem.NEW_SAVE_PROFILE_PATH, newGame);
 
+            // The cheats' driving shortcut: a new game that also owns the car's parts (lane change, boost, gun, rockets).
+            var driving = ScriptableObject.CreateInstance<SaveProfileContainer>();
+            driving.name = "Driving";
+            driving.Data.HeroProfile.Inventory = new Inventory();
+            driving.Data.HeroProfile.Inventory.Assign(inventory);
+            for (int part = 0x1c; part <= 0x1f; part++)
+                driving.Data.HeroProfile.Inventory[Item(new Guid(part, 0, 0, new byte[8]))] = 1;
+            Resources.Register(BELTENIX.UI.Hud.Cheats.DRIVING_SAVE_PROFILE_PATH, driving);
+
             // Empty until the combat and items areas add their rows; DropManager reads it to save.
             Resources.Register(DropTable.DROP_TABLE_RESOURCE_PATH, ScriptableObject.CreateInstance<DropTable>());
 
