@@ -140,10 +140,16 @@ namespace Host
             }
         }
 
-        /// <summary>The active object of that name; with several, the one drawn last (the top overlay's).</summary>
+        /// <summary>
+        /// The active object of that name (with several, the one drawn last: the top overlay's), else the button whose label
+        /// reads that text (e.g. a room in the room select list).
+        /// </summary>
         public static GameObject Find(string name)
         {
             var found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).LastOrDefault();
+            if (found == null)
+                found = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == name).Select(t => t.GetComponentInParent<Button>())
+                    .LastOrDefault(b => b != null)?.gameObject;
             if (found == null) throw new ArgumentException("no active object named " + name);
             return found;
         }
