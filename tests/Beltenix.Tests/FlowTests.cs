@@ -199,7 +199,7 @@ namespace Beltenix.Tests
             ToMainMenu();
             Open("ExtrasButton", "MainMenuExtras");
             Open("LanguageButton", "LanguageSelect");
-            Assert.False(Object.FindObjectOfType<MainMenu>() != null, "the language screen covers the menus");
+            Assert.False(Object.FindObjectOfType<BELTENIX.UI.Hud.MainMenuExtras>() != null, "the language screen covers the options");
             Click("FrenchButton");
             RunUntil(() => Stack.Peek() == "MainMenuExtras", 0.5f, "back to the options");
             Frames(1);

@@ -147,13 +147,16 @@ namespace BELTENIX.UI
 
                 if (entry.CoversBelow)
                 {
-                    for (int j = 0; j < i; j++)
+                    // Only the overlay right beneath is hidden while covered; lower ones were already
+                    // under it.
+                    for (int j = i - 1; j >= 0; j--)
                     {
                         if (stack[j].Shown)
                         {
                             stack[j].Handle.Overlay.OnHide();
                             stack[j].Shown = false;
                             entry.Covered.Add(stack[j]);
+                            break;
                         }
                     }
                 }
