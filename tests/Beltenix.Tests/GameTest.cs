@@ -24,9 +24,10 @@ namespace Beltenix.Tests
 
         protected GameTest()
         {
+            // Statics first: the stand-in's own reset (a fresh random sequence among them) must win over the snapshot.
+            foreach (var (field, value) in initialStatics) field.SetValue(null, value);
             Engine.Reset();
             Debug.TakeLog();
-            foreach (var (field, value) in initialStatics) field.SetValue(null, value);
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "beltenix-tests", Guid.NewGuid().ToString("N"));
             Resources.Clear();
         }

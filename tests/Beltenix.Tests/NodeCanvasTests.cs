@@ -508,11 +508,12 @@ namespace Beltenix.Tests
             var truck = go.GetComponent<Truck>();
             truck.IsBehaviourTreeEnabled = false;
             var nav = truck.GetComponent<DrivingGridNavigator>();
-            RunUntil(() => nav.IsInDrivingGrid && !nav.IsMoving && car.DrivingGridNavigator.IsInDrivingGrid, 3f, "the truck in place");
+            // The trucks drift about their slot, so only their lane moves are waited on.
+            RunUntil(() => nav.IsInDrivingGrid && !nav.IsMovingY && car.DrivingGridNavigator.IsInDrivingGrid, 3f, "the truck in place");
             // The car moving down into its lane shoves it down.
             car.DrivingGridNavigator.TryMove(DirectionType.Down);
             Expect(S, Run(truck, If(new WasShoved())), 0.1f);
-            RunUntil(() => !nav.IsMoving && nav.Lane == 0, 2f, "shoved");
+            RunUntil(() => !nav.IsMovingY && nav.Lane == 0, 2f, "shoved");
             car.RocketAmmo = 2;
             var block = new GameObject("Block") { layer = LayerMask.NameToLayer("Obstacles") };
             block.AddComponent<BoxCollider2D>().size = Vector2.one;
@@ -520,12 +521,12 @@ namespace Beltenix.Tests
             Frames(1);
             Expect(S, Run(truck, If(new IsBelowHero()), Not(If(new IsAboveHero())), If(new IsObstacleAhead()), Not(If(new IsLaneClear { Above = true })),
                 If(new CheckRocketAmmo { overrideAgent = car, Threshold = new BBInt { value = 2 } }), Not(If(new IsBehindHero())), Do(new MoveTowardsHeroLane())), 0.1f);
-            RunUntil(() => !nav.IsMoving && !car.DrivingGridNavigator.IsMoving, 2f, "moved up");
+            RunUntil(() => !nav.IsMovingY && !car.DrivingGridNavigator.IsMovingY, 2f, "moved up");
             // Up into the car's lane, which it shoves up in turn.
             Assert.True(nav.Lane == 1 && car.DrivingGridNavigator.Lane == 2);
             Object.Destroy(block);
             Expect(S, Run(truck, Do(new ChangeLane()), Do(new SetTargetSlot { Slot = new BBInt { value = 2 } })), 0.1f);
-            RunUntil(() => nav.Slot == 2 && nav.Lane == 0 && !nav.IsMoving, 3f, "the truck at its slot");
+            RunUntil(() => nav.Slot == 2 && nav.Lane == 0 && !nav.IsMovingY, 3f, "the truck at its slot");
             // Down is the road's edge: the move goes up.
             Expect(S, Run(truck, Do(new MoveUpDown())), 0.1f);
             Assert.Equal(1, nav.Lane);
