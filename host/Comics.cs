@@ -1,7 +1,7 @@
 // What drives the comics (touches are screen pixels on the 1920x1080 screen, centre 960 540: `tap TouchPanel x y`,
 // `drag TouchPanel x1 y1 x2 y2 [frames]`; `key Escape` is back):
-//   Plaza        ComicTrigger at the east end (x 7.5 y 3, walk up into it): comic 00, then the hero is walked back
-//                down out of it; ComicNpc at the west end (x -8 y 2.5, punch it facing left): comic 00, then through
+//   Plaza        ComicTrigger at the east end (x 7.5 y 3, walk up into it): its comic plays comic 00, which leaves
+//                through the Alley's door; ComicNpc at the west end (x -8 y 2.5, punch it facing left): comic 00, then through
 //                its door into the Alley (and comic 00 is owned from then on); ComicFan (x -8 y -2.5): comics 05, 06
 //                and 11 in turn, one a talk (each owned from then on)
 //   any comic    click SkipButton (or key Escape): ConfirmationPopup NoButton skips to the end, YesButton goes on; key K closes
@@ -44,6 +44,9 @@ namespace Host
     /// </summary>
     public static class Comics
     {
+        /// <summary>The comic trigger's own comic (its default key).</summary>
+        public const string TriggerComic = "01_SaveEnid_comic";
+
         public const string Story = "00_PlazaDestruction", Pusher = "05_HeroTonicDiscovered", Smack = "06_BrainVacuumObtained", Transmitter = "11_DarrellShannonBoxMan";
 
         /// <summary>The comics built here, in the order of their items (0x22 on) in the database.</summary>
@@ -73,6 +76,7 @@ namespace Host
             SceneManager.RegisterScene(Smack, BuildSmack);
             SceneManager.RegisterScene(Transmitter, BuildTransmitter);
             SceneManager.RegisterScene("ComicSelect", BuildComicSelect);
+            SceneManager.RegisterScene(TriggerComic, BuildTriggerComic);
             Scenes.RoomContent.Add((room, root) => { if (room == "Plaza") BuildPlaza(root); });
         }
 
@@ -216,6 +220,15 @@ namespace Host
             Fsm(comic, tune);
         }
 
+        /// <summary>The comic trigger's: it plays comic 00, which takes the hero through the Alley's door, then ends.</summary>
+        private static void BuildTriggerComic()
+        {
+            var comic = Node(TriggerComic, null).AddComponent<Comic>();
+            comic.CurrentSceneName = TriggerComic;
+            var alley = DoorGraph.Instance.Rooms.First(r => r.name == "Alley").Doors[0];
+            Fsm(comic, new FSMState("Story", PlayTask(Story, alley)).AddTransition(new FSMState("End", new EndComic { Comic = comic })));
+        }
+
         private static UpdateComicMovable Show(ComicMovable movable) => new UpdateComicMovable { Movable = movable, EffectMode = UpdateComicMovable.Mode.Show };
 
         #endregion
@@ -241,7 +254,7 @@ namespace Host
 
         private static void BuildPlaza(Transform room)
         {
-            // At the east end, off the way in from the door; the hero is walked back out of it.
+            // At the east end, off the way in from the door; the hero is walked to its target, and its comic takes him on.
             var trigger = new GameObject("ComicTrigger");
             trigger.transform.SetParent(room, false);
             trigger.transform.localPosition = new Vector3(7.5f, 3f, 0f);
@@ -250,7 +263,7 @@ namespace Host
             box.isTrigger = true;
             box.size = Vector2.one;
             var comicTrigger = trigger.AddComponent<ComicTrigger>();
-            comicTrigger.ComicKey = Story;
+            comicTrigger.ComicKey = TriggerComic;
             comicTrigger.TargetLocation = trigger.transform.position + new Vector3(0f, -1.5f, 0f);
 
             // Spoken to, ComicNpc plays comic 00 (owned from then on), which ends through the Alley's door; ComicFan plays
@@ -280,8 +293,10 @@ namespace Host
 
         private static Node Listen(WorldNpc npc) => new BTCondition(new NpcEventListener { Npc = npc }, true);
 
-        private static Node Play(string key, DoorNode door = null)
-            => new BTAction(new PlayComic { ComicKey = key, ComicItemID = Items.Id(FirstComicItem + System.Array.IndexOf(Keys, key)), NextDoorNode = door });
+        private static Node Play(string key, DoorNode door = null) => new BTAction(PlayTask(key, door));
+
+        private static PlayComic PlayTask(string key, DoorNode door = null)
+            => new PlayComic { ComicKey = key, ComicItemID = Items.Id(FirstComicItem + System.Array.IndexOf(Keys, key)), NextDoorNode = door };
 
         #region PNG bytes
 

@@ -29,7 +29,8 @@ namespace Host
                 case "Brute": return new BTSelector(Attack("Slam"), Circle());
                 case "Rider": return new BTSelector(Attack("Roll", true), Circle());
                 case "RiderTreadBack":
-                case "RiderTreadFront": return new BTSelector(Attack("Explode"), Circle());
+                // No steering (RiderTread leaves it empty): a thrown tread explodes once it can.
+                case "RiderTreadFront": return new BTSequencer(If(new CanAttack()), Do(new SetState { StateKey = RiderTread.ATTACK_KEY_EXPLODE }));
                 case "BossBoxMax": return new BTSelector(Attack("WarpPunch"), Ranged("PowerPunch"), Circle());
                 case "BossShannon": return new BTSelector(Attack("Saw", true), Ranged("Beam"), Circle());
                 case "BossDarrell":

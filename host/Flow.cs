@@ -43,6 +43,7 @@ namespace Host
                 root.AddComponent<FreeWheelAdCallback>();
                 root.AddComponent<EventSystem>();
                 var transitions = UiObject("Transitions", root.transform).AddComponent<Transitions>();
+                ((RectTransform)transitions.transform).sizeDelta = new Vector2(Screen.width, Screen.height); // the screen-filling canvas
                 transitions.Fade = UiObject("Fade", transitions.transform).AddComponent<Image>();
                 transitions.BarTop = UiObject("BarTop", transitions.transform).GetComponent<RectTransform>();
                 transitions.BarBottom = UiObject("BarBottom", transitions.transform).GetComponent<RectTransform>();

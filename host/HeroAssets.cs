@@ -45,17 +45,6 @@ namespace Host
             Shooter<SpiritStrikeMove>(Ids.SpiritStrike2, "SpiritStrike2", AttackType.SpiritStrike, 5, 2, Shot(false, true), "SpiritStrikeMk2");
             Boost(Ids.PowerBands, "PowerBands", AttackType.Punch | AttackType.PowerFist, 1.5f, 0);
             Boost(Ids.CarbonFiberLegwarmers, "CarbonFiberLegwarmers", AttackType.Kick | AttackType.KickLeft | AttackType.KickRight, 1f, 2);
-            Scenes.RoomContent.Add((room, root) => { if (room == "Plaza") SuperTankPickup(root, new Vector2(-7f, -3f)); });
-        }
-
-        /// <summary>A full super tank to pick up (the items area's pick-up, holding a super tank instead of a heart piece).</summary>
-        private static void SuperTankPickup(Transform room, Vector2 at)
-        {
-            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/HeartPiece"), at, Quaternion.identity, room);
-            go.name = "SuperTank";
-            var pickup = go.GetComponentInChildren<BELTENIX.Items.Pickups.Pickup>();
-            pickup.Inventory = new Inventory();
-            pickup.Inventory[Id(Ids.SuperTank)] = 1;
         }
 
         /// <summary>A blank clip sending the AnimationTriggerHandler's Trigger(key) at each (time, key).</summary>

@@ -28,8 +28,8 @@ namespace Host
     ///   CollectibleShop: BuyWalletUpgrade2, BuyWalletUpgrade3, CloseCollectibleShop
     ///   QuestDetails: AcceptQuest, DeclineQuest (start mode); ResumeQuest, AbortQuest (abort mode, from the pause menu)
     ///   CharacterIntro: CloseIntro    RewardDetails: CloseReward
-    /// Plaza objects: QuestGiver, RewardGiver, Shopkeeper, Collector; pick-ups Coins, Health, HeartPiece (kept), Keycard
-    /// (zone), LooseChange (room). Quest01 (beat a grunt, take the Package it drops at DropPoint, back to the QuestGiver),
+    /// Plaza objects: QuestGiver, RewardGiver, Shopkeeper, Collector; pick-ups Coins, Health, HeartPiece and SuperTank (kept),
+    /// Keycard (zone, kept in the zone), LooseChange (room). Quest01 (beat a grunt, take the Package it drops at DropPoint, back to the QuestGiver),
     /// then Quest02 (three punches that land within 5 s).
     /// </summary>
     public static class Items
@@ -38,7 +38,8 @@ namespace Host
 
         public const int Coins = 1, WalletUpgrade2 = 2, WalletUpgrade3 = 3, HeroHeartContainer = 4, Health = 5, HeartPiece = 6,
             HealthConsumable = 25, SuperConsumable = 26, ReviveConsumable = 27, Quest01 = 32, Quest02 = 33,
-            QuestGiverIntro = 39, Reward01 = 40, Keycard = 41, PlazaHeartPiece = 50, Package = 51;
+            QuestGiverIntro = 39, Reward01 = 40, Keycard = 41, PlazaHeartPiece = 50, Package = 51, PlazaKeycard = 52, PlazaSuperTank = 53;
+        private const int SuperTank = 10;
 
         /// <summary>The drop table's only row: enemies whose DropMask holds this ID drop coins (or health).</summary>
         public static readonly Guid DropRowID = new Guid("d0000001-0000-0000-0000-000000000000");
@@ -50,7 +51,7 @@ namespace Host
         private static readonly (string name, Vector2 at)[] PlazaPickups =
         {
             ("Coins", new Vector2(-2f, -1.5f)), ("Health", new Vector2(-1f, -1.5f)), ("HeartPiece", new Vector2(1f, -1.5f)),
-            ("Keycard", new Vector2(2f, -1.5f)), ("LooseChange", new Vector2(4f, -1.5f)),
+            ("Keycard", new Vector2(2f, -1.5f)), ("LooseChange", new Vector2(4f, -1.5f)), ("SuperTank", new Vector2(-7f, -3f)),
         };
 
         public static void Register()
@@ -211,6 +212,7 @@ namespace Host
             PickupPrefab("Coins", InventoryType.Permanent, false, (Coins, 5));
             PickupPrefab("Health", InventoryType.Permanent, false, (Health, 4));
             PickupPrefab("HeartPiece", InventoryType.Permanent, false, (HeartPiece, 1));
+            PickupPrefab("SuperTank", InventoryType.Permanent, false, (SuperTank, 1));
             PickupPrefab("Keycard", InventoryType.Zone, false, (Keycard, 1));
             PickupPrefab("LooseChange", InventoryType.Room, false, (Coins, 3));
             PickupPrefab("QuestItem", InventoryType.QuestKeep, true, (Package, 1));
@@ -272,7 +274,7 @@ namespace Host
 
         private static void BuildPlaza(Transform room)
         {
-            if (Gameplay.Instance.GetComponent<ItemsLog>() == null)
+            if (Gameplay.Instance != null && Gameplay.Instance.GetComponent<ItemsLog>() == null)
                 Gameplay.Instance.gameObject.AddComponent<ItemsLog>();
             foreach (var (name, at) in PlazaPickups)
             {
@@ -280,8 +282,12 @@ namespace Host
                 go.name = name;
                 go.transform.SetParent(room, true);
             }
-            var kept = room.Find("HeartPiece").gameObject.AddComponent<Persistable>();
-            kept.Node = Prefab(PlazaHeartPiece).GetComponent<Item>();
+            foreach (var (name, id, type) in new[] { ("HeartPiece", PlazaHeartPiece, InventoryType.Permanent), ("SuperTank", PlazaSuperTank, InventoryType.Permanent), ("Keycard", PlazaKeycard, InventoryType.Zone) })
+            {
+                var kept = room.Find(name).gameObject.AddComponent<Persistable>();
+                kept.Node = Prefab(id).GetComponent<Item>();
+                kept.InventoryType = type;
+            }
 
             var giver = Npc<QuestGiver>(room, "QuestGiver", QuestGiverAt, EntityNameKey.Char_Name_Shannon);
             giver.Node = Resources.Load<WorldNpc>(((QuestItemData)Data(Quest01)).StartNpcPath);

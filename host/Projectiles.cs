@@ -56,6 +56,9 @@ namespace Host
             Hazard<Slow>(root, "Mud", new Vector2(-4.5f, -2.5f));
             Hazard<DamageOverDistance>(root, "Glass", new Vector2(-2.5f, -2.5f));
             Place(Landmine(), root, new Vector2(-8.2f, 3.4f));
+            // Once woken the cart moves itself under Gameplay and is kept until its quest ends: built once.
+            if (Gameplay.Instance != null && Gameplay.Instance.GetComponentInChildren<FollowHeroPlatform>(true) != null)
+                return;
             var dolly = Place(DollyCart(), root, new Vector2(-6f, -1f));
             dolly.SetActive(false);
             // The cart belongs to Quest01: the room's customizer shows it only while that quest runs.

@@ -123,7 +123,8 @@ namespace Host
             var item = Engine.NewPrefab(name).AddComponent<SimpleItem>();
             item.ConcreteData.ItemID = id;
             item.ConcreteData.MaxAmount = 1;
-            Resources.Register("Prefabs/Items/WorldObjects/" + room + "/" + name, item.gameObject);
+            item.ConcreteData.ResourcePath = "Prefabs/Items/WorldObjects/" + room + "/" + name;
+            Resources.Register(item.ConcreteData.ResourcePath, item.gameObject);
             return item;
         }
 

@@ -29,7 +29,7 @@ public class RewardGiver : Npc
 			BeltenixGame.Instance.UIStack.Push("RewardDetails", o =>
 			{
 				PauseStack.Instance.Resume();
-			}, true, reward);
+			}, true, null);
 		}
 
 		base.OnHeroInteractionInternal(hero);

@@ -80,8 +80,8 @@ namespace BELTENIX
 				case InventoryType.Room:
 					return Navigator.RoomInventory;
 				case InventoryType.QuestKeep:
-					// None outside a quest; callers fall back to the permanent inventory.
-					return QuestController.ActiveQuest != null ? Quests.KeepInventory : null;
+					// Outside a quest, the permanent inventory.
+					return QuestController.ActiveQuest != null ? Quests.KeepInventory : Hero.HeroProfile.Inventory;
 				default:
 					return Hero.HeroProfile.Inventory;
 			}

@@ -60,33 +60,6 @@ namespace DG.Tweening
         /// <summary>Prepares a new pass from the start (a loop or a restart).</summary>
         internal virtual void ResetLoop() { }
 
-        public void Kill(bool complete = false)
-        {
-            if (killed) return;
-            if (complete) Complete();
-            killed = true;
-            DOTween.tweens.Remove(this);
-        }
-
-        /// <summary>Jumps to the end, firing OnComplete. Tweens that loop forever are left alone.</summary>
-        public void Complete()
-        {
-            if (killed || loops < 0) return;
-            Goto(duration * loops);
-            if (autoKill && !nested) Kill();
-        }
-
-        /// <summary>Plays again from the start. Start values taken on the first pass are kept.</summary>
-        public void Restart(bool includeDelay = true)
-        {
-            if (killed) return;
-            elapsed = 0f;
-            loopIndex = 0;
-            complete = false;
-            ResetLoop();
-            playing = true;
-        }
-
         /// <summary>A yield instruction that waits until the tween completes or is killed.</summary>
         public YieldInstruction WaitForCompletion() => new TweenWait(this);
 
@@ -315,19 +288,48 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        /// <summary>As DOTween's: false for a null tween, instead of throwing.</summary>
+        // As DOTween's controls: a null tween is ignored.
+
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t == null || t.killed) return;
+            if (complete) t.Complete();
+            t.killed = true;
+            DOTween.tweens.Remove(t);
+        }
+
+        /// <summary>Jumps to the end, firing OnComplete. Tweens that loop forever are left alone.</summary>
+        public static void Complete(this Tween t)
+        {
+            if (t == null || t.killed || t.loops < 0) return;
+            t.Goto(t.duration * t.loops);
+            if (t.autoKill && !t.nested) t.Kill();
+        }
+
+        /// <summary>Plays again from the start. Start values taken on the first pass are kept.</summary>
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (t == null || t.killed) return;
+            t.elapsed = 0f;
+            t.loopIndex = 0;
+            t.complete = false;
+            t.ResetLoop();
+            t.playing = true;
+        }
+
+        /// <summary>False for a null tween.</summary>
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && t.playing && !t.complete;
 
         public static T Pause<T>(this T t) where T : Tween
         {
-            t.playing = false;
+            if (t != null) t.playing = false;
             return t;
         }
 
         /// <summary>Resumes a paused tween; a completed one stays completed (use Restart).</summary>
         public static T Play<T>(this T t) where T : Tween
         {
-            if (!t.killed) t.playing = true;
+            if (t != null && !t.killed) t.playing = true;
             return t;
         }
     }

@@ -434,8 +434,6 @@ namespace Beltenix.Tests
             Assert.True(Posted("Rider_Destroyed"));
             var treads = Object.FindObjectsOfType<RiderTread>();
             Assert.Equal(2, treads.Length);
-            foreach (var t in treads)
-                t.IsBehaviourTreeEnabled = false;
             Assert.True(treads[0].rigidbody2D.velocity.y * treads[1].rigidbody2D.velocity.y < 0f, "treads split apart");
 
             RunUntil(() => thug != null, 0.5f, "death spawn");
@@ -444,8 +442,7 @@ namespace Beltenix.Tests
             Assert.Equal(6, grunt.Health.Value);
 
             var tread = treads[0];
-            Assert.True(tread.SetState("Explode"));
-            RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded and back in its pool");
+            RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded by its own tree and back in its pool");
             Assert.False(PoolManager.Pools[RiderTread.TREAD_POOL_NAME].IsSpawned(tread.transform));
             Engine.Run(Entity.DESTROY_DELAY, 0.05f);
             Assert.True(rider == null, "destroyed after the delay");

@@ -78,13 +78,13 @@ namespace Beltenix.Tests
         }
 
         [Fact]
-        public void ATriggeredComicShowsBarsAndSubtitlesOverThePausedGameThenHandsTheRoomBack()
+        public void ATriggeredComicShowsBarsAndSubtitlesOverThePausedGameThenTakesTheHeroOn()
         {
             Begin();
             var transitions = BeltenixGame.Instance.Transitions;
             ((RectTransform)transitions.transform).sizeDelta = new Vector2(1920f, 1200f);
             Hero.transform.position = Program.Find("ComicTrigger").transform.position;
-            RunUntil(() => ComicUp, 1f, "the comic");
+            RunUntil(() => Object.FindObjectsOfType<Comic>().Any(c => c.CurrentSceneName == Comics.Story), 1f, "the comic");
             Assert.Equal(Comics.Story, Top);
             Assert.True(Paused);
             var subtitle = Find<Text>("SubtitleText");
@@ -98,8 +98,8 @@ namespace Beltenix.Tests
 
             RunUntil(() => Top == null, 3f, "the comic's end");
             Assert.False(Paused);
-            RunUntil(() => Hero.TransitionState == Hero.TransitionType.None, 3f, "the hero walked out of the trigger");
-            Assert.Equal("Plaza", Gameplay.Instance.Navigator.CurrentRoom.name);
+            RunUntil(() => Hero.TransitionState == Hero.TransitionType.None, 5f, "the hero out of the next room's door");
+            Assert.Equal("Alley", Gameplay.Instance.Navigator.CurrentRoom.name);
             float x = Hero.transform.position.x;
             Input.SetAxis("Horizontal", -1f);
             Frames(20);

@@ -280,6 +280,22 @@ namespace Beltenix.Tests
         }
 
         [Fact]
+        public void AMasherWaitingOffTheGridDoesNotAttack()
+        {
+            var car = Drive();
+            Key(KeyCode.S); // into lane 1: the masher's spawn cell (slot 0) is the car's
+            var battle = Section<LoopingBattleSection>("TruckSection").Battles[0];
+            RunUntil(() => battle.Combatants.All(c => c.RuntimeObject != null), 3f, "truck and masher");
+            var masher = battle.Combatants[1].RuntimeObject.GetComponent<Masher>();
+            for (int i = 0; i < 240; i++)
+            {
+                Frames(1);
+                Assert.False(masher.GetComponent<DrivingGridNavigator>().IsInDrivingGrid);
+                Assert.NotEqual(Masher.ATTACK_KEY_UP, Status.StateName(masher));
+            }
+        }
+
+        [Fact]
         public void BombsHitWhateverHoldsTheMarkedCellWhenTheyLand()
         {
             var car = Drive();

@@ -313,6 +313,26 @@ namespace Beltenix.Tests
             Assert.Null(QuestController.ActiveQuest);
         }
 
+        /// <summary>The power fist's pooled stop effects are paused before their fade is built: a pause still goes through.</summary>
+        [Fact]
+        public void PauseWithASuperMoveOwned_PausesAndResumesTheHero()
+        {
+            Begin();
+            Profile[Id(Host.HeroAssets.Ids.PowerFist1)] = 1;
+            Frames(2);
+            Click("PauseButton");
+            Assert.Equal("PauseMenu", Top);
+            Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
+            Click("ResumeButton");
+            Assert.False(PauseStack.Instance.IsPaused(PauseFlags.All));
+            float x = hero.transform.position.x;
+            Input.SetAxis("Horizontal", -1f);
+            Frames(20);
+            Input.SetAxis("Horizontal", 0f);
+            Assert.True(hero.transform.position.x < x - 0.5f, "the hero walks again");
+            Assert.Empty(LoggedErrors());
+        }
+
         /// <summary>PauseMenu.cs:145-154: only the popup's null answer (its No, "Quit") quits, clearing every pause.</summary>
         [Fact]
         public void PauseQuit_AsksFirst_OnlyTheQuitAnswerLeavesForTheMainMenu()

@@ -280,6 +280,24 @@ namespace Beltenix.Tests
         }
 
         [Fact]
+        public void AQuestItemLeftByAnAbortedQuestGoesToTheHero()
+        {
+            var hero = StartGame();
+            var quests = Gameplay.Instance.Quests;
+            quests.StartQuest(QuestOf(Items.Quest01));
+            Frames(2);
+            quests.NotifyProgress(hero, QuestEventType.Destroy, "Grunt");
+            RunUntil(() => GameObject.Find("QuestItem(Clone)") != null && !GameObject.Find("QuestItem(Clone)").GetComponent<Bouncer>().enabled, 3f, "package landed");
+            Click("PauseButton");
+            Click("CurrentQuestButton");
+            Click("AbortQuest");
+            RunUntil(() => QuestController.ActiveQuest == null && Top == null, 3f, "aborted");
+            Touch("Pickup");
+            Assert.Equal(1, Held(Items.Package));
+            Assert.Empty(LoggedErrors());
+        }
+
+        [Fact]
         public void QuestConditionsAndTheQuestMarkFollowTheActiveQuest()
         {
             StartGame();

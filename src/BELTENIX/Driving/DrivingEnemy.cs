@@ -48,6 +48,7 @@ namespace BELTENIX.Driving
 		public override bool CanAttack()
 		{
 			return base.CanAttack()
+				&& drivingGridNavigator.IsInDrivingGrid
 				&& drivingGridNavigator.CanAttack()
 				&& (attackRequirements == null || attackRequirements.Check());
 		}

@@ -311,7 +311,7 @@ public class ComicTrigger : MonoBehaviour
 		gameplay.CameraController.Mode = CameraMode.FollowTarget;
 		gameplay.CameraController.Target = hero.transform;
 		
-		hero.TransitionState = Hero.TransitionType.Entering;
+		hero.TransitionState = Hero.TransitionType.Exiting;
 		hero.MoveTo(TargetLocation, null);
 		
 		// The pause is released in the callback that runs when the comic leaves the UI stack.
