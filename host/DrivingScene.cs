@@ -406,6 +406,7 @@ namespace Host
                 var mine = Body<DrivingProp>(parent, "Mine", position, Vector2.one, "DrivingProps", 1, Clip("MineIdle", 1f, true), Clip("MineFlinch", 0.1f), Clip("MineDeath", 0.3f));
                 mine.GetComponent<BoxCollider2D>().isTrigger = true;
                 mine.Damage = 1;
+                EnemyAI.NavObstacle(mine.transform, 1f, 1f);
                 return mine.gameObject;
             }
         }

@@ -18,8 +18,26 @@ namespace Host
         {
             foreach (var kind in Enemies.Kinds)
                 Enemies.Prefab(kind).GetComponent<BehaviourTree>().primeNode = Tree(kind);
-            // Every room has the navigation map the AI's paths keep to.
-            Scenes.RoomContent.Add((room, root) => new GameObject("PolyNav2D").AddComponent<PolyNav2D>().transform.SetParent(root, false));
+            // Every room has the navigation map the AI's paths keep to: its floor, 20 by 8 between the doors' ends.
+            Scenes.RoomContent.Add((room, root) => NavPolygon(new GameObject("PolyNav2D").AddComponent<PolyNav2D>().gameObject, 20f, 8f).transform.SetParent(root, false));
+        }
+
+        /// <summary>A PolyNavObstacle child cutting this box (centred on the parent) out of the room's navigation map.</summary>
+        public static void NavObstacle(Transform parent, float width, float height)
+        {
+            var go = new GameObject("PolyNavObstacle");
+            go.transform.SetParent(parent, false);
+            NavPolygon(go, width, height).gameObject.AddComponent<PolyNavObstacle>();
+        }
+
+        /// <summary>The box as the object's PolygonCollider2D, read by the navigation only (off for physics).</summary>
+        private static PolygonCollider2D NavPolygon(GameObject go, float width, float height)
+        {
+            var polygon = go.AddComponent<PolygonCollider2D>();
+            float x = width / 2f, y = height / 2f;
+            polygon.points = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) };
+            polygon.enabled = false;
+            return polygon;
         }
 
         private static Node Tree(string kind)

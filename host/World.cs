@@ -142,6 +142,7 @@ namespace Host
                 {
                     var edge = Child(battle.transform, "Barrier", x, 0f).AddComponent<EdgeCollider2D>();
                     edge.points = new[] { new Vector2(0f, -4f), new Vector2(0f, 4f) };
+                    EnemyAI.NavObstacle(edge.transform, 1f, 8f);
                     edge.gameObject.AddComponent<BattleBarrier>();
                 }
             }

@@ -6,6 +6,9 @@ using BELTENIX.Items;
 using BELTENIX.Saves;
 using BELTENIX.UI.Hud;
 using BELTENIX.World;
+using NodeCanvas;
+using NodeCanvas.Actions;
+using NodeCanvas.BehaviourTrees;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -187,6 +190,34 @@ namespace Beltenix.Tests
             RunUntil(() => battle.State == DefeatableState.Defeated, 3f, "battle over at its completion weight");
             Assert.Equal(DefeatableState.NotActivated, battle.Combatants[1].State);
             Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
+        }
+
+        /// <summary>Issue 18: a raised barrier cuts the Alley's navigation map until the battle is over.</summary>
+        [Fact]
+        public void AnEnemySentBehindARaisedBarrierStopsThereAndGetsThroughOnceTheBattleEnds()
+        {
+            var hero = StartGame();
+            WalkThrough(hero);
+            var battle = Object.FindObjectOfType<Battle>();
+            StartAlleyBattle(hero, battle);
+            var grunt = Object.Instantiate(Host.Enemies.Prefab("Grunt"), new Vector3(3f, 2f, 0f), Quaternion.identity).GetComponent<Enemy>();
+            grunt.StartAggressive = true;
+            grunt.IsBehaviourTreeEnabled = false;
+            // Its own GoToLocation task, to a point behind the east barrier (x 6.5).
+            var director = new GameObject("Director");
+            var bt = director.AddComponent<BehaviourTree>();
+            bt.runForever = false;
+            bt.primeNode = new BTAction(new GoToLocation { LocationPoint = new Vector2(8f, 2f) });
+            bt.StartGraph(grunt, director.AddComponent<Blackboard>());
+            Seconds(3f);
+            Assert.True(bt.isRunning);
+            Assert.InRange(grunt.transform.position.x, 5.5f, 6.5f);
+
+            Kill(battle, 0, hero);
+            Kill(battle, 1, hero);
+            RunUntil(() => !bt.isRunning, 3f, "the grunt at its point");
+            Assert.Equal(Status.Success, bt.rootStatus);
+            Assert.InRange(Vector2.Distance(grunt.transform.position, new Vector2(8f, 2f)), 0f, 0.2f);
         }
 
         [Fact]
