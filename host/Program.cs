@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -16,18 +17,30 @@ namespace Host
     {
         public const float FrameTime = 1f / 60f;
 
+        /// <summary>The hold commands whose input stays set until release.</summary>
+        private static readonly List<string[]> held = new List<string[]>();
+
+        /// <summary>The sound events already printed and the banks loaded at the last report.</summary>
+        private static int soundsSeen;
+        private static string[] banksSeen = new string[0];
+
         private const string Help =
 @"commands:
   key <KeyCode> [frames]          hold a key (Escape is the device back key), default 1 frame
   button <name> [frames]          hold a virtual button: A B X Y LeftShoulder RightShoulder LeftTrigger RightTrigger I J K L 1-4 Space
   axis <Horizontal|Vertical> <value> [frames]
+  hold key <KeyCode> | hold button <name> | hold axis <Horizontal|Vertical> <value>
+                                  hold an input through the next commands, until release
+  release                         let go of every held input
   tap <object> [x y]              touch down and up on the named object at a screen point (default: screen centre)
   drag <object> <x1> <y1> <x2> <y2> [frames]   touch drag across the named object
-  click <button>                  press the named UI button
+  click <button>                  press the named UI button (or the one whose label reads that text)
   app <pause|resume>              the app goes to the background or comes back
   wait <seconds>                  run frames for that long
   frames <n>                      run n frames
   status                          print the status line
+  show <object>                   print the object and each active object under it: path, position, scale, what it shows
+  enemies                         print each live enemy: name, position, health, state, clip
   quit";
 
         public static int Main(string[] args)
@@ -61,6 +74,20 @@ namespace Host
 
         private static float Float(string[] a, int i) => float.Parse(a[i], CultureInfo.InvariantCulture);
 
+        private static string Name(string[] a, int from, int upTo) => string.Join(" ", a, from, upTo - from);
+
+        /// <summary>Sets or clears the input a hold command names.</summary>
+        private static bool Hold(string[] a, bool on)
+        {
+            switch (a.Length > 2 ? a[1] : "")
+            {
+                case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[2], true), on); return true;
+                case "button": Input.SetButton(a[2], on); return true;
+                case "axis": Input.SetAxis(a[2], on ? Float(a, 3) : 0f); return true;
+                default: return false;
+            }
+        }
+
         private static void Frames(int n)
         {
             for (int i = 0; i < n; i++) Engine.Step(FrameTime);
@@ -89,10 +116,21 @@ namespace Host
                     Input.SetAxis(a[1], 0f);
                     Frames(1);
                     return true;
+                case "hold":
+                    if (!Hold(a, true)) return false;
+                    held.Add(a);
+                    return true;
+                case "release":
+                    foreach (var h in held) Hold(h, false);
+                    held.Clear();
+                    return true;
                 case "tap":
                 {
-                    var target = Find(a[1]);
-                    Vector2 at = a.Length > 3 ? new Vector2(Float(a, 2), Float(a, 3)) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    // The last two words are the point when both are numbers; the words before them name the object.
+                    bool point = a.Length > 3 && float.TryParse(a[^2], NumberStyles.Float, CultureInfo.InvariantCulture, out _)
+                        && float.TryParse(a[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+                    var target = Find(Name(a, 1, point ? a.Length - 2 : a.Length));
+                    Vector2 at = point ? new Vector2(Float(a, a.Length - 2), Float(a, a.Length - 1)) : new Vector2(Screen.width / 2f, Screen.height / 2f);
                     var data = ExecuteEvents.Press(target, at);
                     Frames(1);
                     ExecuteEvents.Release(data);
@@ -117,8 +155,9 @@ namespace Host
                 }
                 case "click":
                 {
-                    var button = Find(a[1]).GetComponent<Button>();
-                    if (button == null) throw new ArgumentException(a[1] + " has no Button");
+                    string name = Name(a, 1, a.Length);
+                    var button = Find(name).GetComponent<Button>();
+                    if (button == null) throw new ArgumentException(name + " has no Button");
                     button.Press();
                     Frames(1);
                     return true;
@@ -134,6 +173,12 @@ namespace Host
                     Frames(Int(a, 1, 1));
                     return true;
                 case "status":
+                    return true;
+                case "show":
+                    foreach (var l in Status.Show(Find(Name(a, 1, a.Length)))) Console.WriteLine(l);
+                    return true;
+                case "enemies":
+                    foreach (var l in Status.Enemies()) Console.WriteLine(l);
                     return true;
                 default:
                     return false;
@@ -158,6 +203,15 @@ namespace Host
         {
             foreach (var (type, message) in Debug.TakeLog())
                 Console.WriteLine((type == LogType.Log ? "log: " : type.ToString().ToLowerInvariant() + ": ") + message);
+            // The Wwise stand-in's record: events posted since the last report (by the name of their object, even one destroyed since),
+            // from the start again once a reset clears it; then the banks unloaded and loaded.
+            var posted = AkSoundEngine.PostedEvents;
+            if (soundsSeen > posted.Count) soundsSeen = 0;
+            foreach (var e in posted.Skip(soundsSeen)) Console.WriteLine("sound: " + e.EventName + " " + (e.GameObject is null ? "-" : e.GameObject.name));
+            soundsSeen = posted.Count;
+            foreach (var bank in banksSeen.Except(AkSoundEngine.LoadedBanks)) Console.WriteLine("bank: unload " + bank);
+            foreach (var bank in AkSoundEngine.LoadedBanks.Except(banksSeen)) Console.WriteLine("bank: load " + bank);
+            banksSeen = AkSoundEngine.LoadedBanks.ToArray();
             Console.WriteLine(Status.Line());
         }
     }
