@@ -10,10 +10,14 @@ namespace Host
     /// <summary>
     /// The enemies' behaviour trees, composed from the game's tasks as the graph assets would have been, and given to
     /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle, after the aggro):
-    /// each time it comes back to idle the tree starts again from the root.
+    /// each time it comes back to idle the tree starts again from the root. The Rider rides the line of the room it fights
+    /// in (the Docks hands its RiderPath to RiderLine); with no line it circles instead.
     /// </summary>
     public static class EnemyAI
     {
+        /// <summary>The Rider tree's FollowLine, whose path the room that holds one sets.</summary>
+        public static FollowLine RiderLine { get; private set; }
+
         public static void Register()
         {
             foreach (var kind in Enemies.Kinds)
@@ -27,7 +31,7 @@ namespace Host
             switch (kind)
             {
                 case "Brute": return new BTSelector(Attack("Slam"), Circle());
-                case "Rider": return new BTSelector(Attack("Roll", true), Circle());
+                case "Rider": return new BTSelector(Attack("Roll", true), Ride(), Circle());
                 case "RiderTreadBack":
                 // No steering (RiderTread leaves it empty): a thrown tread explodes once it can.
                 case "RiderTreadFront": return new BTSequencer(If(new CanAttack()), Do(new SetState { StateKey = RiderTread.ATTACK_KEY_EXPLODE }));
@@ -63,6 +67,14 @@ namespace Host
             TimerLength = 1.5f,
             TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
             decoratedNode = Do(new CircleHero { Radius = 3f }),
+        };
+
+        /// <summary>Rides along its line for a while (with no line it fails at once).</summary>
+        private static Node Ride() => new BTTimeOut
+        {
+            TimerLength = 2f,
+            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
+            decoratedNode = Do(RiderLine = new FollowLine()),
         };
 
         /// <summary>Lines up with the hero and shoots when at the hero's height, facing him.</summary>

@@ -5,18 +5,25 @@ using BELTENIX.Depth;
 using BELTENIX.Items;
 using BELTENIX.Quests;
 using BELTENIX.Sound;
+using BELTENIX.Steering;
 using BELTENIX.UI;
 using BELTENIX.UI.Hud;
 using BELTENIX.World;
+using NodeCanvas.Actions;
+using NodeCanvas.BehaviourTrees;
+using NodeCanvas.Conditions;
+using NodeCanvas.Variables;
+using PathologicalGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
 {
     /// <summary>
-    /// The world: the door graph ("Data/DoorGraph"), zone Downtown (Plaza, the start room, and Alley) and zone Harbor
-    /// (Docks and the driving room Highway), rooms 20 units wide with a door at each linked end; a battle in Alley, a
-    /// battle totem in Docks, and the RoomSelect overlay.
+    /// The world: the door graph ("Data/DoorGraph"), zone Downtown (Yard, Plaza, the start room, and Alley) and zone
+    /// Harbor (Docks and the driving room Highway), rooms 20 units wide with a door at each linked end; a battle in Alley;
+    /// in Docks a battle totem, a Brute and Rider battle and the bosses' battle; in Yard a battle that starts as the hero
+    /// comes in, an endless one and two turrets; and the RoomSelect overlay.
     /// </summary>
     public static partial class Scenes
     {
@@ -24,9 +31,10 @@ namespace Host
 
         /// <summary>World items of the item database (world block).</summary>
         public static readonly UnityGuid AlleyBattleID = ItemID(0x2e), DocksTotemID = ItemID(0x2f);
-        private static readonly string[] RoomNames = { "Plaza", "Alley", "Docks", "Highway" };
+        private static readonly string[] RoomNames = { "Plaza", "Alley", "Docks", "Highway", "Yard" };
         private const int FirstRoomItem = 0x2a;
         private static SimpleItem alleyBattle, docksTotem;
+        private static ProjectileShooter seekingTurret, zigZagTurret;
 
         public static UnityGuid ItemID(int n) => UnityGuid.FromGuid(new Guid(n, 0, 0, new byte[8]));
 
@@ -40,19 +48,31 @@ namespace Host
             {
                 var room = graph.Rooms[i] = ScriptableObject.CreateInstance<RoomNode>();
                 room.name = RoomNames[i];
-                room.Zone = i < 2 ? downtown : harbor;
+                room.Zone = i < 2 || room.name == "Yard" ? downtown : harbor;
                 room.GameMode = RoomNames[i] == "Highway" ? GameMode.Driving : GameMode.Free;
-                room.DiscoveredItemID = ItemID(FirstRoomItem + i);
+                // The Yard, added after the others, has no room item in the database.
+                if (room.name != "Yard") room.DiscoveredItemID = ItemID(FirstRoomItem + i);
                 SceneManager.RegisterScene(room.name, () => BuildRoom(room));
             }
-            for (int i = 0; i + 1 < RoomNames.Length; i++)
+            for (int i = 0; i + 2 < RoomNames.Length; i++)
                 Link(graph.Rooms[i], graph.Rooms[i + 1]);
+            // The Yard lies west of the Plaza.
+            Link(graph.Rooms[4], graph.Rooms[0]);
             graph.StartNode = graph.Rooms[0].Doors[0];
             graph.DendyTeleportDoor = graph.Rooms[3].Doors[0];
             Resources.Register("Data/DoorGraph", graph);
 
             alleyBattle = WorldItem(AlleyBattleID, "Alley", "Battle");
             docksTotem = WorldItem(DocksTotemID, "Docks", "BattleTotem");
+            // The Yard's turrets stand on its west wall and shoot east.
+            seekingTurret = Projectiles.Turret(Projectiles.TurretShot(seeking: true), 3f);
+            zigZagTurret = Projectiles.Turret(Projectiles.TurretShot(zigZag: true), 3f);
+            foreach (var turret in new[] { seekingTurret, zigZagTurret })
+            {
+                turret.Direction = Vector2.right;
+                turret.OffsetX = 0.5f;
+                turret.DamageType = DamageType.NoFriendlyFire;
+            }
 
             SceneManager.RegisterScene("RoomSelect", BuildRoomSelect);
         }
@@ -167,16 +187,67 @@ namespace Host
                 bt.Battle = battle;
                 bt.Animator = animator;
                 bt.WorldCollider = collider;
+
+                // Walking up into the north-west corner starts a Brute and a Rider; between its rolls the Rider rides its
+                // line along the north side.
+                var path = Child(root, "RiderPath", 0f, 0f).AddComponent<RiderPath>();
+                path.Type = RiderPath.MoveType.BackAndForth;
+                path.Points = new[] { new Vector2(-7f, 2.5f), new Vector2(-1f, 2.5f) };
+                path.PauseDuration = 0.5f;
+                EnemyAI.RiderLine.path = path;
+                var pier = NewBattle(root, "PierBattle", null, 2, "Brute", "Rider");
+                SpawnAt(pier, -2f, 2.5f);
+                pier.transform.localPosition = new Vector3(-5f, 3f, 0f);
+                var pierTrigger = pier.gameObject.AddComponent<BoxCollider2D>();
+                pierTrigger.isTrigger = true;
+                pierTrigger.size = new Vector2(2f, 2f);
+
+                // The bosses, one after another, BoxMax (the final boss, hurt by super attacks only) last; the tree of the
+                // signal in the north-east corner starts them once the hero stands on it. The doors stay open.
+                var bosses = NewBattle(root, "BossBattle", null, 1, "BossDarrell", "BossShannon", "BossBoxMax");
+                bosses.LockDoors = false;
+                SpawnAt(bosses, 3f, 3f);
+                var signal = Child(root, "BossSignal", 5f, 3f);
+                signal.layer = LayerMask.NameToLayer("HeroTrigger");
+                var area = signal.AddComponent<BoxCollider2D>();
+                area.isTrigger = true;
+                area.size = new Vector2(2f, 2f);
+                var tree = signal.AddComponent<BehaviourTree>();
+                tree.primeNode = new BTSequencer(
+                    new BTCondition(new ContainsPoint { Collider = area, Point = Gameplay.Instance != null ? Gameplay.Instance.Hero.transform : null }),
+                    new BTAction(new StartBattle { Battle = new BBGameObject { value = bosses.gameObject } }));
+                signal.AddComponent<BehaviourTreeOwner>().BT = tree;
+            }
+            else if (room == "Yard")
+            {
+                // Coming in through the door starts a battle (the doors lock); walking across the middle starts an
+                // endless one that starts over once two of its three enemies are down (the doors stay open).
+                var battle = NewBattle(root, "YardBattle", null);
+                battle.AutoStart = true;
+                SpawnAt(battle, 4f, 0f);
+                var endless = NewBattle(root, "EndlessBattle", null, 2, "Grunt", "Agile", "Grunt");
+                endless.Infinite = true;
+                endless.CompletionWeight = 1;
+                endless.LockDoors = false;
+                var box = endless.gameObject.AddComponent<BoxCollider2D>();
+                box.isTrigger = true;
+                box.size = new Vector2(1f, 8f);
+                // Two turrets on the west wall; their shots look up the "Projectiles" pool when they are done (the turrets
+                // instantiate them, outside it).
+                Child(root, "Projectiles", 0f, 0f).AddComponent<SpawnPool>().poolName = "Projectiles";
+                foreach (var (turret, y) in new[] { (seekingTurret, 2.5f), (zigZagTurret, -2.5f) })
+                    UnityEngine.Object.Instantiate(turret.gameObject, root).transform.localPosition = new Vector3(-8.5f, y, 0f);
             }
         }
 
         private static AnimationClip Clip(string name) => new AnimationClip { name = name, length = 1f, isLooping = true };
 
         /// <summary>
-        /// A battle of two enemies at four spawners (x ±4): a group of at most one alive, the second due 1 s in;
-        /// it is done when all are dead. Kept in the zone inventory when it has an item.
+        /// A battle of these enemies (by default a Grunt and an Agile), each due 1 s after the one before, in a group of at
+        /// most maxAlive alive; it is done when all are dead. Its room's four spawners (x ±4) come with the first battle.
+        /// Kept in the zone inventory when it has an item.
         /// </summary>
-        private static Battle NewBattle(Transform root, string name, Item item)
+        private static Battle NewBattle(Transform root, string name, Item item, int maxAlive = 1, params string[] kinds)
         {
             var go = Child(root, name, 0f, 0f);
             go.layer = LayerMask.NameToLayer("HeroTrigger");
@@ -186,17 +257,28 @@ namespace Host
             var battle = go.AddComponent<Battle>();
             battle.AutoStart = false;
             battle.LockDoors = true;
-            battle.BattleGroups.Add(new Battle.BattleGroup { Name = "Thugs", MaxAlive = 1, TokenCount = 1 });
-            foreach (var (kind, delay) in new[] { ("Grunt", 0f), ("Agile", 1f) })
+            battle.BattleGroups.Add(new Battle.BattleGroup { Name = "Thugs", MaxAlive = maxAlive, TokenCount = 1 });
+            if (kinds.Length == 0) kinds = new[] { "Grunt", "Agile" };
+            for (int i = 0; i < kinds.Length; i++)
             {
-                var prefab = Enemies.Prefab(kind);
+                var prefab = Enemies.Prefab(kinds[i]);
                 // Read by battles only: each kind counts one towards CompletionWeight.
                 prefab.GetComponent<Enemy>().BattleWeight = 1;
-                battle.Combatants.Add(new Battle.Combatant { Prefab = prefab, Delay = delay });
+                battle.Combatants.Add(new Battle.Combatant { Prefab = prefab, Delay = i });
             }
-            foreach (var (sx, sy) in new[] { (-4f, -1f), (-4f, 1f), (4f, -1f), (4f, 1f) })
-                Child(root, "Spawner", sx, sy).AddComponent<Spawner>();
+            if (root.GetComponentInChildren<Spawner>() == null)
+                foreach (var (sx, sy) in new[] { (-4f, -1f), (-4f, 1f), (4f, -1f), (4f, 1f) })
+                    Child(root, "Spawner", sx, sy).AddComponent<Spawner>();
             return battle;
+        }
+
+        /// <summary>Has the battle's enemies come out of a spawner of their own there, which the other battles leave alone.</summary>
+        private static void SpawnAt(Battle battle, float x, float y)
+        {
+            var spawner = Child(battle.transform.parent, "Spawner", x, y).AddComponent<Spawner>();
+            spawner.Reserved = true;
+            foreach (var combatant in battle.Combatants)
+                combatant.Location = spawner;
         }
 
         /// <summary>The "RoomSelect" overlay: one button per room of the door graph, made by RoomSelect itself.</summary>
