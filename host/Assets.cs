@@ -21,6 +21,7 @@ namespace Host
             Resources.Register("Prefabs/Effects/NpcInteractionRing", ring.AddComponent<SpriteRenderer>().gameObject);
             var exclamation = Engine.NewPrefab("Exclamation");
             exclamation.AddComponent<tk2dSprite>();
+            exclamation.AddComponent<tk2dAnimationAdapter>();
             Resources.Register("Prefabs/Effects/Exclamation", exclamation);
             Resources.Register("Loading/Loading_BG", BlankSprite("Loading_BG"));
             Resources.Register("Loading/Loading_BG_New", BlankSprite("Loading_BG_New"));

@@ -5,7 +5,8 @@
 //                its door into the Alley (and comic 00 is owned from then on); ComicFan (x -8 y -2.5): comics 05, 06
 //                and 11 in turn, one a talk (each owned from then on)
 //   any comic    click SkipButton (or key Escape): ConfirmationPopup NoButton skips to the end, YesButton goes on; key K closes
-//   00_PlazaDestruction      bars, two subtitles (shown unless English with voices on), fades to its end after 2 s
+//   00_PlazaDestruction      a wipe opens on the camera, bars, two subtitles (shown unless English with voices on), fades
+//                            to its end after 2 s
 //   05_HeroTonicDiscovered   a touch repels the Tonic (screen 1000 540): push it right into the goal (x > 1200) to end
 //   06_BrainVacuumObtained   hold any key 1.5 s (`key Space 100`) to charge the smack (shorter fails and starts it
 //                            again), then tap quickly about ten times to fill the PowerGauge
@@ -39,8 +40,8 @@ namespace Host
 {
     /// <summary>
     /// The comic overlay scenes, each named by its comic's key, with the mini-games their graphs hold (composed from the
-    /// game's tasks); the comic select screen; the comic trigger and the NPC that push comic 00 in the Plaza; the comic
-    /// pages as PNG bytes of both resolution variants.
+    /// game's tasks) and comic 00's wipe; the comic select screen; the comic trigger and the NPC that push comic 00 in the
+    /// Plaza; the comic pages as PNG bytes of both resolution variants.
     /// </summary>
     public static class Comics
     {
@@ -56,6 +57,8 @@ namespace Host
 
         private static WorldNpc comicNpc, comicFan;
 
+        private static WipeMesh wipe;
+
         public static void Register()
         {
             // The collision matrix: comic pieces (layer UI) meet only each other, never what the room holds behind them.
@@ -69,6 +72,11 @@ namespace Host
             }
             using (Engine.PrefabScope())
                 Resources.Register("Prefabs/Comics/Pusher", Img("Pusher", null).gameObject);
+            // Comic 00's wipe: a screen-sized quad, wholly within its radius, scaled about its centre; its clip lasts 0.5 s.
+            wipe = Engine.NewPrefab("Wipe").AddComponent<WipeMesh>();
+            wipe.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-8f, -4.5f), new Vector3(8f, -4.5f), new Vector3(8f, 4.5f), new Vector3(-8f, 4.5f) } };
+            wipe.WipeRadius = 20f;
+            wipe.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Wipe", length = 0.5f } } };
             comicNpc = Engine.NewPrefab("ComicNpc").AddComponent<WorldNpc>();
             comicFan = Engine.NewPrefab("ComicFan").AddComponent<WorldNpc>();
             SceneManager.RegisterScene(Story, BuildStory);
@@ -145,8 +153,12 @@ namespace Host
         private static void BuildStory()
         {
             var comic = NewComic(Story, false, 2f, "Comic00_Line1", "Comic00_Line2");
-            // The camera, which a comic trigger has following the hero, goes back to play.
-            Fsm(comic, new FSMState("Story", new SetCameraMode()));
+            // The camera, which a comic trigger has following the hero, goes back to play; the wipe opens on it, its centre
+            // half a unit up.
+            comic.gameObject.AddComponent<Blackboard>();
+            Fsm(comic, new FSMState("Story", new SetCameraMode(),
+                new CreateWipeMesh { WipeMeshPrefab = wipe, WipeAnimation = wipe.GetComponent<Animator>().runtimeAnimatorController.animationClips[0], SaveWipeMeshAs = new BBGameObject { dataName = "Wipe" } },
+                new SetWipeMeshCenter { WipeMesh = new BBGameObject { dataName = "Wipe" }, NewCenter = Vector3.up * 0.5f }));
         }
 
         /// <summary>Touches repel the Tonic (light, slowed by drag); it ends once the Tonic is in the goal.</summary>

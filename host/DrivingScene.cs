@@ -5,7 +5,9 @@ using BELTENIX.Battles;
 using BELTENIX.Driving;
 using BELTENIX.Hazards;
 using BELTENIX.Interactables;
+using GAF.Assets;
 using GAF.Core;
+using GAFInternal.Data;
 using NodeCanvas;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
@@ -17,8 +19,9 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// The driving room "Highway": the road grid scrolling right with the hero's car on it, an open stretch (rocket
-    /// pick-ups, an obstacle, a lane changer), three looping sections (a battle of trucks, a masher and a bomber; the
+    /// The driving room "Highway": the road grid scrolling right with the hero's car on it and a skyline behind it
+    /// (ScrollingDrivingBackground), an open stretch (rocket pick-ups, an obstacle, a lane changer), three looping sections
+    /// (a battle of trucks, a masher and a bomber, whose plane plays its baked GAF clip through a GAFForwarder; the
     /// mine-dropping truck boss; the quantum boss and its battle pairs), a tunnel, and an endless looping road.
     /// </summary>
     public static class DrivingScene
@@ -45,6 +48,7 @@ namespace Host
 
             var target = BuildGrid(roomRoot);
             BuildCar(target.transform);
+            Skyline(target.transform);
             var road = Child(roomRoot, "Road", new Vector2(0f, RoadY)).transform;
 
             var prefabs = new Dictionary<string, GameObject>();
@@ -166,6 +170,16 @@ namespace Host
             return car;
         }
 
+        /// <summary>The skyline above the road: it moves with the grid, its buildings drifting back at a pace that follows the road's speed.</summary>
+        private static void Skyline(Transform target)
+        {
+            var skyline = Child(target, "Skyline", new Vector2(0f, 6f)).AddComponent<ScrollingDrivingBackground>();
+            skyline.Extents = new Vector3(40f, 4f, 1f);
+            skyline.BaseSpeed = -2f;
+            foreach (float x in new[] { -15f, -5f, 5f, 15f })
+                Child(skyline.transform, "Building", new Vector2(x, 0f)).AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("Building", 300, 400);
+        }
+
         #endregion
 
         #region Enemies
@@ -214,7 +228,13 @@ namespace Host
                         bomber.BombAttackData.AnimationDataList[0].Recover = Clip("BomberRecover", 1.5f);
                         AddClips(bomber.Animator, bomber.BombAttackData.AnimationDataList[0].Attack, bomber.BombAttackData.AnimationDataList[0].Recover);
                         bomber.BombFallDuration = 1.5f;
-                        Child(bomber.transform, "Plane", Vector2.zero).AddComponent<GAFBakedAnimator>();
+                        // The plane's baked GAF clip, its frames called by the Animator on its child through a GAFForwarder.
+                        var plane = Child(bomber.transform, "Plane", Vector2.zero).AddComponent<GAFBakedAnimator>();
+                        plane.asset = PlaneAsset();
+                        var forwarder = Child(plane.transform, "Frames", Vector2.zero).AddComponent<GAFForwarder>();
+                        forwarder.gameObject.AddComponent<Animator>();
+                        forwarder.Target = plane;
+                        forwarder.initialize(plane.asset, 0);
                         AI(bomber, new BTSequencer(Check(new CanAttack(), true), Do(new SetState { StateKey = Bomber.ATTACK_KEY_SHOOT })));
                         return bomber.gameObject;
                     }
@@ -278,6 +298,23 @@ namespace Host
             truck.ShootAttackData.AnimationDataList[0].Anticipation = aim;
             truck.ShootAttackData.AnimationDataList[0].Recover = recover;
             truck.ShootAttackData.AngleLimit = 45f;
+        }
+
+        /// <summary>The plane's baked animation: one quad bobbing over four frames at 12 fps, and the looping clip that calls each frame.</summary>
+        private static GAFAnimationAsset PlaneAsset()
+        {
+            var events = new AnimationEvent[4];
+            var timeline = new GAFTimelineData { fps = 12f };
+            timeline.objects.Add(new GAFObjectData { id = 1, initialVertices = new[] { new Vector3(-1f, -0.5f), new Vector3(1f, -0.5f), new Vector3(1f, 0.5f), new Vector3(-1f, 0.5f) } });
+            for (int f = 1; f <= 4; f++)
+            {
+                events[f - 1] = new AnimationEvent { functionName = "updateToFrameAnimator", intParameter = f, time = (f - 1) / 12f };
+                timeline.frames.Add(new GAFFrameData { states = new[] { new GAFObjectStateData { id = 1, a = 1f, d = 1f, localPosition = new Vector2(0f, f % 2 == 0 ? 5f : 0f) } } });
+            }
+            timeline.animatorController = new RuntimeAnimatorController { animationClips = new[] { Clip("PlaneFly", 4f / 12f, true, events) } };
+            var asset = ScriptableObject.CreateInstance<GAFAnimationAsset>();
+            asset.timelines.Add(timeline);
+            return asset;
         }
 
         private static DrivingAttackRequirements Requirement(Component enemy, DrivingAttackRequirements.RequirementType lane, DrivingAttackRequirements.RequirementType slot)

@@ -29,8 +29,11 @@ namespace Host
     ///   QuestDetails: AcceptQuest, DeclineQuest (start mode); ResumeQuest, AbortQuest (abort mode, from the pause menu)
     ///   CharacterIntro: CloseIntro    RewardDetails: CloseReward
     /// Plaza objects: QuestGiver, RewardGiver, Shopkeeper, Collector; pick-ups Coins, Health, HeartPiece and SuperTank (kept),
-    /// Keycard (zone, kept in the zone), LooseChange (room). Quest01 (beat a grunt, take the Package it drops at DropPoint, back to the QuestGiver),
-    /// then Quest02 (three punches that land within 5 s).
+    /// Keycard (zone, kept in the zone), LooseChange (room). Quest01 (beat a grunt, take the Package it drops at DropPoint, charge
+    /// the Alley's generator, back to the QuestGiver; a following cart brought to DropPoint in the Plaza is delivered there),
+    /// then Quest02 (three punches that land within 5 s on the grunt it sends). Each starts with the quest banner.
+    /// Pieces (kept): heart pieces in the Plaza, the Alley and twice in the Docks, super tank pieces twice in the Alley and twice
+    /// in the Docks (four of a kind make a container). Drops blink out after 4 s and go at 7 s.
     /// </summary>
     public static class Items
     {
@@ -39,7 +42,7 @@ namespace Host
         public const int Coins = 1, WalletUpgrade2 = 2, WalletUpgrade3 = 3, HeroHeartContainer = 4, Health = 5, HeartPiece = 6,
             HealthConsumable = 25, SuperConsumable = 26, ReviveConsumable = 27, Quest01 = 32, Quest02 = 33,
             QuestGiverIntro = 39, Reward01 = 40, Keycard = 41, PlazaHeartPiece = 50, Package = 51, PlazaKeycard = 52, PlazaSuperTank = 53;
-        private const int SuperTank = 10;
+        private const int SuperTankPiece = 9, SuperTank = 10, ChargeGate = 48;
 
         /// <summary>The drop table's only row: enemies whose DropMask holds this ID drop coins (or health).</summary>
         public static readonly Guid DropRowID = new Guid("d0000001-0000-0000-0000-000000000000");
@@ -54,6 +57,15 @@ namespace Host
             ("Keycard", new Vector2(2f, -1.5f)), ("LooseChange", new Vector2(4f, -1.5f)), ("SuperTank", new Vector2(-7f, -3f)),
         };
 
+        /// <summary>The pieces beyond the Plaza, off the way from door to door: the pick-up placed (its name less a 2), where, and its world item (kept).</summary>
+        private static readonly (string room, string name, Vector2 at, int id)[] Pieces =
+        {
+            ("Alley", "HeartPiece", new Vector2(5f, 2.5f), 0x36), ("Alley", "SuperTankPiece", new Vector2(5f, -2.5f), 0x37),
+            ("Alley", "SuperTankPiece2", new Vector2(7f, 2.5f), 0x38), ("Docks", "HeartPiece", new Vector2(-6f, 2.5f), 0x39),
+            ("Docks", "HeartPiece2", new Vector2(6f, -2.5f), 0x3a), ("Docks", "SuperTankPiece", new Vector2(-6f, -2.5f), 0x3b),
+            ("Docks", "SuperTankPiece2", new Vector2(6f, 2.5f), 0x3c),
+        };
+
         public static void Register()
         {
             // The project's collision matrix: pick-ups, doors, battle areas and the other hero triggers meet the hero's
@@ -65,7 +77,7 @@ namespace Host
             RegisterPickups();
             RegisterQuests();
             RegisterOverlays();
-            Scenes.RoomContent.Add((room, root) => { if (room == "Plaza") BuildPlaza(root); });
+            Scenes.RoomContent.Add((room, root) => { if (room == "Plaza") BuildPlaza(root); else PlacePieces(room, root); });
         }
 
         #region Item prefabs
@@ -91,7 +103,7 @@ namespace Host
             {
                 string path = data.ResourcePath;
                 if (path.Contains("/Moves/") || path.Contains("/Boosts/") || path.Contains("/Rooms/")
-                    || (path.Contains("/WorldObjects/") && !path.Contains("/WorldObjects/Plaza/")))
+                    || (path.Contains("/WorldObjects/") && !path.Contains("/WorldObjects/Plaza/") && !path.Contains("Piece")))
                     continue;
                 var go = Engine.NewPrefab(System.IO.Path.GetFileName(path));
                 Type itemType = data is WalletItemData ? typeof(WalletItem) : data is ContainerItemData ? typeof(ContainerItem)
@@ -131,6 +143,7 @@ namespace Host
             // The quest giver as a world object: quests name it as their start NPC, QuestDetails shows its portrait and name.
             var worldNpc = Engine.NewPrefab("QuestGiver").AddComponent<WorldNpc>();
             worldNpc.EntityInfo = new EntityInfo { Portrait = Scenes.BlankSprite("QuestGiverPortrait"), NameKey = EntityNameKey.Char_Name_Shannon };
+            worldNpc.Room = Resources.Load<DoorGraph>("Data/DoorGraph").Rooms.First(r => r.name == "Plaza");
             Resources.Register(((QuestItemData)Data(Quest01)).StartNpcPath, worldNpc.gameObject);
         }
 
@@ -140,6 +153,7 @@ namespace Host
             var dropPoint = Engine.NewPrefab("DropPoint");
             dropPoint.transform.position = DropPoint;
             BuildQuest(Quest01, "Quest01", 0f, Inv((Coins, 20), (HealthConsumable, 1)),
+                new BTAction(new PlayTitleBar { TitleType = TitleBarType.Start, Arrow = GoArrow.Direction.Right }),
                 new BTAction(new SetObjectiveInventory { Inventory = Inv((Package, 1)) }),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Beat" } }),
                 new BTAction(new QuestEventListener { QuestEventType = QuestEventType.Destroy, Key = "Grunt" }),
@@ -148,11 +162,18 @@ namespace Host
                     overrideAgent = Resources.Load<Bouncer>("Prefabs/Pickups/QuestItem"),
                     SpawnPosition = new NodeCanvas.Variables.BBGameObject { value = dropPoint }, BounceDirection = Vector2.right,
                 }),
+                // The Alley's generator charged (or charged already: its world item held).
+                new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Charge" } }),
+                new BTSelector(new BTCondition(new Holds { ItemID = Id(ChargeGate) }),
+                    new BTAction(new QuestEventListener { QuestEventType = QuestEventType.FillCharge, Key = "ChargeGate" })),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest01_Goal_Return" } }),
+                new BTAction(new SetQuestNpcs { TurnInNpc = worldNpc, EventNpc = worldNpc }),
                 new BTCondition(new NodeCanvas.Conditions.NpcEventListener { Npc = worldNpc }, true));
-            // Quest02, timed: three punches that land within 5 seconds.
+            // Quest02, timed: three punches that land within 5 seconds, the banner's time included; a grunt comes to be punched.
             BuildQuest(Quest02, "Quest02", 5f, Inv((SuperConsumable, 2)),
+                new BTAction(new PlayTitleBar { TitleType = TitleBarType.Start }),
                 new BTAction(new UpdateQuestGoal { NewQuestGoalKey = new NodeCanvas.Variables.BBString { value = "Quest02_Goal" } }),
+                new BTAction(new SpawnEnemy { overrideAgent = Enemies.Prefab("Grunt").transform, Position = QuestGiverAt + new Vector2(2f, 0f) }),
                 new BTRepeater(new BTAction(new QuestEventListener { QuestEventType = QuestEventType.SuccessfulMove, Key = "Punch" }), 3));
         }
 
@@ -168,6 +189,28 @@ namespace Host
             if (timeLimit > 0f)
                 root = new BTTimeOut { TimerLength = timeLimit, TimeRemainingOutput = new NodeCanvas.Variables.BBFloat { dataName = "TimeRemaining" }, decoratedNode = root };
             go.GetComponent<BehaviourTree>().primeNode = root;
+        }
+
+        /// <summary>Host glue, as the quests' graphs would: the NPC the quest is turned in to and an NPC it has the hero speak to.</summary>
+        private class SetQuestNpcs : ActionTask
+        {
+            public WorldNpc TurnInNpc, EventNpc;
+
+            protected override void OnExecute()
+            {
+                Gameplay.Instance.Quests.TurnInNpc = TurnInNpc;
+                Gameplay.Instance.Quests.EventNpcs.Add(EventNpc);
+                QuestController.UpdateOverheadSymbols();
+                EndAction(true);
+            }
+        }
+
+        /// <summary>Host glue, as the quests' graphs would: true while the hero holds the item.</summary>
+        private class Holds : ConditionTask
+        {
+            public UnityGuid ItemID;
+
+            protected override bool OnCheck() => Gameplay.Instance.MergedInventory[ItemID] > 0;
         }
 
         #endregion
@@ -213,11 +256,15 @@ namespace Host
             PickupPrefab("Health", InventoryType.Permanent, false, (Health, 4));
             PickupPrefab("HeartPiece", InventoryType.Permanent, false, (HeartPiece, 1));
             PickupPrefab("SuperTank", InventoryType.Permanent, false, (SuperTank, 1));
+            PickupPrefab("SuperTankPiece", InventoryType.Permanent, false, (SuperTankPiece, 1));
             PickupPrefab("Keycard", InventoryType.Zone, false, (Keycard, 1));
             PickupPrefab("LooseChange", InventoryType.Room, false, (Coins, 3));
             PickupPrefab("QuestItem", InventoryType.QuestKeep, true, (Package, 1));
             var coinDrop = PickupPrefab("CoinDrop", InventoryType.Permanent, true, (Coins, 1));
             var healthDrop = PickupPrefab("HealthDrop", InventoryType.Permanent, true, (Health, 4));
+            // Drops left lying blink, then go.
+            coinDrop.AddComponent<BlinkOut>();
+            healthDrop.AddComponent<BlinkOut>();
 
             // Every one to two kills of an enemy marked with this row drops three coins to one health.
             var table = Resources.Load<DropTable>(DropTable.DROP_TABLE_RESOURCE_PATH);
@@ -324,6 +371,46 @@ namespace Host
             var collector = Npc<Shopkeeper>(room, "Collector", CollectorAt, EntityNameKey.Char_Name_Rider).GetComponent<ShopOpener>();
             collector.ShopSceneName = "CollectibleShop";
             collector.ShopNameKey = "CollectibleShop_Name";
+
+            var dropOff = new GameObject("DropOff").AddComponent<DropOff>();
+            dropOff.transform.SetParent(room, false);
+            dropOff.transform.position = DropPoint;
+        }
+
+        private static void PlacePieces(string room, Transform root)
+        {
+            foreach (var (inRoom, name, at, id) in Pieces.Where(p => p.room == room))
+            {
+                var go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Pickups/" + name.TrimEnd('2')), at, Quaternion.identity);
+                go.name = name;
+                go.transform.SetParent(root, true);
+                go.AddComponent<Persistable>().Node = Prefab(id).GetComponent<Item>();
+            }
+        }
+
+        /// <summary>
+        /// Quest01's drop-off point, as the quest's graph would: the dolly cart following the hero that comes within 1.5 of it
+        /// is sent to it (FollowHeroPlatform.ArriveAt), arrives and is delivered. Host output: "cart delivered".
+        /// </summary>
+        private class DropOff : MonoBehaviour
+        {
+            private FollowHeroPlatform sent;
+
+            void Update()
+            {
+                var cart = FindObjectOfType<FollowHeroPlatform>();
+                if (cart == null) return;
+                if (cart.CurrentState == FollowHeroPlatform.State.Following && Vector2.Distance(cart.transform.position, transform.position) <= 1.5f)
+                {
+                    sent = cart;
+                    cart.ArriveAt(transform.position);
+                }
+                else if (cart == sent && cart.CurrentState != FollowHeroPlatform.State.Arriving)
+                {
+                    Debug.Log("cart delivered");
+                    sent = null;
+                }
+            }
         }
 
         private static T Npc<T>(Transform room, string name, Vector2 at, EntityNameKey nameKey) where T : Npc

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BELTENIX;
+using BELTENIX.Depth;
 using BELTENIX.Effects;
 using BELTENIX.Hazards;
 using BELTENIX.Items;
@@ -15,9 +16,10 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Issue 6's objects. Prefabs of the projectiles, the beam, the spirit strike, the turret and the landmine, for the
-    /// states and moves of the other areas to shoot or place; and the Alley's charge gate, slam gate, landmine, hazards
-    /// and the dolly cart (shown while Quest01 runs).
+    /// Issue 6's objects. Prefabs of the projectiles, the beam (its look a GafBeam), the spirit strike, the turret and the
+    /// landmine, for the states and moves of the other areas to shoot or place; the Alley's charge gate, slam gate, landmine,
+    /// hazards and the dolly cart (shown while Quest01 runs); and the Docks' effects: a gangway skewed between its posts
+    /// (DepthSkewer), a drifting buoy (Drift) and scrolling clouds (ScrollingBackground).
     /// </summary>
     public static class Projectiles
     {
@@ -41,6 +43,7 @@ namespace Host
             Scenes.RoomContent.Add((room, root) =>
             {
                 if (room == "Alley") BuildAlley(root);
+                else if (room == "Docks") BuildDocks(root);
             });
         }
 
@@ -69,6 +72,27 @@ namespace Host
                 shown.Objects.Add(dolly);
                 customizer.Channels.Add(new WorldCustomizationChannel { Conditions = { shown } });
             }
+        }
+
+        /// <summary>The Docks' effects, north of the way from door to door: the gangway at y 3, the buoy on the water, the clouds above.</summary>
+        private static void BuildDocks(Transform root)
+        {
+            var gangway = Child(root, "Gangway", new Vector2(0f, 3f));
+            var skewer = gangway.AddComponent<DepthSkewer>();
+            skewer.Target = Child(gangway.transform, "Plank", Vector2.zero, 100).transform;
+            skewer.TopLeft = Child(gangway.transform, "PostTopLeft", new Vector2(-1.5f, 0.5f), 20).AddComponent<DepthInfo>();
+            skewer.BottomRight = Child(gangway.transform, "PostBottomRight", new Vector2(1.5f, -0.5f), 20).AddComponent<DepthInfo>();
+
+            var buoy = Child(root, "Buoy", new Vector2(-3f, 5f), 30);
+            buoy.AddComponent<CircleCollider2D>().isTrigger = true;
+            buoy.AddComponent<Rigidbody2D>().drag = 2f;
+            buoy.AddComponent<Drift>().Force = 20f;
+
+            var clouds = Child(root, "Clouds", new Vector2(0f, 7f)).AddComponent<ScrollingBackground>();
+            clouds.Extents = new Vector3(30f, 2f, 1f);
+            clouds.BaseSpeed = 0.5f;
+            foreach (float x in new[] { -10f, 0f, 10f })
+                Child(clouds.transform, "Cloud", new Vector2(x, 0f), 80);
         }
 
         #region Building blocks
@@ -178,6 +202,12 @@ namespace Host
             beam.DamageThickness = 1f;
             var effect = Child(beam.transform, "BeamEffect", new Vector2(0.5f, 0f));
             effect.AddComponent<BeamEffect>();
+            // Its baked GAF look: anticipation, a loop for the rest of the beam's Duration, then the fade-out.
+            var gaf = Child(effect.transform, "Gaf", Vector2.zero).AddComponent<GafBeam>();
+            gaf.Anticipation = Clip("Anticipation", 0.25f);
+            gaf.Loop = Clip("Loop", 0.25f, true);
+            gaf.Fadeout = Clip("Fadeout", 0.25f);
+            gaf.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { gaf.Anticipation, gaf.Loop, gaf.Fadeout } };
             beam.StopEffect = Engine.NewPrefab("PowerFistStop");
             beam.StopEffect.AddComponent<SpriteRenderer>().sprite = Scenes.BlankSprite("PowerFistStop", 60, 60);
             var fade = beam.StopEffect.AddComponent<FadeOut>();

@@ -167,6 +167,9 @@ namespace Host
                 bt.Battle = battle;
                 bt.Animator = animator;
                 bt.WorldCollider = collider;
+                // Its rewards: three coins and a health drop, bouncing out of it.
+                foreach (var drop in new[] { "CoinDrop", "CoinDrop", "CoinDrop", "HealthDrop" })
+                    bt.Rewards.Add(Resources.Load<GameObject>("Prefabs/Pickups/" + drop));
             }
         }
 

@@ -200,6 +200,9 @@ namespace Beltenix.Tests
             Assert.Equal("0", Label("HealthConsumableButtonAmount"));
 
             StartQuest(Host.Items.Quest01);
+            Frames(1);
+            RunUntil(() => Hud.GetComponentInChildren<TitleBar>() == null, 3f, "start banner");
+            Frames(1);
             Assert.Equal("0/1", Label("QuestItemAmount"));
             Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Id(Host.Items.Package)] = 1;
             Assert.Equal("1/1", Label("QuestItemAmount"));
@@ -260,6 +263,7 @@ namespace Beltenix.Tests
             Assert.NotEqual(first, Shown());
             Assert.Equal(Shown(), Label("TimerLabel"));
             Assert.Equal(1f, Find<CanvasGroup>("Timer").alpha);
+            RunUntil(() => Hud.GetComponentInChildren<TitleBar>() == null, 2f, "start banner");
 
             Cheats.CompleteQuest();
             Frames(1);

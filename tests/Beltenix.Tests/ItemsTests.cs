@@ -209,6 +209,14 @@ namespace Beltenix.Tests
             Assert.Empty(LoggedErrors());
         }
 
+        /// <summary>A quest's tree goes on once its start banner is done.</summary>
+        private static void StartBannerDone()
+        {
+            Frames(1);
+            RunUntil(() => Gameplay.Instance.Hud.GetComponentInChildren<BELTENIX.UI.Hud.TitleBar>() == null, 3f, "start banner");
+            Frames(1);
+        }
+
         [Fact]
         public void AQuestIsOfferedCountsItsEventsAndPaysItsRewards()
         {
@@ -225,6 +233,7 @@ namespace Beltenix.Tests
             RunUntil(() => Top == "QuestDetails", 2f, "offer again");
             Click("AcceptQuest");
             Assert.Equal(QuestOf(Items.Quest01), QuestController.ActiveQuest);
+            StartBannerDone();
             Assert.Equal(1, Gameplay.Instance.QuestTargetInventory[Items.Id(Items.Package)]);
 
             // A grunt beaten (Entity.Remove reports it) drops the package, which goes to the quest's inventory.
@@ -234,6 +243,7 @@ namespace Beltenix.Tests
             Touch("Pickup");
             Assert.Equal(1, Gameplay.Instance.GetInventory(InventoryType.QuestKeep)[Items.Id(Items.Package)]);
             Assert.Equal(0, Held(Items.Package));
+            Gameplay.Instance.Quests.NotifyProgress(hero, QuestEventType.FillCharge, "ChargeGate");
 
             PunchAt("QuestGiver");
             RunUntil(() => QuestController.ActiveQuest == null, 3f, "quest done");
@@ -285,7 +295,7 @@ namespace Beltenix.Tests
             var hero = StartGame();
             var quests = Gameplay.Instance.Quests;
             quests.StartQuest(QuestOf(Items.Quest01));
-            Frames(2);
+            StartBannerDone();
             quests.NotifyProgress(hero, QuestEventType.Destroy, "Grunt");
             RunUntil(() => GameObject.Find("QuestItem(Clone)") != null && !GameObject.Find("QuestItem(Clone)").GetComponent<Bouncer>().enabled, 3f, "package landed");
             Click("PauseButton");
