@@ -28,7 +28,7 @@ namespace Host
     {
         /// <summary>The rooms the map shows, at their places on it.</summary>
         private static readonly (string room, Vector2 at)[] MapLayout =
-            { ("Plaza", new Vector2(-450f, 0f)), ("Alley", new Vector2(-150f, 0f)), ("Docks", new Vector2(150f, 0f)), ("Highway", new Vector2(450f, 0f)) };
+            { ("Yard", new Vector2(-750f, 0f)), ("Plaza", new Vector2(-450f, 0f)), ("Alley", new Vector2(-150f, 0f)), ("Docks", new Vector2(150f, 0f)), ("Highway", new Vector2(450f, 0f)) };
 
         /// <summary>The comic items 0x22..0x26, each comic's scene named as its item.</summary>
         private static readonly string[] Comics = { "00_PlazaDestruction", "05_HeroTonicDiscovered", "06_BrainVacuumObtained", "11_DarrellShannonBoxMan", "16_BoxManRevealed" };

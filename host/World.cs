@@ -32,7 +32,7 @@ namespace Host
         /// <summary>World items of the item database (world block).</summary>
         public static readonly UnityGuid AlleyBattleID = ItemID(0x2e), DocksTotemID = ItemID(0x2f);
         private static readonly string[] RoomNames = { "Plaza", "Alley", "Docks", "Highway", "Yard" };
-        private const int FirstRoomItem = 0x2a;
+        private const int FirstRoomItem = 0x2a, YardRoomItem = 0x3d;
         private static SimpleItem alleyBattle, docksTotem;
         private static ProjectileShooter seekingTurret, zigZagTurret;
 
@@ -50,8 +50,7 @@ namespace Host
                 room.name = RoomNames[i];
                 room.Zone = i < 2 || room.name == "Yard" ? downtown : harbor;
                 room.GameMode = RoomNames[i] == "Highway" ? GameMode.Driving : GameMode.Free;
-                // The Yard, added after the others, has no room item in the database.
-                if (room.name != "Yard") room.DiscoveredItemID = ItemID(FirstRoomItem + i);
+                room.DiscoveredItemID = ItemID(room.name == "Yard" ? YardRoomItem : FirstRoomItem + i);
                 SceneManager.RegisterScene(room.name, () => BuildRoom(room));
             }
             for (int i = 0; i + 2 < RoomNames.Length; i++)
@@ -188,6 +187,9 @@ namespace Host
                 bt.Battle = battle;
                 bt.Animator = animator;
                 bt.WorldCollider = collider;
+                // Its rewards: three coins and a health drop, bouncing out of it.
+                foreach (var drop in new[] { "CoinDrop", "CoinDrop", "CoinDrop", "HealthDrop" })
+                    bt.Rewards.Add(Resources.Load<GameObject>("Prefabs/Pickups/" + drop));
 
                 // Walking up into the north-west corner starts a Brute and a Rider; between its rolls the Rider rides its
                 // line along the north side.
