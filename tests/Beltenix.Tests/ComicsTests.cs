@@ -100,11 +100,7 @@ namespace Beltenix.Tests
             Assert.False(Paused);
             RunUntil(() => Hero.TransitionState == Hero.TransitionType.None, 5f, "the hero out of the next room's door");
             Assert.Equal("Alley", Gameplay.Instance.Navigator.CurrentRoom.name);
-            float x = Hero.transform.position.x;
-            Input.SetAxis("Horizontal", -1f);
-            Frames(20);
-            Input.SetAxis("Horizontal", 0f);
-            Assert.True(Hero.transform.position.x < x - 0.5f, "the hero plays on");
+            AssertHeroWalksLeft(Hero, "the hero plays on");
             Assert.Empty(LoggedErrors());
         }
 

@@ -89,6 +89,16 @@ namespace Beltenix.Tests
             Assert.True(Engine.RunUntil(condition, maxSeconds), what + " not reached within " + maxSeconds + " s");
         }
 
+        /// <summary>The stick held left for 20 frames moves the hero more than half a unit left.</summary>
+        protected static void AssertHeroWalksLeft(Hero hero, string what)
+        {
+            float x = hero.transform.position.x;
+            Input.SetAxis("Horizontal", -1f);
+            Frames(20);
+            Input.SetAxis("Horizontal", 0f);
+            Assert.True(hero.transform.position.x < x - 0.5f, what);
+        }
+
         /// <summary>Errors and exceptions logged so far (and forgets them).</summary>
         protected static List<string> LoggedErrors()
             => Debug.TakeLog().Where(e => e.type == LogType.Error || e.type == LogType.Exception).Select(e => e.message).ToList();

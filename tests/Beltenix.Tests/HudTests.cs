@@ -329,11 +329,7 @@ namespace Beltenix.Tests
             Assert.True(PauseStack.Instance.IsPaused(PauseFlags.Entities));
             Click("ResumeButton");
             Assert.False(PauseStack.Instance.IsPaused(PauseFlags.All));
-            float x = hero.transform.position.x;
-            Input.SetAxis("Horizontal", -1f);
-            Frames(20);
-            Input.SetAxis("Horizontal", 0f);
-            Assert.True(hero.transform.position.x < x - 0.5f, "the hero walks again");
+            AssertHeroWalksLeft(hero, "the hero walks again");
             Assert.Empty(LoggedErrors());
         }
 
