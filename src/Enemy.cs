@@ -189,6 +189,8 @@ public class Enemy : Entity, ISpawnable
 	{
 		// OnDeath is raised on removal, not on the kill, so listeners fire once the body leaves.
 		OnDeath?.Invoke();
+		// Each spawn subscribes its battle anew, so a pooled enemy's listeners end with this life.
+		OnDeath = null;
 
 		base.Remove();
 	}

@@ -95,6 +95,11 @@ namespace Beltenix.Tests
             Assert.Equal("Then the sky split open.", subtitle.text);
             Assert.Equal(-60f, transitions.BarTop.offsetMin.y, 1); // (1200 - 1920 * 9 / 16) / 2
             Assert.Equal(60f, transitions.BarBottom.offsetMax.y, 1);
+            // The trigger's own comic lies under this one: one press asks once, for the comic on top.
+            Click("SkipButton");
+            Assert.Equal("ConfirmationPopup", Top);
+            Click("YesButton"); // labelled Cancel
+            Assert.Equal(Comics.Story, Top);
 
             RunUntil(() => Top == null, 3f, "the comic's end");
             Assert.False(Paused);

@@ -9,6 +9,7 @@ using BELTENIX.World;
 using NodeCanvas;
 using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
+using PathologicalGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -177,17 +178,26 @@ namespace Beltenix.Tests
             var battle = Object.FindObjectOfType<Battle>();
             battle.CompletionWeight = 1;
             battle.Infinite = true;
+            // The second stays back: the first alone comes out at each start over.
+            battle.Combatants[1].Delay = 60f;
             StartAlleyBattle(hero, battle);
             var first = battle.Combatants[0];
             Kill(battle, 0, hero);
+            var pooled = first.RuntimeObject;
             bool reset = false;
             RunUntil(() => (reset |= first.State == DefeatableState.NotActivated) && first.State == DefeatableState.Activated, 3f, "infinite battle started again");
             Assert.Equal(DefeatableState.Activated, battle.State);
             Assert.Equal(0, Game.Navigator.ZoneInventory[AlleyBattleItem]);
 
+            // Back in its pool, the first enemy comes out at the next start over; its death frees its group's slot once.
+            hero.Invincible = true;
+            RunUntil(() => !PoolManager.Pools[Host.Enemies.PoolName].IsSpawned(pooled.transform), Entity.DESTROY_DELAY + 1f, "first enemy back in its pool");
+            Kill(battle, 0, hero);
+            RunUntil(() => first.RuntimeObject == pooled, 3f, "the pooled enemy spawned again");
             battle.Infinite = false;
             Kill(battle, 0, hero);
             RunUntil(() => battle.State == DefeatableState.Defeated, 3f, "battle over at its completion weight");
+            Assert.Equal(0, battle.BattleGroups[0].CurrentAlive);
             Assert.Equal(DefeatableState.NotActivated, battle.Combatants[1].State);
             Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
         }

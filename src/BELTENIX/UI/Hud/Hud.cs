@@ -250,7 +250,8 @@ namespace BELTENIX.UI.Hud
         public void ShowSkipButton(Comic comic)
         {
             SkipButton.gameObject.SetActive(true);
-            // Each call adds another listener. Only HideSkipButton clears them.
+            // The comic pushed last, on top, takes the button from any under it.
+            SkipButton.onClick.RemoveAllListeners();
             SkipButton.onClick.AddListener(comic.Skip);
         }
 
