@@ -127,7 +127,7 @@ namespace Host
             e.OnlySuperDamage = true;
             e.WarpPunchAttackData = r.Melee<MeleeAttackData>("WarpPunch", 2, EnemyHit, new Vector2(0.8f, 0.7f), new Vector2(1f, 0.8f), 0.4f, 0.2f);
             e.GravityBlastAttackData = r.Melee<MeleeAttackData>("GravityBlast", 3, EnemyHit | DamageType.Knockdown, Vector2.zero, new Vector2(4f, 2f), 0.8f, 0.4f, "Shake");
-            e.PowerPunchAttackData = r.Projectile("PowerPunch", 2, Beam("BossBoxMaxBeam"));
+            e.PowerPunchAttackData = r.Projectile("PowerPunch", 2, Projectiles.TurretShot(zigZag: true));
             e.TeleportOutAnimation = r.Clip("TeleportOut", 0.3f);
             e.TeleportInAnimation = r.Clip("TeleportIn", 0.3f);
             e.SummonAnimation = r.Clip("Summon", 1f);
@@ -179,7 +179,7 @@ namespace Host
             var e = r.Body<BossShannon>(60, 3f, EntityNameKey.Char_Name_Shannon);
             e.CanBeThrown = false;
             e.SawAttackData = Dash(r.Melee<DashAttackData>("Saw", 2, EnemyHit, new Vector2(0.7f, 0.6f), new Vector2(1.2f, 0.8f), 0.4f, 0f), 1.2f, 8f, 7f);
-            e.BeamAttackData = r.Projectile("Beam", 2, Beam("BossShannonBeam"));
+            e.BeamAttackData = r.Projectile("Beam", 2, Projectiles.TurretShot(seeking: true));
             e.MinesAnimation = r.Clip("Mines", 1f);
             e.VulnerableAnimation = r.Clip("Vulnerable", 0.5f, true);
             r.Done(e);
@@ -194,19 +194,6 @@ namespace Host
             data.DashAccelerationTime = data.DashDecelerationTime = duration / 2f;
             data.DashDistance = distance;
             return data;
-        }
-
-        /// <summary>A straight damage beam along the shot's direction, ticking while it lasts.</summary>
-        private static DamageBeam Beam(string name)
-        {
-            var go = new GameObject(name, typeof(Rigidbody2D));
-            var beam = go.AddComponent<DamageBeam>();
-            beam.Speed = 0f;
-            beam.Duration = 1f;
-            beam.DamageTick = 0.3f;
-            beam.Distance = 12f;
-            beam.DamageThickness = 0.6f;
-            return beam;
         }
 
         #endregion

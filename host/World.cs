@@ -34,7 +34,7 @@ namespace Host
         private static readonly string[] RoomNames = { "Plaza", "Alley", "Docks", "Highway", "Yard" };
         private const int FirstRoomItem = 0x2a, YardRoomItem = 0x3d;
         private static SimpleItem alleyBattle, docksTotem;
-        private static ProjectileShooter seekingTurret, zigZagTurret;
+        private static ProjectileShooter turret;
 
         public static UnityGuid ItemID(int n) => UnityGuid.FromGuid(new Guid(n, 0, 0, new byte[8]));
 
@@ -64,14 +64,10 @@ namespace Host
             alleyBattle = WorldItem(AlleyBattleID, "Alley", "Battle");
             docksTotem = WorldItem(DocksTotemID, "Docks", "BattleTotem");
             // The Yard's turrets stand on its west wall and shoot east.
-            seekingTurret = Projectiles.Turret(Projectiles.TurretShot(seeking: true), 3f);
-            zigZagTurret = Projectiles.Turret(Projectiles.TurretShot(zigZag: true), 3f);
-            foreach (var turret in new[] { seekingTurret, zigZagTurret })
-            {
-                turret.Direction = Vector2.right;
-                turret.OffsetX = 0.5f;
-                turret.DamageType = DamageType.NoFriendlyFire;
-            }
+            turret = Projectiles.Turret(Projectiles.Bullet(), 3f);
+            turret.Direction = Vector2.right;
+            turret.OffsetX = 0.5f;
+            turret.DamageType = DamageType.NoFriendlyFire;
 
             SceneManager.RegisterScene("RoomSelect", BuildRoomSelect);
         }
@@ -235,10 +231,8 @@ namespace Host
                 var box = endless.gameObject.AddComponent<BoxCollider2D>();
                 box.isTrigger = true;
                 box.size = new Vector2(1f, 8f);
-                // Two turrets on the west wall; their shots look up the "Projectiles" pool when they are done (the turrets
-                // instantiate them, outside it).
-                Child(root, "Projectiles", 0f, 0f).AddComponent<SpawnPool>().poolName = "Projectiles";
-                foreach (var (turret, y) in new[] { (seekingTurret, 2.5f), (zigZagTurret, -2.5f) })
+                // Two turrets on the west wall; their bullets destroy themselves once they burst.
+                foreach (float y in new[] { 2.5f, -2.5f })
                     UnityEngine.Object.Instantiate(turret.gameObject, root).transform.localPosition = new Vector3(-8.5f, y, 0f);
             }
         }
