@@ -99,14 +99,14 @@ namespace Host
 
         /// <summary>
         /// Unity's layer collision matrix, for the layers whose triggers must meet one kind only: a looping piece
-        /// gathers pick-ups (HeroTrigger), and a loop detector sees the road's marker alone.
+        /// gathers pick-ups (HeroTrigger) and mines (Props), and a loop detector sees the road's marker alone.
         /// </summary>
         private static void SetCollisionMatrix()
         {
-            int pickups = Layer("PickupCollider"), heroTrigger = Layer("HeroTrigger");
+            int pickups = Layer("PickupCollider"), heroTrigger = Layer("HeroTrigger"), props = Layer("Props");
             for (int i = 0; i < 32; i++)
             {
-                Physics2D.IgnoreLayerCollision(pickups, i, i != heroTrigger);
+                Physics2D.IgnoreLayerCollision(pickups, i, i != heroTrigger && i != props);
                 Physics2D.IgnoreLayerCollision(LoopDetectorLayer, i, i != LoopTargetLayer);
                 Physics2D.IgnoreLayerCollision(LoopTargetLayer, i, i != LoopDetectorLayer);
             }
@@ -440,8 +440,9 @@ namespace Host
         {
             using (prefab ? Engine.PrefabScope() : null)
             {
-                var mine = Body<DrivingProp>(parent, "Mine", position, Vector2.one, "DrivingProps", 1, Clip("MineIdle", 1f, true), Clip("MineFlinch", 0.1f), Clip("MineDeath", 0.3f));
+                var mine = Body<DrivingProp>(parent, "Mine", position, Vector2.one, "Props", 1, Clip("MineIdle", 1f, true), Clip("MineFlinch", 0.1f), Clip("MineDeath", 0.3f));
                 mine.GetComponent<BoxCollider2D>().isTrigger = true;
+                mine.SoundPrefix = "Mine";
                 mine.Damage = 1;
                 EnemyAI.NavObstacle(mine.transform, 1f, 1f);
                 return mine.gameObject;
@@ -491,7 +492,9 @@ namespace Host
         {
             var go = Child(parent, name, new Vector2(x, 0f));
             var piece = Child(go.transform, "Piece", Vector2.zero, Layer("PickupCollider"));
-            Box(piece, new Vector2(PieceWidth, 10f), true).offset = new Vector2(PieceWidth / 2f, 0f);
+            // The piece reaches on past its exit by the grid's half width, so what is dropped on the grid ahead of the
+            // target lies on the piece it drives on.
+            Box(piece, new Vector2(PieceWidth + 10f, 10f), true).offset = new Vector2((PieceWidth + 10f) / 2f, 0f);
             var loopingPiece = piece.AddComponent<LoopingSectionPiece>();
             loopingPiece.EnterDetector = Detector(piece.transform, 0f);
             loopingPiece.ExitDetector = Detector(piece.transform, PieceWidth);

@@ -221,7 +221,7 @@ namespace Beltenix.Tests
             Assert.True(car.Health.Value < health);
 
             boss.Kill(car.gameObject, DamageType.None, ImpactSound.None);
-            // Mines still on the road would be smashed first (they come round again while the section loops).
+            // Mines still on the road between them would be smashed first.
             foreach (var other in Object.FindObjectsOfType<DrivingProp>()) Object.Destroy(other.gameObject);
             int lane = boss.GetComponent<DrivingGridNavigator>().Lane;
             while (car.DrivingGridNavigator.Lane != lane) Key(car.DrivingGridNavigator.Lane < lane ? KeyCode.W : KeyCode.S);
