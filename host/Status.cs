@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using BELTENIX;
 using BELTENIX.Items;
+using GAF.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -59,6 +60,7 @@ namespace Host
                 var line = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "{0} ({1:0.00},{2:0.00},{3:0.00}) scale=({4:0.##},{5:0.##},{6:0.##})",
                     path, p.x, p.y, p.z, k.x, k.y, k.z));
                 if (t is RectTransform rt) line.AppendFormat(CultureInfo.InvariantCulture, " size=({0:0.##},{1:0.##})", rt.rect.width, rt.rect.height);
+                if (Mathf.Abs(Mathf.DeltaAngle(t.eulerAngles.z, 0f)) > 0.005f) line.AppendFormat(CultureInfo.InvariantCulture, " rot={0:0.##}", t.eulerAngles.z);
                 foreach (var c in t.GetComponents<Component>())
                 {
                     string shows = Shows(c);
@@ -81,6 +83,17 @@ namespace Host
                 case CanvasGroup group: return string.Format(ci, "group alpha={0:0.00}", group.alpha);
                 case Slider slider: return string.Format(ci, "slider={0:0.##}", slider.value);
                 case SpriteRenderer sprite: return string.Format(ci, "sprite={0} colour=({1:0.##},{2:0.##},{3:0.##},{4:0.##})", Name(sprite.sprite), sprite.color.r, sprite.color.g, sprite.color.b, sprite.color.a);
+                case MeshRenderer renderer:
+                    var filter = renderer.GetComponent<MeshFilter>();
+                    Vector3 size = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds.size : Vector3.zero;
+                    return string.Format(ci, "mesh={0:0.##}x{1:0.##}", size.x, size.y);
+                // An entity's clip is on its own line (anim=).
+                case Animator animator when animator.GetComponent<Entity>() == null:
+                    return "clip=" + Name(animator.GetCurrentAnimatorClipInfo(0).FirstOrDefault().clip);
+                case GAFBakedAnimator gaf: return "frame=" + gaf.currentFrameNumber;
+                case tk2dBaseSprite tk2d:
+                    return string.Format(ci, "tk2d colour=({0:0.##},{1:0.##},{2:0.##},{3:0.##}) scale=({4:0.##},{5:0.##},{6:0.##})",
+                        tk2d.color.r, tk2d.color.g, tk2d.color.b, tk2d.color.a, tk2d.scale.x, tk2d.scale.y, tk2d.scale.z);
                 case Entity entity:
                     // The clip playing tells apart the states that share a type (block, flinch, taunt).
                     var clip = entity.Animator != null ? entity.Animator.GetCurrentAnimatorClipInfo(0).FirstOrDefault().clip : null;
