@@ -240,7 +240,7 @@ namespace Beltenix.Tests
             Assert.True(Is(hero, "KnockedDown"));
 
             Assert.True(boss.SetState("PowerPunch"));
-            Until(() => Object.FindObjectsOfType<DamageBeam>().Length == 1, 2f, "power punch beam");
+            Until(() => Object.FindObjectsOfType<TurretProjectile>().Length == 1, 2f, "power punch shot");
             Assert.True(Posted("BossBoxMax_Beam_Start"));
             Until(() => Is(boss, "Idle"), 2f, "power punch done");
 
