@@ -79,12 +79,15 @@ namespace Host
                 Do(new SetState { StateKey = attack })),
         };
 
-        /// <summary>No attack to be had (no token, out of reach): circle the hero for a while, then try again.</summary>
+        /// <summary>
+        /// No attack to be had (no token, out of reach): circle the hero for a while, then try again. While the hero can't
+        /// be targeted (CircleHero fails at once) it waits out the while instead.
+        /// </summary>
         private static Node Circle() => new BTTimeOut
         {
             TimerLength = 1.5f,
             TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
-            decoratedNode = Do(new CircleHero { Radius = 3f }),
+            decoratedNode = new BTRepeater(Do(new CircleHero { Radius = 3f })),
         };
 
         /// <summary>Rides along its line for a while (with no line it fails at once).</summary>
