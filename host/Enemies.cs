@@ -182,6 +182,15 @@ namespace Host
             e.BeamAttackData = r.Projectile("Beam", 2, Beam("BossShannonBeam"));
             e.MinesAnimation = r.Clip("Mines", 1f);
             e.VulnerableAnimation = r.Clip("Vulnerable", 0.5f, true);
+            // The spots around her where her tree lays landmines.
+            var spots = new GameObject("MineSpots").transform;
+            spots.SetParent(e.transform, false);
+            foreach (var (x, y) in new[] { (-1.5f, 0f), (1.5f, 0f), (0f, -1f), (0f, 1f) })
+            {
+                var spot = new GameObject("MineSpot").transform;
+                spot.SetParent(spots, false);
+                spot.localPosition = new Vector3(x, y, 0f);
+            }
             r.Done(e);
         }
 

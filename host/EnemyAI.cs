@@ -3,20 +3,25 @@ using NodeCanvas.Actions;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Conditions;
 using NodeCanvas.Framework;
+using NodeCanvas.Variables;
 using UnityEngine;
 
 namespace Host
 {
     /// <summary>
     /// The enemies' behaviour trees, composed from the game's tasks as the graph assets would have been, and given to
-    /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle, after the aggro):
-    /// each time it comes back to idle the tree starts again from the root. The Rider rides the line of the room it fights
-    /// in (the Docks hands its RiderPath to RiderLine); with no line it circles instead.
+    /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle and attacks, after the
+    /// aggro): each time it comes back from another state the tree starts again from the root. The Rider rides the line of the room it fights
+    /// in (the Docks hands its RiderPath to RiderLine); with no line it circles instead. BoxMax teleports to the points the
+    /// Docks hands to TeleportPoints.
     /// </summary>
     public static class EnemyAI
     {
         /// <summary>The Rider tree's FollowLine, whose path the room that holds one sets.</summary>
         public static FollowLine RiderLine { get; private set; }
+
+        /// <summary>The BoxMax tree's FindAILocation, whose points (where it teleports to) the Docks sets.</summary>
+        public static FindAILocation TeleportPoints { get; private set; }
 
         public static void Register()
         {
@@ -48,36 +53,60 @@ namespace Host
         {
             switch (kind)
             {
-                case "Brute": return new BTSelector(Attack("Slam"), Circle());
-                case "Rider": return new BTSelector(Attack("Roll", true), Ride(), Circle());
+                case "Brute": return new BTSelector(Attack(Melee("Slam")), Circle());
+                case "Rider": return new BTSelector(Attack(Melee("Roll", true)), Ride(), Circle());
                 case "RiderTreadBack":
                 // No steering (RiderTread leaves it empty): a thrown tread explodes once it can.
                 case "RiderTreadFront": return new BTSequencer(If(new CanAttack()), Do(new SetState { StateKey = RiderTread.ATTACK_KEY_EXPLODE }));
-                case "BossBoxMax": return new BTSelector(Attack("WarpPunch"), Ranged("PowerPunch"), Circle());
-                case "BossShannon": return new BTSelector(Attack("Saw", true), Ranged("Beam"), Circle());
-                case "BossDarrell":
-                    // Below half health it slams, staying open for a shorter time.
+                case "BossBoxMax":
+                    // Close, a gravity blast, then it teleports away and summons a grunt; otherwise a warp punch and, lined up, a
+                    // power punch that leave it open; or a power punch alone.
                     return new BTSelector(
-                        new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }), Do(new SetState { StateKey = "Slam" })),
-                        Attack("Punch"), Attack("Dash", true), Circle());
-                default: return new BTSelector(Attack("Punch"), Circle());
+                        Attack(new BTSequencer(Close("GravityBlast"), TeleportAndSummon()),
+                            new BTSequencer(Melee("WarpPunch"), Ranged("PowerPunch"), Do(new SetState { StateKey = "Vulnerable" }))),
+                        Ranged("PowerPunch"), Circle());
+                case "BossShannon":
+                    // A saw dash and, lined up, a beam; then below half health she lays a landmine, otherwise she is left open. Or
+                    // a beam alone.
+                    return new BTSelector(
+                        Attack(new BTSequencer(Melee("Saw", true), Ranged("Beam"), new BTSelector(
+                            new BTSequencer(If(new CheckHealth { Value = 0.5f }), LayMine(kind)), Do(new SetState { StateKey = "Vulnerable" })))),
+                        Ranged("Beam"), Circle());
+                case "BossDarrell":
+                    // Below half health it slams, staying open for a shorter time; it stands a moment at no speed first (nothing
+                    // else stops him: no drag, for his dying run-off), so that the slam ends where it lands.
+                    return new BTSelector(
+                        new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }),
+                            Do(new SetMaxSpeed { NewMax = 0f }), Face(0.5f), Do(new SetState { StateKey = "Slam" }), Do(new SetMaxSpeed { NewMax = 3f })),
+                        Attack(Melee("Punch"), Melee("Dash", true)), Circle());
+                default: return new BTSelector(Attack(Melee("Punch")), Circle());
             }
         }
 
-        /// <summary>
-        /// With the battle's attack token: walk to the attack spot (for at most 3 s), face the hero and attack once in
-        /// range (a dash, from its start, once lined up).
-        /// </summary>
-        private static Node Attack(string attack, bool dash = false) => new RequestAttackToken
+        /// <summary>With the battle's attack token (kept until the tree starts again), the first of these attacks to be had.</summary>
+        private static Node Attack(params Node[] attacks) => new RequestAttackToken
         {
             GuardMode = BTGuard.GuardMode.ReturnFailure,
-            decoratedNode = new BTSequencer(
-                new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackLocation { AttackKey = attack }) },
-                Do(new LookAtHero()),
-                If(new CanAttack()),
-                dash ? If(new AtAttackY()) : If(new InAttackRange { AttackKey = attack }),
-                Do(new SetState { StateKey = attack })),
+            decoratedNode = new BTSelector(attacks),
         };
+
+        /// <summary>
+        /// Walk to the attack spot (for at most 3 s), face the hero and attack once in range (a dash, from its start, once
+        /// lined up).
+        /// </summary>
+        private static Node Melee(string attack, bool dash = false) => new BTSequencer(
+            new BTTimeOut { TimerLength = 3f, decoratedNode = Do(new GoToAttackLocation { AttackKey = attack }) },
+            Do(new LookAtHero()),
+            If(new CanAttack()),
+            dash ? If(new AtAttackY()) : If(new InAttackRange { AttackKey = attack }),
+            Do(new SetState { StateKey = attack }));
+
+        /// <summary>Attacks where it stands, the hero being in range already.</summary>
+        private static Node Close(string attack) => new BTSequencer(
+            If(new InAttackRange { AttackKey = attack }),
+            Do(new LookAtHero()),
+            If(new CanAttack()),
+            Do(new SetState { StateKey = attack }));
 
         /// <summary>
         /// No attack to be had (no token, out of reach): circle the hero for a while, then try again. While the hero can't
@@ -89,6 +118,28 @@ namespace Host
             TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
             decoratedNode = new BTRepeater(Do(new CircleHero { Radius = 3f })),
         };
+
+        /// <summary>Stands facing the hero for a while.</summary>
+        private static Node Face(float seconds) => new BTTimeOut
+        {
+            TimerLength = seconds,
+            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
+            decoratedNode = new BTRepeater(Do(new LookAtHero())),
+        };
+
+        /// <summary>Teleports to one of the TeleportPoints away from the hero, then summons a grunt beside it.</summary>
+        private static Node TeleportAndSummon() => new BTSequencer(
+            Do(TeleportPoints = new FindAILocation { FilterMode = FindAILocation.Mode.AwayFromHero, HeroRadius = 4f, SaveAs = new BBGameObject { dataName = "TeleportPoint" } }),
+            Do(new SetTeleportTarget { TeleportTarget = new BBGameObject { dataName = "TeleportPoint" } }),
+            Do(new SetState { StateKey = "Teleport" }),
+            Do(new PointNearObject { MinRadius = 1f, MaxRadius = 1.5f, SaveAs = new BBVector2 { dataName = "SummonPoint" } }),
+            Do(new SpawnEnemy { overrideAgent = Enemies.Prefab("Grunt").transform, Position = new BBVector2 { dataName = "SummonPoint" }, SpawnAnimation = true }),
+            Do(new SetState { StateKey = "Summon" }));
+
+        /// <summary>Lays a landmine on one of its MineSpots that has room for one.</summary>
+        private static Node LayMine(string kind) => new BTSequencer(
+            Do(new SpawnEnemies { overrideAgent = Projectiles.Landmine().transform, PositionsParent = new BBGameObject { value = Enemies.Prefab(kind).transform.Find("MineSpots").gameObject } }),
+            Do(new SetState { StateKey = "Mines" }));
 
         /// <summary>Rides along its line for a while (with no line it fails at once).</summary>
         private static Node Ride() => new BTTimeOut

@@ -220,6 +220,11 @@ namespace Host
                     new BTCondition(new ContainsPoint { Collider = area, Point = Gameplay.Instance != null ? Gameplay.Instance.Hero.transform : null }),
                     new BTAction(new StartBattle { Battle = new BBGameObject { value = bosses.gameObject } }));
                 signal.AddComponent<BehaviourTreeOwner>().BT = tree;
+                // The points BoxMax teleports to (one on screen and away from the hero).
+                var teleport = Child(root, "TeleportPoints", 0f, 0f);
+                foreach (var (tx, ty) in new[] { (-6f, 1f), (0f, -2f), (6f, 1f) })
+                    Child(teleport.transform, "TeleportPoint", tx, ty).AddComponent<AILocation>();
+                EnemyAI.TeleportPoints.AILocationsParent.value = teleport;
             }
             else if (room == "Yard")
             {
