@@ -74,11 +74,12 @@ namespace Host
                         Ranged("Beam"), Circle());
                 case "BossDarrell":
                     // Below half health it slams, staying open for a shorter time; it stands a moment at no speed first (nothing
-                    // else stops him: no drag, for his dying run-off), so that the slam ends where it lands.
+                    // else stops him: no drag, for his dying run-off), so that the slam ends where it lands. Otherwise from afar
+                    // it dashes, near it punches (and dashes when the hero keeps out of its reach).
                     return new BTSelector(
                         new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }),
                             Do(new SetMaxSpeed { NewMax = 0f }), Face(0.5f), Do(new SetState { StateKey = "Slam" }), Do(new SetMaxSpeed { NewMax = 3f })),
-                        Attack(Melee("Punch"), Melee("Dash", true)), Circle());
+                        Attack(new BTSequencer(Far(4f), Melee("Dash", true)), Melee("Punch"), Melee("Dash", true)), Circle());
                 default: return new BTSelector(Attack(Melee("Punch")), Circle());
             }
         }
@@ -100,6 +101,9 @@ namespace Host
             If(new CanAttack()),
             dash ? If(new AtAttackY()) : If(new InAttackRange { AttackKey = attack }),
             Do(new SetState { StateKey = attack }));
+
+        /// <summary>At least this far from the hero across (at any height).</summary>
+        private static Node Far(float x) => new BTInverter { decoratedNode = If(new AtAttackY { MinX = x, Radius = 8f, RequireFacing = false }) };
 
         /// <summary>Attacks where it stands, the hero being in range already.</summary>
         private static Node Close(string attack) => new BTSequencer(
