@@ -10,10 +10,10 @@ namespace Host
 {
     /// <summary>
     /// The enemies' behaviour trees, composed from the game's tasks as the graph assets would have been, and given to
-    /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle and attacks, after the
-    /// aggro): each time it comes back from another state the tree starts again from the root. The Rider rides the line of the room it fights
-    /// in (the Docks hands its RiderPath to RiderLine); with no line it circles instead. BoxMax teleports to the points the
-    /// Docks hands to TeleportPoints.
+    /// the enemy prefabs' BehaviourTreeOwner. Enemy runs its tree only while its state allows AI (idle and attacks, after
+    /// the aggro): each time it comes back from another state the tree starts again from the root. The Rider rides the line
+    /// of the room it fights in (the Docks hands its RiderPath to RiderLine); with no line it circles instead. BoxMax
+    /// teleports to the points the Docks hands to TeleportPoints.
     /// </summary>
     public static class EnemyAI
     {
@@ -74,7 +74,7 @@ namespace Host
                         Ranged("Beam"), Circle());
                 case "BossDarrell":
                     // Below half health it slams, staying open for a shorter time; it stands a moment at no speed first (nothing
-                    // else stops him: no drag, for his dying run-off), so that the slam ends where it lands. Otherwise from afar
+                    // else stops it: no drag, for its dying run-off), so that the slam ends where it lands. Otherwise from afar
                     // it dashes, near it punches (and dashes when the hero keeps out of its reach).
                     return new BTSelector(
                         new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }),
