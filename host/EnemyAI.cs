@@ -78,7 +78,7 @@ namespace Host
                     // it dashes, near it punches (and dashes when the hero keeps out of its reach).
                     return new BTSelector(
                         new BTSequencer(If(new CheckHealth { Value = 0.5f }), Do(new SetSlamVulnerableDuration { NewDuration = 1f }),
-                            Do(new SetMaxSpeed { NewMax = 0f }), Face(0.5f), Do(new SetState { StateKey = "Slam" }), Do(new SetMaxSpeed { NewMax = 3f })),
+                            Do(new SetMaxSpeed { NewMax = 0f }), For(0.5f, new BTRepeater(Do(new LookAtHero()))), Do(new SetState { StateKey = "Slam" }), Do(new SetMaxSpeed { NewMax = 3f })),
                         Attack(new BTSequencer(Far(4f), Melee("Dash", true)), Melee("Punch"), Melee("Dash", true)), Circle());
                 default: return new BTSelector(Attack(Melee("Punch")), Circle());
             }
@@ -116,19 +116,14 @@ namespace Host
         /// No attack to be had (no token, out of reach): circle the hero for a while, then try again. While the hero can't
         /// be targeted (CircleHero fails at once) it waits out the while instead.
         /// </summary>
-        private static Node Circle() => new BTTimeOut
-        {
-            TimerLength = 1.5f,
-            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
-            decoratedNode = new BTRepeater(Do(new CircleHero { Radius = 3f })),
-        };
+        private static Node Circle() => For(1.5f, new BTRepeater(Do(new CircleHero { Radius = 3f })));
 
-        /// <summary>Stands facing the hero for a while.</summary>
-        private static Node Face(float seconds) => new BTTimeOut
+        /// <summary>Runs the node for this many seconds (or until it ends first), then succeeds.</summary>
+        private static Node For(float seconds, Node node) => new BTTimeOut
         {
             TimerLength = seconds,
             TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
-            decoratedNode = new BTRepeater(Do(new LookAtHero())),
+            decoratedNode = node,
         };
 
         /// <summary>Teleports to one of the TeleportPoints away from the hero, then summons a grunt beside it.</summary>
@@ -146,12 +141,7 @@ namespace Host
             Do(new SetState { StateKey = "Mines" }));
 
         /// <summary>Rides along its line for a while (with no line it fails at once).</summary>
-        private static Node Ride() => new BTTimeOut
-        {
-            TimerLength = 2f,
-            TimeOutStatus = BTTimeOut.TimeOutReturnStatus.ReturnSuccess,
-            decoratedNode = Do(RiderLine = new FollowLine()),
-        };
+        private static Node Ride() => For(2f, Do(RiderLine = new FollowLine()));
 
         /// <summary>Lines up with the hero and shoots when at the hero's height, facing him.</summary>
         private static Node Ranged(string attack) => new BTSequencer(
