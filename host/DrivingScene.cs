@@ -70,7 +70,7 @@ namespace Host
             s1.Battles = new[] { trucks, bombers };
 
             var boss = Fight(target, "MineBossBattle", (prefabs["MineBoss"], 2, 3, 0f));
-            var s2 = Section<LoopingBattleSection>(road, "MineBossSection", Section2X, piece => Hazard(piece, new Vector2(10f, Lane(0)), 0.5f), boss);
+            var s2 = Section<LoopingBattleSection>(road, "MineBossSection", Section2X, piece => { }, boss);
             s2.Battles = new[] { boss };
 
             var quantum = Fight(target, "QuantumBattle", (prefabs["QuantumBoss"], 2, 3, 0f));
@@ -247,8 +247,10 @@ namespace Host
                         boss.MinePrefab = Mine(null, Vector2.zero, true).GetComponent<DrivingProp>();
                         boss.MineSpawnOffset = new Vector2(-3f, 0f);
                         Obstacle(boss);
-                        AI(boss, new BTSequencer(Check(new CanAttack(), true), Do(new SetState { StateKey = MineBossTruck.ATTACK_KEY_DROP }),
-                            Do(new SetState { StateKey = Truck.ATTACK_KEY_SHOOT }), Do(new MoveUpDown())));
+                        // The drop allows no AI, so it comes last: the tree starts again from its root once the mine is down,
+                        // and the boss leaves that lane first.
+                        AI(boss, new BTSequencer(Check(new CanAttack(), true), Do(new MoveUpDown()), Check(new CanAttack(), true),
+                            Do(new SetState { StateKey = Truck.ATTACK_KEY_SHOOT }), Do(new SetState { StateKey = MineBossTruck.ATTACK_KEY_DROP })));
                         return boss.gameObject;
                     }
                     case "QuantumBoss":

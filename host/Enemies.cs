@@ -316,7 +316,8 @@ namespace Host
             public ProjectileAttackData Projectile(string attack, int damage, BaseProjectile projectile) => new ProjectileAttackData
             {
                 Damage = damage,
-                DamageType = EnemyHit,
+                // Not NoFriendlyFire: a shot the hero punches back hurts the boss who fired it.
+                DamageType = DamageType.Knockback,
                 Projectile = projectile,
                 ProjectileSource = new Vector2(0.6f, 0.8f),
                 AngleLimit = 0f,

@@ -138,6 +138,8 @@ namespace Beltenix.Tests
             Assert.Equal(12, far.Health.Value);
             HeroIdle();
 
+            // Her shot hurts the first one it meets: the near grunt steps out of its way.
+            near.transform.position += new Vector3(0f, 3f, 0f);
             var shannon = Spawn("BossShannon", 5f);
             Attack(shannon, "Beam");
             Assert.InRange(hero.Health.Value, 1, 9);

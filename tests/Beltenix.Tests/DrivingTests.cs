@@ -214,11 +214,24 @@ namespace Beltenix.Tests
             SkipTo(DrivingScene.Section2X);
             RunUntil(() => section.Battles[0].Combatants[0].RuntimeObject != null, 3f, "the boss");
             var boss = section.Battles[0].Combatants[0].RuntimeObject.GetComponent<MineBossTruck>();
+            var bossNav = boss.GetComponent<DrivingGridNavigator>();
+            // It changes lane and shoots before each drop, and its tree goes on after the drop (which allows no AI).
+            int startLane = bossNav.Lane;
+            bool shot = false;
             DrivingProp mine = null;
-            RunUntil(() => (mine = Object.FindObjectsOfType<DrivingProp>().FirstOrDefault(m => m.name == "Mine(Clone)")) != null, 3f, "a mine dropped");
+            RunUntil(() =>
+            {
+                shot |= Status.StateName(boss) == Truck.ATTACK_KEY_SHOOT;
+                return (mine = Object.FindObjectsOfType<DrivingProp>().FirstOrDefault(m => m.name == "Mine(Clone)")) != null;
+            }, 5f, "a mine dropped");
+            Assert.True(shot);
+            int mineLane = bossNav.Lane;
+            Assert.NotEqual(startLane, mineLane);
+            while (car.DrivingGridNavigator.Lane != mineLane) Key(car.DrivingGridNavigator.Lane < mineLane ? KeyCode.W : KeyCode.S);
             int health = car.Health.Value;
             RunUntil(() => mine.IsDead(), 3f, "the mine hitting the car");
             Assert.True(car.Health.Value < health);
+            RunUntil(() => Status.StateName(boss) == Truck.ATTACK_KEY_SHOOT, 4f, "the boss shooting again");
 
             boss.Kill(car.gameObject, DamageType.None, ImpactSound.None);
             // Mines still on the road between them would be smashed first.

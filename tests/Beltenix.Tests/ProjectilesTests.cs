@@ -62,8 +62,9 @@ namespace Beltenix.Tests
             Frames(2);
         }
 
-        /// <summary>The hero at (-1, 0) and Shannon dx to his right, AI off: her "Beam" ProjectileAttackState shoots that projectile.</summary>
-        private static BossShannon Gunner(Hero hero, BaseProjectile projectile, float dx = 4f)
+        /// <summary>The hero at (-1, 0) and Shannon dx to his right, AI off: her "Beam" ProjectileAttackState shoots that projectile
+        /// (her own seeking shot if none).</summary>
+        private static BossShannon Gunner(Hero hero, BaseProjectile projectile = null, float dx = 4f)
         {
             hero.transform.position = new Vector3(-1f, 0f, 0f);
             hero.SetFacingDirection(Vector2.right);
@@ -71,8 +72,8 @@ namespace Beltenix.Tests
             using (Engine.BuildScope())
             {
                 boss = Object.Instantiate(Host.Enemies.Prefab("BossShannon"), hero.transform.position + new Vector3(dx, 0f), Quaternion.identity).GetComponent<BossShannon>();
-                boss.BeamAttackData.Projectile = projectile;
-                boss.BeamAttackData.DamageType = DamageType.Knockback;
+                if (projectile != null)
+                    boss.BeamAttackData.Projectile = projectile;
                 boss.StartAggressive = true;
                 boss.IsBehaviourTreeEnabled = false;
             }
@@ -89,7 +90,7 @@ namespace Beltenix.Tests
         public void TurretShotHitsExplodesAndIsPunchedBack()
         {
             var hero = StartGame();
-            var boss = Gunner(hero, Host.Projectiles.TurretShot());
+            var boss = Gunner(hero);
             int hp = hero.Health.Value;
 
             Assert.True(boss.SetState("Beam"));
