@@ -70,6 +70,7 @@ namespace Host
             s1.Battles = new[] { trucks, bombers };
 
             var boss = Fight(target, "MineBossBattle", (prefabs["MineBoss"], 2, 3, 0f));
+            // No road block on the boss's road: it changes lanes, and one (as any hit not the hero's) would wreck it.
             var s2 = Section<LoopingBattleSection>(road, "MineBossSection", Section2X, piece => { }, boss);
             s2.Battles = new[] { boss };
 
