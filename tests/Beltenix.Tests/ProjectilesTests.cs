@@ -125,7 +125,7 @@ namespace Beltenix.Tests
             var hero = StartGame();
             var zigZag = Host.Projectiles.TurretShot(zigZag: true);
             zigZag.TimeOut = 1f;
-            var seeker = Gunner(hero, Host.Projectiles.TurretShot(seeking: true));
+            var seeker = Gunner(hero);
             seeker.transform.position += new Vector3(0f, 2f, 0f);
             var weaver = Gunner(hero, zigZag);
             weaver.transform.position += new Vector3(0f, -4f, 0f);
