@@ -162,6 +162,26 @@ namespace Beltenix.Tests
             Assert.Equal(1, back.ItemCount);
         }
 
+        [Fact]
+        public void SerializedInventorySavesCurrentAmountsAndSortsWithoutDatabase()
+        {
+            var inventory = new Inventory();
+            inventory[Item(Coins)] = 5;
+            inventory[Item(HeartPiece)] = 2;
+            inventory.OnBeforeSerialize();
+            inventory[Item(Coins)] = 9;
+
+            var back = new Inventory();
+            Read(Write(inventory), back);
+            Assert.Equal(9, back[Item(Coins)]);
+
+            var path = Application.streamingAssetsPath;
+            Application.streamingAssetsPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "no-such-folder");
+            ItemDatabase.ReadDatabase();
+            Application.streamingAssetsPath = path;
+            inventory.OnBeforeSerialize();
+        }
+
         private static Poly Square(float x0, float x1)
         {
             var poly = new Poly();

@@ -21,6 +21,9 @@ namespace BELTENIX.Items
         protected Dictionary<ItemData, int> amountsPerItem = new Dictionary<ItemData, int>();
         [SerializeField]
         private List<Entry> entries;
+        // Set while entries is only OnBeforeSerialize's copy of the amounts, not entries waiting
+        // for the database.
+        private bool entriesSerialized;
 
         public IEnumerable<KeyValuePair<ItemData, int>> Items => amountsPerItem;
 
@@ -223,7 +226,7 @@ namespace BELTENIX.Items
         {
             // The first time we try to write (to save) a loaded inventory (from the item database)
             // we'll already be using the entries as a source, so we need to write those instead.
-            if (entries != null)
+            if (entries != null && !entriesSerialized)
             {
                 var validEntries = entries.Where(entry => entry != null && entry.ItemID.IsValid()).ToList();
                 writer.Write(validEntries.Count);
@@ -285,6 +288,7 @@ namespace BELTENIX.Items
         {
             int count = reader.ReadInt32();
             entries = new List<Entry>(count);
+            entriesSerialized = false;
             for (int i = 0; i < count; i++)
             {
                 var entry = new Entry();
@@ -344,17 +348,19 @@ namespace BELTENIX.Items
         {
             // Leave entries as-is for now, we only want to do something with
             // them when the database is ready, with a call to OnAfterDatabaseRead.
+            entriesSerialized = false;
             if (ItemDatabase.Instance != null)
                 OnAfterDatabaseRead(ItemDatabase.Instance);
         }
 
         public void OnBeforeSerialize()
         {
-            // The list is rebuilt only when null, so entries still waiting for database resolution
-            // are not replaced by the unresolved dictionary.
-            if (entries == null)
+            // The list is rebuilt unless it holds entries still waiting for database resolution,
+            // which are not replaced by the unresolved dictionary.
+            if (entries == null || entriesSerialized)
             {
                 entries = amountsPerItem.Select(kvp => new Entry(kvp)).ToList();
+                entriesSerialized = true;
                 // Sorting makes the serialized order independent of dictionary order.
                 entries.Sort(EntryComparison);
             }
@@ -365,10 +371,10 @@ namespace BELTENIX.Items
         /// </summary>
         private static int EntryComparison(Entry left, Entry right)
         {
-            // This needs ItemDatabase.Instance loaded. Unknown IDs compare as an empty path, so
-            // they sort before known items.
-            var leftItem = ItemDatabase.Instance.GetItem(left.ItemID);
-            var rightItem = ItemDatabase.Instance.GetItem(right.ItemID);
+            // Unknown IDs, and every ID while ItemDatabase.Instance is not loaded, compare as an
+            // empty path, so they sort before known items.
+            var leftItem = ItemDatabase.Instance?.GetItem(left.ItemID);
+            var rightItem = ItemDatabase.Instance?.GetItem(right.ItemID);
             var leftResourcePath = leftItem != null ? leftItem.ResourcePath : string.Empty;
             var rightResourcePath = rightItem != null ? rightItem.ResourcePath : string.Empty;
             return string.Compare(leftResourcePath, rightResourcePath);

@@ -130,8 +130,9 @@ namespace BELTENIX.Items.Pickups
         public void OnResume()
         {
             rigidbody2D.velocity = pausedRigidBodyVelocity;
-            // Only an unfinished spread resumes. Otherwise the landing branch would run again.
-            enabled = spreadTimer > 0f;
+            // Only an item that has not landed resumes, a spread that ran out included. Otherwise
+            // the landing branch would run again.
+            enabled = !EnableAfterBounce.activeSelf;
         }
     }
 }
