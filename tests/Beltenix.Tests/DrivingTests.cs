@@ -290,6 +290,26 @@ namespace Beltenix.Tests
             RunUntil(() => Status.StateName(masher) == Masher.ATTACK_KEY_UP, 3f, "the masher ramming");
             health = car.Health.Value;
             RunUntil(() => car.Health.Value < health, 1f, "the car hit");
+
+            // A truck's beam that ended on its own is let go: the pool's next beam lives on when the truck dies.
+            var beamObject = new GameObject("Beam");
+            beamObject.SetActive(false);
+            var beamPrefab = beamObject.AddComponent<DrivingBeam>();
+            beamPrefab.Duration = 0.1f;
+            var pool = PathologicalGames.PoolManager.Pools[DrivingProjectile.SPAWN_POOL_DRIVING];
+            var beam = pool.Spawn(beamPrefab.transform, Vector3.zero, Quaternion.identity).GetComponent<DrivingBeam>();
+            beam.gameObject.SetActive(true);
+            beam.Setup(truck.gameObject, Vector2.left, 0, DamageType.None, ImpactSound.None, 0f, Hero.AttackType.None);
+            RunUntil(() => !beam.gameObject.activeSelf, 1f, "the beam's end");
+            Assert.Same(beam, pool.Spawn(beamPrefab.transform, Vector3.zero, Quaternion.identity).GetComponent<DrivingBeam>());
+            beam.Setup(car.gameObject, Vector2.right, 0, DamageType.None, ImpactSound.None, 0f, Hero.AttackType.None);
+            beam.Duration = 100f;
+            bool gone = false;
+            truck.OnDeath += () => gone = true;
+            truck.Kill(car.gameObject, DamageType.None, ImpactSound.None);
+            RunUntil(() => gone, 10f, "the truck gone");
+            Assert.True(beam.gameObject.activeSelf);
+            Assert.Empty(LoggedErrors());
         }
 
         [Fact]
@@ -368,6 +388,13 @@ namespace Beltenix.Tests
             shoved.TryMove(DirectionType.Right);
             Frames(2);
             Assert.Equal(0, nav.Lane);
+            // A navigator with no entity fails a change off the road's edge like any car.
+            var plain = new GameObject("Plain").AddComponent<DrivingGridNavigator>();
+            plain.transform.SetParent(DrivingTarget.Instance.transform, false);
+            plain.StartingLane = DrivingTarget.LaneCount - 1;
+            plain.Setup();
+            Assert.True(plain.IsInDrivingGrid);
+            Assert.False(plain.TryMove(DirectionType.Up));
         }
 
         [Fact]
@@ -415,6 +442,8 @@ namespace Beltenix.Tests
             Seconds(0.5f);
             Assert.True(DrivingTarget.Instance.transform.position.x > x);
             Assert.Equal(shots, Posted("Car_Shoot"));
+            // The car holds its cell again after the pause.
+            Assert.Same(car.DrivingGridNavigator, DrivingTarget.Instance.GetOccupant(car.DrivingGridNavigator.Lane, car.DrivingGridNavigator.Slot));
         }
     }
 }

@@ -135,7 +135,7 @@ namespace BELTENIX.Driving
 				// Loops forever: out to +0.3, across to -0.3, back to 0. The half legs keep each
 				// swing centred on the slot, with each leg lasting 1 to 2 seconds (halved for the
 				// outer legs).
-				var driftSequence = DOTween.Sequence().SetLoops(-1);
+				var driftSequence = DOTween.Sequence().SetLoops(-1).SetId(this);
 
 				driftSequence.Append(DOTween.To(() => driftOffsetX, f => driftOffsetX = f, SLOT_DRIFT_AMPLITUDE, UnityEngine.Random.Range(SLOT_DRIFT_TIME_MIN, SLOT_DRIFT_TIME_MAX) / 2).SetEase(Ease.OutSine));
 				driftSequence.Append(DOTween.To(() => driftOffsetX, f => driftOffsetX = f, -SLOT_DRIFT_AMPLITUDE, UnityEngine.Random.Range(SLOT_DRIFT_TIME_MIN, SLOT_DRIFT_TIME_MAX)).SetEase(Ease.InOutSine));
@@ -189,6 +189,7 @@ namespace BELTENIX.Driving
 		private void OnDestroy()
 		{
 			PauseStack.Instance.RemovePausable(this);
+			DOTween.Kill(this);
 		}
 		public virtual void OnPause()
 		{
@@ -197,6 +198,8 @@ namespace BELTENIX.Driving
 		public virtual void OnResume()
 		{
 			enabled = true;
+			// The pause freed the cell in OnDisable; a car still on the road takes it back.
+			if(IsInDrivingGrid && gameObject.activeInHierarchy) { drivingTarget.SetOccupant(Lane, Slot, this); }
 		}
 
 		/// <summary>
@@ -339,7 +342,9 @@ namespace BELTENIX.Driving
 			var distance = (transform.localPosition.XY() - targetLocalPosition).magnitude;
 			var duration = distance / Speed.y;
 
-			var s = DOTween.Sequence();
+			// A shove during a move or wobble replaces it, so only one tween drives Y.
+			DOTween.Kill(transform);
+			var s = DOTween.Sequence().SetId(transform);
 
 			//if we are getting hit
 			if(shoved)
@@ -368,10 +373,10 @@ namespace BELTENIX.Driving
 		private void TweenFailedLaneChange(int direction, LaneChangeResult laneChangeResult)
 		{
 			// No wobble plays over a move already in progress or on a dead car.
-			if(IsTweeningY || entity.IsDead()) { return; }
+			if(IsTweeningY || (entity != null && entity.IsDead())) { return; }
 
 			IsTweeningY = true;
-			var s = DOTween.Sequence();
+			var s = DOTween.Sequence().SetId(transform);
 			s.Append(transform.DOLocalMoveY(targetLocalPosition.y + (direction > 0 ? LANE_CHANGE_FAIL_WOBBLE_AMPLITUDE : -LANE_CHANGE_FAIL_WOBBLE_AMPLITUDE), LANE_CHANGE_FAIL_WOBBLE_TIME / 3).SetEase(Ease.OutQuad));
 			s.Append(transform.DOLocalMoveY(targetLocalPosition.y, 2 * LANE_CHANGE_FAIL_WOBBLE_TIME / 3).SetEase(Ease.InOutSine));
 			s.OnComplete(() => IsTweeningY = false);

@@ -256,6 +256,7 @@ namespace BELTENIX.Driving
 			// restored here as well; the coroutine stops with the object.
 			if (Time.timeScale == SlowMotionTimeScale)
 				Time.timeScale = 1;
+			boostSequence.Kill();
 			DrivingGridNavigator.ChangedLane -= OnChangedLane;
 			Health.OnHurt -= ShakeScreenOnHurt;
 			Health.OnChanged -= Health_OnChanged;

@@ -36,8 +36,8 @@ namespace BELTENIX.Driving
 			var navigator = other.GetComponentInParent<DrivingGridNavigator>();
 			if(navigator == null) { return; }
 
-			// Fires every frame of contact while the car is still in this lane. A car already
-			// moving away from the lane is pushed back, opposite to its direction.
+			// Fires every frame of contact while the car is still in this lane. A car moving into
+			// the lane (its cell changes at once) is sent back the way it came.
 			if(navigator.Lane == lane)
 			{
 				var direction = DirectionType.Up;

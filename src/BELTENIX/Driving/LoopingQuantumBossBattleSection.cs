@@ -100,6 +100,8 @@ namespace BELTENIX.Driving
 			var enemies = FindObjectsOfType<Enemy>();
 			foreach(var enemy in enemies)
 			{
+				// One that died and was destroyed during a wait is passed over.
+				if(enemy == null) { continue; }
 				enemy.Kill(Gameplay.Instance.Hero.gameObject, DamageType.None, ImpactSound.None);
 				yield return new WaitForSeconds(EnemyKillDelay);
 			}

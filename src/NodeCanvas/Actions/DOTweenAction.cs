@@ -35,10 +35,10 @@ namespace NodeCanvas.Actions
 
 			sequence.Append(PrepareTween());
 
-			// When not waiting, the action succeeds at once and the tween plays on by itself.
-			if (WaitUntilDone) {
-				sequence.OnComplete(OnSequenceDone);
-			} else {
+			// When not waiting, the action succeeds at once and the tween plays on by itself; its
+			// done work (such as DestroyOnDone) still runs when it ends.
+			sequence.OnComplete(OnSequenceDone);
+			if (!WaitUntilDone) {
 				EndAction(true);
 			}
 
