@@ -53,6 +53,8 @@ public class FollowHeroPlatform : MonoBehaviour, IPausable {
 	private bool markerOn = false;
 
 	private State state = State.Waiting;
+	// The state the pending rise or fall ends in.
+	private State transitionState;
 	private SteeringAgent steering;
 	private Rigidbody2D rigidbody2D;
 	private Vector2 arriveLocation;
@@ -215,6 +217,9 @@ public class FollowHeroPlatform : MonoBehaviour, IPausable {
 
 		PlatformAnimator.Play( RiseAnimation.name );
 
+		// A pending fall would end this rise with its own state.
+		StopAllCoroutines();
+		transitionState = State.Following;
 		StartCoroutine( OnRiseDone() );
 	}
 
@@ -242,6 +247,9 @@ public class FollowHeroPlatform : MonoBehaviour, IPausable {
 		PlatformAnimator.Play( FallAnimation.name );
 		RingAnimator.Play( RingWaitAnimation.name );
 
+		// A pending rise would end this fall with its own state.
+		StopAllCoroutines();
+		transitionState = nextState;
 		StartCoroutine( OnFallDone( nextState, initialize ) );
 	}
 
@@ -261,6 +269,10 @@ public class FollowHeroPlatform : MonoBehaviour, IPausable {
 	}
 
 	void OnDoorEntryFinished( DoorNode doorNode ) {
+		// Hiding stops the pending rise or fall, so the state it ends in is taken now.
+		if ( state == State.Transition ) state = transitionState;
+		// A shown cart stands in the room being left; one woken while that room loaded took the room before.
+		if ( gameObject.activeSelf ) currentRoomNode = Gameplay.Instance.Navigator.CurrentRoom;
 		gameObject.SetActive( false );
 	}
 

@@ -291,6 +291,31 @@ namespace Beltenix.Tests
             Assert.True(AkSoundEngine.WasPosted("Quest_Cart_Delivered"));
         }
 
+        // Job 10: a hit while the dolly rises drops it for good; a hit just before a door leaves it to be woken on return.
+        [Fact]
+        public void DollyCartHurtMidRiseOrBeforeADoorFallsAndWakesAgain()
+        {
+            var hero = StartGame();
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
+            Through(hero, "Plaza East", "Alley");
+            var dolly = Object.FindObjectOfType<FollowHeroPlatform>();
+            StandBeside(hero, dolly, 1f, 0f);
+            StandBeside(hero, dolly, 3f, 0f);
+            hero.Health.Hurt(1);
+            Seconds(1f);
+            Assert.Equal(FollowHeroPlatform.State.Transition, dolly.CurrentState);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Waiting, 1f, "down");
+
+            StandBeside(hero, dolly, 1f, 0f);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "following");
+            hero.Health.Hurt(1);
+            Through(hero, "Alley West", "Plaza");
+            Through(hero, "Plaza East", "Alley");
+            Seconds(1f);
+            StandBeside(hero, dolly, 1f, 0f);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "woken on return");
+        }
+
         // Job 5: hits charge the gate, it drains after ResetTime, a full gate is kept and tells the quest; its bar follows.
         [Fact]
         public void ChargeGateChargesDrainsAndIsKept()
