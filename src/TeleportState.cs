@@ -64,14 +64,14 @@ public class TeleportState : EntityState<BossBoxMax> {
 	}
 	
 	/// <summary>
-	/// AnimateIn runs right away here, so the Teleporting stage is passed over and its delay timer
-	/// may be replaced by the in animation.
+	/// The in animation waits out teleportDelay; with no delay it runs right away.
 	/// </summary>
 	private void Teleport() {
 		state = State.Teleporting;
 		stateTimer = teleportDelay;
 		Owner.transform.position = Owner.TeleportTarget.position;
-		AnimateIn();
+		if (teleportDelay <= 0f)
+			AnimateIn();
 	}
 	
 	private void AnimateIn() {

@@ -250,6 +250,8 @@ namespace Beltenix.Tests
             boss.TeleportTarget.position = hero.transform.position + new Vector3(4f, 1f, 0f);
             Assert.True(boss.SetState("Teleport"));
             Assert.False(boss.IsValidTarget(DamageType.None));
+            Seconds(0.45f);
+            Assert.Equal("TeleportOut", Clip(boss));
             Until(() => Is(boss, "Idle"), 1f, "teleported");
             Assert.Equal((Vector2)boss.TeleportTarget.position, (Vector2)boss.transform.position);
 
