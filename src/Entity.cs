@@ -218,10 +218,13 @@ public abstract class Entity : MonoBehaviour, IPausable, IAttackable, IDamageabl
         // The pause stack and the gameplay target would otherwise keep a reference to a destroyed
         // object.
         PauseStack.Instance.RemovePausable(this);
-        if(Gameplay.Instance.EnemyTarget == this)
+        if(Gameplay.Instance != null && Gameplay.Instance.EnemyTarget == this)
         {
             Gameplay.Instance.EnemyTarget = null;
         }
+        // The death spawn pool is this entity's own, so it goes with it.
+        if (spawnPool != null)
+            PoolManager.Pools.Destroy(spawnPool.poolName);
     }
 
     protected void OnDamageTaken(Hero.AttackType heroAttackType)

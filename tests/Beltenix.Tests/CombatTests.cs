@@ -448,8 +448,11 @@ namespace Beltenix.Tests
             var tread = treads[0];
             RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded by its own tree and back in its pool");
             Assert.False(PoolManager.Pools[RiderTread.TREAD_POOL_NAME].IsSpawned(tread.transform));
+            Assert.Contains(Object.FindObjectsOfType<SpawnPool>(), p => p.poolName.StartsWith(Entity.DEATH_SPAWN_POOL_PREFIX));
             Engine.Run(Entity.DESTROY_DELAY, 0.05f);
             Assert.True(rider == null, "destroyed after the delay");
+            Frames(1);
+            Assert.DoesNotContain(Object.FindObjectsOfType<SpawnPool>(), p => p.poolName.StartsWith(Entity.DEATH_SPAWN_POOL_PREFIX));
         }
     }
 }
