@@ -106,6 +106,11 @@ public class ChargeGate : MonoBehaviour, IPausable, IAttackable, IDamageable
 	{
 		Audio.PostEvent("Quest_Power_Generator_Loop_Stop", gameObject);
 		PauseStack.Instance.RemovePausable(this);
+		// The endless shake of a full gate stops with it.
+		if (ShakeTarget != null)
+		{
+			DOTween.Kill(ShakeTarget);
+		}
 	}
 	
 	void Update()
@@ -199,8 +204,11 @@ public class ChargeGate : MonoBehaviour, IPausable, IAttackable, IDamageable
 	{
 		Audio.PostEvent("Quest_Power_Generator_Loop", gameObject);
 
-		// Loops forever (-1); the tween is not killed here when the gate is destroyed.
-		ShakeTarget.DOShakePosition(1f, shakeStrengthForever, 500, 180, false).SetLoops(-1);
+		// Loops forever (-1), until OnDestroy kills it.
+		if (ShakeTarget != null)
+		{
+			ShakeTarget.DOShakePosition(1f, shakeStrengthForever, 500, 180, false).SetLoops(-1);
+		}
 	}
 
 	void UpdateSuccessSprite()

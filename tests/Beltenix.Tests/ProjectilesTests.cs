@@ -316,6 +316,16 @@ namespace Beltenix.Tests
             RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "woken on return");
         }
 
+        // Job 5: a gate with no Persistable starts full; with no ShakeTarget it shakes nothing and logs no error.
+        [Fact]
+        public void ChargeGateWithoutPersistableOrShakeTargetStartsFull()
+        {
+            var gate = Make<ChargeGate>("Gate");
+            Frames(2);
+            Assert.True(gate.IsFull);
+            Assert.Empty(LoggedErrors());
+        }
+
         // Job 5: hits charge the gate, it drains after ResetTime, a full gate is kept and tells the quest; its bar follows.
         [Fact]
         public void ChargeGateChargesDrainsAndIsKept()
