@@ -104,10 +104,10 @@ public partial class SpiritStrikeProjectile : BaseProjectile
         steering = GetComponent<SteeringAgent>();
         collider2d = GetComponent<Collider2D>();
 
-        // Example: with MaxSpeed 5 and CircleRadius 1, the circumference is about 6.28, the ratio
-        // is about 0.80 and angleIncrement is about 7.9 radians per second.
+        // Example: with MaxSpeed 5 and CircleRadius 1, the circumference is about 6.28, a
+        // revolution takes about 1.26 seconds and angleIncrement is 5 radians per second.
         float circleCircumference = 2f * Mathf.PI * CircleRadius;
-        float secondsPerRevolution = steering.MaxSpeed / circleCircumference;
+        float secondsPerRevolution = circleCircumference / steering.MaxSpeed;
         angleIncrement = 2f * Mathf.PI / secondsPerRevolution;
 
         // One approach behaviour is reused throughout; modes only change its Target and whether

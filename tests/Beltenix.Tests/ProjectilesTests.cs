@@ -200,6 +200,9 @@ namespace Beltenix.Tests
             RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Circling, 2f, "circling");
             Frames(10);
             Assert.Equal(spirit.CircleRadius, (spirit.transform.position - hero.transform.position).XY().magnitude, 2);
+            var before = spirit.transform.position;
+            Frames(1);
+            Assert.Equal(spirit.GetComponent<SteeringAgent>().MaxSpeed / 60f, (spirit.transform.position - before).XY().magnitude, 2);
 
             var grunt = Idler("Grunt", hero.transform.position + new Vector3(2.5f, 0f));
             RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Attacking, 0.5f, "attacking");
