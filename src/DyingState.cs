@@ -61,10 +61,25 @@ public class DyingState : EntityState<Entity>
     {
         base.OnExit();
 
-        // Restores full alpha after the DOFade so a reused entity shows up again.
+        // Stops the DOFade and restores full alpha so a reused entity shows up again.
         foreach (var spriteRenderer in Owner.GetComponentsInChildren<SpriteRenderer>())
         {
+            DOTween.Kill(spriteRenderer);
             spriteRenderer.color = Color.white;
+        }
+
+        // The blink may have left the renderers hidden.
+        if (this.Mode == DyingMode.Flash)
+        {
+            foreach (var spriteRenderer in Owner.GetComponentsInChildren<SpriteRenderer>())
+            {
+                spriteRenderer.enabled = true;
+            }
+
+            foreach (var meshRenderer in Owner.GetComponentsInChildren<MeshRenderer>())
+            {
+                meshRenderer.enabled = true;
+            }
         }
     }
 

@@ -454,5 +454,29 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.DoesNotContain(Object.FindObjectsOfType<SpawnPool>(), p => p.poolName.StartsWith(Entity.DEATH_SPAWN_POOL_PREFIX));
         }
+
+        [Fact]
+        public void PropFlashesOutAndShowsAgainWhenReused()
+        {
+            Start();
+            Prop prop;
+            MeshRenderer mesh;
+            using (Engine.BuildScope())
+            {
+                var go = new GameObject("Crate", typeof(Rigidbody2D), typeof(Health), typeof(Animator), typeof(AnimationTriggerHandler));
+                mesh = new GameObject("Mesh", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+                mesh.transform.SetParent(go.transform, false);
+                prop = go.AddComponent<Prop>();
+                prop.WorldCollider = prop.DamageCollider = go.AddComponent<BoxCollider2D>();
+                prop.ExplodeAttackData = new MeleeAttackData();
+                prop.DeathAnimation = Host.Projectiles.Clip("Death", 0.1f);
+            }
+            Frames(1);
+            prop.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            Seconds(DyingState.FADE_TIME + 0.2f);
+            Assert.False(mesh.enabled);
+            prop.Setup(null);
+            Assert.True(mesh.enabled && !prop.IsDead());
+        }
     }
 }
