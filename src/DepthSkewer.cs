@@ -14,9 +14,9 @@ public class DepthSkewer : MonoBehaviour
         {
             var offset = BottomRight.transform.position - TopLeft.transform.position;
             var angle = Vector2.Angle(Vector2.right, new Vector2(offset.x, offset.z));
-            // Vector2.Angle is unsigned (0 to 180), so the Y sign picks the other side of the full
+            // Vector2.Angle is unsigned (0 to 180), so the Z sign picks the other side of the full
             // circle.
-            if (offset.y > 0)
+            if (offset.z > 0)
                 angle = 360 - angle;
             Target.transform.rotation = Quaternion.Euler(0, angle, 0);
 

@@ -466,6 +466,21 @@ namespace Beltenix.Tests
             Assert.Equal(40.01f + 19.98f * 10f / 20f, high.transform.position.z, 3);
         }
 
+        // Job 9: the skewer turns its target by the corners' offset in Z, whatever their heights.
+        [Fact]
+        public void SkewerTurnsByTheCornersZ()
+        {
+            var skewer = Make<DepthSkewer>("Skewer");
+            skewer.Target = new GameObject("Wall").transform;
+            skewer.TopLeft = Make<DepthInfo>("TopLeft");
+            skewer.BottomRight = Make<DepthInfo>("BottomRight", 1f, 0f, 1f);
+            Frames(1);
+            Assert.Equal(315f, skewer.Target.eulerAngles.y, 2);
+            skewer.BottomRight.transform.position = new Vector3(1f, 1f, -1f);
+            Frames(1);
+            Assert.Equal(45f, skewer.Target.eulerAngles.y, 2);
+        }
+
         // DepthSorter.Start places Back and Front once, outside the middle band, scaled by the middle objects' z range.
         [Fact]
         public void DepthSorterPlacesBackAndFrontOnce()
