@@ -107,6 +107,7 @@ public class DamageBeam : BaseProjectile
 				PoolManager.Pools[SpawnPoolName].Spawn( StopEffect, effect.transform.position, Quaternion.Euler( 0f, 0f, direction.ToAngleDegrees() ) );
 			}
 			PoolManager.Pools[SpawnPoolName].Despawn( transform );
+			return;
 		}
 		if( damageTimer <= 0f )
 		{

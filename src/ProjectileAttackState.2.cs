@@ -101,7 +101,7 @@ public class ProjectileAttackState<EntityType,DataType> : AttackState<EntityType
 			// 10 and angles aim-10, aim, aim+10.
 			float totalAngle = AttackData.SpreadAngleDegrees / 360f * 2f * Mathf.PI;
 			float stepAngle = totalAngle / AttackData.SpreadCount;
-			angle = direction.ToAngleRadians() - stepAngle * Mathf.Floor(AttackData.SpreadCount / 2);
+			angle = direction.ToAngleRadians() - stepAngle * (AttackData.SpreadCount - 1) / 2f;
 			for (int i = 0; i < AttackData.SpreadCount; i++) {
 				ShootProjectile(angle.ToDirectionFromRadians());
 				angle += stepAngle;

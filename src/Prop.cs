@@ -21,6 +21,9 @@ public class Prop : Entity
 
     protected MeleeAttackState State_Explode;
     private List<PolyNavObstacle> obstacles;
+    // The killing hit's damage type and death spawn flag, kept for Explode.
+    private DamageType killedDamageType;
+    private bool killedSpawnDeathSpawns = true;
 
     protected override void SetupComponents()
     {
@@ -105,6 +108,8 @@ public class Prop : Entity
         }
         else
         {
+            killedDamageType = damageType;
+            killedSpawnDeathSpawns = spawnDeathSpawns;
             // Thrown explosives blow up at once. Others play the explode attack first, and its
             // transition then calls Explode.
             if ((damageType & DamageType.Throw) != 0)
@@ -128,7 +133,7 @@ public class Prop : Entity
 
         PostSoundEventWithPrefix("Destroyed");
         Gameplay.Instance.Hero.HeroProfile.Statistics[Statistic.CarsDestroyed] += 1;
-        base.OnKilled(DamageType.None, true);
+        base.OnKilled(killedDamageType, killedSpawnDeathSpawns);
     }
 
     void OnTrigger(string key)

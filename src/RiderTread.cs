@@ -63,6 +63,12 @@ public class RiderTread : Enemy
         // A pooled tread is reused, so its collider and state are reset on every spawn.
         WorldCollider.enabled = true;
         TrySetState(State_Idle);
+        // The explosion hid the shadow.
+        Shadow shadow = GetComponentInChildren<Shadow>();
+        if (shadow != null)
+        {
+            shadow.GetComponent<Renderer>().enabled = true;
+        }
     }
 
     void OnTrigger(string key)

@@ -28,14 +28,16 @@ public class SimpleProjectile : BaseProjectile
 	protected override void Update()
 	{
 		base.Update();
-		if( elapsed >= TimeOut )
+		if( elapsed >= TimeOut && damageDealt == false )
 		{
+			// A timed-out bullet explodes once and deals no more damage.
+			damageDealt = true;
 			Explode();
 		}
 		if( damageDealt == false )
 		{
-			// Boxcast runs every frame until something takes damage, then stops, so damage is
-			// dealt once.
+			// Boxcast runs every frame until something takes damage or the bullet times out, then
+			// stops, so damage is dealt once.
 			damageDealt = GameUtil.BoxcastDamageXY( base.gameObject, GetComponent<Collider2D>().bounds, damage, damageType, impactSound, Hero.AttackType.None, knockbackForce, ignoreSet ) > 0;
 			if( damageDealt == true )
 			{

@@ -56,6 +56,7 @@ public class TurretProjectile : BaseProjectile
             if (elapsed >= TimeOut)
             {
                 TimedOut();
+                return;
             }
 
             // Damage is attempted only until the first hit, which then triggers the explosion.

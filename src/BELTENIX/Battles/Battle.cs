@@ -187,10 +187,13 @@ namespace BELTENIX.Battles
             // already Activated and no event fires.
             State = DefeatableState.Activated;
 
-            // Infinite restarts subscribe UpdateAudio again each time, so EndBattle removes only
-            // one of the subscriptions.
+            // Infinite restarts come here again, so any earlier subscription is dropped first and
+            // EndBattle removes the only one.
             foreach (var bg in BattleGroups)
+            {
+                bg.CountChanged -= UpdateAudio;
                 bg.CountChanged += UpdateAudio;
+            }
 
             battleTimer = 0f;
             foreach (var c in Combatants)
@@ -299,6 +302,8 @@ namespace BELTENIX.Battles
                     }
                 }
 
+                // Dead ones are dropped, as their pooled objects may come back as other enemies.
+                deathSpawns.RemoveAll(spawn => spawn == null || spawn.IsDead());
                 foreach (var spawn in deathSpawns)
                 {
                     // Enemies spawned on another enemy's death keep the battle from finishing

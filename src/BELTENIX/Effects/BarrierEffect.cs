@@ -64,6 +64,15 @@ namespace BELTENIX.Effects
 			Build ();
 		}
 
+		void OnDestroy ()
+		{
+			// The mesh made in Start is kept out of unloading, so it goes with the barrier.
+			if (mesh != null)
+			{
+				DestroyImmediate (mesh);
+			}
+		}
+
 		public void Build()
 		{
 			Vector3[]newVertices = new Vector3[4];

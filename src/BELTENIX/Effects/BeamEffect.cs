@@ -38,6 +38,12 @@ namespace BELTENIX.Effects
 			Build();
 		}
 
+		private void OnDestroy()
+		{
+			// The mesh made in Awake is kept out of unloading, so it goes with the beam.
+			DestroyImmediate(mesh);
+		}
+
 		public void Build()
 		{
 			var vertices = new Vector3[8];
