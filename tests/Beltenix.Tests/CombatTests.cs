@@ -250,6 +250,8 @@ namespace Beltenix.Tests
             boss.TeleportTarget.position = hero.transform.position + new Vector3(4f, 1f, 0f);
             Assert.True(boss.SetState("Teleport"));
             Assert.False(boss.IsValidTarget(DamageType.None));
+            Seconds(0.45f);
+            Assert.Equal("TeleportOut", Clip(boss));
             Until(() => Is(boss, "Idle"), 1f, "teleported");
             Assert.Equal((Vector2)boss.TeleportTarget.position, (Vector2)boss.transform.position);
 
@@ -446,8 +448,35 @@ namespace Beltenix.Tests
             var tread = treads[0];
             RunUntil(() => !tread.gameObject.activeSelf, 2f, "tread exploded by its own tree and back in its pool");
             Assert.False(PoolManager.Pools[RiderTread.TREAD_POOL_NAME].IsSpawned(tread.transform));
+            Assert.Contains(Object.FindObjectsOfType<SpawnPool>(), p => p.poolName.StartsWith(Entity.DEATH_SPAWN_POOL_PREFIX));
             Engine.Run(Entity.DESTROY_DELAY, 0.05f);
             Assert.True(rider == null, "destroyed after the delay");
+            Frames(1);
+            Assert.DoesNotContain(Object.FindObjectsOfType<SpawnPool>(), p => p.poolName.StartsWith(Entity.DEATH_SPAWN_POOL_PREFIX));
+        }
+
+        [Fact]
+        public void PropFlashesOutAndShowsAgainWhenReused()
+        {
+            Start();
+            Prop prop;
+            MeshRenderer mesh;
+            using (Engine.BuildScope())
+            {
+                var go = new GameObject("Crate", typeof(Rigidbody2D), typeof(Health), typeof(Animator), typeof(AnimationTriggerHandler));
+                mesh = new GameObject("Mesh", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+                mesh.transform.SetParent(go.transform, false);
+                prop = go.AddComponent<Prop>();
+                prop.WorldCollider = prop.DamageCollider = go.AddComponent<BoxCollider2D>();
+                prop.ExplodeAttackData = new MeleeAttackData();
+                prop.DeathAnimation = Host.Projectiles.Clip("Death", 0.1f);
+            }
+            Frames(1);
+            prop.Kill(hero.gameObject, DamageType.None, ImpactSound.None);
+            Seconds(DyingState.FADE_TIME + 0.2f);
+            Assert.False(mesh.enabled);
+            prop.Setup(null);
+            Assert.True(mesh.enabled && !prop.IsDead());
         }
     }
 }

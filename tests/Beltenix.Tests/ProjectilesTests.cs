@@ -200,6 +200,9 @@ namespace Beltenix.Tests
             RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Circling, 2f, "circling");
             Frames(10);
             Assert.Equal(spirit.CircleRadius, (spirit.transform.position - hero.transform.position).XY().magnitude, 2);
+            var before = spirit.transform.position;
+            Frames(1);
+            Assert.Equal(spirit.GetComponent<SteeringAgent>().MaxSpeed / 60f, (spirit.transform.position - before).XY().magnitude, 2);
 
             var grunt = Idler("Grunt", hero.transform.position + new Vector3(2.5f, 0f));
             RunUntil(() => spirit.SpiritMode == SpiritStrikeProjectile.Mode.Attacking, 0.5f, "attacking");
@@ -289,6 +292,41 @@ namespace Beltenix.Tests
             dolly.ArriveAt(new Vector2(3f, 0f));
             RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Arrived, 5f, "delivered");
             Assert.True(AkSoundEngine.WasPosted("Quest_Cart_Delivered"));
+        }
+
+        // Job 10: a hit while the dolly rises drops it for good; a hit just before a door leaves it to be woken on return.
+        [Fact]
+        public void DollyCartHurtMidRiseOrBeforeADoorFallsAndWakesAgain()
+        {
+            var hero = StartGame();
+            Gameplay.Instance.Quests.StartQuest(Resources.Load<Quest>("Prefabs/Items/Quests/Quest01"));
+            Through(hero, "Plaza East", "Alley");
+            var dolly = Object.FindObjectOfType<FollowHeroPlatform>();
+            StandBeside(hero, dolly, 1f, 0f);
+            StandBeside(hero, dolly, 3f, 0f);
+            hero.Health.Hurt(1);
+            Seconds(1f);
+            Assert.Equal(FollowHeroPlatform.State.Transition, dolly.CurrentState);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Waiting, 1f, "down");
+
+            StandBeside(hero, dolly, 1f, 0f);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "following");
+            hero.Health.Hurt(1);
+            Through(hero, "Alley West", "Plaza");
+            Through(hero, "Plaza East", "Alley");
+            Seconds(1f);
+            StandBeside(hero, dolly, 1f, 0f);
+            RunUntil(() => dolly.CurrentState == FollowHeroPlatform.State.Following, 1f, "woken on return");
+        }
+
+        // Job 5: a gate with no Persistable starts full; with no ShakeTarget it shakes nothing and logs no error.
+        [Fact]
+        public void ChargeGateWithoutPersistableOrShakeTargetStartsFull()
+        {
+            var gate = Make<ChargeGate>("Gate");
+            Frames(2);
+            Assert.True(gate.IsFull);
+            Assert.Empty(LoggedErrors());
         }
 
         // Job 5: hits charge the gate, it drains after ResetTime, a full gate is kept and tells the quest; its bar follows.
@@ -426,6 +464,21 @@ namespace Beltenix.Tests
             Frames(1);
             Assert.Equal(59.99f, mid.transform.position.z, 3);
             Assert.Equal(40.01f + 19.98f * 10f / 20f, high.transform.position.z, 3);
+        }
+
+        // Job 9: the skewer turns its target by the corners' offset in Z, whatever their heights.
+        [Fact]
+        public void SkewerTurnsByTheCornersZ()
+        {
+            var skewer = Make<DepthSkewer>("Skewer");
+            skewer.Target = new GameObject("Wall").transform;
+            skewer.TopLeft = Make<DepthInfo>("TopLeft");
+            skewer.BottomRight = Make<DepthInfo>("BottomRight", 1f, 0f, 1f);
+            Frames(1);
+            Assert.Equal(315f, skewer.Target.eulerAngles.y, 2);
+            skewer.BottomRight.transform.position = new Vector3(1f, 1f, -1f);
+            Frames(1);
+            Assert.Equal(45f, skewer.Target.eulerAngles.y, 2);
         }
 
         // DepthSorter.Start places Back and Front once, outside the middle band, scaled by the middle objects' z range.
