@@ -20,9 +20,9 @@ public class CoinIconSelector : MonoBehaviour
     private void Awake()
     {
         this.image = this.GetComponent<Image>();
-        // The sprite changes only when the hero's inventory changes. Until then, the Image keeps
-        // the sprite assigned in the scene.
+        // The sprite is picked from the current inventory now, then again on each change.
         BELTENIX.Gameplay.Instance.Hero.HeroProfile.Inventory.Changed += this.OnHeroProfileInventoryChanged;
+        this.OnHeroProfileInventoryChanged(null, null, 0, default(InventoryChangedType));
     }
 
     private void OnDestroy()

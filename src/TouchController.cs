@@ -24,8 +24,8 @@ public class TouchController : MonoBehaviour
     private Dictionary<int, TouchInfo> touchInfoByID = new Dictionary<int, TouchInfo>();
 
     /// <summary>
-    /// The most recently enabled controller becomes Instance. OnDestroy clears it even if another
-    /// controller has taken over since.
+    /// The most recently enabled controller becomes Instance. OnDestroy clears it only while this
+    /// controller is still Instance.
     /// </summary>
     protected void OnEnable()
     {
@@ -34,7 +34,8 @@ public class TouchController : MonoBehaviour
 
     protected void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 
     public void TouchBegan(int touchID, Vector2 positionInches)

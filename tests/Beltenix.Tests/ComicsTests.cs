@@ -322,6 +322,17 @@ namespace Beltenix.Tests
             Assert.Equal(1.5f, box.transform.position.x, 3);
         }
 
+        /// <summary>TouchController.cs:35-38: an older controller destroyed leaves the newer one in charge.</summary>
+        [Fact]
+        public void AnOlderTouchControllerDestroyedLeavesTheNewerOneInCharge()
+        {
+            var older = new GameObject("Older").AddComponent<TouchController>();
+            var newer = new GameObject("Newer").AddComponent<TouchController>();
+            Object.Destroy(older.gameObject);
+            Frames(1);
+            Assert.Same(newer, TouchController.Instance);
+        }
+
         [Fact]
         public void AComicProjectileFliesAlongItsRightCappedAtItsMaxVelocityThenTimesOut()
         {

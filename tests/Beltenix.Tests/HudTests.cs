@@ -3,6 +3,7 @@ using BELTENIX;
 using BELTENIX.Items;
 using BELTENIX.Quests;
 using BELTENIX.Saves;
+using BELTENIX.UI;
 using BELTENIX.UI.Hud;
 using BELTENIX.UI.Map;
 using NodeCanvas;
@@ -171,6 +172,112 @@ namespace Beltenix.Tests
             Click("PowerFistButton");
             RunUntil(() => Host.Status.StateName(hero) == "PowerFist", 1f, "power fist");
             Assert.Null(GameObject.Find("BattleCryButton"));
+        }
+
+        /// <summary>HeroFaceController.cs:58-67: a hit in super mode goes back to the super face. PauseButton.cs:30: Done clears the notification.</summary>
+        [Fact]
+        public void HeroFace_AHitInSuperModeEndsOnTheSuperFace_PauseButtonDoneClearsTheNotification()
+        {
+            Begin();
+            Profile[Id(8)] = 1;
+            Profile[Id(0x13)] = 1;
+            hero.Super.FillTanks(1f);
+            Frames(1);
+            Click("SuperModeButton");
+            Cheats.Suicide();
+            Assert.Equal("FaceHurt", Find<Image>("HeroFace").sprite.name);
+            Seconds(3f); // the death runs at a quarter speed
+            Assert.True(hero.Super.IsSuperModeActive);
+            Assert.Equal("FaceSuper", Find<Image>("HeroFace").sprite.name);
+
+            Hud.PauseButton.SetNotification();
+            Hud.PauseButton.SendMessage("Trigger", "Done");
+            Assert.False(Hud.PauseButton.IsNotificationShowing);
+        }
+
+        /// <summary>CoinIconSelector.cs:20-26: a wallet upgrade already owned picks its icon at once.</summary>
+        [Fact]
+        public void CoinIcon_AWalletUpgradeOwnedAtStartShowsItsIcon()
+        {
+            Begin();
+            Profile[Id(Host.Items.WalletUpgrade2)] = 1;
+            var go = new GameObject("CoinIcon", typeof(Image));
+            go.SetActive(false);
+            var icon = go.AddComponent<CoinIconSelector>();
+            icon.WalletIcon2 = Host.Scenes.BlankSprite("Wallet2");
+            icon.WalletRequirement2 = new Inventory();
+            icon.WalletRequirement2[Id(Host.Items.WalletUpgrade2)] = 1;
+            icon.WalletRequirement3 = new Inventory();
+            icon.WalletRequirement3[Id(Host.Items.WalletUpgrade3)] = 1;
+            go.SetActive(true);
+            Assert.Equal(icon.WalletIcon2, go.GetComponent<Image>().sprite);
+        }
+
+        /// <summary>
+        /// ItemPanel.cs:45-57, 90-93, QuestItemPanel.cs:15, SuperBar.cs:20: destroyed panels and bars stop following
+        /// what outlives them; an override set before Start is followed once, and not after it is replaced.
+        /// </summary>
+        [Fact]
+        public void HudPieces_DestroyedOnesStopListening_AnEarlyOverrideIsDroppedWhenReplaced()
+        {
+            Begin();
+            ItemPanel NewPanel<T>() where T : ItemPanel
+            {
+                var panel = new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+                panel.AmountLabel = new GameObject("Label", typeof(Text)).GetComponent<Text>();
+                return panel;
+            }
+            var panels = new[] { NewPanel<ItemPanel>(), NewPanel<QuestItemPanel>(), NewPanel<ItemPanel>() };
+            panels[0].ItemUIInfo = panels[2].ItemUIInfo = Find<ItemPanel>("CoinsPanel").ItemUIInfo;
+            var early = new Inventory();
+            panels[2].InventoryOverride = early;
+            Frames(1);
+            panels[2].InventoryOverride = new Inventory();
+            Object.Destroy(panels[0].gameObject);
+            Object.Destroy(panels[1].gameObject);
+            Object.Destroy(GameObject.Find("SuperBar"));
+            Frames(1);
+            Profile[Id(Host.Items.Coins)] = early[Id(Host.Items.Coins)] = 7;
+            Gameplay.Instance.QuestTargetInventory[Id(Host.Items.Package)] = 1;
+            Profile[Id(8)] = 1;
+            hero.Super.FillTanks(1f);
+            Assert.Equal(new[] { "0", "", "0" }, panels.Select(p => p.AmountLabel.text));
+            Assert.Empty(Object.FindObjectsOfType<SuperTank>());
+            Assert.Empty(LoggedErrors());
+        }
+
+        /// <summary>QuestDetails.cs:73-92: shown again for a quest with fewer rewards, the spare reward panel is hidden.</summary>
+        [Fact]
+        public void QuestDetails_AQuestWithFewerRewardsHidesTheSparePanel()
+        {
+            Begin();
+            QuestDetails.Quest = Resources.Load<Quest>(ItemDatabase.Instance.GetItem(Id(Host.Items.Quest01)).ResourcePath);
+            QuestDetails.QuestModeStart = true;
+            BeltenixGame.Instance.UIStack.Push("QuestDetails");
+            QuestDetails details = null;
+            RunUntil(() => (details = Object.FindObjectOfType<QuestDetails>()) != null, 1f, "details");
+            Assert.Equal("1", details.RewardItemPanels[1].AmountLabel.text);
+            QuestDetails.Quest = Resources.Load<Quest>(ItemDatabase.Instance.GetItem(Id(Host.Items.Quest02)).ResourcePath);
+            details.OnShow();
+            Assert.Equal("2", details.RewardItemPanels[0].AmountLabel.text);
+            Assert.False(details.RewardItemPanels[1].gameObject.activeSelf);
+        }
+
+        /// <summary>MapRoom.cs:70-73, 117: the target room's pulse and its arrow's pulse end with the map.</summary>
+        [Fact]
+        public void Map_TheTargetRoomAndArrowPulsesEndWithTheMap()
+        {
+            Begin();
+            StartQuest(Host.Items.Quest01);
+            Click("PauseButton");
+            Find<ScrollRect>("Map").content.anchoredPosition = new Vector2(-3000f, 0f);
+            Frames(2);
+            var pulses = new[] { Find<MapRoom>("MapRoomAlley").Background.GetComponent<Image>(), GameObject.Find("Arrow_MapRoomAlley").GetComponentInChildren<Image>() };
+            Back();
+            Frames(1);
+            var colours = pulses.Select(i => i.color).ToArray();
+            Seconds(0.25f);
+            Assert.Equal(colours, pulses.Select(i => i.color));
         }
 
         [Fact]
@@ -414,6 +521,33 @@ namespace Beltenix.Tests
             Assert.Equal("Dialogue_Bystander", Hud.Dialogue.Text.Key);
             Assert.Equal("Char_Name_KO", Hud.Dialogue.Speaker.Key);
             Assert.True(PauseStack.Instance.IsPaused(PauseFlags.World));
+            Click("Dialogue");
+            Seconds(0.5f);
+            Assert.False(Hud.Dialogue.IsActive());
+            Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
+        }
+
+        /// <summary>A dialogue node that waits without a line.</summary>
+        private class Waits : NodeCanvas.DialogueTrees.DLGNodeBase
+        {
+            protected override NodeCanvas.Status OnExecute() => NodeCanvas.Status.Running;
+        }
+
+        /// <summary>Dialogue.cs:89-93: a queued tree whose line comes after the first tree ends shows it then.</summary>
+        [Fact]
+        public void Dialogue_AQueuedTreeWithoutItsLineYetShowsItWhenItComes()
+        {
+            Begin();
+            var giver = GameObject.Find("QuestGiver").GetComponent<QuestGiver>();
+            var second = new GameObject("Bystander").AddComponent<NodeCanvas.BehaviourTrees.BeltenixDialogueTree>();
+            second.primeNode = new Waits();
+            giver.GetComponent<NodeCanvas.BehaviourTrees.BeltenixDialogueTree>().StartGraph(giver, giver.gameObject.AddComponent<Blackboard>());
+            second.StartGraph(hero, second.gameObject.AddComponent<Blackboard>());
+            Click("Dialogue");
+            Click("Dialogue");
+            Assert.True(Hud.Dialogue.IsActive());
+            Hud.Dialogue.ProcessDialogueInfo(new DialogueInfo { NameKey = EntityNameKey.Char_Name_KO, TextKey = "Dialogue_Bystander", Continue = second.StopGraph, DialogueTree = second });
+            Assert.Equal("Dialogue_Bystander", Hud.Dialogue.Text.Key);
             Click("Dialogue");
             Seconds(0.5f);
             Assert.False(Hud.Dialogue.IsActive());

@@ -85,10 +85,17 @@ namespace BELTENIX.UI
                 if (uiinfo == null)
                     continue;
 
+                RewardItemPanels[num_displayed].gameObject.SetActive(true);
                 RewardItemPanels[num_displayed].InventoryOverride = Quest.PromisedRewardsInventory;
                 RewardItemPanels[num_displayed].ItemUIInfo = uiinfo;
                 RewardItemPanels[num_displayed].UpdateDisplay(Quest.PromisedRewardsInventory[item_data]);
                 ++num_displayed;
+            }
+
+            // Panels left over from a quest with more rewards are hidden
+            for (; num_displayed < RewardItemPanels.Length; ++num_displayed)
+            {
+                RewardItemPanels[num_displayed].gameObject.SetActive(false);
             }
         }
 

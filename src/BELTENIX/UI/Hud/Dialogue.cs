@@ -89,8 +89,12 @@ namespace BELTENIX.UI.Hud
             if (dialogueTreeQueue.Count > 0)
             {
                 Show();
-                DialogueInfo nextDialogue = dialogueInfoQueue.Dequeue();
-                UpdateInfo(nextDialogue);
+                // A tree that has not delivered its line yet gets it through ProcessDialogueInfo.
+                if (dialogueInfoQueue.Count > 0 && dialogueInfoQueue.Peek().DialogueTree == dialogueTreeQueue.Peek())
+                {
+                    DialogueInfo nextDialogue = dialogueInfoQueue.Dequeue();
+                    UpdateInfo(nextDialogue);
+                }
             }
         }
 

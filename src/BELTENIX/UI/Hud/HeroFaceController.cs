@@ -14,6 +14,7 @@ namespace BELTENIX.UI.Hud {
         public Sprite FaceSuper;
         
         private Image image;
+        private Coroutine hurt;
 
         #region System Messages
 
@@ -51,7 +52,9 @@ namespace BELTENIX.UI.Hud {
             // never shows the hurt face.
             if (gameObject.activeInHierarchy)
             {
-                StartCoroutine(HeroHurt());
+                // A second hit restarts the hurt window rather than being cut short by the first.
+                if (hurt != null) StopCoroutine(hurt);
+                hurt = StartCoroutine(HeroHurt());
             }
         }
 
@@ -59,11 +62,15 @@ namespace BELTENIX.UI.Hud {
         {
             SetFace(FaceHurt);
             yield return new WaitForSeconds(FaceHurtDuration);
-            // If super mode started during the hurt window, keep the super face rather than
-            // reverting to normal.
+            // While super mode is active (started before or during the hurt window), the super face
+            // comes back rather than the normal one.
             if (!Gameplay.Instance.Hero.Super.IsSuperModeActive)
             {
                 SetFace(FaceNormal);
+            }
+            else
+            {
+                SetFace(FaceSuper);
             }
         }
         

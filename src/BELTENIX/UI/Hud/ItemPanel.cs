@@ -89,7 +89,8 @@ namespace BELTENIX.UI.Hud
 		
 		protected virtual void Start()
 		{
-			// Subscribe to inventory changes
+			// Subscribe to inventory changes (once: an override set before Start has subscribed already)
+			InventoryListener.Changed -= OnInventoryChanged;
 			InventoryListener.Changed += OnInventoryChanged;
 
 			// Update displays
@@ -110,6 +111,12 @@ namespace BELTENIX.UI.Hud
 				oldMaxAmount = WalletItem.Data.GetMaxAmount(InventoryListener);
 			}
 
+		}
+
+		protected virtual void OnDestroy()
+		{
+			// The inventory outlives the panel
+			InventoryListener.Changed -= OnInventoryChanged;
 		}
 
 		private void OnInventoryChanged(Inventory inventory, ItemData key, int amount, InventoryChangedType type)

@@ -24,10 +24,9 @@ namespace BELTENIX.UI.Hud
 
 		private void OnTrigger(string key)
 		{
-			// The Done trigger only clears the notification when it is no longer showing.
-			// ClearNotification then does nothing, so a running notification is never cut short by
-			// this.
-			if(key == "Done" && !IsNotificationShowing)
+			// The Done trigger clears a showing notification. After the clear animation's own Done,
+			// ClearNotification finds nothing showing and does nothing.
+			if(key == "Done" && IsNotificationShowing)
 			{
 				ClearNotification();
 			}

@@ -19,6 +19,12 @@ namespace BELTENIX.UI.Hud
 			UpdateDisplay(0);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			Gameplay.Instance.QuestTargetInventory.Changed -= OnQuestTargetInventoryChanged;
+		}
+
 		// Show this item panel with the Icon and item name or amount.
 		// Change the color depending on maxed status
 		public override void UpdateDisplay(int amount)

@@ -22,6 +22,11 @@ namespace BELTENIX.UI.Hud
             // Force initial update
             UpdateTankStates(hero.Super.FillAmount, hero.Super.TankCount);
         }
+
+        void OnDestroy ()
+        {
+            Gameplay.Instance.Hero.Super.OnFillChanged -= OnSuperChanged;
+        }
         
         private void OnSuperChanged ()
         {

@@ -23,6 +23,7 @@ namespace BELTENIX.UI.Map
 
         private MapArrow arrow;
         private Sequence hueRotationSequence;
+        private Sequence arrowHueRotationSequence;
         private RectTransform scrollRectTransform;
 
         #endregion
@@ -70,6 +71,9 @@ namespace BELTENIX.UI.Map
         void OnDestroy ()
         {
             Gameplay.Instance.MergedInventory.Changed -= OnInventoryChanged;
+            // Both pulses loop without end, so they go with the room.
+            hueRotationSequence.Kill();
+            arrowHueRotationSequence.Kill();
         }
 
         private void OnInventoryChanged(Items.Inventory inventory, Items.ItemData item, int newAmount,
@@ -114,7 +118,7 @@ namespace BELTENIX.UI.Map
                         arrow.Initialize();
 
                         // The arrow gets its own looping pulse, separate from hueRotationSequence.
-                        CreateHueRotationTween(arrow.GetComponentInChildren<Image>());
+                        arrowHueRotationSequence = CreateHueRotationTween(arrow.GetComponentInChildren<Image>());
                     }
 
                     // Position and angle are set before showing so the first visible frame is
