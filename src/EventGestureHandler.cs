@@ -145,6 +145,8 @@ public class EventGestureHandler : GestureHandler, IPausable
     /// </summary>
     public override void OnTouchEnded(TouchInfo touchInfo)
     {
+        lastTouchInfo = touchInfo;
+
         switch (gestureType)
         {
             case GestureType.Tap:

@@ -28,7 +28,7 @@ public class HeroActionGestureHandler : DefaultGestureHandler
 
     public override void OnDoubleTap(TouchInfo touchInfo, DefaultGestureHandler.GestureState gestureState)
     {
-        base.OnTap(touchInfo, gestureState);
+        base.OnDoubleTap(touchInfo, gestureState);
 
         switch (gestureState)
         {

@@ -42,13 +42,14 @@ public class Agreements : MonoBehaviour
 			if (webView.url == backupUrl)
 			{
 				Debug.LogError("Backup URL failed for load: " + errorMessage);
+				Destroy(webView.gameObject);
 			}
 			else
 			{
 				Debug.Log("Main URL failed to load: " + errorMessage);
 				Debug.Log("Loading backup URL: " + backupUrl);
 				
-				// The failed view is destroyed before the fallback opens, so only one web view
+				// The failed view is destroyed before the fallback opens, so at most one web view
 				// object stays alive.
 				Destroy(webView.gameObject);
 				LoadWithWebView(backupUrl);

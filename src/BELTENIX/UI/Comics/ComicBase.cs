@@ -37,6 +37,8 @@ public abstract class ComicMovable : MonoBehaviour
 	public virtual void Hide()
 	{
 		enabled = false;
+		// The tracked touch's end is no longer heard
+		touchId = null;
 		TouchController.Instance.OnTouchBegan -= TouchBegan;
 		TouchController.Instance.OnTouchMoved -= TouchMoved;
 		TouchController.Instance.OnTouchEnded -= TouchEnded;

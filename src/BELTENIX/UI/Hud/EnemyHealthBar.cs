@@ -59,7 +59,7 @@ namespace BELTENIX.UI.Hud
             float preDamageFillAmount = (float)(enemy.Health.Value + damageDealt) / (float)enemy.Health.MaxValue;
             // Taking the max keeps earlier damage highlighted when hits on the same enemy land
             // before the white fill has shrunk.
-            if (enemy == lastTarget) preDamageFillAmount = Mathf.Max(preDamageFillAmount, HealthBarWhiteFill.fillAmount);
+            if (enemy == lastTarget && whiteFillFade.IsPlaying()) preDamageFillAmount = Mathf.Max(preDamageFillAmount, HealthBarWhiteFill.fillAmount);
             lastTarget = enemy;
 
 
