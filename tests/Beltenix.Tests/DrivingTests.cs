@@ -388,9 +388,13 @@ namespace Beltenix.Tests
             shoved.TryMove(DirectionType.Right);
             Frames(2);
             Assert.Equal(0, nav.Lane);
-            // A navigator with no entity fails a change off the road's edge like any car.
+            // A navigator with no entity, spawned on the car's cell (0, 0), waits off the grid and frees no cell when disabled.
             var plain = new GameObject("Plain").AddComponent<DrivingGridNavigator>();
             plain.transform.SetParent(DrivingTarget.Instance.transform, false);
+            plain.Setup(true);
+            plain.enabled = false;
+            Assert.Same(nav, DrivingTarget.Instance.GetOccupant(0, 0));
+            // It fails a change off the road's edge like any car.
             plain.StartingLane = DrivingTarget.LaneCount - 1;
             plain.Setup();
             Assert.True(plain.IsInDrivingGrid);
