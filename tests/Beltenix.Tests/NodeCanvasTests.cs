@@ -542,6 +542,8 @@ namespace Beltenix.Tests
             var director = Director();
             Expect(F, Run(director, new BTSelector(If(new IsAdReady()), Do(new RequestAd { WaitUntilDone = true }))), 0.2f);
             Assert.Contains("RequestAds", FreeWheel.Calls);
+            // A ShowAd that failed with no ad ready stays out of a later show.
+            Expect(F, Run(director, Do(new ShowAd())), 0.1f);
             var stats = hero.HeroProfile.Statistics;
             int watched = stats[Statistic.TimesWatchedVideos];
             FreeWheel.SetAdReady(true);
@@ -554,6 +556,7 @@ namespace Beltenix.Tests
             Expect(S, show, 0.1f);
             Assert.Equal(watched + 1, stats[Statistic.TimesWatchedVideos]);
             Assert.True(PauseStack.Instance.ActiveFlags == PauseFlags.None && AkSoundEngine.WasPosted("Unmute_Voices") && !Gameplay.Instance.BlockPauseOnResume);
+            Assert.Single(AkSoundEngine.PostedEvents, e => e.EventName == "Unmute_Music");
             // An error while no ad shows leaves the pause alone.
             FreeWheel.Send("ERROR");
             Assert.Equal(PauseFlags.None, PauseStack.Instance.ActiveFlags);
