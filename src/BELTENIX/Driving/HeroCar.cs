@@ -632,7 +632,7 @@ namespace BELTENIX.Driving
 		private void ShakeScreenOnHurt(int damage)
 		{
 			if (damage > 0)
-				Gameplay.Instance.CameraController.Shake(CameraController.SHAKE_STRENGTH_DEFAULT, HEALTH_CRITICAL_AUDIO_THRESHOLD);
+				Gameplay.Instance.CameraController.Shake(CameraController.SHAKE_STRENGTH_DEFAULT, 0.25f);
 		}
 
 		private void OnTrigger(string key)
