@@ -316,7 +316,7 @@ namespace BELTENIX.Driving
 						bool moved = DrivingGridNavigator.TryMove(directionType);
 						if (moved) TrySetState(State_LaneChange);
 					}
-					else if (directionType == DirectionType.Right && DrivingGridNavigator.Slot == 0)
+					else if (directionType == DirectionType.Right && DrivingGridNavigator.Slot == DrivingTarget.PlayerSlot)
 					{
 						if (Gameplay.Instance.MergedInventory[BoostItemID] > 0)
 						{
@@ -471,9 +471,9 @@ namespace BELTENIX.Driving
 				// overheated car cannot start a new boost.
 				Overheat += BoostHeatFillRate * Time.deltaTime;
 			}
-			if (IsBoosting && DrivingGridNavigator.Slot < 1)
+			if (IsBoosting && DrivingGridNavigator.Slot < DrivingTarget.BoostSlot)
 				DrivingGridNavigator.TryMove(DirectionType.Right);
-			else if (!IsBoosting && DrivingGridNavigator.Slot > 0)
+			else if (!IsBoosting && DrivingGridNavigator.Slot > DrivingTarget.PlayerSlot)
 				DrivingGridNavigator.TryMove(DirectionType.Left);
 			CheckOverheat();
 		}
