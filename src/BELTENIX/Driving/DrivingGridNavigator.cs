@@ -351,8 +351,8 @@ namespace BELTENIX.Driving
 			{
 				// A shoved car waits before it moves: 75% of the duration for the hero, 55% for
 				// enemies. The elastic overshoot then runs over 75% of the duration.
-				var evadingMoveTime = isHeroCar ? SHOVE_DELAY_MULTIPLIER_HERO : SHOVE_DELAY_MULTIPLIER_ENEMY;
-				var controlDelay = duration * evadingMoveTime;
+				var shoveDelayMultiplier = isHeroCar ? SHOVE_DELAY_MULTIPLIER_HERO : SHOVE_DELAY_MULTIPLIER_ENEMY;
+				var controlDelay = duration * shoveDelayMultiplier;
 				s.InsertCallback(controlDelay, () =>
 				{
 					if(Shoved != null)
