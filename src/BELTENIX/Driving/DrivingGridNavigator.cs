@@ -57,7 +57,7 @@ namespace BELTENIX.Driving
 
 		/// <summary>
 		/// Whether the current position in the grid was set successfully.
-		/// It could fail because the target position is occupied, or because it's clipping into something else.
+		/// It fails when the target position is occupied.
 		/// </summary>
 		public bool TrySetGridPosition(int newLane, int newSlot, bool spawning = false)
 		{
