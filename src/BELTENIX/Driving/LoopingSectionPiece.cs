@@ -68,10 +68,9 @@ namespace BELTENIX.Driving
 
 		public void RemovePickups()
 		{
-			foreach (var item in pickupParent)
+			foreach (Transform pickup in pickupParent)
 			{
-				Transform temp = (Transform)item;
-				Destroy(temp.gameObject);
+				Destroy(pickup.gameObject);
 			}
 		}
 
