@@ -53,15 +53,15 @@ namespace BELTENIX.Driving
 
 		public void TriggerRandomLoopingActivators()
 		{
-			foreach (var act in randomActivators)
+			foreach (var activator in randomActivators)
 			{
-				act.RandomlyActivate();
+				activator.RandomlyActivate();
 
 				// Renderers are turned back on for every activator, including ones that
 				// RandomlyActivate just hid.
-				foreach (var mr in act.GetComponentsInChildren<MeshRenderer>())
+				foreach (var meshRenderer in activator.GetComponentsInChildren<MeshRenderer>())
 				{
-					mr.enabled = true;
+					meshRenderer.enabled = true;
 				}
 			}
 		}
