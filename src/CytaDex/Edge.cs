@@ -57,15 +57,15 @@ namespace CytaDex
         {
             if (Debug.isDebugBuild)
             {
-                Vector2 temp1, temp2;
-                GetEndPoints(out temp1, out temp2);
-                Vector2 temp3, temp4;
-                other.GetEndPoints(out temp3, out temp4);
-                if (temp1 != temp4)
+                Vector2 start, end;
+                GetEndPoints(out start, out end);
+                Vector2 otherStart, otherEnd;
+                other.GetEndPoints(out otherStart, out otherEnd);
+                if (start != otherEnd)
                 {
                     Debug.LogError("Trying to attach edges which are not physically connected");
                 }
-                if(temp2 != temp3)
+                if(end != otherStart)
                 {
                     Debug.LogError("Trying to attach edges which are not physically connected");
                 }
