@@ -75,19 +75,19 @@ namespace CytaDex
 
                 // Crossing trailingEdge enters the twin's polygon. The loop walks every edge of
                 // that polygon, starting at the twin.
-                var edgeJustCrossed = trailingEdge.twin;
+                var neighbour = trailingEdge.twin;
                 do
                 {
                     // Skip any neighbors that are already in the closed set
-                    if (closed.Contains(edgeJustCrossed))
+                    if (closed.Contains(neighbour))
                     {
-                        edgeJustCrossed = edgeJustCrossed.next;
+                        neighbour = neighbour.next;
                         continue;
                     }
 
                     // The nearest point on the neighbour to where this edge was reached. The path
                     // cost is the sum of the straight hops between these points.
-                    var clippedProjection = edgeJustCrossed.Project(trailingEdge.projection);
+                    var clippedProjection = neighbour.Project(trailingEdge.projection);
 
                     // Distance travelled to current edge by passing
                     // through this neigbour edge
@@ -95,30 +95,30 @@ namespace CytaDex
                         + Vector2.Distance(trailingEdge.projection, clippedProjection);
 
                     // True if neighbour is already discovered
-                    bool contains = open.Contains(edgeJustCrossed);
+                    bool contains = open.Contains(neighbour);
 
                     // New edges are always recorded. Known ones are updated only when this route
                     // is strictly shorter.
-                    if (!contains || gScore < edgeJustCrossed.gScore)
+                    if (!contains || gScore < neighbour.gScore)
                     {
-                        edgeJustCrossed.parent = trailingEdge;
-                        edgeJustCrossed.gScore = gScore;
-                        edgeJustCrossed.projection = clippedProjection;
-                        edgeJustCrossed.fScore = edgeJustCrossed.gScore + edgeJustCrossed.DistanceTo(goalLocation);
+                        neighbour.parent = trailingEdge;
+                        neighbour.gScore = gScore;
+                        neighbour.projection = clippedProjection;
+                        neighbour.fScore = neighbour.gScore + neighbour.DistanceTo(goalLocation);
 
                         if (!contains)
                         {
-                            open.Enqueue(edgeJustCrossed, edgeJustCrossed.fScore);
+                            open.Enqueue(neighbour, neighbour.fScore);
                         }
                         else
                         {
                             // Adjust priority
-                            open.Remove(edgeJustCrossed);
-                            open.Enqueue(edgeJustCrossed, edgeJustCrossed.fScore);
+                            open.Remove(neighbour);
+                            open.Enqueue(neighbour, neighbour.fScore);
                         }
                     }
-                    edgeJustCrossed = edgeJustCrossed.next;
-                } while (edgeJustCrossed != trailingEdge.twin);
+                    neighbour = neighbour.next;
+                } while (neighbour != trailingEdge.twin);
             }
 
             // The open set emptied without any edge of the goal polygon.
