@@ -45,7 +45,7 @@ namespace CytaDex
 
             while (open.Count > 0)
             {
-                // Pop the best scoring node from the front
+                // Peek at the best scoring node at the front
                 // of the priority queue.
                 trailingEdge = open.Peek().Value;
 
