@@ -25,8 +25,7 @@ namespace BELTENIX.Items
             get
             {
                 // The object is loaded again on every access and not cached.
-                var gameObject = Resources.Load<GameObject>(ResourcePath);
-                return gameObject;
+                return Resources.Load<GameObject>(ResourcePath);
             }
         }
 
