@@ -16,18 +16,18 @@ namespace BELTENIX.Hazards
 		protected override void HazardStart (Hazard<IDamageable>.Entry entry)
 		{
 			if (entry.Interface as Component != null) {
-				var chart = entry.Interface.gameObject.GetComponent<SteeringAgent>();
-				if (chart != null)
-					chart.MaxSpeed *= SlowRate;
+				var steeringAgent = entry.Interface.gameObject.GetComponent<SteeringAgent>();
+				if (steeringAgent != null)
+					steeringAgent.MaxSpeed *= SlowRate;
 			}
 		}
 
 		protected override void HazardEnd (Hazard<IDamageable>.Entry entry)
 		{
 			if (entry.Interface as Component != null) {
-				var chart = entry.Interface.gameObject.GetComponent<SteeringAgent>();
-				if (chart != null)
-					chart.MaxSpeed /= SlowRate;
+				var steeringAgent = entry.Interface.gameObject.GetComponent<SteeringAgent>();
+				if (steeringAgent != null)
+					steeringAgent.MaxSpeed /= SlowRate;
 			}
 		}
 
