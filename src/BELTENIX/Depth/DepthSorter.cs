@@ -32,11 +32,11 @@ namespace BELTENIX.Depth {
       var allDepthInfos = FindObjectsOfType<DepthInfo>();
 
       // Gather information
-      var minX = allDepthInfos.Where(di => di.Layer == DepthInfo.DepthLayer.Middle).MinByOrDefault(di => di.transform.position.z);
-      var maxX = allDepthInfos.Where(di => di.Layer == DepthInfo.DepthLayer.Middle).MaxByOrDefault(di => di.transform.position.z);
+      var lowestMiddle = allDepthInfos.Where(di => di.Layer == DepthInfo.DepthLayer.Middle).MinByOrDefault(di => di.transform.position.z);
+      var highestMiddle = allDepthInfos.Where(di => di.Layer == DepthInfo.DepthLayer.Middle).MaxByOrDefault(di => di.transform.position.z);
       // With no middle objects these defaults span the whole 0 to 100 range.
-      var lowestMiddleZ = minX != null ? minX.transform.position.z : 100f;
-      var highestMiddleZ = maxX != null ? maxX.transform.position.z : 0f;
+      var lowestMiddleZ = lowestMiddle != null ? lowestMiddle.transform.position.z : 100f;
+      var highestMiddleZ = highestMiddle != null ? highestMiddle.transform.position.z : 0f;
 
       foreach (var di in allDepthInfos) {
         if (di.Layer == DepthInfo.DepthLayer.Back) {
