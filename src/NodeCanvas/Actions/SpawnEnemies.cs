@@ -28,19 +28,19 @@ namespace NodeCanvas.Actions {
             var availablePositions = new List<Transform>();
             foreach (Transform point in PositionsParent.value.transform)
             {
-                bool isOverlapping = true;
+                bool isFree = true;
                 foreach (var enemy in enemies)
                 {
                     var distance = point.position.XY() - enemy.transform.position.XY();
                     // Distance in X and Y only, with a 0.5 unit threshold.
                     if (distance.magnitude < 0.5f)
                     {
-                        isOverlapping = false;
+                        isFree = false;
                         break;
                     }
                 }
                 
-                if (isOverlapping)
+                if (isFree)
                 {
                     availablePositions.Add(point);
                 }
