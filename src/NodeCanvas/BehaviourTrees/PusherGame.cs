@@ -45,10 +45,10 @@ namespace NodeCanvas.BehaviourTrees
             {
                 var totalForce = Vector2.zero;
 
-                foreach(var repelGlowCanvasGroup in repelGlows.Values)
+                foreach(var repelGlow in repelGlows.Values)
                 {
                     // Vector between the repel glow and the body (center to center).
-                    var delta = (Vector2)SceneUtil.PositionInSpace(body.transform, ContentParent.value.transform) - (Vector2) repelGlowCanvasGroup.transform.localPosition;
+                    var delta = (Vector2)SceneUtil.PositionInSpace(body.transform, ContentParent.value.transform) - (Vector2) repelGlow.transform.localPosition;
                     // A glow exactly on a body's center gives a zero distance, so the force
                     // divides by zero.
                     var distanceSquared = delta.sqrMagnitude;
@@ -75,10 +75,10 @@ namespace NodeCanvas.BehaviourTrees
             var bodies = ContentParent.value.GetComponentsInChildren<Rigidbody2D>();
             foreach(var body in bodies)
             {
-                var ceffect = body.GetComponent<CanvasGroup>();
-                if(ceffect != null)
+                var canvasGroup = body.GetComponent<CanvasGroup>();
+                if(canvasGroup != null)
                 {
-                    ceffect.DOFade(0f, DESTROY_DELAY);
+                    canvasGroup.DOFade(0f, DESTROY_DELAY);
                 }
 
                 // Wait a little bit for whatever animation to occur.
@@ -86,11 +86,11 @@ namespace NodeCanvas.BehaviourTrees
             }
 
             // The stop sound plays once for each glow that is still held.
-            foreach(var repelGlowCanvasGroup in repelGlows.Values)
+            foreach(var repelGlow in repelGlows.Values)
             {
                 Audio.PostEvent("Comic05_HeroTonic_07_TouchStop");
 
-                DestroyObject(repelGlowCanvasGroup.gameObject);
+                DestroyObject(repelGlow.gameObject);
             }
 
             repelGlows.Clear();
