@@ -20,15 +20,15 @@ namespace NodeCanvas.Actions {
         }
 
         protected override void OnExecute() {
-            var vector2 = Position.value;
+            var spawnPosition = Position.value;
 
             // A point outside the nav area is moved to the closest edge point, so the enemy never
             // starts somewhere it cannot path.
-            if (!PolyNav2D.current.PointIsValid(vector2)) {
-                vector2 = PolyNav2D.current.GetCloserEdgePoint(vector2);
+            if (!PolyNav2D.current.PointIsValid(spawnPosition)) {
+                spawnPosition = PolyNav2D.current.GetCloserEdgePoint(spawnPosition);
             }
 
-            var clone = PoolManager.Pools["Enemies"].Spawn(agent.gameObject, vector2, Quaternion.identity);
+            var clone = PoolManager.Pools["Enemies"].Spawn(agent.gameObject, spawnPosition, Quaternion.identity);
             // Tells the enemy its pool, so it is despawned there when it dies.
             clone.GetComponent<Entity>().Setup("Enemies");
             if (SpawnAnimation)
