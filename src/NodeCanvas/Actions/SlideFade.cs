@@ -32,12 +32,12 @@ namespace NodeCanvas.Actions
 			CanvasGroup.gameObject.SetActive(true);
 
 			// Degrees to radians, so 90 gives the unit vector (0, 1), pointing up.
-			var Angle_ = (Angle / 180.0f) * Mathf.PI;
+			var radians = (Angle / 180.0f) * Mathf.PI;
 			// Both offsets are taken from the position before the jump, so Distance 0 means the
 			// current position.
 			Vector2 pos = CanvasGroup.transform.localPosition;
-			Vector2 initial = pos + DistanceInitial * new Vector2(Mathf.Cos(Angle_), Mathf.Sin(Angle_)).normalized;
-			Vector2 target = pos + DistanceTarget * new Vector2(Mathf.Cos(Angle_), Mathf.Sin(Angle_)).normalized;
+			Vector2 initial = pos + DistanceInitial * new Vector2(Mathf.Cos(radians), Mathf.Sin(radians)).normalized;
+			Vector2 target = pos + DistanceTarget * new Vector2(Mathf.Cos(radians), Mathf.Sin(radians)).normalized;
 			// Converting through Vector2 sets local Z to 0.
 			CanvasGroup.transform.localPosition = initial;
 			CanvasGroup.alpha = AlphaInitial;
