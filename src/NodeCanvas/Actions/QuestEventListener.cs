@@ -19,15 +19,15 @@ namespace NodeCanvas.Actions {
         {
             // Subscribed per execution and removed in OnStop, so repeated runs do not stack
             // handlers.
-            Gameplay.Instance.Quests.OnProgress += Agent_OnProgress;
+            Gameplay.Instance.Quests.OnProgress += Quests_OnProgress;
         }
 
         protected override void OnStop()
         {
-            Gameplay.Instance.Quests.OnProgress -= Agent_OnProgress;
+            Gameplay.Instance.Quests.OnProgress -= Quests_OnProgress;
         }
 
-        private void Agent_OnProgress(object sender, QuestProgressEventArgs eventArgs)
+        private void Quests_OnProgress(object sender, QuestProgressEventArgs eventArgs)
         {
             // Matches on both event type and key; a null key only matches events whose key is also
             // null.
