@@ -20,9 +20,9 @@ namespace NodeCanvas.Actions
 			// An unset variable or a missing ChargeGate component is silently skipped, and the
 			// action still reports success.
 			if ( ChargeGate.isNull == false ) {
-				var gateObj = ChargeGate.value.GetComponent<ChargeGate>();
-				if ( gateObj != null ) {
-					gateObj.Empty();
+				var gate = ChargeGate.value.GetComponent<ChargeGate>();
+				if ( gate != null ) {
+					gate.Empty();
 				}
 			}
 
