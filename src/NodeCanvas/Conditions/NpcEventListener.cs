@@ -25,7 +25,7 @@ namespace NodeCanvas.Conditions {
             return false;
         }
 
-        void Npc_HeroInteracted(Hero obj) {
+        void Npc_HeroInteracted(Hero hero) {
             YieldReturn(true);
         }
     }
