@@ -30,7 +30,7 @@ namespace NodeCanvas.Actions
     /// </summary>
     protected override void OnExecute()
     {
-      Vector2 targetPosition = (Vector2)(Target.isNull ? agent.transform.position : Target.value.transform.position);
+      Vector2 targetPosition = Target.isNull ? agent.transform.position : Target.value.transform.position;
       // Agent left of target gives +1, so the point lands to the target's right; equal X gives -1.
       float side = targetPosition.x - agent.transform.position.x > 0 ? 1f : -1;
       float length = MinRadius.value == MaxRadius.value ? MinRadius.value : UnityEngine.Random.Range(MinRadius, MaxRadius);

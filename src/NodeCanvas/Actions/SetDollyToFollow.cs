@@ -19,7 +19,7 @@ namespace NodeCanvas.Actions
 			// Unlike the sprite action, a missing dolly ends in failure so the graph can branch on
 			// it.
 			if ( dolly != null ) {
-				( dolly as FollowHeroPlatform ).StartFollowing();
+				dolly.StartFollowing();
 				EndAction( true );
 			}
 			else {

@@ -20,7 +20,7 @@ namespace NodeCanvas.Conditions
 
 		protected override string info
 		{
-			get { return "Slidable Distance > " + (int)((float)Threshold * 100.0f) + "%"; }
+			get { return "Slidable Distance > " + (int)(Threshold * 100.0f) + "%"; }
 		}
 
 		protected override bool OnCheck()
