@@ -38,9 +38,9 @@ namespace NodeCanvas.Actions {
             // is between -VerticalDistance and +VerticalDistance.
             var verticalDistance = VerticalDistance.value == 0f ? 0f : UnityEngine.Random.Range(-(float) VerticalDistance, (float) VerticalDistance);
             var offset = new Vector2(horizontalSign * horizontalDistance, verticalDistance);
-            var targetPos = targetPosition + offset;
+            var point = targetPosition + offset;
 
-            SaveAs.value = targetPos;
+            SaveAs.value = point;
             EndAction(true);
         }
 

@@ -28,18 +28,18 @@ namespace NodeCanvas.Actions
 		protected override void OnExecute()
 		{
 			Vector2 targetPosition = Target.isNull ? agent.transform.position : Target.value.transform.position;
-			Vector2 targetPos;
+			Vector2 point;
 			// With both radii at 0 the centre itself is stored, and no random direction is rolled.
 			if (MinRadius == 0f && MaxRadius == 0f) {
-				targetPos = targetPosition;
+				point = targetPosition;
 			} else {
 				Vector2 offset = MathExtensions.ToDirectionFromDegrees(Random.Range(0f, 360f));
 				// The unit direction is scaled by a random distance between Min and Max. For
 				// example, 90 degrees with Min 1 and Max 2 lands 1 to 2 units along that
 				// direction.
-				targetPos = targetPosition + offset * Random.Range(MinRadius, MaxRadius);
+				point = targetPosition + offset * Random.Range(MinRadius, MaxRadius);
 			}
-			SaveAs.value = targetPos;
+			SaveAs.value = point;
 			EndAction(true);
 		}
 	}
