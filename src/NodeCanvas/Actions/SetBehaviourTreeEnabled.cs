@@ -4,7 +4,7 @@ using ParadoxNotion.Design;
 
 namespace NodeCanvas.Actions {
     /// <summary>
-    /// Turns the behaviour tree of an Enemy agent on or off.
+    /// Turns the behaviour tree of an Entity agent on or off.
     /// </summary>
     [Category("BELTENIX - AI")]
     [Name("Set Behaviour Tree Enabled")]
