@@ -31,7 +31,7 @@ namespace BELTENIX.UI
 		private void CreateButton(RoomNode roomNode)
 		{
 
-			var button = Instantiate(Resources.Load<Button>("Prefabs/UI/LevelSelectButton"), Vector3.zero, Quaternion.identity) as Button;
+			var button = Instantiate(Resources.Load<Button>("Prefabs/UI/LevelSelectButton"), Vector3.zero, Quaternion.identity);
 			button.transform.SetParent(Panel.transform, true);
 			button.transform.localScale = Vector3.one;
 			button.onClick.AddListener(() =>

@@ -162,7 +162,7 @@ public class ComicProjectile : MonoBehaviour
 	{
 		if (SpawnOnHit != null)
 		{
-			GameObject spawnedObject = Instantiate(SpawnOnHit, transform.position, Quaternion.identity) as GameObject;
+			GameObject spawnedObject = Instantiate(SpawnOnHit, transform.position, Quaternion.identity);
 			// Reparenting keeps the spawned object in the same hierarchy, and resetting the scale
 			// undoes any scale change from the reparent.
 			spawnedObject.transform.SetParent(transform.parent);

@@ -110,7 +110,7 @@ namespace BELTENIX.UI.Hud
 
         HealthContainer CreateNewContainer()
         {
-            HealthContainer container = GameObject.Instantiate(ContainerPrefab, transform.position, Quaternion.identity) as HealthContainer;
+            HealthContainer container = GameObject.Instantiate(ContainerPrefab, transform.position, Quaternion.identity);
             // Keeps the spawn position at the bar, then forces unit scale under the parent.
             container.transform.SetParent(this.transform, true);
             container.transform.localScale = Vector3.one;

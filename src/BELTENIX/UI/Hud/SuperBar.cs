@@ -83,7 +83,7 @@ namespace BELTENIX.UI.Hud
         private SuperTank CreateNewTank()
         {
             // Instantiate as a sibling so the anchors are correct
-            SuperTank tank = Instantiate(Resources.Load<SuperTank>("Prefabs/UI/HUD/SuperTank"), this.transform.position, Quaternion.identity) as SuperTank;
+            SuperTank tank = Instantiate(Resources.Load<SuperTank>("Prefabs/UI/HUD/SuperTank"), this.transform.position, Quaternion.identity);
             tank.transform.SetParent(this.transform, worldPositionStays:true);
             tank.transform.localScale = Vector3.one;
 

@@ -107,7 +107,7 @@ namespace BELTENIX.UI.Map
                     if (arrow == null)
                     {
                         arrow = Instantiate(Resources.Load<MapArrow>("Prefabs/UI/Map/Arrow"), Vector3.zero,
-                            Quaternion.identity) as MapArrow;
+                            Quaternion.identity);
                         arrow.name = "Arrow_" + name;
                         // Parented to the scroll view itself so it stays on screen instead of
                         // moving with the map.
