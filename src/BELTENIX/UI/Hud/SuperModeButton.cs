@@ -36,7 +36,7 @@ namespace BELTENIX.UI.Hud
             
             // About 0.0666 s per sprite, roughly 15 changes per second; the modulo wrap means
             // SuperButtonSprites must not be empty.
-            if (swapTimer > 0.0666f)
+            if (swapTimer > Hud.SUPER_FLASH_INTERVAL)
             {
                 swapTimer = 0;
                 nextTintIndex = (nextTintIndex + 1) % SuperButtonSprites.Length;

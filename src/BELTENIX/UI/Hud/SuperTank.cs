@@ -44,7 +44,7 @@ namespace BELTENIX.UI.Hud
             if (isSwapping)
             {
                 swapTimer += Time.deltaTime;
-                if (swapTimer > 0.0666f)
+                if (swapTimer > Hud.SUPER_FLASH_INTERVAL)
                 {
                     swapTimer = 0f;
                     nextSpriteIndex = (nextSpriteIndex+1) % SuperTankSprites.Length;
