@@ -78,7 +78,7 @@ namespace BELTENIX.UI.Map
                 }
                 else
                 {
-                    angle = ANGLE_OFFSET;
+                    angle = 90f;
                 }
             }
             else if (clamped.x == min.x)
