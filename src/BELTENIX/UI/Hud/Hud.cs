@@ -189,25 +189,25 @@ namespace BELTENIX.UI.Hud
 
         private void PlayCompletion(CompletionAnimationInfo info)
         {
-            IPieceCompletion prefab = null;
+            IPieceCompletion completion = null;
             if (info.Type == CompletionAnimationInfo.AnimationType.Heart)
             {
-                prefab = Instantiate(HeartPieceCompletionPrefab);
+                completion = Instantiate(HeartPieceCompletionPrefab);
             }
             else
             {
-                prefab = Instantiate(SuperPieceCompletionPrefab);
+                completion = Instantiate(SuperPieceCompletionPrefab);
             }
 
             // SetParent keeps the world transform by default, so scale and anchored position are
             // reset afterwards.
-            prefab.transform.SetParent(transform);
-            prefab.transform.localScale = Vector3.one;
+            completion.transform.SetParent(transform);
+            completion.transform.localScale = Vector3.one;
 
-            var rect = prefab.gameObject.GetComponent<RectTransform>();
+            var rect = completion.gameObject.GetComponent<RectTransform>();
             rect.anchoredPosition = Vector2.zero;
 
-            prefab.PlayCompletionAnimation(info, OnCompletionAnimationDone);
+            completion.PlayCompletionAnimation(info, OnCompletionAnimationDone);
         }
 
 		#region Show/Hide
