@@ -103,9 +103,9 @@ namespace BELTENIX.UI.Hud
             if (dialogueInfo != null)
             {
                 // Cleared before invoking so a line set during Continue is not wiped.
-                var onContinue = dialogueInfo;
+                var shownInfo = dialogueInfo;
                 dialogueInfo = null;
-                onContinue.Continue.Invoke();
+                shownInfo.Continue.Invoke();
 
                 Audio.PostEvent("Conversation_Next");
             }
