@@ -97,14 +97,14 @@ namespace BELTENIX.UI.Hud
         {
             // Health counted in containers. Health 6 gives 1.5, so the first is full, the second
             // half, and the rest, hidden ones included, clamp to 0.
-            float healthPerContainer = heroHealth.Value / HEALTH_PER_CONTAINER;
+            float filledContainers = heroHealth.Value / HEALTH_PER_CONTAINER;
 
             foreach (HealthContainer container in containers)
             {
-                float healthInContainer = Mathf.Clamp(healthPerContainer, 0, 1);
+                float healthInContainer = Mathf.Clamp(filledContainers, 0, 1);
                 container.UpdateState(healthInContainer);
 
-                healthPerContainer--;
+                filledContainers--;
             }
         }
 
