@@ -12,7 +12,7 @@ namespace BELTENIX.UI.Hud
         private Image superButtonImage;
 
         private float swapTimer;
-        private int nextTintIndex;
+        private int nextSpriteIndex;
 
         /// <summary>
         /// The subscription stays while the object is inactive, so the fill event is what shows the
@@ -39,10 +39,10 @@ namespace BELTENIX.UI.Hud
             if (swapTimer > Hud.SUPER_FLASH_INTERVAL)
             {
                 swapTimer = 0;
-                nextTintIndex = (nextTintIndex + 1) % SuperButtonSprites.Length;
+                nextSpriteIndex = (nextSpriteIndex + 1) % SuperButtonSprites.Length;
             }
 
-            superButtonImage.sprite = SuperButtonSprites[nextTintIndex];
+            superButtonImage.sprite = SuperButtonSprites[nextSpriteIndex];
         }
 
         private void UpdateState ()
