@@ -174,7 +174,7 @@ public class ComicProjectile : MonoBehaviour
 public class ComicRotatable : ComicMovable
 {
 	private RectTransform rect;
-	private float targetAngle;
+	private float grabAngle;
 
 	protected override void Awake()
 	{
@@ -186,7 +186,7 @@ public class ComicRotatable : ComicMovable
 	{		
 		base.OnTouchBeganValid(localPoint);
 		
-		targetAngle = localPoint.ToAngleDegrees();
+		grabAngle = localPoint.ToAngleDegrees();
 	}
 	
 	protected override void OnTouchMovedValid (Vector2 localPoint)
@@ -195,7 +195,7 @@ public class ComicRotatable : ComicMovable
 		
 		// DeltaAngle gives the shortest signed turn, so moving across the ±180 seam spins by a
 		// small step instead of a whole turn.
-		float angle = Mathf.DeltaAngle(targetAngle, localPoint.ToAngleDegrees());
+		float angle = Mathf.DeltaAngle(grabAngle, localPoint.ToAngleDegrees());
 		
 		rect.eulerAngles = new Vector3(0, 0, rect.eulerAngles.z + angle);
 	}
