@@ -171,10 +171,10 @@ namespace BELTENIX.UI.Map
                         Vector2 size = scrollRect.content.rect.size - scrollRect.GetComponent<RectTransform>().rect.size;
 
                         // Div them up, add the pivot
-                        Vector2 vector = pos.Div(size) + rectTransform.pivot;
+                        Vector2 normalizedPosition = pos.Div(size) + rectTransform.pivot;
 
                         // Clamp it between 0 and 1
-                        scrollRect.normalizedPosition = new Vector2(Mathf.Clamp01(vector.x), Mathf.Clamp01(vector.y));
+                        scrollRect.normalizedPosition = new Vector2(Mathf.Clamp01(normalizedPosition.x), Mathf.Clamp01(normalizedPosition.y));
                     }
                 }
 
