@@ -18,35 +18,35 @@ namespace BELTENIX.UI
             events = gameObject.GetAddComponent<EventTrigger>();
             
             //add trigger on pointer down
-            EventTrigger.TriggerEvent eventBeginDrag = new EventTrigger.TriggerEvent();
+            EventTrigger.TriggerEvent eventDown = new EventTrigger.TriggerEvent();
             // Pointer down, not drag begin, starts the sound, so a tap without scrolling still
             // plays both events.
-            eventBeginDrag.AddListener((x) => OnBeginDrag());
-            EventTrigger.Entry entryDrag = new EventTrigger.Entry
+            eventDown.AddListener((x) => PlayTouchDownSound());
+            EventTrigger.Entry entryDown = new EventTrigger.Entry
             {
-                callback = eventBeginDrag,
+                callback = eventDown,
                 eventID = EventTriggerType.PointerDown
             };
-            events.triggers.Add(entryDrag);
+            events.triggers.Add(entryDown);
 
             //add trigger on pointer up
-            EventTrigger.TriggerEvent eventEndDrag = new EventTrigger.TriggerEvent();
+            EventTrigger.TriggerEvent eventUp = new EventTrigger.TriggerEvent();
             // Pointer up stops the sound, pairing with each pointer down.
-            eventEndDrag.AddListener((x) => OnEndDrag());
+            eventUp.AddListener((x) => PlayTouchUpSound());
             EventTrigger.Entry entryUp = new EventTrigger.Entry
             {
-                callback = eventEndDrag,
+                callback = eventUp,
                 eventID = EventTriggerType.PointerUp
             };
             events.triggers.Add(entryUp);
         }
 
-        void OnBeginDrag( )
+        void PlayTouchDownSound( )
         {
             Audio.PostEvent(AudioEventTouchDown);
         }
 
-        void OnEndDrag()
+        void PlayTouchUpSound()
         {
             Audio.PostEvent(AudioEventTouchUp);
         }
