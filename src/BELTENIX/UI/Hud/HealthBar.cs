@@ -97,20 +97,20 @@ namespace BELTENIX.UI.Hud
         {
             // Health counted in containers. Health 6 gives 1.5, so the first is full, the second
             // half, and the rest, hidden ones included, clamp to 0.
-            float healthPerContainer = heroHealth.Value / HEALTH_PER_CONTAINER;
+            float filledContainers = heroHealth.Value / HEALTH_PER_CONTAINER;
 
             foreach (HealthContainer container in containers)
             {
-                float healthInContainer = Mathf.Clamp(healthPerContainer, 0, 1);
+                float healthInContainer = Mathf.Clamp(filledContainers, 0, 1);
                 container.UpdateState(healthInContainer);
 
-                healthPerContainer--;
+                filledContainers--;
             }
         }
 
         HealthContainer CreateNewContainer()
         {
-            HealthContainer container = GameObject.Instantiate(ContainerPrefab, transform.position, Quaternion.identity) as HealthContainer;
+            HealthContainer container = GameObject.Instantiate(ContainerPrefab, transform.position, Quaternion.identity);
             // Keeps the spawn position at the bar, then forces unit scale under the parent.
             container.transform.SetParent(this.transform, true);
             container.transform.localScale = Vector3.one;
