@@ -67,8 +67,8 @@ public class CarRocketProjectile : DrivingProjectile
 			height += speedY * Time.deltaTime;
 			shadowController.ShadowHeight = height;
 			// Tilts the sprite along the arc, e.g. speedY equal to Speed gives 45 degrees.
-			float num = Mathf.Atan2( speedY, Speed ) * Mathf.Rad2Deg;
-			shadowController.transform.rotation = Quaternion.Euler( 0f, 0f, num );
+			float angle = Mathf.Atan2( speedY, Speed ) * Mathf.Rad2Deg;
+			shadowController.transform.rotation = Quaternion.Euler( 0f, 0f, angle );
 			if( height <= 0f )
 			{
 				Explode();
