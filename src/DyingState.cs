@@ -95,9 +95,9 @@ public class DyingState : EntityState<Entity>
                 spriteRenderer.enabled = stateTimer % BLINK_INTERVAL > 0.05f;
             }
 
-            foreach (var spriteRenderer in Owner.GetComponentsInChildren<MeshRenderer>())
+            foreach (var meshRenderer in Owner.GetComponentsInChildren<MeshRenderer>())
             {
-                spriteRenderer.enabled = stateTimer % BLINK_INTERVAL > 0.05f;
+                meshRenderer.enabled = stateTimer % BLINK_INTERVAL > 0.05f;
             }
         }
     }
