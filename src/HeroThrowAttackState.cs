@@ -19,7 +19,7 @@ public class HeroThrowAttackState : AttackState<Hero, HeroThrowAttackData>
     {
         // True only when no Entity was found and an NPC interaction happened; the state then ends
         // at once with no animation.
-        bool CanDoAutomaticTarget = false;
+        bool interactedWithNpc = false;
 
         throwBlocked = false;
         targetGrabbed = false;
@@ -45,11 +45,11 @@ public class HeroThrowAttackState : AttackState<Hero, HeroThrowAttackData>
         }
         else
         {
-            CanDoAutomaticTarget = Owner.TryInteractingWithNPC();
+            interactedWithNpc = Owner.TryInteractingWithNPC();
         }
 
 
-        if(CanDoAutomaticTarget)
+        if(interactedWithNpc)
         {
             Done();
         } else {
