@@ -117,11 +117,11 @@ public class DamageBeam : BaseProjectile
 			}
 			else
 			{
-				Vector2 a = ( tailPosition + headPosition ) * 0.5f;
+				Vector2 center = ( tailPosition + headPosition ) * 0.5f;
 				// The box spans only the horizontal distance, so it fits horizontal beams;
 				// thickness is the vertical extent.
 				Vector2 size = new Vector2( Mathf.Abs( tailPosition.x - headPosition.x ), DamageThickness );
-				Bounds bounds = new Bounds( a, size );
+				Bounds bounds = new Bounds( center, size );
 				RenderUtil.DrawDebugBoundsXY( bounds, 0.25f );
 				GameUtil.BoxcastDamageXY( shooter, bounds, damage, damageType, impactSound, heroAttackType, knockbackForce, ignoreSet );
 			}
