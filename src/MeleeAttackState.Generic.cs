@@ -92,24 +92,22 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
         Bounds hitBounds = CurrentAttackAnimationData.GetFacingHitBounds(Owner.transform.position, Owner.transform.localScale.x < 0f);
         RenderUtil.DrawDebugBoundsXY(hitBounds, 0.25f);
 
-        int hitCount = GameUtil.BoxcastDamageXY(Owner.gameObject, hitBounds, Damage, AttackData.DamageType, AttackData.ImpactSound,
+        return GameUtil.BoxcastDamageXY(Owner.gameObject, hitBounds, Damage, AttackData.DamageType, AttackData.ImpactSound,
                 heroAttackType, AttackData.KnockbackForce, ignoreSet);
-
-        return hitCount;
     }
 
     protected virtual int DamageOnce()
     {
         ignoreSet.Clear();
-        int hitCount = DealDamage(Hero.AttackType.None);
+        int damageDealt = DealDamage(Hero.AttackType.None);
 
         // Effects play on any hit, or always when EffectRequiresDamage is false.
-        if (hitCount > 0 || !AttackData.EffectRequiresDamage)
+        if (damageDealt > 0 || !AttackData.EffectRequiresDamage)
         {
             TryPlayImpactEffects();
         }
 
-        return hitCount;
+        return damageDealt;
     }
 
     protected virtual void TryPlayImpactEffects()
