@@ -72,8 +72,8 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
        // A target at exactly the owner's x counts as being to the left. For example, with a
        // contact point of (1, 0), the owner at x 2 and the target at x 5, the result is (4, target
        // y).
-       float x = (target.x - Owner.transform.position.x > 0) ? 1 : -1;
-       contactPoint.x *= x;
+       float direction = (target.x - Owner.transform.position.x > 0) ? 1 : -1;
+       contactPoint.x *= direction;
        return target - contactPoint;
     } 
 
