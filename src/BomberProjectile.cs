@@ -136,10 +136,10 @@ public class BomberProjectile : BaseProjectile
 		DrivingGridNavigator navigator = DrivingTarget.Instance.GetOccupant( lane, slot );
 		if( navigator != null )
 		{
-			Entity component = navigator.GetComponent<Entity>();
-			if( component != null )
+			Entity entity = navigator.GetComponent<Entity>();
+			if( entity != null )
 			{
-				component.Hurt( shooter, damage, damageType, impactSound, heroAttackType, 0f, false, true );
+				entity.Hurt( shooter, damage, damageType, impactSound, heroAttackType, 0f, false, true );
 			}
 		}
 		Explode();
