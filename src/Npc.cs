@@ -172,10 +172,10 @@ public class Npc : IndexableBase<WorldNpc>
 
     public bool IsHeroFacing()
     {
-        Hero entity = Gameplay.Instance.Hero;
-        Vector3 heroToNpcVector = transform.position - entity.transform.position;
+        Hero hero = Gameplay.Instance.Hero;
+        Vector3 heroToNpcVector = transform.position - hero.transform.position;
         // A hero exactly level on x counts as facing only when facing right.
-        return (heroToNpcVector.x >= 0 && entity.IsFacingRight()) || (heroToNpcVector.x < 0 && !entity.IsFacingRight());
+        return (heroToNpcVector.x >= 0 && hero.IsFacingRight()) || (heroToNpcVector.x < 0 && !hero.IsFacingRight());
     }
 
     public virtual bool CanHeroInteract(Hero hero)
