@@ -201,10 +201,8 @@ public class BossDarrellSlamState : EntityState<BossDarrell>
 
         RenderUtil.DrawDebugBoundsXY(bounds, 0.25f);
 
-        int damageDealt = GameUtil.BoxcastDamageXY(
+        return GameUtil.BoxcastDamageXY(
             Owner.gameObject, bounds, this.Owner.SlamAttackData.Damage, Owner.SlamAttackData.DamageType,
             Owner.SlamAttackData.ImpactSound, Hero.AttackType.None, Owner.SlamAttackData.KnockbackForce, ignoreSet);
-
-        return damageDealt;
     }
 }
