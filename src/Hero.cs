@@ -564,51 +564,51 @@ public class Hero : Entity
         // This syncs the profile value and the health audio once, with a zero delta.
         Health_OnChanged(0);
 
-        HeroGamepadHandler gamepadh = gameObject.AddComponent<HeroGamepadHandler>();
+        HeroGamepadHandler gamepadHandler = gameObject.AddComponent<HeroGamepadHandler>();
 
-        gamepadh.AttackY = AttackType.Throw;
-        gamepadh.AttackX = AttackType.Punch;
-        gamepadh.AttackA = AttackType.Slam;
-        gamepadh.AttackB = AttackType.Kick;
-        gamepadh.AttackLeftShoulder = AttackType.BattleCry;
-        gamepadh.AttackRightShoulder = AttackType.BattleCry;
+        gamepadHandler.AttackY = AttackType.Throw;
+        gamepadHandler.AttackX = AttackType.Punch;
+        gamepadHandler.AttackA = AttackType.Slam;
+        gamepadHandler.AttackB = AttackType.Kick;
+        gamepadHandler.AttackLeftShoulder = AttackType.BattleCry;
+        gamepadHandler.AttackRightShoulder = AttackType.BattleCry;
 
-        HeroKeyboardHandler keyh = gameObject.AddComponent<HeroKeyboardHandler>();
+        HeroKeyboardHandler keyboardHandler = gameObject.AddComponent<HeroKeyboardHandler>();
 
-        keyh.AttackI = AttackType.Throw;
-        keyh.AttackJ = AttackType.Punch;
-        keyh.AttackK = AttackType.Slam;
-        keyh.AttackL = AttackType.Kick;
+        keyboardHandler.AttackI = AttackType.Throw;
+        keyboardHandler.AttackJ = AttackType.Punch;
+        keyboardHandler.AttackK = AttackType.Slam;
+        keyboardHandler.AttackL = AttackType.Kick;
 
-        keyh.Attack1 = AttackType.PowerFist;
-        keyh.Attack2 = AttackType.BattleCry;
-        keyh.Attack3 = AttackType.SpiritStrike;
+        keyboardHandler.Attack1 = AttackType.PowerFist;
+        keyboardHandler.Attack2 = AttackType.BattleCry;
+        keyboardHandler.Attack3 = AttackType.SpiritStrike;
 
-        var hero_movegh = gameObject.AddComponent<HeroMoveGestureHandler>();
+        var moveGestureHandler = gameObject.AddComponent<HeroMoveGestureHandler>();
 
-        hero_movegh.TouchCenterPullRadius = 0.2f;
-        hero_movegh.ZeroThreshold = 0.05f;
+        moveGestureHandler.TouchCenterPullRadius = 0.2f;
+        moveGestureHandler.ZeroThreshold = 0.05f;
 
-        var hero_actgh = gameObject.AddComponent<HeroActionGestureHandler>();
+        var actionGestureHandler = gameObject.AddComponent<HeroActionGestureHandler>();
 
-        hero_actgh.DoubleTapMaximumDelay = 0.4f;
-        hero_actgh.DoubleTapMaximumHoldtime = 0.5f;
-        hero_actgh.DoubleTapThresholdDistance = 0.5f;
-        hero_actgh.DragDistanceThreshold = 0.4f;
+        actionGestureHandler.DoubleTapMaximumDelay = 0.4f;
+        actionGestureHandler.DoubleTapMaximumHoldtime = 0.5f;
+        actionGestureHandler.DoubleTapThresholdDistance = 0.5f;
+        actionGestureHandler.DragDistanceThreshold = 0.4f;
         // The hold threshold reuses the value of HEALTH_CRITICAL_AUDIO_THRESHOLD, 0.15.
-        hero_actgh.HoldThreshold = HEALTH_CRITICAL_AUDIO_THRESHOLD;
-        hero_actgh.SwipeThresholdLength = 0.2f;
-        hero_actgh.SwipeTimeout = 0.32f;
+        actionGestureHandler.HoldThreshold = HEALTH_CRITICAL_AUDIO_THRESHOLD;
+        actionGestureHandler.SwipeThresholdLength = 0.2f;
+        actionGestureHandler.SwipeTimeout = 0.32f;
 
-        hero_actgh.AttackTap = AttackType.Punch;
-        hero_actgh.AttackSwipeUp = AttackType.Throw;
-        hero_actgh.AttackSwipeDown = AttackType.Slam;
-        hero_actgh.AttackSwipeLeft = AttackType.KickLeft;
-        hero_actgh.AttackSwipeRight = AttackType.KickRight;
+        actionGestureHandler.AttackTap = AttackType.Punch;
+        actionGestureHandler.AttackSwipeUp = AttackType.Throw;
+        actionGestureHandler.AttackSwipeDown = AttackType.Slam;
+        actionGestureHandler.AttackSwipeLeft = AttackType.KickLeft;
+        actionGestureHandler.AttackSwipeRight = AttackType.KickRight;
 
         GestureSectionSplitter gestureSplitter = gameObject.AddComponent<GestureSectionSplitter>();
-        gestureSplitter.LeftGestureHandler = hero_movegh;
-        gestureSplitter.RightGestureHandler = hero_actgh;
+        gestureSplitter.LeftGestureHandler = moveGestureHandler;
+        gestureSplitter.RightGestureHandler = actionGestureHandler;
 
         gestureListener = gameObject.AddComponent<GestureListener>();
         gestureListener.GestureHandler = gestureSplitter;
