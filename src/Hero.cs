@@ -521,10 +521,8 @@ public class Hero : Entity
     {
         // This scans every Npc in the scene on each call and picks the nearest one the hero can
         // interact with. It returns null when there are none.
-        var wherePredicate = FindObjectsOfType<Npc>().Where(npc => npc.CanHeroInteract(this));
-        var npcSelection = wherePredicate.MinByOrDefault(npc => Vector2.SqrMagnitude(transform.position.XY() - npc.transform.position.XY()));
-
-        return npcSelection;
+        var interactableNpcs = FindObjectsOfType<Npc>().Where(npc => npc.CanHeroInteract(this));
+        return interactableNpcs.MinByOrDefault(npc => Vector2.SqrMagnitude(transform.position.XY() - npc.transform.position.XY()));
     }
 
     public void NotifyDamageDealt(int damageDealt)
