@@ -12,7 +12,7 @@ public class DrivingProjectile : TurretProjectile
 	public override string SpawnPoolName
 	{
 		get {
-			return "DrivingProjectiles";
+			return SPAWN_POOL_DRIVING;
 		}
 	}
 

@@ -118,9 +118,9 @@ public class Rider : Enemy
         }
 
         // An existing "Treads" pool is reused; otherwise it is created here.
-        if (!PoolManager.Pools.TryGetValue("Treads", out riderSpawnPool))
+        if (!PoolManager.Pools.TryGetValue(RiderTread.TREAD_POOL_NAME, out riderSpawnPool))
         {
-            riderSpawnPool = PoolManager.Pools.Create("Treads");
+            riderSpawnPool = PoolManager.Pools.Create(RiderTread.TREAD_POOL_NAME);
         }
 
         PrefabPool pool = new PrefabPool(BackTread.transform);
