@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Full-screen blur on the main camera, drawn while enabled (comic scenes switch it on). The
-/// stand-in renders nothing, so only its enabled state matters.
+/// Full-screen blur on the main camera, drawn while enabled (comic scenes switch it on). This
+/// class renders nothing itself, so only its enabled state matters.
 /// </summary>
 [RequireComponent(typeof(Camera))]
 public class CameraPostProcess : MonoBehaviour
