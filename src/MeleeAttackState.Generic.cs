@@ -114,7 +114,7 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
     {
         foreach (GameObject effect in AttackData.Effects.Where(e => e != null))
         {
-            GameObject e = GameObject.Instantiate(effect);
+            GameObject instance = GameObject.Instantiate(effect);
             Vector3 impactOffset = CurrentAttackAnimationData.ImpactEffectPoint.XY0();
             // Mirror when the attack is backwards while facing right, or forwards while facing
             // left.
@@ -122,15 +122,15 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
             {
                 impactOffset.x *= -1;
 
-                Vector3 impactScale = e.transform.localScale;
+                Vector3 impactScale = instance.transform.localScale;
                 impactScale.x *= -1;
-                e.transform.localScale = impactScale;
+                instance.transform.localScale = impactScale;
             }
             Vector3 impactPosition = Owner.transform.position + impactOffset;
             impactPosition.z = 0;
-            e.transform.position = impactPosition;
+            instance.transform.position = impactPosition;
             // Parented after positioning so the effect follows the owner.
-            e.transform.SetParent(Owner.transform);
+            instance.transform.SetParent(Owner.transform);
         }
     }
 
