@@ -58,9 +58,9 @@ public class HeroDashAttackState : DashAttackState<Hero, HeroDashAttackData>
             // or the hero faces left.
             if (AttackData.IsBackwards ^ !Owner.IsFacingRight())
             {
-                var sc = effect.transform.localScale;
-                sc.x *= -1f;
-                effect.transform.localScale = sc;
+                var scale = effect.transform.localScale;
+                scale.x *= -1f;
+                effect.transform.localScale = scale;
             }
 
             var position = Owner.transform.position;

@@ -74,9 +74,9 @@ public class HeroMeleeAttackState : MeleeAttackState<Hero, HeroMeleeAttackData>
                 {
                     localPosition.x *= -1f;
                     
-                    var sc = effect.transform.localScale;
-                    sc.x *= -1f;
-                    effect.transform.localScale = sc;
+                    var scale = effect.transform.localScale;
+                    scale.x *= -1f;
+                    effect.transform.localScale = scale;
                 }
 
                 var position = Owner.transform.position;
