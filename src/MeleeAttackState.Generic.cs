@@ -72,8 +72,8 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
        // A target at exactly the owner's x counts as being to the left. For example, with a
        // contact point of (1, 0), the owner at x 2 and the target at x 5, the result is (4, target
        // y).
-       float x = (target.x - Owner.transform.position.x > 0) ? 1 : -1;
-       contactPoint.x *= x;
+       float direction = (target.x - Owner.transform.position.x > 0) ? 1 : -1;
+       contactPoint.x *= direction;
        return target - contactPoint;
     } 
 
@@ -92,31 +92,29 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
         Bounds hitBounds = CurrentAttackAnimationData.GetFacingHitBounds(Owner.transform.position, Owner.transform.localScale.x < 0f);
         RenderUtil.DrawDebugBoundsXY(hitBounds, 0.25f);
 
-        int hitCount = GameUtil.BoxcastDamageXY(Owner.gameObject, hitBounds, Damage, AttackData.DamageType, AttackData.ImpactSound,
+        return GameUtil.BoxcastDamageXY(Owner.gameObject, hitBounds, Damage, AttackData.DamageType, AttackData.ImpactSound,
                 heroAttackType, AttackData.KnockbackForce, ignoreSet);
-
-        return hitCount;
     }
 
     protected virtual int DamageOnce()
     {
         ignoreSet.Clear();
-        int hitCount = DealDamage(Hero.AttackType.None);
+        int damageDealt = DealDamage(Hero.AttackType.None);
 
         // Effects play on any hit, or always when EffectRequiresDamage is false.
-        if (hitCount > 0 || !AttackData.EffectRequiresDamage)
+        if (damageDealt > 0 || !AttackData.EffectRequiresDamage)
         {
             TryPlayImpactEffects();
         }
 
-        return hitCount;
+        return damageDealt;
     }
 
     protected virtual void TryPlayImpactEffects()
     {
         foreach (GameObject effect in AttackData.Effects.Where(e => e != null))
         {
-            GameObject e = GameObject.Instantiate(effect);
+            GameObject instance = GameObject.Instantiate(effect);
             Vector3 impactOffset = CurrentAttackAnimationData.ImpactEffectPoint.XY0();
             // Mirror when the attack is backwards while facing right, or forwards while facing
             // left.
@@ -124,15 +122,15 @@ public class MeleeAttackState<EntityType, DataType> : AttackState<EntityType, Da
             {
                 impactOffset.x *= -1;
 
-                Vector3 impactScale = e.transform.localScale;
+                Vector3 impactScale = instance.transform.localScale;
                 impactScale.x *= -1;
-                e.transform.localScale = impactScale;
+                instance.transform.localScale = impactScale;
             }
             Vector3 impactPosition = Owner.transform.position + impactOffset;
             impactPosition.z = 0;
-            e.transform.position = impactPosition;
+            instance.transform.position = impactPosition;
             // Parented after positioning so the effect follows the owner.
-            e.transform.SetParent(Owner.transform);
+            instance.transform.SetParent(Owner.transform);
         }
     }
 
