@@ -16,7 +16,7 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Issue 6's objects. Prefabs of the projectiles, the beam (its look a GafBeam), the spirit strike, the turret and the
+    /// Prefabs of the projectiles, the beam (its look a GafBeam), the spirit strike, the turret and the
     /// landmine, for the states and moves of the other areas to shoot or place; the Alley's charge gate, slam gate, landmine,
     /// hazards and the dolly cart (shown while Quest01 runs); and the Docks' effects: a gangway skewed between its posts
     /// (DepthSkewer), a drifting buoy (Drift) and scrolling clouds (ScrollingBackground).

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 4: enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
+    /// <summary>Enemies against the real hero, in the start room, spawned as the battles spawn them.</summary>
     public class CombatTests : GameTest
     {
         private Hero hero;

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 10: comics, their pieces and mini-games, the comic select screen and PNG loading.</summary>
+    /// <summary>Comics, their pieces and mini-games, the comic select screen and PNG loading.</summary>
     public class ComicsTests : GameTest
     {
         private static string Top => BeltenixGame.Instance.UIStack.Peek();

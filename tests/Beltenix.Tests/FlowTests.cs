@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 3: the start, the main-menu screens, options, saves and the direct start, through the host's scenes.</summary>
+    /// <summary>The start, the main-menu screens, options, saves and the direct start, through the host's scenes.</summary>
     public class FlowTests : GameTest
     {
         public FlowTests() => Debug.TakeLog(); // the log outlives the reset of the stand-in

@@ -10,7 +10,7 @@ using Ids = Host.HeroAssets.Ids;
 
 namespace Beltenix.Tests
 {
-    /// <summary>The hero (issue 5): moving, attacking from input, moves from items, damage, super mode, hurt and death, pieces.</summary>
+    /// <summary>The hero: moving, attacking from input, moves from items, damage, super mode, hurt and death, pieces.</summary>
     public class HeroTests : GameTest
     {
         private Hero hero;

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 9: the HUD, the pause and cheats menus, and the dialogue box, in the Game scene the host builds.</summary>
+    /// <summary>The HUD, the pause and cheats menus, and the dialogue box, in the Game scene the host builds.</summary>
     public class HudTests : GameTest
     {
         private Hero hero;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Inventories, the item database, save data, drops and CytaDex (issue 2).</summary>
+    /// <summary>Inventories, the item database, save data, drops and CytaDex.</summary>
     public class ItemsCoreTests : GameTest
     {
         /// <summary>Item n of the shipped database (ids 0000000n-0000-...).</summary>

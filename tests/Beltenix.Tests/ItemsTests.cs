@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Pick-ups, consumables, transactions, the shop, quests and NPCs (issue 8), from the start.</summary>
+    /// <summary>Pick-ups, consumables, transactions, the shop, quests and NPCs, from the start.</summary>
     public class ItemsTests : GameTest
     {
         private static Inventory HeroInventory => Gameplay.Instance.Hero.HeroProfile.Inventory;

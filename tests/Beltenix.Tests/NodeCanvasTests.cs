@@ -25,7 +25,7 @@ using Items = Host.Items;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 11: the game's tasks in trees composed here as a graph asset would hold them, run on the game's own agents.</summary>
+    /// <summary>The game's tasks in trees composed here as a graph asset would hold them, run on the game's own agents.</summary>
     public class NodeCanvasTests : GameTest
     {
         private const Status S = Status.Success, F = Status.Failure;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 13: the game's glue to GAF, FreeWheel, Upsight, Game Center, tk2d, and the wipe mesh.</summary>
+    /// <summary>The game's glue to GAF, FreeWheel, Upsight, Game Center, tk2d, and the wipe mesh.</summary>
     public class PluginGlueTests : GameTest
     {
         private static string Top => BeltenixGame.Instance.UIStack.Peek();

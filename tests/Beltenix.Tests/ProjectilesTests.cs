@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Issue 6: projectiles, beams, hazards, gates, totem, dolly, effects, depth.</summary>
+    /// <summary>Projectiles, beams, hazards, gates, totem, dolly, effects, depth.</summary>
     public class ProjectilesTests : GameTest
     {
         private static T Make<T>(string name, float x = 0f, float y = 0f, float z = 0f) where T : Component

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Beltenix.Tests
 {
-    /// <summary>Gameplay, rooms and doors, battles, game modes, camera and world state (issue 7).</summary>
+    /// <summary>Gameplay, rooms and doors, battles, game modes, camera and world state.</summary>
     public class WorldTests : GameTest
     {
         private static Gameplay Game => Gameplay.Instance;
@@ -202,7 +202,7 @@ namespace Beltenix.Tests
             Assert.Equal(1, Game.Navigator.ZoneInventory[AlleyBattleItem]);
         }
 
-        /// <summary>Issue 18: a raised barrier cuts the Alley's navigation map until the battle is over.</summary>
+        /// <summary>A raised barrier cuts the Alley's navigation map until the battle is over.</summary>
         [Fact]
         public void AnEnemySentBehindARaisedBarrierStopsThereAndGetsThroughOnceTheBattleEnds()
         {
