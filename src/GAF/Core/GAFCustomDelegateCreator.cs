@@ -20,12 +20,10 @@ namespace GAF.Core
 
         private static Func<string, GAFTexturesResourceInternal> Creator(object _Target, string _Method)
         {
-            Func<string, GAFTexturesResourceInternal> result = null;
             // GetMethod finds only public methods. A missing or mismatched method makes
             // CreateDelegate throw, and overloads make GetMethod throw.
-            result = Delegate.CreateDelegate(typeof (Func<string, GAFTexturesResourceInternal>), _Target,
+            return Delegate.CreateDelegate(typeof (Func<string, GAFTexturesResourceInternal>), _Target,
                 _Target.GetType().GetMethod(_Method)) as Func<string, GAFTexturesResourceInternal>;
-            return result;
         }
 
         private static Func<string, GAFTexturesResourceInternal> StaticCreator(string _TargetTypeString,
@@ -36,9 +34,8 @@ namespace GAF.Core
             Type _TargetType = Type.GetType(_TargetTypeString);
 
             // A null target means the method must be static.
-            var _Result = Delegate.CreateDelegate(typeof (Func<string, GAFTexturesResourceInternal>), null,
+            return Delegate.CreateDelegate(typeof (Func<string, GAFTexturesResourceInternal>), null,
                 _TargetType.GetMethod(_Method)) as Func<string, GAFTexturesResourceInternal>;
-            return _Result;
         }
     }
 }
