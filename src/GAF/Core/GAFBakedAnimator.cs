@@ -8,7 +8,7 @@ using UnityEngine;
 namespace GAF.Core
 {
     /// <summary>
-	/// GAFAnimator runs animation. It renders using Unity's MeshRenderer.
+	/// GAFBakedAnimator runs animation. It renders using Unity's MeshRenderer.
 	/// </summary>
     [ExecuteInEditMode]
     [RequireComponent(typeof(GAFBakedObjectsManager))]
