@@ -227,8 +227,7 @@ namespace UnityEngine
                 string file = FindFile(path);
                 if (file != null)
                 {
-                    var asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
-                    return asset;
+                    return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
                 }
             }
             return null;
