@@ -61,25 +61,25 @@ namespace Host
 
             var trucks = Fight(target, "TruckBattle", (prefabs["Truck"], 0, 3, 0f), (prefabs["Masher"], 1, 0, 0f));
             var bombers = Fight(target, "BomberBattle", (prefabs["Bomber"], 4, 3, 0f), (prefabs["Truck"], 0, 2, 0.5f));
-            var s1 = Section<LoopingBattleSection>(road, "TruckSection", Section1X, piece =>
+            var truckSection = Section<LoopingBattleSection>(road, "TruckSection", Section1X, piece =>
             {
                 Hazard(piece, new Vector2(5f, Lane(0)), 0.5f);
                 Hazard(piece, new Vector2(15f, Lane(4)), 0.5f);
                 RocketPickups(piece, new Vector2(10f, Lane(3)));
             }, trucks, bombers);
-            s1.Battles = new[] { trucks, bombers };
+            truckSection.Battles = new[] { trucks, bombers };
 
             var boss = Fight(target, "MineBossBattle", (prefabs["MineBoss"], 2, 3, 0f));
             // No road block on the boss's road: it changes lanes, and one (as any hit not the hero's) would wreck it.
-            var s2 = Section<LoopingBattleSection>(road, "MineBossSection", Section2X, piece => { }, boss);
-            s2.Battles = new[] { boss };
+            var mineBossSection = Section<LoopingBattleSection>(road, "MineBossSection", Section2X, piece => { }, boss);
+            mineBossSection.Battles = new[] { boss };
 
             var quantum = Fight(target, "QuantumBattle", (prefabs["QuantumBoss"], 2, 3, 0f));
             var starts = new[] { Fight(target, "PairStart0", (prefabs["Truck"], 0, 2, 0f)), Fight(target, "PairStart1", (prefabs["Truck"], 4, 2, 0f)) };
             var loops = new[] { Fight(target, "PairLoop0", (prefabs["Masher"], 1, 0, 0f)), Fight(target, "PairLoop1", (prefabs["Truck"], 4, 1, 0f)) };
-            var s3 = Section<LoopingQuantumBossBattleSection>(road, "QuantumSection", Section3X, piece => { }, quantum, starts[0], starts[1], loops[0], loops[1]);
-            s3.QuantumBattle = quantum;
-            s3.BattlePairs = new[]
+            var quantumSection = Section<LoopingQuantumBossBattleSection>(road, "QuantumSection", Section3X, piece => { }, quantum, starts[0], starts[1], loops[0], loops[1]);
+            quantumSection.QuantumBattle = quantum;
+            quantumSection.BattlePairs = new[]
             {
                 new LoopingQuantumBossBattleSection.QuantumBattlePair { BattleStart = starts[0], BattleLoop = loops[0] },
                 new LoopingQuantumBossBattleSection.QuantumBattlePair { BattleStart = starts[1], BattleLoop = loops[1] },
