@@ -14,7 +14,7 @@ namespace Host
         public const string First = "Splash";
 
         /// <summary>
-        /// Rooms (zone "Downtown": "Plaza", the start room, and "Alley"; zone "Harbor": "Docks" and the driving room
+        /// Rooms (zone "Downtown": "Yard", "Plaza", the start room, and "Alley"; zone "Harbor": "Docks" and the driving room
         /// "Highway") are built by the world's builder, which then hands each room's root to these, so the other areas
         /// can place their objects in a room by its name.
         /// </summary>
