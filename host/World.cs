@@ -179,13 +179,13 @@ namespace Host
                 {
                     animationClips = new[] { Clip("Inactive"), Clip("Activating"), deactivating, Clip("Defeated"), Clip("Disabled") },
                 };
-                var bt = totem.AddComponent<BattleTotem>();
-                bt.Battle = battle;
-                bt.Animator = animator;
-                bt.WorldCollider = collider;
+                var battleTotem = totem.AddComponent<BattleTotem>();
+                battleTotem.Battle = battle;
+                battleTotem.Animator = animator;
+                battleTotem.WorldCollider = collider;
                 // Its rewards: three coins and a health drop, bouncing out of it.
                 foreach (var drop in new[] { "CoinDrop", "CoinDrop", "CoinDrop", "HealthDrop" })
-                    bt.Rewards.Add(Resources.Load<GameObject>("Prefabs/Pickups/" + drop));
+                    battleTotem.Rewards.Add(Resources.Load<GameObject>("Prefabs/Pickups/" + drop));
 
                 // Walking up into the north-west corner starts a Brute and a Rider; between its rolls the Rider rides its
                 // line along the north side.
