@@ -1,270 +1,226 @@
-using UnityEngine;
-using DG.Tweening;
 using System;
-using BELTENIX.Depth;
-using BELTENIX.Steering;
+using UnityEngine;
 
-/// <summary>
-/// Plays one clip and finishes when the timer runs out. Re-entering restarts it, so repeated
-/// flinches or blocks replay the clip.
-/// </summary>
-public class AnimationState : EntityState<Entity>
+public interface IEntityState
 {
-    // Animation properties.
-    public AnimationClip Animation;
-    public float Duration;
-    bool canUpdateAI;
-    bool canAttack;
-
-    public AnimationState(Entity entity, AnimationClip animation, float duration = 0, bool canUpdateAI = false, bool canAttack = false) : base(entity)
-    {
-        this.Animation = animation;
-        this.Duration = duration;
-        this.canUpdateAI = canUpdateAI;
-        this.canAttack = canAttack;
-    }
-    public override bool CanUpdateAI()
-    {
-        return canUpdateAI;
-    }
-    public override bool CanAttack()
-    {
-        return canAttack;
-    }
-    public override bool CanReEnter()
-    {
-        return true;
-    }
-    protected override void OnEnter()
-    {
-        base.OnEnter();
-        TryPlayAnimation(Animation, true);
-        // Duration only lengthens the timer, never shortens it. With a 0 duration, the length
-        // comes from what base.OnEnter or TryPlayAnimation set.
-        stateTimer = Mathf.Max(stateTimer, Duration);
-    }
-    protected override void OnTimerDone()
-    {
-        base.OnTimerDone();
-        Done();
-    }
-    public override bool IsValidTarget(DamageType damageType)
-    {
-        return true;
-    }
+    void Enter();
+    void Exit();
+    void OnPause();
+    void OnResume();
+    void Update();
+    void LateUpdate();
+    void OnAnimationTrigger(string key);
+    bool CanEnter();
+    bool CanAbort();
+    bool CanReEnter();
+    bool IsDone();
+    bool IsValidTarget(DamageType damageType);
+    bool CanAttack();
+    bool CanMove();
+    bool CanUpdateAI();
+    bool CanBeHurt(DamageType damageType);
+    bool CanBlock();
+    Action Transition { get; set; }
+    event Action OnEntering;
+    event Action OnEntered;
+    event Action OnExited;
+    event Action OnDone;
 }
 
 /// <summary>
-/// Steps through anticipate, hold, attack and recover. Each phase without a clip skips to the next,
-/// and each phase's timer expiry advances to the next.
+/// Base state. Update counts stateTimer down before OnUpdate runs, and calls OnTimerDone once it
+/// reaches zero or below. A timer of zero or less is inactive.
 /// </summary>
-public class AttackState<EntityType, DataType> : EntityState<EntityType> where EntityType : Entity where DataType : AttackData
+public class EntityState<T> : IEntityState where T : Entity
 {
-    // CLARIFICATION ON THE FIELD "stateTimer" Inherited from the parent class EntityState<Entity>
-    // 1. this field serves to play all the animations, and ANTICIPATEHOLD.AnticipationTime
-    // 2. and, this field als serves to play all the animationS WITHOUT claiming the animation
-    // 3. FUTURE BUG alert: if we want to play the ANTICIPATEHOLD.AnticipationTime without claiming
-    // the animation, we will get some problem
-
-    public DataType AttackData
+    private class EmptyState : EntityState<T>
     {
-        get;
-        private set;
-    }
-
-    // Check the current data's AnimationDataList to determine what animations to use.
-    protected enum State
-    {
-        Anticipating,
-        Holding,
-        Attacking,
-        Recovering
-    }
-
-    private int animationDataIndex;
-    protected State state;
-
-    public event System.Action OnAnticipation;
-    public event System.Action OnHoldAnticipation;
-    public event System.Action OnAttack;
-
-    public AttackAnimationData CurrentAttackAnimationData
-    {
-        get
+        public EmptyState(T owner) : base(owner)
         {
-            // animationDataIndex advances on every exit, so consecutive entries cycle through the
-            // list.
-            return AttackData.AnimationDataList[animationDataIndex];
-        }
-    }
-    public int Damage
-    {
-        get
-        {
-            return Owner.GetAttackDamage(AttackData);
         }
     }
 
-    public AttackState(EntityType owner, DataType attackData) : base(owner)
-    {
-        this.AttackData = attackData;
-    }
-    public override bool CanEnter()
-    {
-        return Owner.CanAttack();
-    }
-    protected override void OnEnter()
-    {
-        base.OnEnter();
+    /// <summary>
+    /// The shared Empty state has a null owner, so it must never play animations or touch Owner.
+    /// </summary>
+    public static EntityState<T> Empty = new EmptyState(null);
+    
+    public event Action OnEntering;
+    public event Action OnEntered;
+    public event Action OnExited;
+    public event Action OnDone;
+    public Action Transition { get; set; }
 
-        // Picks the first phase that has a clip. With no clips at all, the state finishes
-        // immediately.
-        AttackAnimationData data = CurrentAttackAnimationData;
-        // First transition.
-        if (data.Anticipation != null)
-            Anticipate();
-        else if (data.AnticipationHold != null)
-            HoldAnticipation();
-        else if (data.Attack != null)
-            Attack();
-        else
-        {
-            // Error out!
-            Debug.LogWarning("AttackState has no animations!");
-            Done();
-        }
+    protected float stateTimer;
+    protected T Owner;
+    protected bool isDone;
+
+    public EntityState(T owner)
+    {
+        Owner = owner;
     }
-    public override bool IsValidTarget(DamageType damageType)
+
+    public void LateUpdate()
+    {
+        OnLateUpdate();
+    }
+
+    public void Update()
+    {
+        UpdateTimer();
+        OnUpdate();
+    }
+    
+    public virtual bool CanEnter()
     {
         return true;
     }
 
-    public override bool CanUpdateAI()
+    public virtual bool CanAbort()
     {
         return true;
     }
-    protected override void OnTimerDone()
+
+    public virtual bool CanReEnter()
     {
-        base.OnTimerDone();
-        switch (state)
-        {
-            case State.Anticipating:
-                HoldAnticipation();
-                break;
-            case State.Holding:
-                Attack();
-                break;
-            case State.Attacking:
-                Recover();
-                break;
-            case State.Recovering:
-                Done();
-                break;
+        return false;
+    }
+
+    public void Enter()
+    {
+        // isDone is reset on every entry so the same instance can be used again.
+        this.isDone = false;
+        OnEntering?.Invoke();
+        OnEnter();
+        OnEntered?.Invoke();
+    }
+
+    protected virtual void OnEnter()
+    {
+    }
+
+    public void Exit()
+    {
+        OnExit();
+        OnExited?.Invoke();
+    }
+
+    protected virtual void OnExit()
+    {
+    }
+
+    public virtual void OnPause()
+    {
+    }
+
+    public virtual void OnResume()
+    {
+    }
+
+    public virtual bool IsValidTarget(DamageType damageType)
+    {
+        return false;
+    }
+
+    public virtual bool CanAttack()
+    {
+        return false;
+    }
+
+    public virtual bool CanMove()
+    {
+        return false;
+    }
+
+    public virtual bool CanUpdateAI()
+    {
+        return false;
+    }
+
+    public virtual bool CanBeHurt(DamageType damageType)
+    {
+        return true;
+    }
+
+    public virtual bool CanBlock()
+    {
+        return true;
+    }
+
+    public virtual void OnAnimationTrigger(string key)
+    {
+    }
+
+    protected virtual void OnLateUpdate()
+    {
+    }
+
+    protected virtual void OnUpdate()
+    {
+    }
+
+    protected virtual void OnTimerDone()
+    {
+    }
+
+    public bool IsDone()
+    {
+        return isDone;
+    }
+
+    /// <summary>
+    /// OnDone listeners run before Transition, so they see the state as done before any switch
+    /// happens.
+    /// </summary>
+    protected void Done()
+    {
+        isDone = true;
+        OnDone?.Invoke();
+
+        if (Transition != null)
+        {            
+            Transition();
         }
     }
-    protected virtual void Anticipate()
-    {
-        if (CurrentAttackAnimationData.Anticipation != null)
-        {
-            // Transition to the anticipation state.
-            this.state = State.Anticipating;
-            TryPlayAnimationAndSound(CurrentAttackAnimationData.Anticipation, CurrentAttackAnimationData.AnticipationSoundKey);                        // We want to run this animation at a normal speed, so the duration is ignored.
 
-            // start the timer only if we do not play the hold
-            // overridable behaviour: no matter anticipation or hold
-            // use the anticipation time for duration control
-            if (CurrentAttackAnimationData.AnticipationHold == null)
+    protected bool TryPlayAnimation(AnimationClip animationClip, bool setTimer = false)
+    {
+        if (animationClip == null)
+        {
+            Debug.LogWarning("Entity attempted to play a null animation.");
+        }
+
+        if (animationClip != null)
+        {
+            Owner.Animator.Play(animationClip.name, -1, 0);
+            if (setTimer)
             {
-                stateTimer = Mathf.Max(stateTimer, AttackData.AnticipationTime);
+                stateTimer = animationClip.length;
             }
 
-            // 攻击状态Anticipation动作中的特效回调
-            if (OnAnticipation != null)
-            {
-                OnAnticipation();
-            }
+            return true;
         }
-        else
-        {
-            // Go right to the hold anticipation state.
-            HoldAnticipation();
-        }
-    }
-    protected virtual void HoldAnticipation()
-    {
-        // Whatever part of AnticipationTime the anticipation clip did not use. AnticipationTime
-        // 1.0 with a 0.4 s clip gives 0.6 s of hold. Zero or less skips the hold.
-        float extraAnticipationTime = AttackData.AnticipationTime - (CurrentAttackAnimationData.Anticipation != null ? CurrentAttackAnimationData.Anticipation.length : 0);
-        if (extraAnticipationTime > 0 && CurrentAttackAnimationData.AnticipationHold != null)
-        {
-            // Transition to the hold pose.
-            this.state = State.Holding;
-            TryPlayAnimationAndSound(CurrentAttackAnimationData.AnticipationHold, CurrentAttackAnimationData.AnticipationHoldSoundKey);                        // Animate until we are finished waiting.
-            // Assigned, not maxed, so the hold lasts exactly the remaining time.
-            stateTimer = extraAnticipationTime;
 
-            if (OnHoldAnticipation != null)
-            {
-                OnHoldAnticipation();
-            }
-        }
-        else
+        // With no clip there is nothing to wait for, so a requested timer finishes at once; this
+        // keeps phase chains moving.
+        if (setTimer)
         {
-            // This entity does not have enough time left to perform this anticipation correctly, so switch to the
-            // attack.
-            Attack();
+            OnTimerDone();
         }
-    }
-    protected virtual void Attack()
-    {
-        if (CurrentAttackAnimationData.Attack != null)
-        {
-            // Transition to the attack animation.
-            this.state = State.Attacking;
-            TryPlayAnimationAndSound(CurrentAttackAnimationData.Attack, CurrentAttackAnimationData.AttackSoundKey);
 
-            // 播放攻击动作时的特效。
-            if (OnAttack != null)
+        return false;
+    }
+
+    private void UpdateTimer()
+    {
+        // Timers set to infinity never reach zero, which stops automatic advancing.
+        if (stateTimer > 0f)
+        {
+            this.stateTimer -= Time.deltaTime;
+            if (this.stateTimer <= 0f)
             {
-                OnAttack();
+                this.OnTimerDone();
             }
-        }
-        else
-        {
-            Recover();
-        }
-    }
-    protected virtual void Recover()
-    {
-        if (CurrentAttackAnimationData.Recover != null)
-        {
-            // Transition to the recovery animation.
-            this.state = State.Recovering;
-            TryPlayAnimationAndSound(CurrentAttackAnimationData.Recover, CurrentAttackAnimationData.RecoverSoundKey);
-        }
-        else
-        {
-            Done();
-        }
-    }
-    private void TryPlayAnimationAndSound(AnimationClip animationClip, string soundKey)
-    {
-        // The sound plays only if the clip actually started.
-        if (TryPlayAnimation(animationClip, true) && !string.IsNullOrEmpty(soundKey))
-        {
-            Owner.PostSoundEventWithPrefix(soundKey);
-        }
-    }
-    protected override void OnExit()
-    {
-        base.OnExit();
-        // The modulo wraps the index: three entries go 0, 1, 2, 0. An empty list never advances
-        // it.
-        if (AttackData.AnimationDataList.Length > 0)
-        {
-            // Rotate to the next animation data.
-            animationDataIndex++;
-            animationDataIndex %= AttackData.AnimationDataList.Length;
         }
     }
 }
