@@ -343,11 +343,11 @@ public class Hero : Entity
 
         // HasMaxDamage returns int.MaxValue before any boost or super scaling, so nothing
         // downstream can overflow it further.
-        var baseDamageFromAttack = base.GetAttackDamage(attackData);
+        var damage = base.GetAttackDamage(attackData);
         // The cast assumes every attack the hero makes carries IHeroAttackData.
         var heroAttackData = (IHeroAttackData)attackData;
 
-        float finalDamage = baseDamageFromAttack;
+        float finalDamage = damage;
 
         // Boost multipliers stack multiplicatively and apply only when the attack's flags share a
         // bit with the boost's flags. For example, a base of 10 with boosts of 1.5 and 1.2 gives
@@ -362,14 +362,14 @@ public class Hero : Entity
 
         // Rounding up happens once, after all multipliers and before any adders. A base of 10 with
         // a 1.25 multiplier gives 12.5, which becomes 13 before the adders are added.
-        baseDamageFromAttack = Mathf.CeilToInt(finalDamage);
+        damage = Mathf.CeilToInt(finalDamage);
 
         // Adders go on after multiplication, so multipliers never scale them.
         foreach (var db in damageBoosts)
         {
             if ((heroAttackData.HeroAttackType & db.AttackType) != AttackType.None)
             {
-                baseDamageFromAttack += db.DamageAdder;
+                damage += db.DamageAdder;
             }
         }
 
@@ -377,11 +377,11 @@ public class Hero : Entity
         // multiplier of 2, an adder of 3 and a boosted 13, the result is 29.
         if (Super.IsSuperModeActive)
         {
-            baseDamageFromAttack = Mathf.CeilToInt(baseDamageFromAttack * SuperModeDamageMultiplier);
-            baseDamageFromAttack += SuperModeDamageAdder;
+            damage = Mathf.CeilToInt(damage * SuperModeDamageMultiplier);
+            damage += SuperModeDamageAdder;
         }
 
-        return baseDamageFromAttack;
+        return damage;
     }
 
     public bool SnapToTarget(Entity target, Vector2 contactPoint, bool exact = false)
@@ -593,8 +593,7 @@ public class Hero : Entity
         actionGestureHandler.DoubleTapMaximumHoldtime = 0.5f;
         actionGestureHandler.DoubleTapThresholdDistance = 0.5f;
         actionGestureHandler.DragDistanceThreshold = 0.4f;
-        // The hold threshold reuses the value of HEALTH_CRITICAL_AUDIO_THRESHOLD, 0.15.
-        actionGestureHandler.HoldThreshold = HEALTH_CRITICAL_AUDIO_THRESHOLD;
+        actionGestureHandler.HoldThreshold = 0.15f;
         actionGestureHandler.SwipeThresholdLength = 0.2f;
         actionGestureHandler.SwipeTimeout = 0.32f;
 
